@@ -1,0 +1,56 @@
+using System;
+using UnityEngine;
+using CyroNor.TunerLife;
+
+/// <summary>
+/// Asks the player to buy coffee or ask friends for energy when it runs out.
+/// </summary>
+[RequireComponent(typeof(UIDialogWindow))]
+public class NotEnoughEnergyWindow : MonoBehaviour {
+
+    public static bool shown { get; private set; }
+
+    static Action mCallback;
+
+    public static void Show() {
+        // During a race the window is deferred until the main scene loads, so it never covers the
+        // race.
+        if(SceneLoader.loadedSceneName.Contains("Race")) {
+            SceneLoader.AddCallback("Main", Show);
+            return;
+        }
+
+        GameObject panel = UIDialogWindow.Show(path: "UI/_Panels/Ask Energy Window", onStaticScene: false);
+        // Kept across scene loads so a scene change does not close the window.
+        GameObject.DontDestroyOnLoad(panel);
+
+        UIDialogWindow window = panel.GetComponent<UIDialogWindow>();
+        // Unlike the other windows, both tweens are required here.
+        window.panel.GetComponent<TweenAlpha>().PlayForward();
+        window.panel.GetComponent<TweenScale>().PlayForward();
+
+        shown = true;
+    }
+
+    /// <summary>
+    /// Closes first, then opens the coffee gadget window; an unknown gadget just closes.
+    /// </summary>
+    public void BuyCoffee() {
+        GetComponent<UIDialogWindow>().Hide();
+        DC_ShopGadget gadget = ShopModule.GetGadget(UIGadgets.STRINGID_COFFEE);
+        if(gadget == null) {
+            return;
+        }
+        GameEventDispatcher.GameEvent(ClientEvent.WindowGadgetShow, gadget);
+    }
+
+    public void AskFriend() {
+        GetComponent<UIDialogWindow>().Hide();
+        GameEventDispatcher.GameEvent(ClientEvent.WindowPDAShow, pagePDA.Energy);
+    }
+
+    void OnDialogHide() {
+        shown = false;
+    }
+
+}
