@@ -1,11 +1,12 @@
 using System;
+using CyroNor;
 using UnityEngine;
 using CyroNor.TunerLife;
 
 /// <summary>
 /// Dialog for a newly earned achievement badge; fields are filled from the badge data on Start.
 /// </summary>
-[RequireComponent(typeof(UIDialogWindow))]
+[RequireComponent(typeof(CyroNor.UIDialogWindow))]
 public class AchievementReachedWindow : MonoBehaviour {
 
     private ExpandoObject mData;
@@ -28,11 +29,11 @@ public class AchievementReachedWindow : MonoBehaviour {
     public AchievementBadgeSprite[] sprites;
 
     public static void Show(ExpandoObject badge_data) {
-        GameObject panel = UIDialogWindow.Show(path: "UI/_Panels/GetAchievementWindow", onStaticScene: false);
+        GameObject panel = CyroNor.UIDialogWindow.Show("UI/_Panels/GetAchievementWindow", false);
         // The data is assigned before Start runs, so Start can read it.
         panel.GetComponent<AchievementReachedWindow>().mData = badge_data;
         
-        UIDialogWindow window = panel.GetComponent<UIDialogWindow>();
+        CyroNor.UIDialogWindow window = panel.GetComponent<CyroNor.UIDialogWindow>();
         // Tweens are optional here; missing ones are skipped.
         TweenAlpha ta = window.panel.GetComponent<TweenAlpha>();
         if(ta != null) {

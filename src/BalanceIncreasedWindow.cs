@@ -4,7 +4,7 @@ using CyroNor.TunerLife;
 /// <summary>
 /// Confirms a wallet top-up, showing both currency amounts.
 /// </summary>
-[RequireComponent(typeof(UIDialogWindow))]
+[RequireComponent(typeof(CyroNor.UIDialogWindow))]
 public class BalanceIncreasedWindow : MonoBehaviour {
 
     public static bool shown {
@@ -19,8 +19,8 @@ public class BalanceIncreasedWindow : MonoBehaviour {
     /// The amounts are formatted by TextUtil; both labels must be assigned in the prefab.
     /// </summary>
     public static void Show(int rur, int eur) {
-        var panel = UIDialogWindow.Show("UI/_Panels/WalletConfirmWindow", false);
-        var window = panel.GetComponent<UIDialogWindow>();
+        var panel = CyroNor.UIDialogWindow.Show("UI/_Panels/WalletConfirmWindow", false);
+        var window = panel.GetComponent<CyroNor.UIDialogWindow>();
         UITweener tw = window.panel.GetComponent<TweenAlpha>();
         if(tw != null) {
             tw.PlayForward();

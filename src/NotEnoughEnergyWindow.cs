@@ -5,7 +5,7 @@ using CyroNor.TunerLife;
 /// <summary>
 /// Asks the player to buy coffee or ask friends for energy when it runs out.
 /// </summary>
-[RequireComponent(typeof(UIDialogWindow))]
+[RequireComponent(typeof(CyroNor.UIDialogWindow))]
 public class NotEnoughEnergyWindow : MonoBehaviour {
 
     public static bool shown { get; private set; }
@@ -20,11 +20,11 @@ public class NotEnoughEnergyWindow : MonoBehaviour {
             return;
         }
 
-        GameObject panel = UIDialogWindow.Show(path: "UI/_Panels/Ask Energy Window", onStaticScene: false);
+        GameObject panel = CyroNor.UIDialogWindow.Show("UI/_Panels/Ask Energy Window", false);
         // Kept across scene loads so a scene change does not close the window.
         GameObject.DontDestroyOnLoad(panel);
 
-        UIDialogWindow window = panel.GetComponent<UIDialogWindow>();
+        CyroNor.UIDialogWindow window = panel.GetComponent<CyroNor.UIDialogWindow>();
         // Unlike the other windows, both tweens are required here.
         window.panel.GetComponent<TweenAlpha>().PlayForward();
         window.panel.GetComponent<TweenScale>().PlayForward();
@@ -36,7 +36,7 @@ public class NotEnoughEnergyWindow : MonoBehaviour {
     /// Closes first, then opens the coffee gadget window; an unknown gadget just closes.
     /// </summary>
     public void BuyCoffee() {
-        GetComponent<UIDialogWindow>().Hide();
+        GetComponent<CyroNor.UIDialogWindow>().Hide();
         DC_ShopGadget gadget = ShopModule.GetGadget(UIGadgets.STRINGID_COFFEE);
         if(gadget == null) {
             return;
@@ -45,7 +45,7 @@ public class NotEnoughEnergyWindow : MonoBehaviour {
     }
 
     public void AskFriend() {
-        GetComponent<UIDialogWindow>().Hide();
+        GetComponent<CyroNor.UIDialogWindow>().Hide();
         GameEventDispatcher.GameEvent(ClientEvent.WindowPDAShow, pagePDA.Energy);
     }
 

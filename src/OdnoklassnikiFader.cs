@@ -37,7 +37,7 @@ public class OdnoklassnikiFader : MonoBehaviour
 	{
 		if (SocialNetwork.Initialized)
 		{
-			if (!SocialNetwork.NetworkType.Equals(NetworkType.ODNOKLASSNIKI))
+			if (!SocialNetwork.NetworkType.Equals(SocialNetworkType.ODNOKLASSNIKI))
 			{
 				gameObject.SetActive(false);
 			}
@@ -51,7 +51,7 @@ public class OdnoklassnikiFader : MonoBehaviour
 
 	void OnSocNetInitialized(DataEventArgs data)
 	{
-		if (!SocialNetwork.NetworkType.Equals(NetworkType.ODNOKLASSNIKI))
+		if (!SocialNetwork.NetworkType.Equals(SocialNetworkType.ODNOKLASSNIKI))
 		{
 			gameObject.SetActive(false);
 		}

@@ -399,7 +399,7 @@ public class Response : ServerEventQueueMonoBehaviour
 			DC_ChatMessage dcchat = DataClass.Parse<DC_ChatMessage>(data);
             if (dcchat.networkInfo != null)
             {
-                User.SetUserNetInfo(dcchat.networkInfo);
+                User.SetNetworkInfo(dcchat.networkInfo);
                 GameEventDispatcher.GameEvent(ClientEvent.ResponseChatGetNetworkInfo, dcchat.networkInfo);
             }
 			break;

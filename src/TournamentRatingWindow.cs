@@ -12,7 +12,7 @@ using CyroNor.TunerLife.Net;
 /// Tournament leaderboard: the winner, up to six rows including the viewer, the reward, the rules
 /// text and a countdown to the next reward.
 /// </summary>
-[RequireComponent(typeof(UIDialogWindow))]
+[RequireComponent(typeof(CyroNor.UIDialogWindow))]
 public class TournamentRatingWindow : ServerEventQueueMonoBehaviour
 {
 	public UIGrid grid;
@@ -56,8 +56,8 @@ public class TournamentRatingWindow : ServerEventQueueMonoBehaviour
 	// User action
 	public static void Show()
 	{
-		GameObject window = UIDialogWindow.Show("UI/_Panels/TournamentRatingWindow", false);
-		UIDialogWindow dialogWindow = window.GetComponent<UIDialogWindow>();
+		GameObject window = CyroNor.UIDialogWindow.Show("UI/_Panels/TournamentRatingWindow", false);
+		CyroNor.UIDialogWindow dialogWindow = window.GetComponent<CyroNor.UIDialogWindow>();
 		
 		TweenAlpha tAlpha = dialogWindow.panel.GetComponent<TweenAlpha>();
 		if(tAlpha != null)
@@ -77,7 +77,7 @@ public class TournamentRatingWindow : ServerEventQueueMonoBehaviour
 		TournamentRatingWindow window = FindObjectOfType<TournamentRatingWindow>();
 		if(window != null)
 		{
-			UIDialogWindow dialog = window.GetComponent<UIDialogWindow>();
+			CyroNor.UIDialogWindow dialog = window.GetComponent<CyroNor.UIDialogWindow>();
 			if(dialog != null)
 			{
 				dialog.Hide();

@@ -31,7 +31,7 @@ public class TournamentRatingWindowItem : MonoBehaviour
 		
 		labelPlace.text = place.ToString();
 		labelName.text = name;
-		if(mUser.networkInfo.Equals(CyroNor.TunerLife.Player.NetworkInfo) && CyroNor.TunerLife.Global.Server.Tournament.MinLevel > Player.UserInfo.level)
+		if(mUser.networkInfo.Equals(Player.NetworkInfo) && CyroNor.TunerLife.Global.Server.Tournament.MinLevel > Player.UserInfo.level)
 		{
 			labelWins.text = string.Empty;
 		}
@@ -74,7 +74,7 @@ public class TournamentRatingWindowItem : MonoBehaviour
 		
 		labelPlace.text = place.ToString();
 		labelName.text = name;
-		if(mUser.networkInfo.Equals(CyroNor.TunerLife.Player.NetworkInfo) && CyroNor.TunerLife.Global.Server.Tournament.MinLevel > Player.UserInfo.level)
+		if(mUser.networkInfo.Equals(Player.NetworkInfo) && CyroNor.TunerLife.Global.Server.Tournament.MinLevel > Player.UserInfo.level)
 		{
 			labelWins.text = string.Empty;
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CyroNor.Utils;
 
 namespace CyroNor
 {

@@ -18,7 +18,7 @@ namespace CyroNor.Social
 		private SocialUserProfile mFakeViewerProfile;
 
 		public DummyUnitySocialAPIProvider()
-			: base(SocialNetwork.UNKNOWN)
+			: base(SocialNetworkType.UNKNOWN)
 		{
 			// The newest instance replaces the shared one.
 			sInstance = this;

@@ -41,7 +41,7 @@ namespace CyroNor.Social
 		private int mRequestInvitableFriendsOffset;
 		private List<SocialUserProfile> mInvitableFriendsProfiles;
 
-		public VKProvider() : base(SocNetProviderConstants.vkontakte)
+		public VKProvider() : base(SocialNetworkType.VKONTAKTE)
 		{
 			
 		}

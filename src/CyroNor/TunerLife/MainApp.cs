@@ -400,7 +400,7 @@ namespace CyroNor.TunerLife
 			FindObjectOfType<Request>().Init(mServer);
 			
 			// init VK app album
-			if(SocialNetwork.NetworkType.Equals( (int)SocialNetwork.NetworkProvider.VKONTAKTE )) {
+			if(SocialNetwork.NetworkType.Equals( (int)SocialNetworkType.VKONTAKTE )) {
 				((VKProvider)SocialNetwork.Provider).InitAppAlbum( LocaleManager.GetString("VK_PHOTO_ALBUM_TITLE") );
 			}
 		}
@@ -469,7 +469,7 @@ namespace CyroNor.TunerLife
 				// The second-account check runs only when logged in through a network other than
 				// Game Center while a Game Center provider exists. It fires once, on the next
 				// PersInfoUpdated.
-				if( !SocialNetwork.NetworkType.Equals( (int)SocialNetwork.NetworkProvider.GAME_CENTER ) && Global.mGameCenterSocialProvider != null )
+				if( !SocialNetwork.NetworkType.Equals( (int)SocialNetworkType.GAME_CENTER ) && Global.mGameCenterSocialProvider != null )
 				{
 					Debug.Log( new string[]{ ((string)"[MainApp] OnLogin -- Request GC account info").SetFormating("color:blue;style:b") } );
 					mCheckSecondAccountPersUpdatedHandler = CreateQueuedListener( OnCheckSecondAccountPersUpdated );

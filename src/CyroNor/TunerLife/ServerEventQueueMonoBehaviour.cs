@@ -4,7 +4,7 @@ namespace CyroNor.TunerLife {
 	using System.Timers;
 	using System.Collections.Generic;
 	using CyroNor.TunerLife.Net;
-	using CyroNor.TunerLife.Net.Server;
+	using ServerEventHandler = CyroNor.TunerLife.Net.Server.ServerEventHandler;
 	
 	using UnityEngine;
 	

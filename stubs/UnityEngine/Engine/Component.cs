@@ -66,6 +66,11 @@ namespace UnityEngine
 		}
 
 		public bool isActiveAndEnabled { get { return m_Enabled && mGameObject != null && mGameObject.activeInHierarchy; } }
+
+		/// <summary>What an engine component (not a script) does when it becomes enabled and active, or stops being so.</summary>
+		internal virtual void OnEngineEnable() { }
+
+		internal virtual void OnEngineDisable() { }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -77,12 +82,17 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			object result = EngineHost.CallMessage(this, methodName, value, true);
-			return result is IEnumerator ? StartCoroutine((IEnumerator)result) : null;
+			Coroutine c = result is IEnumerator ? StartCoroutine((IEnumerator)result) : null;
+			if (c != null) c.mMethodName = methodName;
+			return c;
 		}
 
 		public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutine(this, routine, null); }
 
 		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutine(this, null, routine); }
+
+		/// <summary>Stops the coroutines this script started by that method name.</summary>
+		public void StopCoroutine(string methodName) { EngineHost.StopCoroutine(this, methodName); }
 
 		public void StopAllCoroutines() { EngineHost.StopAllCoroutines(this); }
 

@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour mOwner;
 		internal IEnumerator mRoutine;
+		internal string mMethodName;
 		internal Coroutine mWaitingChild;
 		internal object mCurrent;
 		internal float mResumeTime;

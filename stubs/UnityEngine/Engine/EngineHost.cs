@@ -24,6 +24,10 @@ namespace UnityEngine
 		public static int ScreenHeight = 720;
 		/// <summary>Seconds between frames when the host runs frames for a while.</summary>
 		public static float FrameInterval = 0.01f;
+		/// <summary>Id of the player signed in to the device's game service (Unity's Social API); null or empty: nobody is signed in.</summary>
+		public static string SocialUserId;
+		/// <summary>Name of that player.</summary>
+		public static string SocialUserName;
 
 		internal static readonly object Sync = new object();
 
@@ -36,6 +40,7 @@ namespace UnityEngine
 		private static readonly Dictionary<string, GameObject> sPrefabs = new Dictionary<string, GameObject>();
 		private static readonly List<KeyValuePair<string, Action>> sScenes = new List<KeyValuePair<string, Action>>();
 		private static readonly Dictionary<string, MethodInfo> sMethodCache = new Dictionary<string, MethodInfo>();
+		private static List<Action> sMainThreadActions = new List<Action>();
 
 		private static int sConstructDepth;
 		private static List<GameObject> sConstructed = new List<GameObject>();
@@ -238,6 +243,7 @@ namespace UnityEngine
 			{
 				b.mOnEnableCalled = true;
 				if (b is MonoBehaviour) Call(b, "OnEnable");
+				else b.OnEngineEnable();
 			}
 		}
 
@@ -246,6 +252,7 @@ namespace UnityEngine
 			if (!b.mOnEnableCalled) return;
 			b.mOnEnableCalled = false;
 			if (b is MonoBehaviour) Call(b, "OnDisable");
+			else b.OnEngineDisable();
 		}
 
 		private static void ActivateComponents(GameObject go)
@@ -473,6 +480,13 @@ namespace UnityEngine
 					if (c.mOwner == owner && (c == routine || (enumerator != null && c.mRoutine == enumerator))) c.mDone = true;
 		}
 
+		internal static void StopCoroutine(MonoBehaviour owner, string methodName)
+		{
+			lock (Sync)
+				foreach (Coroutine c in sCoroutines)
+					if (ReferenceEquals(c.mOwner, owner) && c.mMethodName == methodName) c.mDone = true;
+		}
+
 		internal static void StopAllCoroutines(MonoBehaviour owner)
 		{
 			lock (Sync)
@@ -515,6 +529,29 @@ namespace UnityEngine
 
 		#region Frames and scenes
 
+		/// <summary>Runs the action on the main thread at the start of the next frame (how a plugin's
+		/// answer reaches the game); callable from any thread.</summary>
+		public static void RunOnMainThread(Action action)
+		{
+			lock (Sync) sMainThreadActions.Add(action);
+		}
+
+		private static void RunMainThreadActions()
+		{
+			List<Action> due;
+			lock (Sync)
+			{
+				if (sMainThreadActions.Count == 0) return;
+				due = sMainThreadActions;
+				sMainThreadActions = new List<Action>();
+			}
+			foreach (Action a in due)
+			{
+				try { a(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+
 		private static Behaviour[] Snapshot()
 		{
 			lock (Sync) return sBehaviours.ToArray();
@@ -541,6 +578,7 @@ namespace UnityEngine
 				if (!go.mDestroyed && go.transform.parent == null && !go.mDontDestroyOnLoad) DestroyNow(go);
 			ActiveSceneName = name;
 			Construct(sScenes[index].Value);
+			SceneManagement.SceneManager.RaiseSceneLoaded(name, index);
 			Broadcast("OnLevelWasLoaded", index);
 		}
 
@@ -560,6 +598,8 @@ namespace UnityEngine
 				sPendingScene = null;
 				LoadSceneNow(scene);
 			}
+
+			RunMainThreadActions();
 
 			foreach (Behaviour b in Snapshot())
 			{
@@ -630,7 +670,7 @@ namespace UnityEngine
 			GameObject[] objects;
 			lock (Sync) objects = sObjects.ToArray();
 			foreach (GameObject go in objects) if (!go.mDestroyed && go.transform.parent == null) DestroyNow(go);
-			lock (Sync) { sCoroutines.Clear(); sInvokes.Clear(); sPendingDestroy.Clear(); }
+			lock (Sync) { sCoroutines.Clear(); sInvokes.Clear(); sPendingDestroy.Clear(); sMainThreadActions.Clear(); }
 			sPendingScene = null;
 			ActiveSceneName = null;
 		}

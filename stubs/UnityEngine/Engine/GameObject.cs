@@ -39,6 +39,8 @@ namespace UnityEngine
 			get
 			{
 				if (mDestroyed || !mActiveSelf) return false;
+				// The Transform is being added by the constructor: no parent yet.
+				if (mTransform == null) return true;
 				Transform parent = mTransform.parent;
 				return parent == null || parent.gameObject.activeInHierarchy;
 			}

@@ -57,6 +57,11 @@ namespace UnityEngine
 			EngineHost.ScheduleDestroy(obj, t);
 		}
 
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		{
+			DestroyImmediate(obj);
+		}
+
 		public static void DestroyImmediate(Object obj)
 		{
 			if (IsNull(obj)) return;

@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: WWW, a real HTTP GET (or file://) on a background task. Host names
+// Stand-in of the Unity engine: WWW, a real HTTP GET (a POST with a WWWForm, or file://) on a background task. Host names
 // found in EngineHost.HostMap go to the mapped address, as a hosts file would, https falling back to
 // that plain http address. Images become blank textures of the right size (there is no decoder).
 using System;
@@ -20,10 +20,16 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			this.url = url;
-			Task.Run(() => Fetch(url));
+			Task.Run(() => Fetch(url, null));
 		}
 
-		private async Task Fetch(string address)
+		public WWW(string url, WWWForm form)
+		{
+			this.url = url;
+			Task.Run(() => Fetch(url, form.mContent));
+		}
+
+		private async Task Fetch(string address, HttpContent post)
 		{
 			try
 			{
@@ -36,7 +42,7 @@ namespace UnityEngine
 				string mapped;
 				if (EngineHost.HostMap.TryGetValue(uri.Host, out mapped))
 					uri = new Uri(mapped.TrimEnd('/') + uri.PathAndQuery);
-				using (HttpResponseMessage response = await sClient.GetAsync(uri))
+				using (HttpResponseMessage response = post != null ? await sClient.PostAsync(uri, post) : await sClient.GetAsync(uri))
 				{
 					mBytes = await response.Content.ReadAsByteArrayAsync();
 					if (!response.IsSuccessStatusCode) mError = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -113,6 +119,21 @@ namespace UnityEngine
 				i += 2 + length;
 			}
 			return false;
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	public class WWWForm
+	{
+		internal readonly MultipartFormDataContent mContent = new MultipartFormDataContent();
+
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+		{
+			ByteArrayContent file = new ByteArrayContent(contents);
+			file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(mimeType);
+			mContent.Add(file, fieldName, fileName);
 		}
 	}
 }

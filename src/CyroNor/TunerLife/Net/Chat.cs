@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using CyroNor.TunerLife;
 using CyroNor.Snipe;
 using CyroNor.Utils;
+using Debug = CyroNor.Utils.DebugHTML;
 
 namespace CyroNor.TunerLife.Net {
 	/// <summary>
@@ -32,7 +33,7 @@ namespace CyroNor.TunerLife.Net {
 
 			case "chat.say":
 				if (errorCode == "muted") {
-					mServer.DispatchEvent(mServer.ChatMuted);
+					mServer.DispatchEvent("ChatMuted", null);
 				}
 				else if (errorCode == "notAllowed") {
 				}
@@ -55,7 +56,7 @@ namespace CyroNor.TunerLife.Net {
 
 			case "chat.join":
 				if (errorCode != "ok") {
-					mServer.DispatchEvent(mServer.ChatChannelChangeError);
+					mServer.DispatchEvent("ChatChannelChangeError", null);
 				}
 				break;
 
@@ -66,7 +67,7 @@ namespace CyroNor.TunerLife.Net {
 		}
 
 		private void OnResponseChatAdd(ExpandoObject data) {
-			mServer.DispatchEvent(mServer.ChatMessageReceived, data);
+			mServer.DispatchEvent("ChatMessageReceived", data);
 		}
 
 		private void OnResponseChatMute(ExpandoObject data) {
@@ -85,10 +86,10 @@ namespace CyroNor.TunerLife.Net {
 				response["networktype"] = data["nt"];
 				response["reason"] = data["msg"];
 
-				mServer.DispatchEvent(mServer.ChatUserMuted, response);
+				mServer.DispatchEvent("ChatUserMuted", response);
 			}
 			else if ((string)data["errorCode"] == "muteTimeout") {
-				mServer.DispatchEvent(mServer.ChatMuteError);
+				mServer.DispatchEvent("ChatMuteError", null);
 			}
 		}
 
@@ -130,7 +131,7 @@ namespace CyroNor.TunerLife.Net {
 
 			ExpandoObject response = new ExpandoObject();
 			response["data"] = mChannelList;
-			mServer.DispatchEvent(mServer.ChatChannelList, response);
+			mServer.DispatchEvent("ChatChannelList", response);
 
 			// The first list replays a channel change and messages that arrived before it, because
 			// both need mChannelList.
@@ -142,7 +143,7 @@ namespace CyroNor.TunerLife.Net {
 
 		private void OnNetworkInfo(ExpandoObject data) {
 			if ((string)data["errorCode"] == "ok" && data.HasMember("networkInfo")) {
-				mServer.DispatchEvent(mServer.UserNetworkInfoReceived, (ExpandoObject)data["networkInfo"]);
+				mServer.DispatchEvent("UserNetworkInfoReceived", (ExpandoObject)data["networkInfo"]);
 			}
 		}
 
@@ -186,7 +187,7 @@ namespace CyroNor.TunerLife.Net {
 			if (mInitialMessages != null && mChannelList != null) {
 				ExpandoObject data = new ExpandoObject();
 				data["data"] = mInitialMessages;
-				mServer.DispatchEvent(mServer.ChatInitialMessagesReceived, data);
+				mServer.DispatchEvent("ChatInitialMessagesReceived", data);
 			}
 		}
 
@@ -255,7 +256,7 @@ namespace CyroNor.TunerLife.Net {
 
 				ExpandoObject data = new ExpandoObject ();
 				data ["data"] = index;
-				mServer.DispatchEvent (mServer.ChatChannelChanged, data);
+				mServer.DispatchEvent("ChatChannelChanged", data);
 			}
 		}
 

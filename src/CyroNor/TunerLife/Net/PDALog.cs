@@ -72,7 +72,7 @@ namespace CyroNor.TunerLife.Net {
 					Log = list;
 				}
 
-				mServer.DispatchEvent(mServer.LogUpdated);
+				mServer.DispatchEvent("LogUpdated", null);
 			}
 		}
 	}

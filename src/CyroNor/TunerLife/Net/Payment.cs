@@ -25,10 +25,10 @@ namespace CyroNor.TunerLife.Net {
 			// Any errorCode other than "ok", including a missing one, counts as failed
 			// verification.
 			if (errorCode == "ok") {
-				mServer.DispatchEvent(mServer.PaymentVerificationSucceeded, data);
+				mServer.DispatchEvent("PaymentVerificationSucceeded", data);
 			}
 			else {
-				mServer.DispatchEvent(mServer.PaymentVerificationFailed, data);
+				mServer.DispatchEvent("PaymentVerificationFailed", data);
 			}
 		}
 

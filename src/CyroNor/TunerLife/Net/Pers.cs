@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Debug = CyroNor.Utils.DebugHTML;
 
 namespace CyroNor.TunerLife.Net
 {
@@ -152,12 +153,12 @@ namespace CyroNor.TunerLife.Net
 					UpdateUserInfo(userinfo, data);
 					mUsersInfo[(string)userinfo["name"]] = userinfo;
 
-					mServer.DispatchEvent(mServer.UserInfoReceived, userinfo);
+					mServer.DispatchEvent("UserInfoReceived", userinfo);
 				}
 			}
 			else if(errorCode == "noSuchUser")
 			{
-				mServer.DispatchEvent(mServer.UserInfoReceiveError, data);
+				mServer.DispatchEvent("UserInfoReceiveError", data);
 			}
 		}
 
@@ -172,7 +173,7 @@ namespace CyroNor.TunerLife.Net
 
 				UpdateInfo(data);
 
-				mServer.DispatchEvent(mServer.PremiumBought);
+				mServer.DispatchEvent("PremiumBought", null);
 			}
 		}
 
@@ -244,7 +245,7 @@ namespace CyroNor.TunerLife.Net
 							ExpandoObject info = new ExpandoObject();
 							info["name"] = userinfo["name"];
 							info["level"] = data["level"];
-							mServer.DispatchEvent(mServer.PersNewLevel, info);
+							mServer.DispatchEvent("PersNewLevel", info);
 						}
 						break;
 				}
@@ -364,7 +365,7 @@ namespace CyroNor.TunerLife.Net
 
 		public void Validate()
 		{
-			mServer.DispatchEvent(mServer.PersInfoUpdated, mInfo);
+			mServer.DispatchEvent("PersInfoUpdated", mInfo);
 		}
 
 		//--------------------------------------------------------------------------------------------------

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Timers;
+using Debug = CyroNor.Utils.DebugHTML;
 
 namespace CyroNor.TunerLife.Net
 {
@@ -254,7 +255,7 @@ namespace CyroNor.TunerLife.Net
 
 				// if opponent is bot, initialize immediate
 				if(mOpponentIsBot || !data.HasMember("raceHost"))
-					mServer.DispatchEvent(mServer.RaceInitialized);
+					mServer.DispatchEvent("RaceInitialized", null);
 			}
 			else if(errorCode == "inPool")
 			{
@@ -263,15 +264,15 @@ namespace CyroNor.TunerLife.Net
 				mInitialized = false;
 				mActive = true;
 
-				mServer.DispatchEvent(mServer.RaceInPool);
+				mServer.DispatchEvent("RaceInPool", null);
 			}
 			else if(errorCode == "notEnoughReputation")
 			{
-				mServer.DispatchEvent(mServer.RaceNotEnoughReputation);
+				mServer.DispatchEvent("RaceNotEnoughReputation", null);
 			}
 			else
 			{
-				mServer.DispatchEvent(mServer.RaceInitFailed, data);
+				mServer.DispatchEvent("RaceInitFailed", data);
 			}
 		}
 
@@ -286,7 +287,7 @@ namespace CyroNor.TunerLife.Net
 
 		private void OnRaceGo(ExpandoObject data)
 		{
-			mServer.DispatchEvent(mServer.RaceStarted);
+			mServer.DispatchEvent("RaceStarted", null);
 		}
 
 		private void OnRaceBroken(ExpandoObject data)
@@ -299,7 +300,7 @@ namespace CyroNor.TunerLife.Net
 			mOpponentNetworkInfo = null;
 			mOpponentIsBot = false;
 
-			mServer.DispatchEvent(mServer.RaceBroken, data);
+			mServer.DispatchEvent("RaceBroken", data);
 		}
 
 		private void OnRaceStop(ExpandoObject data)
@@ -318,7 +319,7 @@ namespace CyroNor.TunerLife.Net
 			mOpponentNetworkInfo = null;
 			mOpponentIsBot = false;
 
-			mServer.DispatchEvent(mServer.RaceCanceled);
+			mServer.DispatchEvent("RaceCanceled", null);
 		}
 
 		private void OnRaceReport(ExpandoObject data)
@@ -337,7 +338,7 @@ namespace CyroNor.TunerLife.Net
 				mCarOpponent["speed"] = speed / 100f;
 				mCarOpponent["acceleration"] = acceleration / 100f;
 
-				mServer.DispatchEvent(mServer.RaceReport, data);
+				mServer.DispatchEvent("RaceReport", data);
 			}
 		}
 
@@ -354,12 +355,12 @@ namespace CyroNor.TunerLife.Net
 			mOpponentNetworkInfo = null;
 			mOpponentIsBot = false;
 
-			mServer.DispatchEvent(mServer.RaceFinished, data);
+			mServer.DispatchEvent("RaceFinished", data);
 		}
 
 		private void OnRaceOtherFinished(ExpandoObject data)
 		{
-			mServer.DispatchEvent(mServer.RaceOpponentFinished, data);
+			mServer.DispatchEvent("RaceOpponentFinished", data);
 		}
 
 		//-------------------------------------------------------------------------------------
@@ -369,15 +370,15 @@ namespace CyroNor.TunerLife.Net
 			string errorCode = (string)data["errorCode"];
 			if(errorCode == "userNotOnline")
 			{
-				mServer.DispatchEvent(mServer.RaceChallengeOffline);
+				mServer.DispatchEvent("RaceChallengeOffline", null);
 			}
 			else if(errorCode == "userInTop")
 			{
-				mServer.DispatchEvent(mServer.RaceChallengeInTop);
+				mServer.DispatchEvent("RaceChallengeInTop", null);
 			}
 			else if (errorCode != "ok")
 			{
-				mServer.DispatchEvent(mServer.RaceInitFailed, data);
+				mServer.DispatchEvent("RaceInitFailed", data);
 			}
 		}
 
@@ -386,7 +387,7 @@ namespace CyroNor.TunerLife.Net
 			Debug.Log("[Race] OnRaceChallenged");
 			mChallengeData = data;
 			mOpponentIsBot = false;
-			mServer.DispatchEvent(mServer.RaceChallenged, data);
+			mServer.DispatchEvent("RaceChallenged", data);
 		}
 
 		private void OnRaceAccept(ExpandoObject data)
@@ -394,18 +395,18 @@ namespace CyroNor.TunerLife.Net
 			string errorCode = (string)data["errorCode"];
 			if(errorCode == "notChallenger")
 			{
-				mServer.DispatchEvent(mServer.RaceChallengeCanceled);
+				mServer.DispatchEvent("RaceChallengeCanceled", null);
 			}
 		}
 
 		private void OnRaceRefused(ExpandoObject data)
 		{
-			mServer.DispatchEvent(mServer.RaceChallengeRefused, data);
+			mServer.DispatchEvent("RaceChallengeRefused", data);
 		}
 
 		private void OnCountActivity(ExpandoObject data)
 		{
-			mServer.DispatchEvent(mServer.RaceActivityReceived, data);
+			mServer.DispatchEvent("RaceActivityReceived", data);
 
 		}
 
@@ -421,7 +422,7 @@ namespace CyroNor.TunerLife.Net
 
 				ExpandoObject result_data = new ExpandoObject();
 				result_data["isTimeout"] = true;
-				mServer.DispatchEvent(mServer.RaceBroken, result_data);
+				mServer.DispatchEvent("RaceBroken", result_data);
 			}
 		}
 
@@ -453,7 +454,7 @@ namespace CyroNor.TunerLife.Net
 					}
 				}
 
-				mServer.DispatchEvent(mServer.RaceTracksListReceived, data);
+				mServer.DispatchEvent("RaceTracksListReceived", data);
 			}
 		}
 
@@ -463,12 +464,12 @@ namespace CyroNor.TunerLife.Net
 
 		private void OnTrackReward(ExpandoObject data)
 		{
-			mServer.DispatchEvent(mServer.RaceTrackRewarded, data);
+			mServer.DispatchEvent("RaceTrackRewarded", data);
 		}
 
 		private void OnTrackIsKing(ExpandoObject data)
 		{
-			mServer.DispatchEvent(mServer.RaceTrackKingRewarded, data);
+			mServer.DispatchEvent("RaceTrackKingRewarded", data);
 		}
 
 		//--------------------------------------------------------------------------------------------------

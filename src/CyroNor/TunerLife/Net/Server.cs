@@ -3,6 +3,7 @@ using System.Collections;
 using System.Security.Cryptography;
 using System.Text;
 using System.Timers;
+using Debug = CyroNor.Utils.DebugHTML;
 
 namespace CyroNor.TunerLife.Net
 {

@@ -105,7 +105,7 @@ namespace CyroNor.TunerLife.Net
 
 						EventTimeout = (int)eventParams["time"];
 
-						mServer.DispatchEvent(mServer.TournamentAvailable);
+						mServer.DispatchEvent("TournamentAvailable", null);
 						// Only the first tournament or rental event in the list is taken.
 						break;
 					}
@@ -140,13 +140,13 @@ namespace CyroNor.TunerLife.Net
 
 				NextRewardTimeout = (int)data["timeLeft"];
 
-				mServer.DispatchEvent(mServer.TournamentRating, data);
+				mServer.DispatchEvent("TournamentRating", data);
 			}
 		}
 
 		private void OnResponseWinner(ExpandoObject data)
 		{
-			mServer.DispatchEvent(mServer.TournamentWon);
+			mServer.DispatchEvent("TournamentWon", null);
 		}
 
 		//--------------------------------------------------------------------------------------------------

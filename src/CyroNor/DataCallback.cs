@@ -1,0 +1,4 @@
+namespace CyroNor
+{
+	public delegate void DataCallback(ExpandoObject data);
+}

@@ -1,0 +1,21 @@
+namespace CyroNor.Social
+{
+	/// <summary>
+	/// Facebook: no Facebook login is available on this device, so Init answers that the network could not
+	/// be initialized.
+	/// </summary>
+	public class FacebookProvider : SocNetProvider
+	{
+		public string ApplicationNamespace { get; set; }
+
+		public FacebookProvider()
+			: base(SocialNetworkType.FACEBOOK)
+		{
+		}
+
+		public override void Init(ExpandoObject parameters = null, string private_key = null)
+		{
+			DispatchEvent(SocialNetwork.InitializationFailedEvent);
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The running calendar events (sales, tournaments, offers) from calendar.events.
+/// </summary>
+public class DC_Calendar : DataClass
+{
+	public List<DC_GlobalInfo> list = new List<DC_GlobalInfo>();
+
+	/// <summary>
+	/// The first running event of the type, or null.
+	/// </summary>
+	public DC_GlobalInfo GetInfo(string type)
+	{
+		return list.Find(info => info.type == type);
+	}
+
+	/// <summary>
+	/// A money sale is running.
+	/// </summary>
+	public bool WalletSale
+	{
+		get { return GetInfo("payment.money") != null; }
+	}
+}
+
+public class DC_GlobalInfo : DataClass
+{
+	public int id;
+	public string type;
+}

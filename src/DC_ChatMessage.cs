@@ -1,0 +1,4 @@
+public class DC_ChatMessage : DataClass
+{
+	public DC_NetworkInfo networkInfo;
+}

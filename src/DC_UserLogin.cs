@@ -1,0 +1,6 @@
+public class DC_UserLogin : DataClass
+{
+	public int id;
+	public string name;
+	public bool hasPayed;
+}

@@ -1,0 +1,24 @@
+/// <summary>
+/// The screens a ListGUI builds; SceneSet names one of them.
+/// </summary>
+public enum GarageSceneType
+{
+	None,
+	Login,
+	Main,
+	Garage,
+	MyGarage,
+	CarFront,
+	CarAngle,
+	CarSide,
+	CarUnder,
+	CarShop,
+	PartsShop,
+	Styling,
+	VinylsFront,
+	VinylsAngle,
+	VinylsSide,
+	Chat,
+	Party,
+	Lottery,
+}

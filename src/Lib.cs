@@ -1,0 +1,46 @@
+using UnityEngine;
+
+/// <summary>
+/// Helpers for building GUI lists: adding a prefab copy under a parent and clearing a parent.
+/// </summary>
+public static class Lib
+{
+	/// <summary>
+	/// A copy of the prefab under the parent, keeping the prefab's local position, rotation and
+	/// scale.
+	/// </summary>
+	public static GameObject AddObject(this GameObject prefab, Transform parent)
+	{
+		GameObject obj = Object.Instantiate(prefab, parent);
+		obj.layer = parent.gameObject.layer;
+		return obj;
+	}
+
+	public static T AddObject<T>(this T prefab, Transform parent) where T : Component
+	{
+		return AddObject(prefab.gameObject, parent).GetComponent<T>();
+	}
+
+	public static void RemoveObjects(Transform parent)
+	{
+		foreach (Transform child in parent)
+			Object.Destroy(child.gameObject);
+	}
+
+	/// <summary>
+	/// Seconds as "hh:mm:ss"; a timer that has run out shows zero.
+	/// </summary>
+	public static string FloatToTime(float seconds)
+	{
+		return CyroNor.TunerLife.Global.TimeToString((int)Mathf.Max(0f, seconds));
+	}
+
+	/// <summary>
+	/// The number in the text, or 0 when it is not one.
+	/// </summary>
+	public static int StrToInt(string text)
+	{
+		int value;
+		return int.TryParse(text, out value) ? value : 0;
+	}
+}

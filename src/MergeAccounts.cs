@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// The account is linked to another network's account, so the player has to sign in there.
+/// </summary>
+public static class MergeAccounts
+{
+	/// <summary>
+	/// Back to the login screen with no network chosen, so the player picks the network.
+	/// </summary>
+	public static void ShowLoginScreen()
+	{
+		PlayerPrefs.SetString(UILogin.LAST_LOGIN_NETWORK_KEY, string.Empty);
+		PlayerPrefs.Save();
+		SceneLoader.GoToLogin();
+	}
+}

@@ -1,0 +1,80 @@
+using CyroNor;
+using CyroNor.Social;
+using CyroNor.TunerLife;
+
+/// <summary>
+/// The signed-in player: the own DC_User, the own user.info (userInfo) and current car, and the
+/// friend whose garage is being visited.
+/// </summary>
+public class Player : GameEvent
+{
+	public static Player instance;
+	public static DC_User Data;
+	public static DC_User curFriend;
+	/// <summary>A friend's garage to enter on the next scene change.</summary>
+	public static DC_User goFriendGarage;
+	/// <summary>A race challenge to send once the loader hides.</summary>
+	public static object goRace;
+	public static bool ready;
+	public static int buyItemID;
+
+	[System.NonSerialized] public DC_UserInfo userInfo;
+	[System.NonSerialized] public DC_CarData currentCar;
+	[System.NonSerialized] public DC_Calendar calendar = new DC_Calendar();
+
+	public static DC_UserInfo UserInfo
+	{
+		get { return instance != null ? instance.userInfo : null; }
+	}
+
+	public static DC_NetworkInfo NetworkInfo
+	{
+		get { return Data != null ? Data.networkInfo : null; }
+	}
+
+	public static DC_UserInfo GetUserInfo()
+	{
+		return UserInfo;
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+		instance = this;
+	}
+
+	/// <summary>
+	/// Makes the own DC_User from the signed-in profile and asks for the own user.info.
+	/// </summary>
+	public static void SetPlayer()
+	{
+		Data = new DC_User(SocialNetwork.ViewerID, SocialNetwork.NetworkType.StringID);
+		Data.SetProfile(SocialNetwork.ViewerProfile, true);
+		Data.userInfo = UserInfo;
+		Request.GetUserInfo();
+	}
+
+	public override void OnGameEvent(ClientEvent eName, params object[] args)
+	{
+		switch (eName)
+		{
+			case ClientEvent.ResponseUserInfo:
+				ExpandoObject data = (ExpandoObject)args[0];
+				if ((string)data["name"] != Global.Server.MyLoginName) break;
+				if (userInfo == null)
+					userInfo = new DC_UserInfo();
+				userInfo.UpdateFields(data, false);
+				if (Data != null)
+					Data.userInfo = userInfo;
+				ExpandoObject car = Global.Server.Pers.CurrentCarInfo;
+				currentCar = car != null ? DataClass.Parse<DC_CarData>(car) : null;
+				GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated);
+				GameEventDispatcher.GameEvent(ClientEvent.PlayerDataChanged);
+				break;
+
+			case ClientEvent.ResponseCalendarEvents:
+				calendar = DataClass.Parse<DC_Calendar>((ExpandoObject)args[0]);
+				break;
+		}
+	}
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+using CyroNor;
+using CyroNor.TunerLife.Net;
+
+/// <summary>
+/// Sends the game's requests to the server that Init was given; the replies come back through
+/// Response.
+/// </summary>
+public class Request : MonoBehaviour
+{
+	public static Server server;
+	/// <summary>user.checkOnline requests not answered yet; Response counts the replies down.</summary>
+	public static int CheckOnlinePortionsCount;
+
+	public void Init(Server _server)
+	{
+		server = _server;
+	}
+
+	public static void GetUserInfo()
+	{
+		server.Pers.Request();
+	}
+
+	public static void GetUserInfo(string networkid, string networktype)
+	{
+		server.Pers.Request(networkid, networktype);
+	}
+
+	public static void ShopGetCarList()
+	{
+		ShopGet("cars");
+	}
+
+	public static void ShopGetPartList()
+	{
+		ShopGet("parts");
+	}
+
+	private static void ShopGet(string group)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["offset"] = 0;
+		data["groupID"] = ShopModule.GetGroupID(group);
+		server.Request("shop.get", data);
+	}
+
+	public static void QuestGet()
+	{
+		server.Request("quest.get");
+	}
+
+	public static void FriendGetEnergyInvites()
+	{
+		server.Request("friend.getEnergyInvites");
+	}
+
+	/// <summary>
+	/// Asks whether the listed users are online; each call is one portion that Response counts.
+	/// </summary>
+	public static void UserCheckOnline(DC_CheckOnlineSend check)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["count"] = check.count;
+		data["list"] = check.list;
+		CheckOnlinePortionsCount++;
+		server.Request("user.checkOnline", data);
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// A button of the gadget bar, standing for the gadget with its stringID.
+/// </summary>
+public class UIGadgetButton : MonoBehaviour
+{
+	public string stringID;
+	public Transform rootSaleIcon;
+	/// <summary>The owned gadget, once the inventory has one.</summary>
+	public DC_ShopGadget gadget;
+
+	public void SetData(DC_ShopGadget data)
+	{
+		gadget = data;
+	}
+}

@@ -1,0 +1,509 @@
+// Stand-in of the game's servers: the game commands, answered from the players kept in memory and
+// the catalog (catalog.json beside this file). Each reply carries "type" (the command),
+// "errorCode" ("ok" or an error code the client handles) and echoes "_clientTime".
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+
+namespace TunerLife.GameServer
+{
+	/// <summary>One client link; Role is "common", "chat" or "race" once logged in.</summary>
+	internal sealed class Connection
+	{
+		private readonly Action<string> mSend;
+
+		public Connection(Action<string> send)
+		{
+			mSend = send;
+		}
+
+		public Account Account;
+		public string Role;
+
+		public void Send(JsonObject message)
+		{
+			mSend(message.ToJsonString());
+		}
+	}
+
+	internal sealed class Account
+	{
+		public int Id;
+		public string Name;
+		public string Password;
+		public string NetworkType;
+		public string NetworkId;
+		public string Platform;
+		public string Lang;
+		public int Gender;
+		public int MoneyRU;
+		public int MoneyEU;
+		public int Reputation;
+		public int Energy;
+		public int Level;
+		public int LoginCount;
+		public bool HasPayed;
+		public bool Idle;
+		public JsonNode TutorialStage = new JsonObject();
+		public JsonObject Info;
+		public DateTime? LastDailyMoney;
+		public JsonArray Cars = new JsonArray();
+		public JsonArray Inventory = new JsonArray();
+		public HashSet<int> UnlockedCars = new HashSet<int>();
+	}
+
+	internal sealed class GameCommands
+	{
+		private delegate string Handler(Connection connection, JsonObject args, JsonObject reply);
+
+		private readonly GameServer mServer;
+		private readonly JsonObject mCatalog;
+		private readonly Dictionary<string, Handler> mHandlers;
+		private readonly HashSet<string> mWithoutLogin = new HashSet<string> { "user.login", "user.register", "user.ping", "user.logout", "common/user.logout" };
+		private readonly List<Account> mAccounts = new List<Account>();
+		private readonly object mLock = new object();
+		private int mNextId = 1001;
+
+		public GameCommands(GameServer server)
+		{
+			mServer = server;
+			using (Stream stream = typeof(GameCommands).Assembly.GetManifestResourceStream("catalog.json"))
+			{
+				mCatalog = JsonNode.Parse(stream).AsObject();
+			}
+			mHandlers = new Dictionary<string, Handler>
+			{
+				{ "user.login", Login },
+				{ "user.register", Register },
+				{ "user.setInfo", SetInfo },
+				{ "user.dailyMoney", DailyMoney },
+				{ "user.ping", Ok },
+				{ "activity.active", (c, a, r) => { c.Account.Idle = false; return "ok"; } },
+				{ "activity.idle", (c, a, r) => { c.Account.Idle = true; return "ok"; } },
+				{ "user.logout", Logout },
+				{ "common/user.logout", Logout },
+				{ "user.info", UserInfo },
+				{ "shop.get", ShopGet },
+				{ "chat.getChannels", ChatGetChannels },
+			};
+		}
+
+		/// <summary>Answers one message; called in arrival order per connection, so replies keep request order.</summary>
+		public void Handle(Connection connection, string json)
+		{
+			JsonObject request;
+			try
+			{
+				request = JsonNode.Parse(json) as JsonObject;
+			}
+			catch (JsonException)
+			{
+				request = null;
+			}
+			if (request == null)
+			{
+				connection.Send(new JsonObject { ["type"] = "error", ["errorCode"] = "badRequest" });
+				return;
+			}
+
+			string command = Str(request, "type") ?? string.Empty;
+			JsonObject reply = new JsonObject { ["type"] = command, ["errorCode"] = "ok" };
+			string code;
+			lock (mLock)
+			{
+				Handler handler;
+				if (!mHandlers.TryGetValue(command, out handler))
+				{
+					code = "unknownCommand";
+				}
+				else if (connection.Account == null && !mWithoutLogin.Contains(command))
+				{
+					code = "notLoggedIn";
+				}
+				else
+				{
+					try
+					{
+						code = handler(connection, request, reply);
+					}
+					catch (Exception e)
+					{
+						mServer.WriteLog("[game] " + command + " failed: " + e);
+						code = "serverError";
+					}
+				}
+			}
+			reply["errorCode"] = code;
+			JsonNode clientTime;
+			if (request.TryGetPropertyValue("_clientTime", out clientTime) && clientTime != null)
+			{
+				reply["_clientTime"] = clientTime.DeepClone();
+			}
+			mServer.WriteLog("[" + (connection.Role ?? "new") + "] " + command + " -> " + code);
+			connection.Send(reply);
+		}
+
+		public void Closed(Connection connection)
+		{
+			lock (mLock)
+			{
+				connection.Account = null;
+			}
+		}
+
+		#region Log-in and account
+
+		private string Login(Connection connection, JsonObject args, JsonObject reply)
+		{
+			if (args.ContainsKey("raceID"))
+			{
+				return LoginById(connection, args, "race");
+			}
+			string name = Str(args, "name");
+			if (name == null && args.ContainsKey("id"))
+			{
+				return LoginById(connection, args, "chat");
+			}
+
+			// "$AN$" with loginNetworkID looks the player up by network; a plain name is the account name.
+			Match network = Regex.Match(name ?? string.Empty, @"^\$(\w+)\$$");
+			Account account = network.Success
+				? FindByNetwork(network.Groups[1].Value, Str(args, "loginNetworkID"))
+				: mAccounts.Find(a => a.Name == name);
+			if (account == null)
+			{
+				return "userNotFound";
+			}
+			if (!string.Equals(account.Password, Str(args, "password"), StringComparison.OrdinalIgnoreCase))
+			{
+				return "wrongPassword";
+			}
+
+			connection.Account = account;
+			connection.Role = "common";
+			account.LoginCount++;
+			account.Lang = Str(args, "lang") ?? account.Lang;
+			account.Platform = Str(args, "platform") ?? account.Platform;
+			account.Idle = false;
+
+			reply["id"] = account.Id;
+			reply["name"] = account.Name;
+			reply["loginCount"] = account.LoginCount;
+			reply["tutorialStage"] = account.TutorialStage.DeepClone();
+			reply["hasPayed"] = account.HasPayed;
+			reply["chatHost"] = "127.0.0.1";
+			reply["chatPort"] = mServer.Port;
+			JsonObject daily = GrantDailyMoney(account);
+			if (daily != null)
+			{
+				// Inside the reply the client dispatches it before the login itself, and picks it up
+				// once the login is handled.
+				reply["serverNotify"] = new JsonArray(daily);
+			}
+			return "ok";
+		}
+
+		/// <summary>The chat and race servers' log-in: the user id and the same password, no name.</summary>
+		private string LoginById(Connection connection, JsonObject args, string role)
+		{
+			int? id = Int(args, "id");
+			Account account = mAccounts.Find(a => a.Id == id);
+			if (account == null)
+			{
+				return "userNotFound";
+			}
+			if (!string.Equals(account.Password, Str(args, "password"), StringComparison.OrdinalIgnoreCase))
+			{
+				return "wrongPassword";
+			}
+			connection.Account = account;
+			connection.Role = role;
+			JsonObject info = args["info"] as JsonObject;
+			if (info != null)
+			{
+				account.Info = (JsonObject)info.DeepClone();
+			}
+			return "ok";
+		}
+
+		private string Register(Connection connection, JsonObject args, JsonObject reply)
+		{
+			string name = Str(args, "name");
+			string networkType = Str(args, "networktype") ?? string.Empty;
+			string networkId = Str(args, "networkid") ?? string.Empty;
+			if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(Str(args, "password")))
+			{
+				return "badParameters";
+			}
+			if (networkId.Length > 0 && FindByNetwork(networkType, networkId) != null)
+			{
+				return "networkidExists";
+			}
+			if (mAccounts.Exists(a => a.Name == name))
+			{
+				return "nameExists";
+			}
+
+			JsonObject start = mCatalog["start"].AsObject();
+			mAccounts.Add(new Account
+			{
+				Id = mNextId++,
+				Name = name,
+				Password = Str(args, "password"),
+				NetworkType = networkType,
+				NetworkId = networkId,
+				Gender = Int(args, "gender") ?? 0,
+				Platform = Str(args, "platform"),
+				MoneyRU = (int)start["moneyRU"],
+				MoneyEU = (int)start["moneyEU"],
+				Reputation = (int)start["reputation"],
+				Energy = (int)start["energy"],
+				Level = 1,
+				HasPayed = false,
+			});
+			return "ok";
+		}
+
+		private string Logout(Connection connection, JsonObject args, JsonObject reply)
+		{
+			connection.Account = null;
+			connection.Role = null;
+			return "ok";
+		}
+
+		private string SetInfo(Connection connection, JsonObject args, JsonObject reply)
+		{
+			JsonObject data = args["data"] as JsonObject;
+			if (data == null)
+			{
+				return "badParameters";
+			}
+			connection.Account.Info = (JsonObject)data.DeepClone();
+			return "ok";
+		}
+
+		private string DailyMoney(Connection connection, JsonObject args, JsonObject reply)
+		{
+			JsonObject daily = GrantDailyMoney(connection.Account);
+			if (daily == null)
+			{
+				return "alreadyReceived";
+			}
+			foreach (KeyValuePair<string, JsonNode> field in daily)
+			{
+				if (field.Key != "type" && field.Key != "errorCode")
+				{
+					reply[field.Key] = field.Value.DeepClone();
+				}
+			}
+			return "ok";
+		}
+
+		/// <summary>Once per UTC day: adds the daily money and returns the user.dailyMoney message, else null.</summary>
+		private JsonObject GrantDailyMoney(Account account)
+		{
+			DateTime today = DateTime.UtcNow.Date;
+			if (account.LastDailyMoney == today)
+			{
+				return null;
+			}
+			account.LastDailyMoney = today;
+			JsonObject daily = mCatalog["dailyMoney"].AsObject();
+			int amountRU = (int)daily["moneyRU"];
+			int amountEU = (int)daily["moneyEU"];
+			account.MoneyRU += amountRU;
+			account.MoneyEU += amountEU;
+			return new JsonObject
+			{
+				["type"] = "user.dailyMoney",
+				["errorCode"] = "ok",
+				["amountRU"] = amountRU,
+				["amountEU"] = amountEU,
+				["moneyRU"] = account.MoneyRU,
+				["moneyEU"] = account.MoneyEU,
+			};
+		}
+
+		private string UserInfo(Connection connection, JsonObject args, JsonObject reply)
+		{
+			int? id = Int(args, "id");
+			string networkId = Str(args, "networkid");
+			string networkType = Str(args, "networktype");
+			Account account;
+			if (id != null)
+			{
+				account = mAccounts.Find(a => a.Id == id);
+			}
+			else if (!string.IsNullOrEmpty(networkId))
+			{
+				account = FindByNetwork(networkType, networkId);
+			}
+			else
+			{
+				account = connection.Account;
+			}
+
+			if (account == null)
+			{
+				// Echoed so the client can tell which lookup failed.
+				foreach (string key in new[] { "id", "networkid", "networktype" })
+				{
+					if (args[key] != null)
+					{
+						reply[key] = args[key].DeepClone();
+					}
+				}
+				return "noSuchUser";
+			}
+
+			bool own = account == connection.Account;
+			reply["name"] = account.Name;
+			reply["id"] = account.Id;
+			reply["infoUID"] = account.Id;
+			reply["networkid"] = account.NetworkId;
+			reply["networktype"] = account.NetworkType;
+			reply["gender"] = account.Gender;
+			reply["level"] = account.Level;
+			reply["reputation"] = account.Reputation;
+			reply["energy"] = account.Energy;
+			reply["isModerator"] = false;
+			reply["isPremium"] = false;
+			reply["premiumLeft"] = 0;
+			// No current car yet: carName is empty and carID absent, so the client sees no car.
+			reply["carName"] = string.Empty;
+			reply["carPower"] = 0;
+			reply["cars"] = account.Cars.DeepClone();
+			reply["inventory"] = account.Inventory.DeepClone();
+			if (own)
+			{
+				reply["moneyRU"] = account.MoneyRU;
+				reply["moneyEU"] = account.MoneyEU;
+				reply["tutorialStage"] = account.TutorialStage.DeepClone();
+				reply["variables"] = new JsonArray();
+				reply["carSlotPrice"] = mCatalog["carSlotPrice"].DeepClone();
+				reply["grade3minPower"] = mCatalog["grade3minPower"].DeepClone();
+			}
+			return "ok";
+		}
+
+		#endregion
+
+		#region Shop
+
+		/// <summary>No groupID: the groups. With groupID: that group's items under the group's name.</summary>
+		private string ShopGet(Connection connection, JsonObject args, JsonObject reply)
+		{
+			int? groupId = Int(args, "groupID");
+			JsonArray groups = mCatalog["groups"].AsArray();
+			if (groupId == null)
+			{
+				reply["groups"] = groups.DeepClone();
+				return "ok";
+			}
+
+			JsonNode group = null;
+			foreach (JsonNode candidate in groups)
+			{
+				if ((int)candidate["id"] == groupId)
+				{
+					group = candidate;
+				}
+			}
+			if (group == null)
+			{
+				return "noSuchGroup";
+			}
+			string name = (string)group["name"];
+			JsonArray items = (mCatalog[name] ?? new JsonArray()).DeepClone().AsArray();
+			if (name == "cars")
+			{
+				foreach (JsonNode car in items)
+				{
+					// A car with an unlock price stays locked until this player unlocks it.
+					car["isLocked"] = Int(car["attrs"].AsObject(), "shopUnlockMoneyEU") > 0 && !connection.Account.UnlockedCars.Contains((int)car["id"]);
+				}
+			}
+			reply["groupID"] = groupId;
+			reply["offset"] = Int(args, "offset") ?? 0;
+			reply[name] = items;
+			return "ok";
+		}
+
+		#endregion
+
+		#region Chat
+
+		private string ChatGetChannels(Connection connection, JsonObject args, JsonObject reply)
+		{
+			JsonArray list = new JsonArray();
+			foreach (JsonNode channel in mCatalog["chatChannels"].AsArray())
+			{
+				list.Add(new JsonObject
+				{
+					["id"] = (int)channel["id"],
+					["name"] = (string)channel["name"],
+					["isAllowed"] = connection.Account.Level >= (int)channel["minLevel"],
+				});
+			}
+			reply["list"] = list;
+			return "ok";
+		}
+
+		#endregion
+
+		private static string Ok(Connection connection, JsonObject args, JsonObject reply)
+		{
+			return "ok";
+		}
+
+		private Account FindByNetwork(string networkType, string networkId)
+		{
+			if (string.IsNullOrEmpty(networkId))
+			{
+				return null;
+			}
+			return mAccounts.Find(a => a.NetworkType == networkType && a.NetworkId == networkId);
+		}
+
+		/// <summary>A string or number member as text, else null.</summary>
+		private static string Str(JsonObject obj, string key)
+		{
+			JsonValue value = obj[key] as JsonValue;
+			if (value == null)
+			{
+				return null;
+			}
+			switch (value.GetValueKind())
+			{
+				case JsonValueKind.String:
+					return value.GetValue<string>();
+				case JsonValueKind.Number:
+					return value.ToJsonString();
+			}
+			return null;
+		}
+
+		/// <summary>A number or numeric string member as int, else null.</summary>
+		private static int? Int(JsonObject obj, string key)
+		{
+			JsonValue value = obj[key] as JsonValue;
+			if (value == null)
+			{
+				return null;
+			}
+			double number;
+			if (value.GetValueKind() == JsonValueKind.Number)
+			{
+				return (int)value.GetValue<double>();
+			}
+			if (value.GetValueKind() == JsonValueKind.String && double.TryParse(value.GetValue<string>(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
+			{
+				return (int)number;
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,70 @@
+// Stand-in of the Unity engine: colliders, rays and Physics. There is no physics scene, so a
+// collider keeps its values and a raycast hits nothing.
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		private Vector3 mOrigin;
+		private Vector3 mDirection;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			mOrigin = origin;
+			mDirection = direction.normalized;
+		}
+
+		public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
+		public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
+
+		public Vector3 GetPoint(float distance) { return mOrigin + mDirection * distance; }
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
+
+	public class Collider : Component
+	{
+		[SerializeField] private bool m_Enabled = true;
+		[SerializeField] private bool m_IsTrigger;
+
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
+	}
+
+	public class BoxCollider : Collider
+	{
+		[SerializeField] private Vector3 m_Center;
+		[SerializeField] private Vector3 m_Size = Vector3.one;
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+	}
+
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = -5;
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+		{
+			return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
+		}
+
+		/// <summary>No physics scene: nothing is hit.</summary>
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			return false;
+		}
+	}
+}
