@@ -128,16 +128,15 @@ public class Response : ServerEventQueueMonoBehaviour
 		string errorCode = (string)data ["errorCode"];
 		Debug.Log ("[Response] " + typeStr + " - " + errorCode + data.ToJSONString ());
 
-		// A reply that is not the awaited one is buffered first. If the awaited reply is already
-		// in the buffer, it is handled now and this call stops. If it is not, handling goes on
-		// with the current reply, which stays in the buffer as well.
+		// A reply that is not the awaited one waits in the buffer; the awaited one ends the wait.
 		if (!string.IsNullOrEmpty(waitCommand) && (typeStr != waitCommand))
 		{
 			Debug.Log (MITStaticExtensions.SetFormating ("waitCommand = " + waitCommand + " is not empty. Received: " + typeStr, "color:#006400;style:b"));
 			bufferCommands.Add (data);
-			if (RunCommandFromBuffer(waitCommand))
-				return;
+			return;
 		}
+		if (typeStr == waitCommand)
+			waitCommand = string.Empty;
 
 		string json = data.ToJSONString ();
 		string typeStrWithName = typeStr;

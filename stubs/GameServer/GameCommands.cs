@@ -91,6 +91,32 @@ namespace TunerLife.GameServer
 			};
 		}
 
+		private sealed class State
+		{
+			public int NextId;
+			public List<Account> Accounts;
+		}
+
+		private static readonly JsonSerializerOptions StateOptions = new JsonSerializerOptions { IncludeFields = true };
+
+		public void Load(string path)
+		{
+			if (path == null || !File.Exists(path)) return;
+			State state = JsonSerializer.Deserialize<State>(File.ReadAllText(path), StateOptions);
+			lock (mLock)
+			{
+				mNextId = state.NextId;
+				mAccounts.Clear();
+				mAccounts.AddRange(state.Accounts);
+			}
+		}
+
+		private void Save()
+		{
+			if (mServer.StatePath == null) return;
+			File.WriteAllText(mServer.StatePath, JsonSerializer.Serialize(new State { NextId = mNextId, Accounts = mAccounts }, StateOptions));
+		}
+
 		/// <summary>Answers one message; called in arrival order per connection, so replies keep request order.</summary>
 		public void Handle(Connection connection, string json)
 		{
@@ -134,6 +160,7 @@ namespace TunerLife.GameServer
 						mServer.WriteLog("[game] " + command + " failed: " + e);
 						code = "serverError";
 					}
+					Save();
 				}
 			}
 			reply["errorCode"] = code;

@@ -49,6 +49,9 @@ namespace TunerLife.GameServer
 		/// <summary>Text of /app/version_android.txt. The default equals the engine stand-in's Application.version, so no update panel shows.</summary>
 		public string Version { get; set; } = "1.0.0";
 
+		/// <summary>File the players are kept in between runs; null keeps them in memory only.</summary>
+		public string StatePath { get; set; }
+
 		/// <summary>Where each handled command is logged; null logs nothing.</summary>
 		public TextWriter Log { get; set; }
 
@@ -59,6 +62,7 @@ namespace TunerLife.GameServer
 
 		public void Start()
 		{
+			mCommands.Load(StatePath);
 			mListener = new TcpListener(IPAddress.Loopback, mRequestedPort);
 			mListener.Start();
 			Port = ((IPEndPoint)mListener.LocalEndpoint).Port;
@@ -324,11 +328,9 @@ namespace TunerLife.GameServer
 						+ "  <uploadserver><address>" + HttpAddress + "/upload/</address></uploadserver>\n"
 						+ "</game>\n");
 				case "/servers.json":
-					// host6/port6 name the same server: the client reports a failed first connect only
-					// after its IPv6 retry.
 					contentType = "application/json";
 					int port = (GamePort > 0) ? GamePort : Port;
-					JsonArray list = new JsonArray(new JsonObject { ["host"] = GameHost, ["port"] = port, ["cnt"] = 0, ["host6"] = GameHost, ["port6"] = port });
+					JsonArray list = new JsonArray(new JsonObject { ["host"] = GameHost, ["port"] = port, ["cnt"] = 0 });
 					return Encoding.UTF8.GetBytes(list.ToJsonString());
 				case "/app/version_android.txt":
 					return Encoding.UTF8.GetBytes(Version);

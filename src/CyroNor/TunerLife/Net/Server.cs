@@ -571,7 +571,7 @@ namespace CyroNor.TunerLife.Net
 		{
 			Debug.Log(new string[]{"<b>Server OnConnectionFailed</b> mTryIPv6OnFail=" + mTryIPv6OnFail.ToString()});
 
-			if (!mTryIPv6OnFail)
+			if (!mTryIPv6OnFail || String.IsNullOrEmpty(mServerParams.Host6))
 			{
 				DispatchEvent(ConnectionFailed);
 				return;

@@ -1,0 +1,185 @@
+// The start (stand-in of the Unity player): the typed commands a player drives the game with.
+//   screen                  every visible window: its labels, buttons, shown parts and actions
+//   click Type.Method [arg] what a button wired to that method does: call it on the active Type
+//   set Type.field value    type into an input, flip a toggle, move a slider, pick a list value
+//   wait SECONDS            run frames for that long
+//   quit
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace PlayerHost
+{
+	public class Commands
+	{
+		private static readonly Assembly Game = typeof(GameEvent).Assembly;
+		private static readonly HashSet<string> Messages = new HashSet<string> {
+			"Awake", "Start", "Update", "LateUpdate", "FixedUpdate", "OnEnable", "OnDisable", "OnDestroy",
+			"OnGameEvent", "OnApplicationPause", "OnApplicationQuit", "OnLevelWasLoaded" };
+
+		private readonly TextWriter mOut;
+
+		public Commands(TextWriter output)
+		{
+			mOut = output;
+		}
+
+		/// <summary>Runs one command line; false means quit.</summary>
+		public bool Run(string line)
+		{
+			string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) return true;
+			mOut.WriteLine("> " + line.Trim());
+			try
+			{
+				switch (words[0])
+				{
+					case "screen": mOut.Write(Screen()); break;
+					case "click": Click(words[1], words.Length > 2 ? words[2] : null); break;
+					case "set": Set(words[1], words.Length > 2 ? words[2] : string.Empty); break;
+					case "wait": EngineHost.RunFor(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+					case "quit": return false;
+					default: mOut.WriteLine("unknown command; use screen, click Type.Method [arg], set Type.field value, wait SECONDS, quit"); break;
+				}
+			}
+			catch (Exception e)
+			{
+				mOut.WriteLine("error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException.Message : e.Message));
+			}
+			return true;
+		}
+
+		private static bool IsScript(Component c)
+		{
+			return c is MonoBehaviour && c.GetType().Assembly == Game && !(c is Anchor) && !(c is LocaleLabel);
+		}
+
+		/// <summary>The scripts that only hold other windows or run the app are not windows.</summary>
+		private static bool IsWindow(GameObject go)
+		{
+			return go.GetComponents<MonoBehaviour>().Any(c => IsScript(c) && !(c is Root) && !(c is ListGUI))
+				&& go.GetComponentsInChildren<UIPanel>(true).Length > 0;
+		}
+
+		private static float Alpha(Transform t)
+		{
+			float alpha = 1f;
+			for (; t != null; t = t.parent)
+				foreach (UIRect rect in t.GetComponents<UIRect>()) alpha *= rect.alpha;
+			return alpha;
+		}
+
+		private static bool Visible(Component c)
+		{
+			Behaviour b = c as Behaviour;
+			return c.gameObject.activeInHierarchy && (b == null || b.enabled) && Alpha(c.transform) > 0.001f;
+		}
+
+		/// <summary>Windows: the outermost objects with a game script and a panel, in scene order.</summary>
+		public static List<GameObject> Windows()
+		{
+			List<GameObject> windows = new List<GameObject>();
+			foreach (Transform t in Object.FindObjectsOfType<Transform>())
+			{
+				if (t.parent != null || !t.gameObject.activeInHierarchy) continue;
+				Collect(t, windows);
+			}
+			return windows;
+		}
+
+		private static void Collect(Transform t, List<GameObject> windows)
+		{
+			if (!t.gameObject.activeInHierarchy) return;
+			if (IsWindow(t.gameObject))
+			{
+				if (t.GetComponentsInChildren<UIPanel>(true).Any(Visible)) windows.Add(t.gameObject);
+				return;
+			}
+			foreach (Transform child in t) Collect(child, windows);
+		}
+
+		public static string Screen()
+		{
+			StringWriter o = new StringWriter();
+			foreach (GameObject window in Windows())
+			{
+				Component[] scripts = window.GetComponents<MonoBehaviour>().Where(IsScript).ToArray();
+				StringWriter w = new StringWriter();
+				foreach (UILabel label in window.GetComponentsInChildren<UILabel>())
+					if (Visible(label) && !string.IsNullOrEmpty(label.text)) w.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " / "));
+				List<string> buttons = window.GetComponentsInChildren<UIButton>().Where(Visible).Select(b => b.name).ToList();
+				if (buttons.Count > 0) w.WriteLine("  buttons: " + string.Join(", ", buttons));
+				List<string> shown = new List<string>();
+				foreach (Component script in scripts)
+					foreach (FieldInfo f in Serialization.SerializedFields(script.GetType()))
+					{
+						GameObject part = f.GetValue(script) as GameObject;
+						if (f.FieldType == typeof(GameObject) && part != null && part.transform.IsChildOf(window.transform) && part.activeInHierarchy && Alpha(part.transform) > 0.001f)
+							shown.Add(f.Name);
+					}
+				if (shown.Count > 0) w.WriteLine("  shown: " + string.Join(", ", shown));
+				List<string> actions = new List<string>();
+				foreach (Component script in scripts)
+					foreach (MethodInfo m in script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+						if (m.ReturnType == typeof(void) && !m.IsSpecialName && !Messages.Contains(m.Name) && m.GetParameters().Length <= 1)
+							actions.Add(script.GetType().Name + "." + m.Name + (m.GetParameters().Length == 1 ? " <" + m.GetParameters()[0].ParameterType.Name + ">" : ""));
+				if (w.ToString().Length == 0) continue;
+				o.WriteLine("[" + string.Join(" + ", scripts.Select(s => s.GetType().Name)) + "]");
+				o.Write(w.ToString());
+				if (actions.Count > 0) o.WriteLine("  actions: " + string.Join(", ", actions.Distinct()));
+			}
+			return o.ToString();
+		}
+
+		/// <summary>The active instance of the game's type with the name.</summary>
+		private static Component Find(string typeName)
+		{
+			Type type = Game.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
+			if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no script " + typeName);
+			Object found = Object.FindObjectOfType(type);
+			if (found == null) throw new ArgumentException("no active " + typeName);
+			return (Component)found;
+		}
+
+		private static object Convert(string text, Type type)
+		{
+			if (type.IsEnum) return Enum.Parse(type, text, true);
+			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+		}
+
+		public static void Click(string target, string arg)
+		{
+			int dot = target.LastIndexOf('.');
+			Component script = Find(target.Substring(0, dot));
+			string name = target.Substring(dot + 1);
+			MethodInfo method = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (arg == null ? 0 : 1))
+				?? script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.FirstOrDefault(m => m.Name == name && m.GetParameters().All(p => p.IsOptional));
+			if (method == null) throw new ArgumentException("no action " + target);
+			ParameterInfo[] parameters = method.GetParameters();
+			object[] values = parameters.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
+			method.Invoke(script, values);
+		}
+
+		/// <summary>Sets a widget a field holds (input, toggle, slider, popup list), or a plain field.</summary>
+		public static void Set(string target, string value)
+		{
+			int dot = target.LastIndexOf('.');
+			Component script = Find(target.Substring(0, dot));
+			FieldInfo field = script.GetType().GetField(target.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			if (field == null) throw new ArgumentException("no field " + target);
+			object widget = field.GetValue(script);
+			if (widget is UIInput) ((UIInput)widget).value = value;
+			else if (widget is UIToggle) ((UIToggle)widget).value = bool.Parse(value);
+			else if (widget is UIProgressBar) ((UIProgressBar)widget).value = float.Parse(value, CultureInfo.InvariantCulture);
+			else if (widget is UIPopupList) ((UIPopupList)widget).value = value;
+			else field.SetValue(script, Convert(value, field.FieldType));
+		}
+	}
+}

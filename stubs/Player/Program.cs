@@ -1,0 +1,99 @@
+// The start (stand-in of the Unity player): starts the game server stand-in (or points the game at
+// one started apart), makes the game's CDN host names resolve to its content server, builds the
+// first scene and runs frames, reading typed commands from standard input.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+namespace PlayerHost
+{
+	public static class Program
+	{
+		/// <summary>The host names the game's URLs name, all served by the content server.</summary>
+		public static readonly string[] CdnHosts = { "cdn.game-host.example", "cdn.gamehost.example", "cdn.game.example" };
+
+		public static int Main(string[] args)
+		{
+			string server = null;
+			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TunerLife");
+			string userId = Environment.UserName;
+			string userName = Environment.UserName;
+			for (int i = 0; i + 1 < args.Length; i += 2)
+			{
+				switch (args[i])
+				{
+					case "--server": server = args[i + 1]; break;
+					case "--data": data = args[i + 1]; break;
+					case "--user-id": userId = args[i + 1]; break;
+					case "--user-name": userName = args[i + 1]; break;
+					case "--lang": Application.systemLanguage = args[i + 1] == "ru" ? SystemLanguage.Russian : SystemLanguage.English; break;
+					default:
+						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--lang en|ru]");
+						return 2;
+				}
+			}
+
+			using (TunerLife.GameServer.GameServer servers = Start(server, data, userId, userName))
+			{
+				Console.WriteLine("TunerLife started; the game log is " + EngineHost.LogPath);
+				Commands commands = new Commands(Console.Out);
+				BlockingCollection<string> input = new BlockingCollection<string>();
+				Thread reader = new Thread(() => {
+					string line;
+					while ((line = Console.ReadLine()) != null) input.Add(line);
+					input.CompleteAdding();
+				});
+				reader.IsBackground = true;
+				reader.Start();
+
+				while (!input.IsCompleted)
+				{
+					EngineHost.Frame();
+					string line;
+					if (input.TryTake(out line, (int)(EngineHost.FrameInterval * 1000)) && !commands.Run(line)) break;
+				}
+				EngineHost.Quit();
+			}
+			return 0;
+		}
+
+		/// <summary>Starts the servers, sets the device up and loads the first scene. The content server
+		/// always runs here; the game server too, unless server names one started apart.</summary>
+		public static TunerLife.GameServer.GameServer Start(string server, string data, string userId, string userName)
+		{
+			Directory.CreateDirectory(data);
+			EngineHost.PersistentDataPath = data;
+			EngineHost.LogPath = Path.Combine(data, "player.log");
+			EngineHost.SocialUserId = userId;
+			EngineHost.SocialUserName = userName;
+
+			TunerLife.GameServer.GameServer servers = new TunerLife.GameServer.GameServer(DataFolder(), 0);
+			servers.StatePath = Path.Combine(data, "server.json");
+			if (server != null)
+			{
+				string[] address = server.Split(':');
+				servers.GameHost = address[0];
+				servers.GamePort = int.Parse(address[1]);
+			}
+			servers.Start();
+			foreach (string host in CdnHosts) EngineHost.HostMap[host] = servers.HttpAddress;
+
+			Scenes.Register();
+			EngineHost.LoadSceneNow(Scenes.FIRST);
+			return servers;
+		}
+
+		/// <summary>src/Data, found by walking up from the program.</summary>
+		public static string DataFolder()
+		{
+			for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			{
+				string candidate = Path.Combine(dir.FullName, "src", "Data");
+				if (Directory.Exists(candidate)) return candidate;
+			}
+			throw new DirectoryNotFoundException("src/Data not found above " + AppContext.BaseDirectory);
+		}
+	}
+}
