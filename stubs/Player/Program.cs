@@ -59,16 +59,19 @@ namespace PlayerHost
 			return 0;
 		}
 
-		/// <summary>Starts the servers, sets the device up and loads the first scene. The content server
-		/// always runs here; the game server too, unless server names one started apart.</summary>
+		/// <summary>Starts the servers, sets the device up and loads the first scene.</summary>
 		public static TunerLife.GameServer.GameServer Start(string server, string data, string userId, string userName)
 		{
-			Directory.CreateDirectory(data);
-			EngineHost.PersistentDataPath = data;
-			EngineHost.LogPath = Path.Combine(data, "player.log");
-			EngineHost.SocialUserId = userId;
-			EngineHost.SocialUserName = userName;
+			TunerLife.GameServer.GameServer servers = StartServers(server, data);
+			StartGame(data, userId, userName);
+			return servers;
+		}
 
+		/// <summary>The content server always runs here, with the players kept in the data folder; the
+		/// game server too, unless server names one started apart. The CDN host names go to it.</summary>
+		public static TunerLife.GameServer.GameServer StartServers(string server, string data)
+		{
+			Directory.CreateDirectory(data);
 			TunerLife.GameServer.GameServer servers = new TunerLife.GameServer.GameServer(DataFolder(), 0);
 			servers.StatePath = Path.Combine(data, "server.json");
 			if (server != null)
@@ -79,10 +82,19 @@ namespace PlayerHost
 			}
 			servers.Start();
 			foreach (string host in CdnHosts) EngineHost.HostMap[host] = servers.HttpAddress;
+			return servers;
+		}
 
+		/// <summary>The device keeps its files in the data folder and has the local user signed in to
+		/// the Social API; then the first scene loads.</summary>
+		public static void StartGame(string data, string userId, string userName)
+		{
+			EngineHost.PersistentDataPath = data;
+			EngineHost.LogPath = Path.Combine(data, "player.log");
+			EngineHost.SocialUserId = userId;
+			EngineHost.SocialUserName = userName;
 			Scenes.Register();
 			EngineHost.LoadSceneNow(Scenes.FIRST);
-			return servers;
 		}
 
 		/// <summary>src/Data, found by walking up from the program.</summary>

@@ -142,7 +142,9 @@ namespace UnityEngine
 		/// <summary>Scenes get build indices in the order they are registered.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
-			sScenes.Add(new KeyValuePair<string, Action>(name, build));
+			int index = SceneIndex(name);
+			if (index >= 0) sScenes[index] = new KeyValuePair<string, Action>(name, build);
+			else sScenes.Add(new KeyValuePair<string, Action>(name, build));
 		}
 
 		internal static int SceneIndex(string name)
@@ -587,7 +589,8 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			float now = Time.realtimeSinceStartup;
-			Time.deltaTime = Time.frameCount == 0 ? 0f : now - sLastFrame;
+			// As the engine does, a long pause counts as at most a third of a second.
+			Time.deltaTime = Time.frameCount == 0 ? 0f : Math.Min(now - sLastFrame, 1f / 3f);
 			sLastFrame = now;
 			Time.time += Time.deltaTime;
 			Time.frameCount++;
