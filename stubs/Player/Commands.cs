@@ -74,10 +74,13 @@ namespace PlayerHost
 			return alpha;
 		}
 
+		/// <summary>Shown: active, enabled, not faded out, and not moved off the screen.</summary>
 		private static bool Visible(Component c)
 		{
 			Behaviour b = c as Behaviour;
-			return c.gameObject.activeInHierarchy && (b == null || b.enabled) && Alpha(c.transform) > 0.001f;
+			Vector3 p = c.transform.position;
+			return c.gameObject.activeInHierarchy && (b == null || b.enabled) && Alpha(c.transform) > 0.001f
+				&& Mathf.Abs(p.x) < UnityEngine.Screen.width && Mathf.Abs(p.y) < UnityEngine.Screen.height;
 		}
 
 		/// <summary>Windows: the outermost objects with a game script and a panel, in scene order.</summary>

@@ -83,7 +83,7 @@ namespace PlayerHost
 			return child;
 		}
 
-		/// <summary>A window's panel fades in from nothing and grows from 80%; both tweens wait to be played.</summary>
+		/// <summary>A window's panel fades in from nothing, grows from 80% or slides in place; the tweens wait to be played.</summary>
 		private static Component Decorate(Component component)
 		{
 			if (component is UIPanel)
@@ -99,6 +99,11 @@ namespace PlayerHost
 				scale.to = Vector3.one;
 				scale.duration = 0.3f;
 				scale.enabled = false;
+				TweenPosition position = go.GetComponent<TweenPosition>() ?? go.AddComponent<TweenPosition>();
+				position.from = new Vector3(0f, -2f * Screen.height, 0f);
+				position.to = Vector3.zero;
+				position.duration = 0.3f;
+				position.enabled = false;
 			}
 			return component;
 		}

@@ -132,7 +132,7 @@ namespace PlayerHost
 			ConnectWindow();
 			Filler.Window("UIMessageWindow", typeof(UIMessageWindow));
 			Filler.Window("UIDialogWindow", typeof(UIDialogWindow));
-			Filler.Window("UIWallet", typeof(UIWallet)).GetComponent<UIWallet>().panel.alpha = 0f;
+			Filler.Window("UIWallet", typeof(UIWallet)).GetComponent<UIWallet>().panel.gameObject.SetActive(false);
 			Filler.Window("UIDailyBonus", typeof(UIDailyBonus));
 			Filler.Window("UIComebackWindow", typeof(UIComebackWindow));
 			Filler.Window("UIBubbles", typeof(UIBubbles));

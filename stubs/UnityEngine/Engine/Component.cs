@@ -96,9 +96,7 @@ namespace UnityEngine
 
 		public void StopAllCoroutines() { EngineHost.StopAllCoroutines(this); }
 
-		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
+		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
 
 		public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
 

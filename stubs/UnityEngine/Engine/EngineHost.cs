@@ -54,12 +54,9 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string method;
 			public float time;
-			public float repeat;
 		}
 
 		public static string ActiveSceneName { get; private set; }
-
-		public static int ActiveSceneIndex { get { return SceneIndex(ActiveSceneName); } }
 
 		#region Registry
 
@@ -496,9 +493,9 @@ namespace UnityEngine
 					if (ReferenceEquals(c.mOwner, owner)) c.mDone = true;
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
-			lock (Sync) sInvokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, repeat = repeat });
+			lock (Sync) sInvokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
@@ -517,11 +514,7 @@ namespace UnityEngine
 			lock (Sync)
 			{
 				foreach (InvokeEntry e in sInvokes) if (e.time <= Time.time) due.Add(e);
-				foreach (InvokeEntry e in due)
-				{
-					if (e.repeat > 0f) e.time += e.repeat;
-					else sInvokes.Remove(e);
-				}
+				foreach (InvokeEntry e in due) sInvokes.Remove(e);
 			}
 			foreach (InvokeEntry e in due)
 				if (!e.owner.mDestroyed) CallMessage(e.owner, e.method, null, false);

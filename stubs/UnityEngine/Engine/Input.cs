@@ -6,11 +6,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -27,9 +24,5 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return false; }
 
 		public static Touch[] touches { get { return sNoTouches; } }
-
-		public static int touchCount { get { return 0; } }
-
-		public static Touch GetTouch(int index) { return sNoTouches[index]; }
 	}
 }

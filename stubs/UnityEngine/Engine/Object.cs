@@ -20,8 +20,6 @@ namespace UnityEngine
 			set { Component c = this as Component; if (c != null && c.mGameObject != null) c.mGameObject.name = value; else mName = value; }
 		}
 
-		public int GetInstanceID() { return mInstanceID; }
-
 		private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.mDestroyed; }
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }

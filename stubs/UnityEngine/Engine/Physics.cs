@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
 		public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
 
-		public Vector3 GetPoint(float distance) { return mOrigin + mDirection * distance; }
 	}
 
 	public struct RaycastHit
@@ -31,10 +30,8 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		[SerializeField] private bool m_Enabled = true;
-		[SerializeField] private bool m_IsTrigger;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 	}
 
 	public class BoxCollider : Collider

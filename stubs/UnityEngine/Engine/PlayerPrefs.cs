@@ -53,10 +53,8 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 
 		public static bool HasKey(string key)
 		{
@@ -66,11 +64,6 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			lock (typeof(PlayerPrefs)) Values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			lock (typeof(PlayerPrefs)) Values.Clear();
 		}
 
 		public static void Save()

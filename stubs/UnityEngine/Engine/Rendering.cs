@@ -15,9 +15,7 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float depth;
-		public int cullingMask = -1;
 		public RenderTexture targetTexture;
 
 		/// <summary>The first enabled camera tagged "MainCamera", as the engine answers.</summary>
@@ -98,8 +96,6 @@ namespace UnityEngine
 
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
 		public Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -158,8 +154,6 @@ namespace UnityEngine
 		}
 
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
 		public void SetTexture(string propertyName, Texture texture) { mTextures[propertyName] = texture; }
@@ -172,19 +166,7 @@ namespace UnityEngine
 
 		public void SetTextureOffset(string propertyName, Vector2 offset) { mOffsets[propertyName] = offset; }
 
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			return mOffsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-		}
-
 		public void SetTextureScale(string propertyName, Vector2 scale) { mScales[propertyName] = scale; }
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 v;
-			return mScales.TryGetValue(propertyName, out v) ? v : Vector2.one;
-		}
 
 		public void SetColor(string propertyName, Color value) { mColors[propertyName] = value; }
 
@@ -223,12 +205,6 @@ namespace UnityEngine
 		private bool mMaterialInstanced;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-
-		public Material sharedMaterial
-		{
-			get { return m_SharedMaterial; }
-			set { m_SharedMaterial = value; mMaterialInstanced = false; }
-		}
 
 		/// <summary>The first read makes this renderer's own copy of the shared material, as the engine does.</summary>
 		public Material material

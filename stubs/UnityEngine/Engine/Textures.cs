@@ -59,8 +59,6 @@ namespace UnityEngine
 
 		public Color GetPixel(int x, int y) { return mPixels[Clamp(y, mHeight) * mWidth + Clamp(x, mWidth)]; }
 
-		public void SetPixel(int x, int y, Color color) { mPixels[Clamp(y, mHeight) * mWidth + Clamp(x, mWidth)] = Stored(color); }
-
 		private static int Clamp(int v, int size) { return v < 0 ? 0 : v >= size ? size - 1 : v; }
 
 		public Color[] GetPixels() { return (Color[])mPixels.Clone(); }

@@ -48,24 +48,6 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return mChildren[index]; }
 
-		public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (mParent == null) return;
-			mParent.mChildren.Remove(this);
-			mParent.mChildren.Insert(Mathf.Clamp(index, 0, mParent.mChildren.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in mChildren.ToArray()) child.SetParent(null);
-		}
-
 		public bool IsChildOf(Transform p)
 		{
 			for (Transform t = this; t != null; t = t.mParent) if (t == p) return true;
@@ -94,8 +76,6 @@ namespace UnityEngine
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
 		public Quaternion rotation
 		{

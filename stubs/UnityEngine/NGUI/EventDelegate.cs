@@ -41,11 +41,6 @@ public class EventDelegate
 		set { mMethodName = value; mCachedCallback = null; }
 	}
 
-	public bool isValid
-	{
-		get { return mCachedCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); }
-	}
-
 	public void Set(Callback call)
 	{
 		Clear();
@@ -159,13 +154,5 @@ public class EventDelegate
 			}
 			i++;
 		}
-	}
-
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list == null) return false;
-		foreach (EventDelegate del in list)
-			if (del != null && del.isValid) return true;
-		return false;
 	}
 }

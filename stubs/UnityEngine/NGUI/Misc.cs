@@ -3,75 +3,12 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Flips the sprite on its object through a list of sprite names at framesPerSecond, once or in a
-/// loop. The names stand in for the atlas sprites sharing a prefix that NGUI reads: the prefab
-/// fills them.
+/// Flips a sprite through the frames of an atlas. There is no atlas or renderer here, so there is
+/// nothing to flip: restarting it is all it does.
 /// </summary>
-[RequireComponent(typeof(UISprite))]
 public class UISpriteAnimation : MonoBehaviour
 {
-	[SerializeField] protected int mFPS = 30;
-	[SerializeField] protected bool mLoop = true;
-	[SerializeField] protected List<string> mSpriteNames = new List<string>();
-
-	protected bool mActive = true;
-	protected int mIndex = 0;
-	protected float mDelta = 0f;
-
-	public int framesPerSecond
-	{
-		get { return mFPS; }
-		set { mFPS = value; }
-	}
-
-	public bool loop
-	{
-		get { return mLoop; }
-		set { mLoop = value; }
-	}
-
-	/// <summary>Frame names in order.</summary>
-	public List<string> spriteNames { get { return mSpriteNames; } }
-
-	public int frames { get { return mSpriteNames.Count; } }
-
-	public bool isPlaying { get { return mActive; } }
-
-	protected virtual void Update()
-	{
-		if (!mActive || mSpriteNames.Count < 2 || mFPS <= 0) return;
-		mDelta += Time.deltaTime;
-		float rate = 1f / mFPS;
-		while (mActive && mDelta >= rate)
-		{
-			mDelta -= rate;
-			if (++mIndex >= mSpriteNames.Count)
-			{
-				mIndex = 0;
-				mActive = mLoop;
-			}
-			if (mActive) ShowFrame();
-		}
-	}
-
-	private void ShowFrame()
-	{
-		UISprite sprite = GetComponent<UISprite>();
-		if (sprite != null && mIndex < mSpriteNames.Count) sprite.spriteName = mSpriteNames[mIndex];
-	}
-
-	public void Play() { mActive = true; }
-
-	public void Pause() { mActive = false; }
-
-	/// <summary>Back to the first frame, playing.</summary>
-	public void ResetToBeginning()
-	{
-		mActive = true;
-		mIndex = 0;
-		mDelta = 0f;
-		ShowFrame();
-	}
+	public void ResetToBeginning() { }
 }
 
 /// <summary>Plays its clip through NGUITools.PlaySound.</summary>

@@ -17,30 +17,28 @@ public class UIWidget : UIRect
 	[SerializeField] protected int mHeight = 100;
 	[SerializeField] protected int mDepth = 0;
 
-	protected bool mChanged = true;
-
 	public Color color
 	{
 		get { return mColor; }
-		set { if (mColor != value) { mColor = value; MarkAsChanged(); } }
+		set { mColor = value; }
 	}
 
 	public override float alpha
 	{
 		get { return mColor.a; }
-		set { if (mColor.a != value) { mColor.a = value; MarkAsChanged(); } }
+		set { mColor.a = value; }
 	}
 
 	public int depth
 	{
 		get { return mDepth; }
-		set { if (mDepth != value) { mDepth = value; MarkAsChanged(); } }
+		set { mDepth = value; }
 	}
 
 	public Pivot pivot
 	{
 		get { return mPivot; }
-		set { if (mPivot != value) { mPivot = value; MarkAsChanged(); } }
+		set { mPivot = value; }
 	}
 
 	public virtual int minWidth { get { return 2; } }
@@ -64,10 +62,8 @@ public class UIWidget : UIRect
 	{
 		w = Mathf.Max(w, minWidth);
 		h = Mathf.Max(h, minHeight);
-		if (mWidth == w && mHeight == h) return;
 		mWidth = w;
 		mHeight = h;
-		MarkAsChanged();
 	}
 
 	/// <summary>Where the pivot lies within the rectangle: (0,0) bottom-left, (1,1) top-right.</summary>
@@ -108,10 +104,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-	/// <summary>Whether the widget changed since it was last drawn; with no renderer it stays set.</summary>
-	public bool hasChanged { get { return mChanged; } }
-
-	public virtual void MarkAsChanged() { mChanged = true; }
 }
 
 public class UILabel : UIWidget
@@ -124,10 +116,7 @@ public class UILabel : UIWidget
 		get { return mText; }
 		set
 		{
-			if (value == null) value = "";
-			if (mText == value) return;
-			mText = value;
-			MarkAsChanged();
+			mText = value ?? "";
 		}
 	}
 }
@@ -142,10 +131,7 @@ public class UIBasicSprite : UIWidget
 		get { return mFillAmount; }
 		set
 		{
-			float v = Mathf.Clamp01(value);
-			if (mFillAmount == v) return;
-			mFillAmount = v;
-			MarkAsChanged();
+			mFillAmount = Mathf.Clamp01(value);
 		}
 	}
 }
@@ -160,10 +146,7 @@ public class UISprite : UIBasicSprite
 		get { return mSpriteName; }
 		set
 		{
-			if (value == null) value = "";
-			if (mSpriteName == value) return;
-			mSpriteName = value;
-			MarkAsChanged();
+			mSpriteName = value ?? "";
 		}
 	}
 }
@@ -176,19 +159,14 @@ public class UITexture : UIBasicSprite
 	public Texture mainTexture
 	{
 		get { return mTexture; }
-		set { if (mTexture != value) { mTexture = value; MarkAsChanged(); } }
+		set { mTexture = value; }
 	}
 
 	/// <summary>Part of the texture shown, in UV coordinates (0..1, origin bottom-left).</summary>
 	public Rect uvRect
 	{
 		get { return mRect; }
-		set
-		{
-			if (mRect.x == value.x && mRect.y == value.y && mRect.width == value.width && mRect.height == value.height) return;
-			mRect = value;
-			MarkAsChanged();
-		}
+		set { mRect = value; }
 	}
 }
 
@@ -200,6 +178,6 @@ public class UI2DSprite : UIBasicSprite
 	public Sprite sprite2D
 	{
 		get { return mSprite; }
-		set { if (mSprite != value) { mSprite = value; MarkAsChanged(); } }
+		set { mSprite = value; }
 	}
 }

@@ -121,7 +121,6 @@ namespace UnityEngine.Purchasing
 		public bool availableToPurchase { get; internal set; }
 		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 	}
 
 	public class ProductCollection
@@ -134,7 +133,6 @@ namespace UnityEngine.Purchasing
 
 		public Product WithID(string id) { return mProducts.Find(p => p.definition.id == id); }
 
-		public Product WithStoreSpecificID(string id) { return mProducts.Find(p => p.definition.storeSpecificId == id); }
 	}
 
 	public class ConfigurationBuilder
