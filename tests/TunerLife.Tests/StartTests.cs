@@ -43,10 +43,13 @@ namespace TunerLife.Tests
 				foreach (DC_ShopCar car in Object.FindObjectOfType<ShopModule>().data.cars)
 					Assert.Contains("labelName: " + car.name, screen);
 
-				// The daily money comes inside the login reply but is held until the login is handled.
-				string[] handled = events.Events.Where(e => e.Key == ClientEvent.ComRun).Select(e => ((string)e.Value[0]).Split(' ')[0]).ToArray();
-				Assert.Single(handled, "user.dailyMoney");
-				Assert.True(Array.IndexOf(handled, "user.login") < Array.IndexOf(handled, "user.dailyMoney"));
+				// The daily money comes inside the login reply but is held until the login is handled;
+				// what came while the shop loaded is handled after the player's user.info, half a second apart.
+				Func<string[]> handled = () => events.Events.Where(e => e.Key == ClientEvent.ComRun).Select(e => ((string)e.Value[0]).Split(' ')[0]).ToArray();
+				Assert.Single(handled(), "user.dailyMoney");
+				Assert.True(Array.IndexOf(handled(), "user.login") < Array.IndexOf(handled(), "user.dailyMoney"));
+				Assert.True(EngineHost.RunUntil(() => handled().Contains("chat.getChannels"), 5));
+				Assert.True(Array.IndexOf(handled(), "user.info") < Array.IndexOf(handled(), "user.setInfo"));
 			}
 		}
 
