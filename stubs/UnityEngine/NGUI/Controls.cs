@@ -1,4 +1,4 @@
-// Stand-in of NGUI: the input widgets (UIButtonColor, UIButton, UIToggle, UIProgressBar, UISlider, UIInput, UIPopupList), which hold their values and raise their events.
+// Stand-in of NGUI: the input widgets (UIButtonColor, UIButton, UIToggle, UIProgressBar, UISlider, UIInput, UIPopupList), which hold their values.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,9 +28,6 @@ public class UIButtonColor : MonoBehaviour
 /// </summary>
 public class UIButton : UIButtonColor
 {
-	/// <summary>The button whose onClick is running.</summary>
-	public static UIButton current;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	[SerializeField] protected bool mClickable = true;
@@ -55,37 +52,22 @@ public class UIButton : UIButtonColor
 
 	protected virtual void OnClick()
 	{
-		if (current != null || !isEnabled) return;
-		current = this;
-		try
-		{
-			EventDelegate.Execute(onClick);
-		}
-		finally
-		{
-			current = null;
-		}
+		if (isEnabled) EventDelegate.Execute(onClick);
 	}
 }
 
 /// <summary>
 /// A check box or radio button. Before its Start a toggle only remembers the state it starts in; at
-/// Start it takes that state (raising onChange). Turning a toggle of a group (group != 0) on turns the
-/// other enabled toggles of the group off; one of a group can't be turned off through value unless
-/// optionCanBeNone.
+/// Start it takes that state. Turning a toggle of a group (group != 0) on turns the other enabled
+/// toggles of the group off; one of a group can't be turned off through value.
 /// </summary>
 public class UIToggle : MonoBehaviour
 {
 	/// <summary>The enabled toggles.</summary>
-	public static List<UIToggle> list = new List<UIToggle>();
-
-	/// <summary>The toggle whose onChange is running.</summary>
-	public static UIToggle current;
+	private static readonly List<UIToggle> list = new List<UIToggle>();
 
 	public int group = 0;
 	public bool startsActive = false;
-	public bool optionCanBeNone = false;
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected bool mIsActive = true;
 	protected bool mStarted = false;
@@ -96,7 +78,7 @@ public class UIToggle : MonoBehaviour
 		set
 		{
 			if (!mStarted) startsActive = value;
-			else if (group == 0 || value || optionCanBeNone) Set(value);
+			else if (group == 0 || value) Set(value);
 		}
 	}
 
@@ -107,8 +89,8 @@ public class UIToggle : MonoBehaviour
 	protected virtual void Start()
 	{
 		if (mStarted) return;
-		mIsActive = !startsActive;
 		mStarted = true;
+		mIsActive = !startsActive;
 		Set(startsActive);
 	}
 
@@ -127,54 +109,18 @@ public class UIToggle : MonoBehaviour
 				if (other != this && other != null && other.group == group) other.Set(false);
 		}
 		mIsActive = state;
-		if (current == null)
-		{
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onChange);
-			}
-			finally
-			{
-				current = null;
-			}
-		}
 	}
 }
 
-/// <summary>A bar with a value 0..1 (1 when new); a change made while it is active raises onChange.</summary>
+/// <summary>A bar with a value 0..1 (1 when new).</summary>
 public class UIProgressBar : MonoBehaviour
 {
-	/// <summary>The bar whose onChange is running.</summary>
-	public static UIProgressBar current;
-
-	public List<EventDelegate> onChange = new List<EventDelegate>();
-
 	[SerializeField] protected float mValue = 1f;
 
 	public float value
 	{
 		get { return mValue; }
-		set { Set(value, true); }
-	}
-
-	protected void Set(float input, bool notify)
-	{
-		float v = Mathf.Clamp01(input);
-		if (mValue == v) return;
-		mValue = v;
-		if (notify && current == null && isActiveAndEnabled)
-		{
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onChange);
-			}
-			finally
-			{
-				current = null;
-			}
-		}
+		set { mValue = Mathf.Clamp01(value); }
 	}
 }
 
@@ -182,88 +128,33 @@ public class UISlider : UIProgressBar
 {
 }
 
-/// <summary>A text field; a change of its value raises onChange.</summary>
+/// <summary>A text field.</summary>
 public class UIInput : MonoBehaviour
 {
-	/// <summary>The input whose onChange is running.</summary>
-	public static UIInput current;
-
-	public List<EventDelegate> onChange = new List<EventDelegate>();
-
 	[SerializeField] protected string mValue = "";
 
 	public string value
 	{
 		get { return mValue; }
-		set
-		{
-			if (value == null) value = "";
-			if (mValue == value) return;
-			mValue = value;
-			if (current != null) return;
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onChange);
-			}
-			finally
-			{
-				current = null;
-			}
-		}
+		set { mValue = value ?? ""; }
 	}
 }
 
-/// <summary>
-/// A drop-down list of items; selecting one (setting value) raises onChange. At Start it selects the
-/// item it holds, or the first one, raising onChange, as NGUI does.
-/// </summary>
+/// <summary>A drop-down list of items; at Start it selects its first item when none is selected, as NGUI does.</summary>
 public class UIPopupList : MonoBehaviour
 {
-	/// <summary>The list whose onChange is running.</summary>
-	public static UIPopupList current;
-
 	public List<string> items = new List<string>();
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected string mSelectedItem;
 
 	public string value
 	{
 		get { return mSelectedItem; }
-		set
-		{
-			if (mSelectedItem == value) return;
-			mSelectedItem = value;
-			if (mSelectedItem != null) TriggerCallbacks();
-		}
+		set { mSelectedItem = value; }
 	}
 
 	protected virtual void Start()
 	{
-		if (string.IsNullOrEmpty(mSelectedItem))
-		{
-			if (items.Count > 0) value = items[0];
-		}
-		else
-		{
-			string selected = mSelectedItem;
-			mSelectedItem = null;
-			value = selected;
-		}
-	}
-
-	protected void TriggerCallbacks()
-	{
-		if (current != null) return;
-		current = this;
-		try
-		{
-			EventDelegate.Execute(onChange);
-		}
-		finally
-		{
-			current = null;
-		}
+		if (string.IsNullOrEmpty(mSelectedItem) && items.Count > 0) mSelectedItem = items[0];
 	}
 }

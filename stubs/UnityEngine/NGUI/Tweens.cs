@@ -4,18 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// Moves a value from its start (factor 0) to its end (factor 1) over duration seconds of game time,
-/// after delay, in Update while enabled; played in reverse it goes back toward 0. A tween of style
-/// Once stops at the end, disables itself and runs onFinished; Loop starts over, PingPong turns
-/// around. PlayForward/PlayReverse enable it and go on from where it is.
+/// after delay, in Update while enabled; played in reverse it goes back toward 0. At the end it
+/// disables itself and runs onFinished. PlayForward/PlayReverse enable it and go on from where it is.
 /// </summary>
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
-
-	/// <summary>The tween whose onFinished is running.</summary>
-	public static UITweener current;
-
-	public Style style = Style.Once;
 	public float delay = 0f;
 	public float duration = 1f;
 	/// <summary>Lets callers pick some of the tweens on an object.</summary>
@@ -58,26 +51,7 @@ public abstract class UITweener : MonoBehaviour
 		if (duration > 0f) mFactor += amountPerDelta * Time.deltaTime;
 		else mFactor = mReverse ? 0f : 1f;
 
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f || mFactor < 0f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 2f - mFactor;
-				mReverse = true;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mReverse = false;
-			}
-			mFactor = Mathf.Clamp01(mFactor);
-		}
-
-		bool finished = style == Style.Once && (mReverse ? mFactor <= 0f : mFactor >= 1f);
+		bool finished = mReverse ? mFactor <= 0f : mFactor >= 1f;
 		if (!finished)
 		{
 			Sample(mFactor, false);
@@ -85,18 +59,7 @@ public abstract class UITweener : MonoBehaviour
 		}
 		mFactor = Mathf.Clamp01(mFactor);
 		Sample(mFactor, true);
-		if (current == null)
-		{
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onFinished);
-			}
-			finally
-			{
-				current = null;
-			}
-		}
+		EventDelegate.Execute(onFinished);
 		// Stays enabled if onFinished played it again the other way or moved it.
 		if (duration <= 0f || (mReverse ? mFactor == 0f : mFactor == 1f)) enabled = false;
 	}
