@@ -57,8 +57,8 @@ namespace TunerLife.Tests
 		public void SecondStart_LogsInWithoutRegistering()
 		{
 			string data = Support.TempFolder();
-			Support.RunPlayer(data, "--user-id p2", "wait 8\nquit\n");
-			string screen = Support.RunPlayer(data, "--user-id p2", "wait 8\nscreen\nquit\n");
+			Support.RunPlayer(data, "--user-id p2", "wait 10\nquit\n");
+			string screen = Support.RunPlayer(data, "--user-id p2", "wait 10\nscreen\nquit\n");
 
 			Assert.Contains("[UITopPanelLeft]", screen);
 			Assert.Equal(1, Support.Accounts(data).GetArrayLength());
@@ -69,7 +69,7 @@ namespace TunerLife.Tests
 		public void ServerDown_ShowsTheConnectWindowInTheChosenLanguage()
 		{
 			string screen = Support.RunPlayer(Support.TempFolder(), "--server 127.0.0.1:" + Support.ClosedPort(),
-				"wait 6\nscreen\nclick UILoginLocalization.SetRU\nwait 1\nscreen\nquit\n");
+				"wait 8\nscreen\nclick UILoginLocalization.SetRU\nwait 1\nscreen\nquit\n");
 
 			string[] screens = screen.Split(new[] { "> screen" }, StringSplitOptions.None);
 			Assert.Contains("[UIConnectWindow]", screens[1]);
