@@ -91,20 +91,12 @@ namespace UnityEngine.Purchasing
 
 	public class ProductMetadata
 	{
-		public ProductMetadata(string localizedPriceString, string localizedTitle, string localizedDescription, string isoCurrencyCode, decimal localizedPrice)
+		public ProductMetadata(string localizedPriceString)
 		{
 			this.localizedPriceString = localizedPriceString;
-			this.localizedTitle = localizedTitle;
-			this.localizedDescription = localizedDescription;
-			this.isoCurrencyCode = isoCurrencyCode;
-			this.localizedPrice = localizedPrice;
 		}
 
 		public string localizedPriceString { get; private set; }
-		public string localizedTitle { get; private set; }
-		public string localizedDescription { get; private set; }
-		public string isoCurrencyCode { get; private set; }
-		public decimal localizedPrice { get; private set; }
 	}
 
 	public class Product
@@ -199,7 +191,7 @@ namespace UnityEngine.Purchasing
 		{
 			List<Product> products = new List<Product>();
 			foreach (ProductDefinition d in builder.products)
-				products.Add(new Product(d, new ProductMetadata(PriceOf(d), d.id, string.Empty, string.Empty, ParsePrice(PriceOf(d)))));
+				products.Add(new Product(d, new ProductMetadata(PriceOf(d))));
 			StoreController controller = new StoreController(listener, products);
 			EngineHost.RunOnMainThread(() =>
 			{
@@ -213,16 +205,6 @@ namespace UnityEngine.Purchasing
 			string price;
 			if (Prices.TryGetValue(d.storeSpecificId, out price) || Prices.TryGetValue(d.id, out price)) return price;
 			return DefaultPrice;
-		}
-
-		private static decimal ParsePrice(string text)
-		{
-			StringBuilder digits = new StringBuilder();
-			foreach (char c in text)
-				if (char.IsDigit(c) || c == '.') digits.Append(c);
-				else if (c == ',') digits.Append('.');
-			decimal value;
-			return decimal.TryParse(digits.ToString(), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0m;
 		}
 
 		private sealed class StoreController : IStoreController, IExtensionProvider
