@@ -44,8 +44,8 @@ public class GarageScene : GameEvent
 	bool vinylSet;
 	bool show;
 	/// <summary>
-	/// Static so that every view shares one lock; SetUnderhood and SetFront set it and only
-	/// EndMoving clears it.
+	/// Static so that every view shares one lock; SetUnderhood and SetFront set it, and EndMoving
+	/// or the closed car's picture clears it.
 	/// </summary>
 	private static bool mUnderhoodAnimationIsPlaying = false;
 
@@ -288,6 +288,7 @@ public class GarageScene : GameEvent
 			textureWheels.gameObject.SetActive(false);
 
 			textureCar.mainTexture = renderTexture;
+			mUnderhoodAnimationIsPlaying = false;
 		}
 
 		// The fade is hidden only after a picture has been assigned, so the player never sees a

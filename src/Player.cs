@@ -68,8 +68,14 @@ public class Player : GameEvent
 					Data.userInfo = userInfo;
 				ExpandoObject car = Global.Server.Pers.CurrentCarInfo;
 				currentCar = car != null ? DataClass.Parse<DC_CarData>(car) : null;
-				GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated);
+				GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, currentCar);
 				GameEventDispatcher.GameEvent(ClientEvent.PlayerDataChanged);
+				break;
+
+			case ClientEvent.SceneSetted:
+				// The garage view of the new scene shows the car it is handed.
+				if (curFriend == null)
+					GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, currentCar);
 				break;
 
 			case ClientEvent.ResponseCalendarEvents:

@@ -45,6 +45,32 @@ public class Request : MonoBehaviour
 		server.Request("shop.get", data);
 	}
 
+	/// <summary>
+	/// Buys the car; Response shows the car-bought window for it when the purchase succeeds.
+	/// </summary>
+	public static void ShopBuyCar(DC_ShopCar car)
+	{
+		Response.bought_car = car;
+		ShopItem("shop.buy", car.itemid);
+	}
+
+	public static void ShopUnlock(int itemid)
+	{
+		ShopItem("shop.unlock", itemid);
+	}
+
+	private static void ShopItem(string command, int itemid)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["id"] = itemid;
+		server.Request(command, data);
+	}
+
+	public static void BuyCarSlot()
+	{
+		server.Request("shop.buyCarSlot");
+	}
+
 	public static void QuestGet()
 	{
 		server.Request("quest.get");

@@ -429,6 +429,7 @@ public class Response : ServerEventQueueMonoBehaviour
 			{
                 Request.ShopGetPartList();
 				GameEventDispatcher.GameEvent (ClientEvent.CarShopWindowBuyedShow, bought_car);
+				bought_car = null;
 			}
 			break;
         case "shop.sellCar":

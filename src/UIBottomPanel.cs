@@ -1,6 +1,4 @@
-using ExitGames.Client.Photon;
 using CyroNor;
-using CyroNor.Net;
 using CyroNor.TunerLife;
 using CyroNor.Utils;
 using UnityEngine;

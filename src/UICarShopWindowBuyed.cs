@@ -50,7 +50,7 @@ public class UICarShopWindowBuyed : GameEvent
 
 		// Posting is turned off for the HTTP network type, and the boast checkbox is hidden in
 		// that case.
-		mCanPost = !SocialNetwork.NetworkType.Equals(NetworkTagGenerator.NetworkType.HTTP);
+		mCanPost = !SocialNetwork.NetworkType.Equals(SocialNetworkType.NONE);
 		if (checkerBlock != null) checkerBlock.SetActive(mCanPost);
 
 		mShown = true;
@@ -69,14 +69,14 @@ public class UICarShopWindowBuyed : GameEvent
 				string post_title = CyroNor.Utils.LocaleManager.GetString("CAR_BOUGHT_POST_TITLE");
 				string post_text = CyroNor.Utils.LocaleManager.GetString("CAR_BOUGHT_POST_TEXT");
 
-				if (SocialNetwork.NetworkType.Equals(NetworkTagGenerator.NetworkType.Vkontakte))
+				if (SocialNetwork.NetworkType.Equals(SocialNetworkType.VKONTAKTE))
 				{
 					post_text += "\n" + CyroNor.Utils.LocaleManager.GetString("URL_GAME_VK");
 				}
 
 				// Facebook receives an Open Graph buy action that uses the car's ogid attribute.
 				// Other networks get a plain wall post with an image.
-				if (SocialNetwork.NetworkType.Equals(NetworkTagGenerator.NetworkType.Facebook))
+				if (SocialNetwork.NetworkType.Equals(SocialNetworkType.FACEBOOK))
 				{
 					CyroNor.ExpandoObject data = new CyroNor.ExpandoObject();
 					data["car"] = GetWallPostImage(car.itemid, "ogid");

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -51,6 +52,9 @@ namespace TunerLife.GameServer
 		public JsonObject Info;
 		public DateTime? LastDailyMoney;
 		public JsonArray Cars = new JsonArray();
+		public int CarSlots;
+		public int CurrentCarId;
+		public int NextCarId = 1;
 		public JsonArray Inventory = new JsonArray();
 		public HashSet<int> UnlockedCars = new HashSet<int>();
 	}
@@ -87,6 +91,10 @@ namespace TunerLife.GameServer
 				{ "common/user.logout", Logout },
 				{ "user.info", UserInfo },
 				{ "shop.get", ShopGet },
+				{ "shop.buy", ShopBuy },
+				{ "shop.buyCarSlot", ShopBuyCarSlot },
+				{ "shop.unlock", ShopUnlock },
+				{ "user.setCurrentCar", SetCurrentCar },
 				{ "chat.getChannels", ChatGetChannels },
 			};
 		}
@@ -288,6 +296,7 @@ namespace TunerLife.GameServer
 				MoneyEU = (int)start["moneyEU"],
 				Reputation = (int)start["reputation"],
 				Energy = (int)start["energy"],
+				CarSlots = (int)start["carSlots"],
 				Level = 1,
 				HasPayed = false,
 			});
@@ -399,9 +408,7 @@ namespace TunerLife.GameServer
 			reply["isModerator"] = false;
 			reply["isPremium"] = false;
 			reply["premiumLeft"] = 0;
-			// No current car yet: carName is empty and carID absent, so the client sees no car.
-			reply["carName"] = string.Empty;
-			reply["carPower"] = 0;
+			CarSummary(account, reply);
 			reply["cars"] = account.Cars.DeepClone();
 			reply["inventory"] = account.Inventory.DeepClone();
 			if (own)
@@ -410,10 +417,56 @@ namespace TunerLife.GameServer
 				reply["moneyEU"] = account.MoneyEU;
 				reply["tutorialStage"] = account.TutorialStage.DeepClone();
 				reply["variables"] = new JsonArray();
+				reply["carSlots"] = account.CarSlots;
 				reply["carSlotPrice"] = mCatalog["carSlotPrice"].DeepClone();
 				reply["grade3minPower"] = mCatalog["grade3minPower"].DeepClone();
 			}
 			return "ok";
+		}
+
+		private string SetCurrentCar(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			JsonObject car = FindCar(account, Int(args, "id"));
+			if (car == null)
+			{
+				return "noSuchCar";
+			}
+			account.CurrentCarId = (int)car["id"];
+			CarSummary(account, reply);
+			return "ok";
+		}
+
+		/// <summary>The current car's fields of user.info; without one carName is empty and carID absent, so the client sees no car.</summary>
+		private static void CarSummary(Account account, JsonObject reply)
+		{
+			JsonObject car = FindCar(account, account.CurrentCarId);
+			if (car == null)
+			{
+				reply["carName"] = string.Empty;
+				reply["carPower"] = 0;
+				return;
+			}
+			reply["currentCarID"] = car["id"].DeepClone();
+			reply["carID"] = car["modelID"].DeepClone();
+			reply["carName"] = car["name"].DeepClone();
+			reply["carPower"] = car["enginePower"].DeepClone();
+			reply["carColorID"] = car["colorID"].DeepClone();
+			reply["carDiskID"] = car["diskID"].DeepClone();
+			reply["carVinylID"] = car["vinylID"].DeepClone();
+			reply["carVinylSet"] = car["vinylSet"].DeepClone();
+		}
+
+		private static JsonObject FindCar(Account account, int? id)
+		{
+			foreach (JsonNode car in account.Cars)
+			{
+				if ((int)car["id"] == id)
+				{
+					return car.AsObject();
+				}
+			}
+			return null;
 		}
 
 		#endregion
@@ -449,14 +502,163 @@ namespace TunerLife.GameServer
 			{
 				foreach (JsonNode car in items)
 				{
-					// A car with an unlock price stays locked until this player unlocks it.
-					car["isLocked"] = Int(car["attrs"].AsObject(), "shopUnlockMoneyEU") > 0 && !connection.Account.UnlockedCars.Contains((int)car["id"]);
+					car["isLocked"] = IsLocked(connection.Account, car);
 				}
 			}
 			reply["groupID"] = groupId;
 			reply["offset"] = Int(args, "offset") ?? 0;
 			reply[name] = items;
 			return "ok";
+		}
+
+		private string ShopBuy(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			int? itemId = Int(args, "id");
+			JsonObject car = FindItem("cars", "itemid", itemId);
+			JsonObject item = car ?? FindItem("gadgets", "itemid", itemId);
+			if (item == null)
+			{
+				return "noSuchItem";
+			}
+			JsonObject attrs = item["attrs"].AsObject();
+			int priceRU = Int(attrs, "priceRU") ?? 0;
+			int priceEU = Int(attrs, "priceEU") ?? 0;
+
+			if (car == null)
+			{
+				if (!Pay(account, priceRU, priceEU))
+				{
+					return "notEnoughMoney";
+				}
+				string stringId = Str(item, "stringID");
+				if (!account.Inventory.Any(gadget => Str(gadget.AsObject(), "stringID") == stringId))
+				{
+					account.Inventory.Add(item.DeepClone());
+				}
+				return "ok";
+			}
+
+			if (account.Level < (Int(attrs, "minReputationLevel") ?? 0) && !account.UnlockedCars.Contains((int)car["id"]))
+			{
+				return "notEnoughReputation";
+			}
+			if (account.Cars.Count >= account.CarSlots)
+			{
+				return "tooManyCars";
+			}
+			if (!Pay(account, priceRU, priceEU))
+			{
+				return "notEnoughMoney";
+			}
+			int maxSpeed = (int)car["maxSpeed"];
+			int engineMoment = (int)car["engineMoment"];
+			JsonObject owned = new JsonObject
+			{
+				["id"] = account.NextCarId++,
+				["modelID"] = (int)attrs["carID"],
+				["name"] = (string)car["name"],
+				["colorID"] = 1,
+				["diskID"] = 1,
+				["vinylID"] = 0,
+				["vinylSet"] = false,
+				["maxSpeed"] = maxSpeed,
+				["modelMaxSpeed"] = maxSpeed,
+				["enginePower"] = (int)car["enginePower"],
+				["engineMoment"] = engineMoment,
+				["mass"] = (int)car["mass"],
+				["momentBase"] = engineMoment,
+				["momentModel"] = engineMoment,
+				["momentBonus"] = 0,
+				["momentMax"] = engineMoment * 1.2,
+				["momentAbsoluteMax"] = engineMoment * 1.5,
+				["rpmMax"] = 6000,
+				["rpmMaxModel"] = 6000,
+				["rpmMaxMax"] = 0,
+				["priceRU"] = priceRU,
+				["priceEU"] = priceEU,
+			};
+			account.Cars.Add(owned);
+			if (account.Cars.Count == 1)
+			{
+				account.CurrentCarId = (int)owned["id"];
+			}
+			return "ok";
+		}
+
+		private string ShopBuyCarSlot(Connection connection, JsonObject args, JsonObject reply)
+		{
+			if (!Pay(connection.Account, 0, (int)mCatalog["carSlotPrice"]))
+			{
+				return "notEnoughMoney";
+			}
+			connection.Account.CarSlots++;
+			return "ok";
+		}
+
+		private string ShopUnlock(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			JsonObject car = FindItem("cars", "itemid", Int(args, "id"));
+			if (car == null)
+			{
+				return "noSuchItem";
+			}
+			if (!IsLocked(account, car))
+			{
+				return "ok";
+			}
+			JsonObject attrs = car["attrs"].AsObject();
+			int? parentId = Int(attrs, "parentID");
+			JsonObject parent = parentId == null ? null : FindItem("cars", "id", parentId);
+			if (parent != null && IsLocked(account, parent))
+			{
+				return "parentLocked";
+			}
+			if (!Pay(account, 0, (int)attrs["shopUnlockMoneyEU"]))
+			{
+				return "notEnoughMoney";
+			}
+			account.UnlockedCars.Add((int)car["id"]);
+			return "ok";
+		}
+
+		/// <summary>A car with an unlock price stays locked until this player unlocks it.</summary>
+		private static bool IsLocked(Account account, JsonNode car)
+		{
+			return Int(car["attrs"].AsObject(), "shopUnlockMoneyEU") > 0 && !account.UnlockedCars.Contains((int)car["id"]);
+		}
+
+		private JsonObject FindItem(string group, string key, int? value)
+		{
+			foreach (JsonNode item in mCatalog[group].AsArray())
+			{
+				if (Int(item.AsObject(), key) == value)
+				{
+					return item.AsObject();
+				}
+			}
+			return null;
+		}
+
+		/// <summary>Takes the price if the account has it: priceRU in RU when above 0, else priceEU in EU.</summary>
+		private static bool Pay(Account account, int priceRU, int priceEU)
+		{
+			if (priceRU > 0)
+			{
+				if (account.MoneyRU < priceRU)
+				{
+					return false;
+				}
+				account.MoneyRU -= priceRU;
+				return true;
+			}
+			if (account.MoneyEU < priceEU)
+			{
+				return false;
+			}
+			account.MoneyEU -= priceEU;
+			return true;
 		}
 
 		#endregion

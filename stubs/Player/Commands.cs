@@ -117,6 +117,10 @@ namespace PlayerHost
 					if (Visible(label) && !string.IsNullOrEmpty(label.text)) w.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " / "));
 				List<string> buttons = window.GetComponentsInChildren<UIButton>().Where(Visible).Select(b => b.name).ToList();
 				if (buttons.Count > 0) w.WriteLine("  buttons: " + string.Join(", ", buttons));
+				List<string> on = window.GetComponentsInChildren<UIToggle>().Where(t => Visible(t) && t.value).Select(t => t.name).ToList();
+				if (on.Count > 0) w.WriteLine("  on: " + string.Join(", ", on));
+				foreach (UITexture texture in window.GetComponentsInChildren<UITexture>())
+					if (Visible(texture) && texture.mainTexture != null && !string.IsNullOrEmpty(texture.mainTexture.name)) w.WriteLine("  " + texture.name + ": " + texture.mainTexture.name);
 				List<string> shown = new List<string>();
 				foreach (Component script in scripts)
 					foreach (FieldInfo f in Serialization.SerializedFields(script.GetType()))
@@ -139,14 +143,29 @@ namespace PlayerHost
 			return o.ToString();
 		}
 
-		/// <summary>The active instance of the game's type with the name.</summary>
+		/// <summary>The active instance of the game's type with the name; Type#N is the Nth in scene order.</summary>
 		private static Component Find(string typeName)
 		{
+			int n = 1;
+			int hash = typeName.IndexOf('#');
+			if (hash >= 0)
+			{
+				n = int.Parse(typeName.Substring(hash + 1));
+				typeName = typeName.Substring(0, hash);
+			}
 			Type type = Game.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
 			if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no script " + typeName);
-			Object found = Object.FindObjectOfType(type);
-			if (found == null) throw new ArgumentException("no active " + typeName);
-			return (Component)found;
+			Component found = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+				.SelectMany(InSceneOrder).SelectMany(t => t.GetComponents<Component>().Where(type.IsInstanceOfType)).Skip(n - 1).FirstOrDefault();
+			if (found == null) throw new ArgumentException("no active " + typeName + (hash >= 0 ? " #" + n : ""));
+			return found;
+		}
+
+		/// <summary>The active objects of the hierarchy, parents before children, as the screen lists them.</summary>
+		private static IEnumerable<Transform> InSceneOrder(Transform t)
+		{
+			if (!t.gameObject.activeInHierarchy) return Enumerable.Empty<Transform>();
+			return new[] { t }.Concat(t.Cast<Transform>().SelectMany(InSceneOrder));
 		}
 
 		private static object Convert(string text, Type type)
@@ -160,9 +179,9 @@ namespace PlayerHost
 			int dot = target.LastIndexOf('.');
 			Component script = Find(target.Substring(0, dot));
 			string name = target.Substring(dot + 1);
-			MethodInfo method = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+			MethodInfo method = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 				.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (arg == null ? 0 : 1))
-				?? script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				?? script.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 				.FirstOrDefault(m => m.Name == name && m.GetParameters().All(p => p.IsOptional));
 			if (method == null) throw new ArgumentException("no action " + target);
 			ParameterInfo[] parameters = method.GetParameters();

@@ -20,6 +20,7 @@ namespace PlayerHost
 			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TunerLife");
 			string userId = Environment.UserName;
 			string userName = Environment.UserName;
+			string version = null;
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				switch (args[i])
@@ -28,15 +29,18 @@ namespace PlayerHost
 					case "--data": data = args[i + 1]; break;
 					case "--user-id": userId = args[i + 1]; break;
 					case "--user-name": userName = args[i + 1]; break;
+					case "--version": version = args[i + 1]; break;
 					case "--lang": Application.systemLanguage = args[i + 1] == "ru" ? SystemLanguage.Russian : SystemLanguage.English; break;
 					default:
-						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--lang en|ru]");
+						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--lang en|ru] [--version X.Y.Z]");
 						return 2;
 				}
 			}
 
-			using (TunerLife.GameServer.GameServer servers = Start(server, data, userId, userName))
+			using (TunerLife.GameServer.GameServer servers = StartServers(server, data))
 			{
+				if (version != null) servers.Version = version;
+				StartGame(data, userId, userName);
 				Console.WriteLine("TunerLife started; the game log is " + EngineHost.LogPath);
 				Commands commands = new Commands(Console.Out);
 				BlockingCollection<string> input = new BlockingCollection<string>();
@@ -57,14 +61,6 @@ namespace PlayerHost
 				EngineHost.Quit();
 			}
 			return 0;
-		}
-
-		/// <summary>Starts the servers, sets the device up and loads the first scene.</summary>
-		public static TunerLife.GameServer.GameServer Start(string server, string data, string userId, string userName)
-		{
-			TunerLife.GameServer.GameServer servers = StartServers(server, data);
-			StartGame(data, userId, userName);
-			return servers;
 		}
 
 		/// <summary>The content server always runs here, with the players kept in the data folder; the

@@ -27,6 +27,20 @@ namespace PlayerHost
 			{ UIChooseAccountWindow.PREFAB_PATH, new[] { typeof(UIChooseAccountWindow) } },
 		};
 
+		/// <summary>The garage sections' backgrounds: the view of the car each one shows (carView).</summary>
+		private static readonly Dictionary<GarageSceneType, string> Views = new Dictionary<GarageSceneType, string>
+		{
+			{ GarageSceneType.CarFront, "close" },
+			{ GarageSceneType.CarAngle, "angle" },
+			{ GarageSceneType.CarSide, "side" },
+			{ GarageSceneType.CarUnder, "under" },
+			{ GarageSceneType.Styling, "side" },
+			{ GarageSceneType.PartsShop, "angle" },
+			{ GarageSceneType.Party, null },
+			{ GarageSceneType.Lottery, null },
+			{ GarageSceneType.Chat, null },
+		};
+
 		private static GameObject sMainApp;
 
 		/// <summary>Registers the scenes (the first one gets build index 0, "Main" 1) and the prefabs.</summary>
@@ -41,6 +55,11 @@ namespace PlayerHost
 			}
 			EngineHost.RegisterPrefab("Icons/SaleSign", () => new GameObject("SaleSign"));
 			EngineHost.RegisterPrefab("UI/Backs/CarShop", CarShopBack);
+			foreach (KeyValuePair<GarageSceneType, string> view in Views)
+			{
+				GarageSceneType scene = view.Key;
+				EngineHost.RegisterPrefab("UI/Backs/" + scene, () => GarageBack(scene, view.Value));
+			}
 		}
 
 		private static Type[] Prepend(Type first, Type[] rest)
@@ -102,13 +121,15 @@ namespace PlayerHost
 				{ GarageSceneType.Login, new[] { LoginScreen() } },
 				{ GarageSceneType.Main, new[] {
 					Prefab("TopPanelLeft", AnchorType.TopLeft, typeof(UITopPanelLeft)),
-					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)) } },
-				{ GarageSceneType.CarShop, new[] { CarShopList(), Prefab("CarShopLock", null, typeof(UICarShopLock)) } },
+					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)),
+					BottomPanel() } },
+				{ GarageSceneType.CarShop, new[] { CarShopList(), Prefab("CarShopLock", null, typeof(UICarShopLock)), CarShopCarInfo() } },
 			};
 			Dictionary<GarageSceneType, string> backs = new Dictionary<GarageSceneType, string>
 			{
 				{ GarageSceneType.CarShop, "CarShop" },
 			};
+			foreach (GarageSceneType view in Views.Keys) backs[view] = view.ToString();
 			foreach (GarageSceneType scene in Enum.GetValues(typeof(GarageSceneType)))
 			{
 				if (scene == GarageSceneType.None) continue;
@@ -137,6 +158,64 @@ namespace PlayerHost
 			Filler.Window("UIComebackWindow", typeof(UIComebackWindow));
 			Filler.Window("UIBubbles", typeof(UIBubbles));
 			Filler.Window("OdnoklassnikiFader", typeof(OdnoklassnikiFader));
+			Filler.Window("UICarShopWindowBuy", typeof(UICarShopWindowBuy));
+			Filler.Window("UICarShopWindowBuyed", typeof(UICarShopWindowBuyed));
+			Filler.Window("UICarShopWindowUnlock", typeof(UICarShopWindowUnlock));
+		}
+
+		/// <summary>The bottom bar: a toggle button a section, numbered as the bar selects them.</summary>
+		private static GameObject BottomPanel()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("BottomPanel", typeof(UIBottomPanel));
+				go.AddComponent<Anchor>().anchor = AnchorType.Bottom;
+				UIBottomPanel panel = go.GetComponent<UIBottomPanel>();
+				string[] sections = { "SelectGarage", "SelectStyling", "SelectPartsShop", "SelectCarShop", "SelectParty", "SelectLottery", "SelectChat" };
+				for (int i = 0; i < sections.Length; i++)
+				{
+					Transform button = Filler.Child(panel.panel.transform, "button" + sections[i].Substring(6), typeof(UIButton));
+					button.gameObject.AddComponent<UIBottomButton>().id = i + 1;
+					button.gameObject.AddComponent<UIToggle>().group = 7;
+					button.GetComponent<UIButton>().onClick.Add(new EventDelegate(panel, sections[i]));
+					panel.buttons.Add(button.GetComponent<UIBottomButton>());
+				}
+				panel.buttonRace.onClick.Add(new EventDelegate(panel, "Race"));
+				return go;
+			});
+		}
+
+		/// <summary>The selected car's details; the unlock button's label is a locale key.</summary>
+		private static GameObject CarShopCarInfo()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("CarShopCarInfo", typeof(UICarShopCarInfo));
+				go.AddComponent<Anchor>().anchor = AnchorType.Right;
+				UICarShopCarInfo info = go.GetComponent<UICarShopCarInfo>();
+				info.buttonUnlockLabel.transform.SetParent(info.buttonUnlock.transform, false);
+				info.buttonUnlockLabel.gameObject.AddComponent<LocaleLabel>().text = "CARSHOP_BTN_UNLOCK";
+				return go;
+			});
+		}
+
+		/// <summary>A garage section's background: the car in its view, or a plain background (view null).
+		/// The hood's scale tween ends in EndMoving; the graffiti layer has a holder of its own.</summary>
+		private static GameObject GarageBack(GarageSceneType scene, string view)
+		{
+			GameObject go = new GameObject(scene.ToString());
+			Filler.Child(go.transform, "panel", typeof(UIPanel));
+			GarageScene back = go.AddComponent<GarageScene>();
+			back.sceneType = scene;
+			back.carView = view;
+			back.textureGraffiti = Filler.Child(Filler.Child(go.transform, "graffiti", null), "textureGraffiti", typeof(UITexture)).GetComponent<UITexture>();
+			TweenScale hood = go.AddComponent<TweenScale>();
+			hood.from = Vector3.one;
+			hood.to = new Vector3(1.2f, 1.2f, 1f);
+			hood.duration = 0.5f;
+			hood.enabled = false;
+			hood.onFinished.Add(new EventDelegate(back, "EndMoving"));
+			Filler.Fill(back);
+			back.iconLoading.SetActive(false);
+			return go;
 		}
 
 		private static GameObject LoginScreen()

@@ -17,5 +17,13 @@ namespace CyroNor.Social
 		{
 			DispatchEvent(SocialNetwork.InitializationFailedEvent);
 		}
+
+		/// <summary>
+		/// An Open Graph action of this app ("namespace:action"); with no Facebook login it fails.
+		/// </summary>
+		public void PostOpenGraph(string action, ExpandoObject data)
+		{
+			DispatchEvent(SocialNetwork.ErrorEvent);
+		}
 	}
 }

@@ -164,6 +164,12 @@ namespace UnityEngine
 			return mTextures.TryGetValue(propertyName, out t) ? t : null;
 		}
 
+		/// <summary>The names of the textures set on it, in the order they were set.</summary>
+		public IEnumerable<string> TextureNames()
+		{
+			foreach (Texture t in mTextures.Values) if (t != null && !string.IsNullOrEmpty(t.name)) yield return t.name;
+		}
+
 		public void SetTextureOffset(string propertyName, Vector2 offset) { mOffsets[propertyName] = offset; }
 
 		public void SetTextureScale(string propertyName, Vector2 scale) { mScales[propertyName] = scale; }
@@ -274,10 +280,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>With a material, dest is named after the textures the shader would blend.</summary>
 		public static void Blit(Texture source, RenderTexture dest, Material mat)
 		{
 			if (mat == null) { Blit(source, dest); return; }
 			RenderTexture.active = dest;
+			if (dest != null) dest.name = string.Join(" + ", mat.TextureNames());
 		}
 	}
 }

@@ -78,9 +78,11 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Reads the size from a PNG or JPEG header; the pixels stay blank.</summary>
+		/// <summary>Reads the size from a PNG or JPEG header; the pixels stay blank. The texture is named
+		/// after the file it came from.</summary>
 		public void LoadImageIntoTexture(Texture2D tex)
 		{
+			tex.name = System.IO.Path.GetFileName(new Uri(url).AbsolutePath);
 			int w, h;
 			if (ImageSize(bytes, out w, out h)) tex.Resize(w, h);
 		}
