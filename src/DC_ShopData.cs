@@ -17,9 +17,28 @@ public class DC_ShopData : DataClass
 	/// </summary>
 	public void SetData(ExpandoObject data)
 	{
+		List<DC_ShopCar> known = cars;
 		Fill(this, data);
 		if (data != null && data.HasMember("cars"))
 		{
+			// A car already listed keeps its object, so the rows and panels holding it see its new
+			// state (unlocked after shop.unlock).
+			for (int i = 0; i < cars.Count; i++)
+			{
+				DC_ShopCar car = known.Find(c => c.id == cars[i].id);
+				if (car == null)
+				{
+					continue;
+				}
+				foreach (System.Reflection.FieldInfo field in typeof(DC_ShopCar).GetFields())
+				{
+					if (!field.IsStatic)
+					{
+						field.SetValue(car, field.GetValue(cars[i]));
+					}
+				}
+				cars[i] = car;
+			}
 			DC_ShopCar.maxRatingCars = 0;
 			foreach (DC_ShopCar car in cars)
 			{

@@ -39,6 +39,7 @@ namespace PlayerHost
 			{ GarageSceneType.Party, null },
 			{ GarageSceneType.Lottery, null },
 			{ GarageSceneType.Chat, null },
+			{ GarageSceneType.CarShop, null },
 		};
 
 		private static GameObject sMainApp;
@@ -54,7 +55,6 @@ namespace PlayerHost
 				EngineHost.RegisterPrefab(dialog.Key, () => Filler.Window(scripts[0].Name, Prepend(typeof(CyroNor.UIDialogWindow), scripts)));
 			}
 			EngineHost.RegisterPrefab("Icons/SaleSign", () => new GameObject("SaleSign"));
-			EngineHost.RegisterPrefab("UI/Backs/CarShop", CarShopBack);
 			foreach (KeyValuePair<GarageSceneType, string> view in Views)
 			{
 				GarageSceneType scene = view.Key;
@@ -125,10 +125,7 @@ namespace PlayerHost
 					BottomPanel() } },
 				{ GarageSceneType.CarShop, new[] { CarShopList(), Prefab("CarShopLock", null, typeof(UICarShopLock)), CarShopCarInfo() } },
 			};
-			Dictionary<GarageSceneType, string> backs = new Dictionary<GarageSceneType, string>
-			{
-				{ GarageSceneType.CarShop, "CarShop" },
-			};
+			Dictionary<GarageSceneType, string> backs = new Dictionary<GarageSceneType, string>();
 			foreach (GarageSceneType view in Views.Keys) backs[view] = view.ToString();
 			foreach (GarageSceneType scene in Enum.GetValues(typeof(GarageSceneType)))
 			{
@@ -156,7 +153,16 @@ namespace PlayerHost
 			Filler.Window("UIWallet", typeof(UIWallet)).GetComponent<UIWallet>().panel.gameObject.SetActive(false);
 			Filler.Window("UIDailyBonus", typeof(UIDailyBonus));
 			Filler.Window("UIComebackWindow", typeof(UIComebackWindow));
-			Filler.Window("UIBubbles", typeof(UIBubbles));
+			// A money bubble fades out once shown.
+			UIBubbles bubbles = Filler.Window("UIBubbles", typeof(UIBubbles)).GetComponent<UIBubbles>();
+			foreach (UIBubbleItem bubble in new[] { bubbles.positive, bubbles.negative })
+			{
+				TweenAlpha bubbleFade = bubble.gameObject.AddComponent<TweenAlpha>();
+				bubbleFade.from = 1f;
+				bubbleFade.to = 0f;
+				bubbleFade.duration = 2f;
+				bubbleFade.enabled = false;
+			}
 			Filler.Window("OdnoklassnikiFader", typeof(OdnoklassnikiFader));
 			Filler.Window("UICarShopWindowBuy", typeof(UICarShopWindowBuy));
 			Filler.Window("UICarShopWindowBuyed", typeof(UICarShopWindowBuyed));
@@ -197,7 +203,8 @@ namespace PlayerHost
 			});
 		}
 
-		/// <summary>A garage section's background: the car in its view, or a plain background (view null).
+		/// <summary>A garage section's background: the car in its view, or a plain background (view null);
+		/// the car shop's shows the selected car.
 		/// The hood's scale tween ends in EndMoving; the graffiti layer has a holder of its own.</summary>
 		private static GameObject GarageBack(GarageSceneType scene, string view)
 		{
@@ -244,16 +251,6 @@ namespace PlayerHost
 				list.item.labelLim = null;
 				return go;
 			});
-		}
-
-		/// <summary>The car shop's picture of the selected car.</summary>
-		private static GameObject CarShopBack()
-		{
-			GameObject go = new GameObject("CarShop");
-			GarageScene back = go.AddComponent<GarageScene>();
-			back.sceneType = GarageSceneType.CarShop;
-			Filler.Fill(back);
-			return go;
 		}
 
 		/// <summary>The connect window's texts are locale keys of its labels.</summary>

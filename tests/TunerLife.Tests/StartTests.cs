@@ -50,6 +50,24 @@ namespace TunerLife.Tests
 				Assert.True(Array.IndexOf(handled(), "user.login") < Array.IndexOf(handled(), "user.dailyMoney"));
 				Assert.True(EngineHost.RunUntil(() => handled().Contains("chat.getChannels"), 5));
 				Assert.True(Array.IndexOf(handled(), "user.info") < Array.IndexOf(handled(), "user.setInfo"));
+
+				// Two cars bought (the second in a bought slot): the first stays current until
+				// Pers.ChangeCar; a later purchase that is not a car shows no car-bought window.
+				Commands commands = new Commands(TextWriter.Null);
+				foreach (string line in new[] { "click UIDailyBonus.Hide", "click UICarShopCarInfo.Buy", "click UICarShopWindowBuy.Buy", "wait 1",
+					"click UICarShopWindowBuyed.Hide", "wait 2", "click UIBottomPanel.SelectCarShop", "wait 1", "click UICarShopCarInfo.Buy", "click UICarShopWindowBuy.Buy",
+					"wait 1", "click UIMessageWindow.Hide", "click UIDialogWindow.Yes", "wait 1", "click UICarShopCarInfo.Buy", "click UICarShopWindowBuy.Buy", "wait 1",
+					"click UICarShopWindowBuyed.Hide", "wait 2" })
+					commands.Run(line);
+				IList cars = (IList)Global.Server.Pers.Info["cars"];
+				Assert.Equal(2, cars.Count);
+				Assert.Equal(((CyroNor.ExpandoObject)cars[0])["id"], Global.Server.Pers.Info["currentCarID"]);
+				Request.server.Request("shop.buy", new CyroNor.ExpandoObject { ["id"] = 502 });
+				Global.Server.Pers.ChangeCar((int)((CyroNor.ExpandoObject)cars[1])["id"]);
+				Assert.True(EngineHost.RunUntil(() => ((CyroNor.ExpandoObject)cars[1])["id"].Equals(Global.Server.Pers.Info["currentCarID"]), 5));
+				Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("labelMoneyRUR: 17,500 RUB"), 5), Commands.Screen());
+				Assert.Contains("textureCar: close1.png", Commands.Screen());
+				Assert.Equal(2, events.Events.Count(e => e.Key == ClientEvent.CarShopWindowBuyedShow));
 			}
 		}
 
