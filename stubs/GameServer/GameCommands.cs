@@ -417,7 +417,6 @@ namespace TunerLife.GameServer
 				reply["moneyEU"] = account.MoneyEU;
 				reply["tutorialStage"] = account.TutorialStage.DeepClone();
 				reply["variables"] = new JsonArray();
-				reply["carSlots"] = account.CarSlots;
 				reply["carSlotPrice"] = mCatalog["carSlotPrice"].DeepClone();
 				reply["grade3minPower"] = mCatalog["grade3minPower"].DeepClone();
 			}
