@@ -28,4 +28,20 @@ public class DC_GlobalInfo : DataClass
 {
 	public int id;
 	public string type;
+	/// <summary>The event's "params".</summary>
+	public DC_GlobalInfoParam param;
+}
+
+/// <summary>
+/// A sale's prices in EUR: price for one item, price0..price5 for the steps of a series.
+/// </summary>
+public class DC_GlobalInfoParam : DataClass
+{
+	public int price;
+	public int price0;
+	public int price1;
+	public int price2;
+	public int price3;
+	public int price4;
+	public int price5;
 }

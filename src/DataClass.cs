@@ -30,7 +30,8 @@ public class DataClass
 		Type type = target.GetType();
 		foreach (string name in data.GetDynamicMemberNames())
 		{
-			FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.Instance);
+			// "params" is a C# keyword, so its member is named param.
+			FieldInfo field = type.GetField(name == "params" ? "param" : name, BindingFlags.Public | BindingFlags.Instance);
 			if (field == null || field.IsInitOnly)
 			{
 				continue;

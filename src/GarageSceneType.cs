@@ -6,9 +6,10 @@ public enum GarageSceneType
 	None,
 	Login,
 	Main,
-	Garage,
-	MyGarage,
 	CarFront,
+	/// <summary>The garage is the car's front view.</summary>
+	Garage = CarFront,
+	MyGarage = CarFront,
 	CarAngle,
 	CarSide,
 	CarUnder,

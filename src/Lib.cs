@@ -16,15 +16,31 @@ public static class Lib
 		return obj;
 	}
 
-	public static T AddObject<T>(this T prefab, Transform parent) where T : Component
+	/// <summary>
+	/// As above; activate also turns the copy on, for a prototype kept inactive.
+	/// </summary>
+	public static T AddObject<T>(this T prefab, Transform parent, bool activate = false) where T : Component
 	{
-		return AddObject(prefab.gameObject, parent).GetComponent<T>();
+		GameObject obj = AddObject(prefab.gameObject, parent);
+		if (activate)
+		{
+			obj.SetActive(true);
+		}
+		return obj.GetComponent<T>();
 	}
 
+	/// <summary>
+	/// Destroys the children; they leave the parent at once, so a list rebuilt in the same frame
+	/// lays out only its new children.
+	/// </summary>
 	public static void RemoveObjects(Transform parent)
 	{
-		foreach (Transform child in parent)
+		for (int i = parent.childCount - 1; i >= 0; i--)
+		{
+			Transform child = parent.GetChild(i);
+			child.SetParent(null);
 			Object.Destroy(child.gameObject);
+		}
 	}
 
 	/// <summary>

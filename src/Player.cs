@@ -73,9 +73,12 @@ public class Player : GameEvent
 				break;
 
 			case ClientEvent.SceneSetted:
-				// The garage view of the new scene shows the car it is handed.
+				// The garage view of the new scene shows the car it is handed, and its panels the
+				// player's data.
 				if (curFriend == null)
 					GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, currentCar);
+				if (curFriend == null && userInfo != null)
+					GameEventDispatcher.GameEvent(ClientEvent.PlayerDataChanged);
 				break;
 
 			case ClientEvent.ResponseCalendarEvents:

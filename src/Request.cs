@@ -54,6 +54,11 @@ public class Request : MonoBehaviour
 		ShopItem("shop.buy", car.itemid);
 	}
 
+	public static void ShopBuy(int itemid)
+	{
+		ShopItem("shop.buy", itemid);
+	}
+
 	public static void ShopUnlock(int itemid)
 	{
 		ShopItem("shop.unlock", itemid);
@@ -69,6 +74,38 @@ public class Request : MonoBehaviour
 	public static void BuyCarSlot()
 	{
 		server.Request("shop.buyCarSlot");
+	}
+
+	/// <summary>
+	/// The under-hood tuning of the current car; Response asks for user.info after each.
+	/// </summary>
+	public static void SetRPM(int rpm)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["rpm"] = rpm;
+		server.Request("customize.setRPM", data);
+	}
+
+	public static void BuyRPM()
+	{
+		server.Request("customize.buyRPM");
+	}
+
+	public static void SetMaxSpeed(int speed)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["maxSpeed"] = speed;
+		server.Request("customize.setMaxSpeed", data);
+	}
+
+	public static void BuyMomentBonus()
+	{
+		server.Request("customize.buyMomentBonus");
+	}
+
+	public static void ResetMomentBonus()
+	{
+		server.Request("customize.resetMomentBonus");
 	}
 
 	public static void QuestGet()

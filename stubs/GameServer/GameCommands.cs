@@ -44,6 +44,8 @@ namespace TunerLife.GameServer
 		public int MoneyEU;
 		public int Reputation;
 		public int Energy;
+		/// <summary>Since when the energy below the maximum has been refilling.</summary>
+		public DateTime EnergyTime;
 		public int Level;
 		public int LoginCount;
 		public bool HasPayed;
@@ -95,6 +97,11 @@ namespace TunerLife.GameServer
 				{ "shop.buyCarSlot", ShopBuyCarSlot },
 				{ "shop.unlock", ShopUnlock },
 				{ "user.setCurrentCar", SetCurrentCar },
+				{ "customize.buyMomentBonus", BuyMomentBonus },
+				{ "customize.resetMomentBonus", (c, a, r) => Tune(c, car => { car["momentBonus"] = 0; return "ok"; }) },
+				{ "customize.buyRPM", BuyRPM },
+				{ "customize.setRPM", SetRPM },
+				{ "customize.setMaxSpeed", SetMaxSpeed },
 				{ "chat.getChannels", ChatGetChannels },
 			};
 		}
@@ -231,13 +238,15 @@ namespace TunerLife.GameServer
 			reply["hasPayed"] = account.HasPayed;
 			reply["chatHost"] = "127.0.0.1";
 			reply["chatPort"] = mServer.Port;
+			// Inside the reply the client dispatches these before the login itself, and picks them up
+			// once the login is handled: the running events, and the daily money once a day.
+			JsonArray notify = new JsonArray(new JsonObject { ["type"] = "calendar.events", ["errorCode"] = "ok", ["list"] = mCatalog["calendar"].DeepClone() });
 			JsonObject daily = GrantDailyMoney(account);
 			if (daily != null)
 			{
-				// Inside the reply the client dispatches it before the login itself, and picks it up
-				// once the login is handled.
-				reply["serverNotify"] = new JsonArray(daily);
+				notify.Add(daily);
 			}
+			reply["serverNotify"] = notify;
 			return "ok";
 		}
 
@@ -363,6 +372,24 @@ namespace TunerLife.GameServer
 			};
 		}
 
+		/// <summary>The account's energy, a point back every refillSeconds while below the maximum.</summary>
+		private int Energy(Account account)
+		{
+			JsonObject energy = mCatalog["energy"].AsObject();
+			int max = (int)energy["max"];
+			int refill = (int)energy["refillSeconds"];
+			DateTime now = DateTime.UtcNow;
+			if (account.Energy >= max)
+			{
+				account.EnergyTime = now;
+				return account.Energy;
+			}
+			int points = (int)((now - account.EnergyTime).TotalSeconds / refill);
+			account.Energy = Math.Min(max, account.Energy + points);
+			account.EnergyTime = account.EnergyTime.AddSeconds(points * refill);
+			return account.Energy;
+		}
+
 		private string UserInfo(Connection connection, JsonObject args, JsonObject reply)
 		{
 			int? id = Int(args, "id");
@@ -404,7 +431,7 @@ namespace TunerLife.GameServer
 			reply["gender"] = account.Gender;
 			reply["level"] = account.Level;
 			reply["reputation"] = account.Reputation;
-			reply["energy"] = account.Energy;
+			reply["energy"] = Energy(account);
 			reply["isModerator"] = false;
 			reply["isPremium"] = false;
 			reply["premiumLeft"] = 0;
@@ -662,6 +689,107 @@ namespace TunerLife.GameServer
 
 		#endregion
 
+		#region Tuning under the hood
+
+		/// <summary>Changes the current car and answers the change's code; no car is noSuchCar.</summary>
+		private static string Tune(Connection connection, Func<JsonObject, string> change)
+		{
+			JsonObject car = FindCar(connection.Account, connection.Account.CurrentCarId);
+			return car == null ? "noSuchCar" : change(car);
+		}
+
+		/// <summary>A running sale's params for the event type, else null.</summary>
+		private JsonObject Sale(string type)
+		{
+			foreach (JsonNode info in mCatalog["calendar"].AsArray())
+			{
+				if (Str(info.AsObject(), "type") == type)
+				{
+					return info["params"].AsObject();
+				}
+			}
+			return null;
+		}
+
+		/// <summary>A chip raises the torque bonus by a step, as far as the car's maximum torque allows.</summary>
+		private string BuyMomentBonus(Connection connection, JsonObject args, JsonObject reply)
+		{
+			return Tune(connection, car => {
+				JsonObject tuning = mCatalog["tuning"].AsObject();
+				double bonus = Num(car, "momentBonus") ?? 0;
+				double maxBonus = Math.Round(((Num(car, "momentMax") ?? 0) / (Num(car, "momentBase") ?? 1) - 1) * 100, 2);
+				if (bonus >= maxBonus)
+				{
+					return "maxAmountReached";
+				}
+				JsonObject sale = Sale("customize.buyMoment");
+				if (!Pay(connection.Account, 0, Int(sale ?? tuning, sale != null ? "price" : "momentBonusPriceEU") ?? 0))
+				{
+					return "notEnoughMoney";
+				}
+				car["momentBonus"] = Math.Min(maxBonus, bonus + (Num(tuning, "momentBonusStep") ?? 0));
+				return "ok";
+			});
+		}
+
+		/// <summary>The rev limit the car may be set to: the model's until a step is bought.</summary>
+		private static int RpmCeiling(JsonObject car)
+		{
+			int bought = Int(car, "rpmMaxMax") ?? 0;
+			return bought == 0 ? Int(car, "rpmMaxModel") ?? 0 : bought;
+		}
+
+		/// <summary>Unlocks the next 1000 rpm step, up to 10000, at the price the game shows for it.</summary>
+		private string BuyRPM(Connection connection, JsonObject args, JsonObject reply)
+		{
+			return Tune(connection, car => {
+				int next = (RpmCeiling(car) / 1000 + 1) * 1000;
+				if (next > 10000)
+				{
+					return "maxAmountReached";
+				}
+				// The game shows the sale price of the step at 5000 + 1000 i as price(i - 1).
+				JsonObject sale = Sale("customize.buyRPM");
+				int? price = sale != null ? Int(sale, "price" + (next / 1000 - 6)) : Int(mCatalog["tuning"]["rpmPriceEU"].AsObject(), next.ToString());
+				if (!Pay(connection.Account, 0, price ?? 0))
+				{
+					return "notEnoughMoney";
+				}
+				car["rpmMaxMax"] = next;
+				return "ok";
+			});
+		}
+
+		private string SetRPM(Connection connection, JsonObject args, JsonObject reply)
+		{
+			int rpm = Int(args, "rpm") ?? 0;
+			return Tune(connection, car => {
+				if (rpm < Int(car, "rpmMaxModel") || rpm > RpmCeiling(car))
+				{
+					return "badParameters";
+				}
+				car["rpmMax"] = rpm;
+				return "ok";
+			});
+		}
+
+		/// <summary>The gear ratio sets the top speed within a tenth of the model's.</summary>
+		private string SetMaxSpeed(Connection connection, JsonObject args, JsonObject reply)
+		{
+			int speed = Int(args, "maxSpeed") ?? 0;
+			return Tune(connection, car => {
+				int model = Int(car, "modelMaxSpeed") ?? 0;
+				if (Math.Abs(speed - model) > model / 10)
+				{
+					return "badParameters";
+				}
+				car["maxSpeed"] = speed;
+				return "ok";
+			});
+		}
+
+		#endregion
+
 		#region Chat
 
 		private string ChatGetChannels(Connection connection, JsonObject args, JsonObject reply)
@@ -717,19 +845,19 @@ namespace TunerLife.GameServer
 		/// <summary>A number or numeric string member as int, else null.</summary>
 		private static int? Int(JsonObject obj, string key)
 		{
+			double? number = Num(obj, key);
+			return number == null ? (int?)null : (int)number.Value;
+		}
+
+		/// <summary>A number or numeric string member, else null.</summary>
+		private static double? Num(JsonObject obj, string key)
+		{
 			JsonValue value = obj[key] as JsonValue;
-			if (value == null)
-			{
-				return null;
-			}
 			double number;
-			if (value.GetValueKind() == JsonValueKind.Number)
+			if (value != null && (value.GetValueKind() == JsonValueKind.Number || value.GetValueKind() == JsonValueKind.String)
+				&& double.TryParse(value.GetValueKind() == JsonValueKind.String ? value.GetValue<string>() : value.ToJsonString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
 			{
-				return (int)value.GetValue<double>();
-			}
-			if (value.GetValueKind() == JsonValueKind.String && double.TryParse(value.GetValue<string>(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
-			{
-				return (int)number;
+				return number;
 			}
 			return null;
 		}

@@ -1,7 +1,8 @@
 // The start (stand-in of the Unity player): the typed commands a player drives the game with.
 //   screen                  every visible window: its labels, buttons, shown parts and actions
 //   click Type.Method [arg] what a button wired to that method does: call it on the active Type
-//   set Type.field value    type into an input, flip a toggle, move a slider, pick a list value
+//   set Type.field value    type into an input, flip a toggle, move a slider, pick a list value,
+//                           drag an object to that x
 //   wait SECONDS            run frames for that long
 //   quit
 using System;
@@ -121,13 +122,16 @@ namespace PlayerHost
 				if (on.Count > 0) w.WriteLine("  on: " + string.Join(", ", on));
 				foreach (UITexture texture in window.GetComponentsInChildren<UITexture>())
 					if (Visible(texture) && texture.mainTexture != null && !string.IsNullOrEmpty(texture.mainTexture.name)) w.WriteLine("  " + texture.name + ": " + texture.mainTexture.name);
+				foreach (UIBasicSprite bar in window.GetComponentsInChildren<UIBasicSprite>())
+					if (Visible(bar) && bar.fillAmount < 1f) w.WriteLine("  " + bar.name + ": " + bar.fillAmount.ToString("P0", CultureInfo.InvariantCulture) + " filled");
+				// A part of a row of the window is named after the row.
 				List<string> shown = new List<string>();
-				foreach (Component script in scripts)
+				foreach (Component script in window.GetComponentsInChildren<MonoBehaviour>().Where(IsScript))
 					foreach (FieldInfo f in Serialization.SerializedFields(script.GetType()))
 					{
 						GameObject part = f.GetValue(script) as GameObject;
-						if (f.FieldType == typeof(GameObject) && part != null && part.transform.IsChildOf(window.transform) && part.activeInHierarchy && Alpha(part.transform) > 0.001f)
-							shown.Add(f.Name);
+						if (f.FieldType == typeof(GameObject) && part != null && part.transform.IsChildOf(script.transform) && part.activeInHierarchy && Alpha(part.transform) > 0.001f)
+							shown.Add(script.gameObject == window ? f.Name : script.name + "." + f.Name);
 					}
 				if (shown.Count > 0) w.WriteLine("  shown: " + string.Join(", ", shown));
 				List<string> actions = new List<string>();
@@ -189,7 +193,23 @@ namespace PlayerHost
 			method.Invoke(script, values);
 		}
 
-		/// <summary>Sets a widget a field holds (input, toggle, slider, popup list), or a plain field.</summary>
+		/// <summary>Drags the object with the pointer, through the UI camera, to the local x: pressed on it, moved, let go.</summary>
+		private static void Drag(Transform handle, float x)
+		{
+			Camera camera = UICamera.currentCamera;
+			Vector3 from = camera.WorldToScreenPoint(handle.position);
+			Vector3 to = camera.WorldToScreenPoint(handle.parent.TransformPoint(new Vector3(x, handle.localPosition.y, handle.localPosition.z)));
+			EngineHost.Pointer(from, true);
+			EngineHost.Frame();
+			EngineHost.Frame();
+			EngineHost.Pointer(to, true);
+			EngineHost.Frame();
+			EngineHost.Pointer(to, false);
+			EngineHost.Frame();
+		}
+
+		/// <summary>Sets a widget a field holds (input, toggle, slider, popup list), moves an object it holds
+		/// (dragging it to that x), or sets a plain field.</summary>
 		public static void Set(string target, string value)
 		{
 			int dot = target.LastIndexOf('.');
@@ -197,7 +217,8 @@ namespace PlayerHost
 			FieldInfo field = script.GetType().GetField(target.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			if (field == null) throw new ArgumentException("no field " + target);
 			object widget = field.GetValue(script);
-			if (widget is UIInput) ((UIInput)widget).value = value;
+			if (widget is Transform) Drag((Transform)widget, float.Parse(value, CultureInfo.InvariantCulture));
+			else if (widget is UIInput) ((UIInput)widget).value = value;
 			else if (widget is UIToggle) ((UIToggle)widget).value = bool.Parse(value);
 			else if (widget is UIProgressBar) ((UIProgressBar)widget).value = float.Parse(value, CultureInfo.InvariantCulture);
 			else if (widget is UIPopupList) ((UIPopupList)widget).value = value;

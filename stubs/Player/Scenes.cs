@@ -4,6 +4,7 @@
 // events, the MainApp prefab, and the prefabs the code loads by path.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CyroNor.TunerLife;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -122,12 +123,14 @@ namespace PlayerHost
 				{ GarageSceneType.Main, new[] {
 					Prefab("TopPanelLeft", AnchorType.TopLeft, typeof(UITopPanelLeft)),
 					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)),
-					BottomPanel() } },
+					BottomPanel(),
+					GadgetBar() } },
+				{ GarageSceneType.CarUnder, new[] { Prefab("ECU", AnchorType.Left, typeof(UIECU)), Gear(), Rpm() } },
 				{ GarageSceneType.CarShop, new[] { CarShopList(), Prefab("CarShopLock", null, typeof(UICarShopLock)), CarShopCarInfo() } },
 			};
 			Dictionary<GarageSceneType, string> backs = new Dictionary<GarageSceneType, string>();
 			foreach (GarageSceneType view in Views.Keys) backs[view] = view.ToString();
-			foreach (GarageSceneType scene in Enum.GetValues(typeof(GarageSceneType)))
+			foreach (GarageSceneType scene in Enum.GetValues(typeof(GarageSceneType)).Cast<GarageSceneType>().Distinct())
 			{
 				if (scene == GarageSceneType.None) continue;
 				ListGUI list = rootObject.AddComponent<ListGUI>();
@@ -138,6 +141,7 @@ namespace PlayerHost
 				if (backs.TryGetValue(scene, out back)) list.backName = back;
 			}
 
+			UICameraObject();
 			GameObject fade = Filler.Window("LoaderFade", typeof(LoaderFade));
 			fade.GetComponent<LoaderFade>().panel.alpha = 0f;
 			TweenAlpha fadeTween = fade.AddComponent<TweenAlpha>();
@@ -167,6 +171,71 @@ namespace PlayerHost
 			Filler.Window("UICarShopWindowBuy", typeof(UICarShopWindowBuy));
 			Filler.Window("UICarShopWindowBuyed", typeof(UICarShopWindowBuyed));
 			Filler.Window("UICarShopWindowUnlock", typeof(UICarShopWindowUnlock));
+			Filler.Window("UIGadgetWindow", typeof(UIGadgetWindow));
+		}
+
+		/// <summary>The UI camera: orthographic, a unit a pixel, looking into the screen at the UI.</summary>
+		private static void UICameraObject()
+		{
+			GameObject go = new GameObject("UI Camera");
+			Camera camera = go.AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = UnityEngine.Screen.height / 2f;
+			go.transform.position = new Vector3(0f, 0f, -10f);
+			go.AddComponent<UICamera>();
+		}
+
+		/// <summary>The gadget bar: a button a gadget, and the vip button, each calling its Select_.</summary>
+		private static GameObject GadgetBar()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("GadgetBar", typeof(UIGadgets));
+				go.AddComponent<Anchor>().anchor = AnchorType.Left;
+				UIGadgets bar = go.GetComponent<UIGadgets>();
+				string[,] gadgets = {
+					{ UIGadgets.STRINGID_COFFEE, "Select_Coffee" }, { UIGadgets.STRINGID_FUEL, "Select_Fuel" },
+					{ UIGadgets.STRINGID_NITRO, "Select_Nos" }, { UIGadgets.STRINGID_CROWBAR, "Select_Wrench" },
+					{ UIGadgets.STRINGID_SPRAY, "Select_Paint" }, { UIGadgets.STRINGID_TOOLBOX, "Select_Tools" }, { "vip", "Select_Vip" } };
+				for (int i = 0; i < gadgets.GetLength(0); i++)
+				{
+					Transform button = Filler.Child(bar.panel.transform, gadgets[i, 0], typeof(UIButton));
+					UIGadgetButton gadget = button.gameObject.AddComponent<UIGadgetButton>();
+					gadget.stringID = gadgets[i, 0];
+					gadget.rootSaleIcon = Filler.Child(button, "rootSaleIcon", null);
+					button.GetComponent<UIButton>().onClick.Add(new EventDelegate(bar, gadgets[i, 1]));
+					bar.buttons.Add(gadget);
+				}
+				return go;
+			});
+		}
+
+		/// <summary>The top speed's gear: a handle with a collider on a track of four sectors, from a tenth
+		/// below the model's speed (x -100) to a tenth above (x 100).</summary>
+		private static GameObject Gear()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("Gear", typeof(UIGear));
+				UIGear gear = go.GetComponent<UIGear>();
+				for (int x = -100; x < 100; x += 50) gear.sectors.Add(new UIGear.Sector { x1 = x, x2 = x + 50 });
+				gear.heandler.gameObject.AddComponent<BoxCollider>().size = new Vector3(20f, 20f, 1f);
+				return go;
+			});
+		}
+
+		/// <summary>The rev limiter: its steps in a grid; a step's select and buy buttons are its own parts.</summary>
+		private static GameObject Rpm()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("RPM", typeof(UIRPM));
+				go.AddComponent<Anchor>().anchor = AnchorType.Right;
+				UIRPM rpm = go.GetComponent<UIRPM>();
+				rpm.rootItems.gameObject.AddComponent<UIGrid>();
+				UIRPMItem item = rpm.item;
+				item.itemEmpty = Filler.Child(item.transform, "itemEmpty", null).gameObject;
+				item.itemButton = Filler.Child(item.transform, "itemButton", typeof(UIButton)).gameObject;
+				item.itemLock = Filler.Child(item.transform, "itemLock", typeof(UIButton)).GetComponent<UIButton>();
+				return go;
+			});
 		}
 
 		/// <summary>The bottom bar: a toggle button a section, numbered as the bar selects them.</summary>

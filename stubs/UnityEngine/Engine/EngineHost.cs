@@ -119,6 +119,15 @@ namespace UnityEngine
 			finally { sBuildingAsset = before; }
 		}
 
+		/// <summary>Puts the pointer at the screen point, its button pressed or not, from the next frame on.</summary>
+		public static void Pointer(Vector3 screenPoint, bool pressed)
+		{
+			Input.sPointer = screenPoint;
+			if (Input.sPressed == pressed) return;
+			Input.sPressed = pressed;
+			Input.sChangeFrame = Time.frameCount + 1;
+		}
+
 		public static void RegisterPrefab(string path, Func<GameObject> build)
 		{
 			sPrefabBuilders[path] = build;

@@ -1,5 +1,6 @@
-// Stand-in of the Unity engine: Input. The device has no pointer, keys or touch screen here: no
-// buttons are down and there are no touches (the host drives the game by calling button methods).
+// Stand-in of the Unity engine: Input. The device has no keys or touch screen here; the pointer (the
+// mouse's first button) is where the host puts it (EngineHost.Pointer), the host otherwise driving
+// the game by calling button methods.
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -15,13 +16,18 @@ namespace UnityEngine
 	{
 		private static readonly Touch[] sNoTouches = new Touch[0];
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		internal static Vector3 sPointer;
+		internal static bool sPressed;
+		/// <summary>The frame in which the button was last pressed or released.</summary>
+		internal static int sChangeFrame = -1;
 
-		public static bool GetMouseButton(int button) { return false; }
+		public static Vector3 mousePosition { get { return sPointer; } }
 
-		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButton(int button) { return button == 0 && sPressed; }
 
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return GetMouseButton(button) && Time.frameCount == sChangeFrame; }
+
+		public static bool GetMouseButtonUp(int button) { return button == 0 && !sPressed && Time.frameCount == sChangeFrame; }
 
 		public static Touch[] touches { get { return sNoTouches; } }
 	}

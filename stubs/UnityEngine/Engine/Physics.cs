@@ -1,5 +1,6 @@
-// Stand-in of the Unity engine: colliders, rays and Physics. There is no physics scene, so a
-// collider keeps its values and a raycast hits nothing.
+// Stand-in of the Unity engine: colliders, rays and Physics. There is no physics scene: a collider
+// keeps its values, and a ray (as the UI camera casts it, straight into the screen) hits the box
+// colliders whose face it passes through.
 namespace UnityEngine
 {
 	public struct Ray
@@ -57,11 +58,21 @@ namespace UnityEngine
 			return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
 		}
 
-		/// <summary>No physics scene: nothing is hit.</summary>
+		/// <summary>The nearest active box collider of the layers whose face, across the ray, holds the ray's origin.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+			{
+				if (!box.enabled || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
+				Vector3 center = box.transform.TransformPoint(box.center);
+				Vector3 half = Vector3.Scale(box.transform.lossyScale, box.size) * 0.5f;
+				float distance = center.z - ray.origin.z;
+				if (Mathf.Abs(ray.origin.x - center.x) > Mathf.Abs(half.x) || Mathf.Abs(ray.origin.y - center.y) > Mathf.Abs(half.y)
+					|| distance < 0f || distance > maxDistance || (hitInfo.collider != null && distance >= hitInfo.distance)) continue;
+				hitInfo = new RaycastHit { collider = box, distance = distance, point = new Vector3(ray.origin.x, ray.origin.y, center.z) };
+			}
+			return hitInfo.collider != null;
 		}
 	}
 }
