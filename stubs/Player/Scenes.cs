@@ -55,7 +55,11 @@ namespace PlayerHost
 				Type[] scripts = dialog.Value;
 				EngineHost.RegisterPrefab(dialog.Key, () => Filler.Window(scripts[0].Name, Prepend(typeof(CyroNor.UIDialogWindow), scripts)));
 			}
-			EngineHost.RegisterPrefab("Icons/SaleSign", () => new GameObject("SaleSign"));
+			EngineHost.RegisterPrefab("Icons/SaleSign", () => {
+				GameObject sign = new GameObject("SaleSign");
+				sign.AddComponent<UITexture>().mainTexture = new Texture2D(2, 2) { name = "Icons/SaleSign" };
+				return sign;
+			});
 			foreach (KeyValuePair<GarageSceneType, string> view in Views)
 			{
 				GarageSceneType scene = view.Key;

@@ -11,7 +11,7 @@ namespace TunerLife.Tests
 		private const string Start = "wait 8\nclick UIDailyBonus.Hide\n";
 
 		/// <summary>Plays the commands from a first start; returns the screens shown, in order.</summary>
-		private static string[] Play(string commands)
+		internal static string[] Play(string commands)
 		{
 			string output = Support.RunPlayer(Support.TempFolder(), "", Start + commands + "quit\n");
 			Assert.DoesNotContain("error:", output);
@@ -28,7 +28,7 @@ namespace TunerLife.Tests
 			return "click UICarsListItem#" + row + ".Select\nclick UICarShopCarInfo.Unlock\nclick UICarShopWindowUnlock.Unlock\nwait 1\n";
 		}
 
-		private static string Window(string screen, string name)
+		internal static string Window(string screen, string name)
 		{
 			int start = screen.IndexOf("[" + name + "]", StringComparison.Ordinal);
 			Assert.True(start >= 0, name + " is not shown:\n" + screen);
