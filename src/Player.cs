@@ -65,7 +65,10 @@ public class Player : GameEvent
 					userInfo = new DC_UserInfo();
 				userInfo.UpdateFields(data, false);
 				if (Data != null)
+				{
 					Data.userInfo = userInfo;
+					Data.level = userInfo.level;
+				}
 				ExpandoObject car = Global.Server.Pers.CurrentCarInfo;
 				currentCar = car != null ? DataClass.Parse<DC_CarData>(car) : null;
 				GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, currentCar);

@@ -108,6 +108,14 @@ public class Request : MonoBehaviour
 		server.Request("customize.resetMomentBonus");
 	}
 
+	/// <summary>
+	/// How many players wait for a race at each bet.
+	/// </summary>
+	public static void RaceGetCount()
+	{
+		server.Race.RequestCountActivity();
+	}
+
 	public static void QuestGet()
 	{
 		server.Request("quest.get");

@@ -1,4 +1,5 @@
 using System.Collections;
+using CyroNor;
 using UnityEngine;
  //==============================================================================
 public class UIRaceBetListItem : GameEvent
@@ -17,7 +18,7 @@ public class UIRaceBetListItem : GameEvent
         {
           ExpandoObject response = (ExpandoObject)args[0];
           // Every row gets the same response and looks up its own bet amount as a string key.
-          list = ((Hashtable)response["list"]);
+          list = (ExpandoObject)response["list"];
           int rate = GetRate(data.bet.ToString());
           // A count of 5 fills the slider; for example 3 gives 0.6. Integer counts above 5 are
           // left to the slider.
@@ -27,12 +28,12 @@ public class UIRaceBetListItem : GameEvent
     }
   }
 
-  private Hashtable list;
+  private ExpandoObject list;
   
   //---------------------------------------------------------------  
   private int GetRate(string bet)
   {
-    if (list == null || !list.ContainsKey(bet))
+    if (list == null || !list.HasMember(bet))
     {
       return 0;
     }

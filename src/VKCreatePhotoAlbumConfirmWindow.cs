@@ -5,7 +5,7 @@ using System;
 using UnityEngine;
 
 
-[RequireComponent(typeof(UIDialogWindow))]
+[RequireComponent(typeof(CyroNor.UIDialogWindow))]
 public class VKCreatePhotoAlbumConfirmWindow : MonoBehaviour 
 {
 	/// <summary>
@@ -16,7 +16,7 @@ public class VKCreatePhotoAlbumConfirmWindow : MonoBehaviour
 
 	public static void Show()
 	{
-		UIDialogWindow.Show("UI/_Panels/VKCreatePhotoAlbumConfirmWindow");
+		CyroNor.UIDialogWindow.Show("UI/_Panels/VKCreatePhotoAlbumConfirmWindow");
 	}
 	
 	public static void Show(Action callback)
@@ -28,7 +28,7 @@ public class VKCreatePhotoAlbumConfirmWindow : MonoBehaviour
 	public void CreateAlbum()
 	{
 		DoCreateAlbum();
-		GetComponent<UIDialogWindow>().Hide();
+		GetComponent<CyroNor.UIDialogWindow>().Hide();
 	}
 	
 	public static void DoCreateAlbum()
@@ -65,7 +65,7 @@ public class VKCreatePhotoAlbumConfirmWindow : MonoBehaviour
 	{
 		// Only the VK network needs an album, and only when none exists yet; in every other case
 		// clbk runs at once.
-		if (SocialNetwork.NetworkType.Equals(SocNets.VK) && (SocialNetwork.Provider as VKProvider).AppPhotoAlbumID <= 0)
+		if (SocialNetwork.NetworkType.Equals(SocialNetworkType.VKONTAKTE) && (SocialNetwork.Provider as VKProvider).AppPhotoAlbumID <= 0)
 		{
 			callback = clbk;
 			DoCreateAlbum();

@@ -59,10 +59,16 @@ namespace TunerLife.GameServer
 		public int NextCarId = 1;
 		public JsonArray Inventory = new JsonArray();
 		public HashSet<int> UnlockedCars = new HashSet<int>();
+		public int Elo = 1000;
+		/// <summary>The best finish time in ms per race type (0 = 402 m, 1 = 1600 m); 0 is none yet.</summary>
+		public int[] BestTimes = new int[2];
+		/// <summary>The best finish time in ms per championship track id.</summary>
+		public Dictionary<int, int> TrackTimes = new Dictionary<int, int>();
 	}
 
-	internal sealed class GameCommands
+	internal sealed partial class GameCommands
 	{
+		/// <summary>Fills the reply and returns its errorCode; null sends no reply.</summary>
 		private delegate string Handler(Connection connection, JsonObject args, JsonObject reply);
 
 		private readonly GameServer mServer;
@@ -71,6 +77,8 @@ namespace TunerLife.GameServer
 		private readonly HashSet<string> mWithoutLogin = new HashSet<string> { "user.login", "user.register", "user.ping", "user.logout", "common/user.logout" };
 		private readonly List<Account> mAccounts = new List<Account>();
 		private readonly object mLock = new object();
+		/// <summary>Messages to send once the handler's reply is out, in order.</summary>
+		private readonly List<KeyValuePair<Connection, JsonObject>> mPushes = new List<KeyValuePair<Connection, JsonObject>>();
 		private int mNextId = 1001;
 
 		public GameCommands(GameServer server)
@@ -104,6 +112,7 @@ namespace TunerLife.GameServer
 				{ "customize.setMaxSpeed", SetMaxSpeed },
 				{ "chat.getChannels", ChatGetChannels },
 			};
+			AddRaceHandlers();
 		}
 
 		private sealed class State
@@ -184,8 +193,44 @@ namespace TunerLife.GameServer
 			{
 				reply["_clientTime"] = clientTime.DeepClone();
 			}
-			mServer.WriteLog("[" + (connection.Role ?? "new") + "] " + command + " -> " + code);
-			connection.Send(reply);
+			mServer.WriteLog("[" + (connection.Role ?? "new") + "] " + command + " -> " + (code ?? "no reply"));
+			lock (mLock)
+			{
+				try
+				{
+					if (code != null)
+					{
+						connection.Send(reply);
+					}
+				}
+				finally
+				{
+					SendPushes();
+				}
+			}
+		}
+
+		/// <summary>Queues a message for a connection; it goes out after the current reply.</summary>
+		private void Push(Connection connection, JsonObject message)
+		{
+			mPushes.Add(new KeyValuePair<Connection, JsonObject>(connection, message));
+		}
+
+		private void SendPushes()
+		{
+			foreach (KeyValuePair<Connection, JsonObject> push in mPushes)
+			{
+				mServer.WriteLog("[push] " + push.Value["type"] + " -> " + push.Key.Account?.Id);
+				try
+				{
+					push.Key.Send(push.Value);
+				}
+				catch (Exception)
+				{
+					// A closed connection misses its pushes.
+				}
+			}
+			mPushes.Clear();
 		}
 
 		public void Closed(Connection connection)
@@ -193,6 +238,7 @@ namespace TunerLife.GameServer
 			lock (mLock)
 			{
 				connection.Account = null;
+				mPool.RemoveAll(race => race.Sides[0].Common == connection);
 			}
 		}
 
@@ -202,7 +248,12 @@ namespace TunerLife.GameServer
 		{
 			if (args.ContainsKey("raceID"))
 			{
-				return LoginById(connection, args, "race");
+				string code = LoginById(connection, args, "race");
+				if (code == "ok")
+				{
+					AttachRace(connection, Str(args, "raceID"));
+				}
+				return code;
 			}
 			string name = Str(args, "name");
 			if (name == null && args.ContainsKey("id"))

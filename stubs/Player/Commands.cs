@@ -124,6 +124,8 @@ namespace PlayerHost
 					if (Visible(texture) && texture.mainTexture != null && !string.IsNullOrEmpty(texture.mainTexture.name)) w.WriteLine("  " + texture.name + ": " + texture.mainTexture.name);
 				foreach (UIBasicSprite bar in window.GetComponentsInChildren<UIBasicSprite>())
 					if (Visible(bar) && bar.fillAmount < 1f) w.WriteLine("  " + bar.name + ": " + bar.fillAmount.ToString("P0", CultureInfo.InvariantCulture) + " filled");
+				foreach (UIProgressBar bar in window.GetComponentsInChildren<UIProgressBar>())
+					if (Visible(bar)) w.WriteLine("  " + bar.name + ": " + bar.value.ToString("P0", CultureInfo.InvariantCulture));
 				// A part of a row of the window is named after the row.
 				List<string> shown = new List<string>();
 				foreach (Component script in window.GetComponentsInChildren<MonoBehaviour>().Where(IsScript))

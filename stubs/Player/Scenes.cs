@@ -15,6 +15,7 @@ namespace PlayerHost
 	{
 		public const string FIRST = "Start";
 		public const string MAIN = "Main";
+		public const string RACE = "Race";
 
 		private static readonly Dictionary<string, Type[]> Dialogs = new Dictionary<string, Type[]>
 		{
@@ -25,6 +26,7 @@ namespace PlayerHost
 			{ "UI/_Panels/QuestCompleteWindow", new[] { typeof(CyroNor.QuestCompleteWindow) } },
 			{ "UI/_Panels/ReloginWindow", new[] { typeof(CyroNor.SocialAuthNeededWindow) } },
 			{ "UI/_Panels/UserInfo", new[] { typeof(UserInfoWindow) } },
+			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
 			{ UIChooseAccountWindow.PREFAB_PATH, new[] { typeof(UIChooseAccountWindow) } },
 		};
 
@@ -50,6 +52,8 @@ namespace PlayerHost
 		{
 			EngineHost.RegisterScene(FIRST, BuildFirst);
 			EngineHost.RegisterScene(MAIN, BuildMain);
+			EngineHost.RegisterScene(RACE, BuildRace);
+			EngineHost.RegisterPrefab("UI/_Panels/Map", RaceMap);
 			foreach (KeyValuePair<string, Type[]> dialog in Dialogs)
 			{
 				Type[] scripts = dialog.Value;
@@ -176,6 +180,68 @@ namespace PlayerHost
 			Filler.Window("UICarShopWindowBuyed", typeof(UICarShopWindowBuyed));
 			Filler.Window("UICarShopWindowUnlock", typeof(UICarShopWindowUnlock));
 			Filler.Window("UIGadgetWindow", typeof(UIGadgetWindow));
+			RaceMenu();
+		}
+
+		/// <summary>The race menu with its bet list, a grid of rows that slides open in its clipped panel.</summary>
+		private static void RaceMenu()
+		{
+			UIRaceMenu menu = Filler.Window("UIRaceMenu", typeof(UIRaceMenu)).GetComponent<UIRaceMenu>();
+			UIRaceBetList bets = menu.betList;
+			bets.gameObject.AddComponent<UIPanel>();
+			bets.rootItems.gameObject.AddComponent<UIGrid>();
+			bets.colorRUR = Color.white;
+			bets.colorEUR = new Color(0.004f, 0.74f, 1f);
+		}
+
+		/// <summary>The championship map: a pin a track, each named as its track's clientData names it.</summary>
+		private static GameObject RaceMap()
+		{
+			GameObject go = Filler.Window("RaceMapWindow", typeof(CyroNor.UIDialogWindow), typeof(RaceMapWindow));
+			RaceMapWindow map = go.GetComponent<RaceMapWindow>();
+			map.items = new RaceMapItem[3];
+			for (int i = 0; i < map.items.Length; i++)
+			{
+				RaceMapItem item = Filler.Child(go.transform.Find("panel"), "track" + (i + 1), typeof(UIButton)).gameObject.AddComponent<RaceMapItem>();
+				item.TrackName = "map_" + (i + 1) + "_x";
+				Filler.Fill(item);
+				map.items[i] = item;
+			}
+			return go;
+		}
+
+		/// <summary>The race scene: the player's car with its engine sound, the throttle pedal, the result
+		/// window with the labels it looks up by name and the avatars, and the race's controller with its readouts.</summary>
+		private static void BuildRace()
+		{
+			GameObject car = new GameObject("CarPlayer");
+			CarPlayerController player = car.AddComponent<CarPlayerController>();
+			Filler.Child(car.transform, "EngineSound", typeof(CarEngineSoundController));
+			new GameObject("ThrottlePedal").AddComponent<ThrottlePedal>();
+
+			ResultWindow result = Filler.Window("ResultWindow", typeof(ResultWindow)).GetComponent<ResultWindow>();
+			foreach (string side in new[] { "Left", "Right" })
+			{
+				foreach (string label in new[] { "Username", "CarInfo", "TimeValue", "SpeedValue", "Acceleration", "RurValue", "Rur", "Comission", "Reputation", "ReputationValue", "Rating" })
+					Filler.Child(result.transform, "Results" + side + label + "Label", typeof(UILabel));
+				Filler.Child(Filler.Child(result.transform, "Results" + side + "Victory", null), "Results" + side + "VictoryLabel", typeof(UILabel));
+				Filler.Child(result.transform, "Results" + side + "NosSign", null);
+				Filler.Child(result.transform, "Results" + side + "FuelSign", null);
+				Filler.Child(result.transform, "Btn" + side + "Help", null);
+				Filler.Child(result.transform, "Result" + side + "AvatarBack", typeof(UI2DSprite));
+			}
+
+			// The championship's parts show only when the result asks for them.
+			foreach (GameObject part in new[] { result.ChampionshipHideContainer, result.ChampionshipLoseContainer, result.ChampionshipLoseMedal, result.ChampionshipLoseCrown,
+				result.ChampionshipWinContainer, result.ChampionshipWinMedalBronze, result.ChampionshipWinMedalSilver, result.ChampionshipWinMedalGold, result.ChampionshipWinCrown })
+				part.SetActive(false);
+
+			GameObject go = new GameObject("RaceScene");
+			Filler.Child(go.transform, "panel", typeof(UIPanel));
+			RaceScene scene = go.AddComponent<RaceScene>();
+			scene.carPlayer = player;
+			scene.resultWindow = result;
+			Filler.Fill(scene);
 		}
 
 		/// <summary>The UI camera: orthographic, a unit a pixel, looking into the screen at the UI.</summary>

@@ -25,5 +25,13 @@ namespace CyroNor.Social
 		{
 			DispatchEvent(SocialNetwork.ErrorEvent);
 		}
+
+		/// <summary>
+		/// Uploads the picture to the app's album and posts it on the wall; with no Facebook login it fails.
+		/// </summary>
+		public void UploadImageToAppAlbumAndWallPost(UnityEngine.Texture2D texture, string image_description, string post_title, string post_text, ExpandoObject extra_params = null)
+		{
+			DispatchEvent(SocialNetwork.ErrorEvent);
+		}
 	}
 }

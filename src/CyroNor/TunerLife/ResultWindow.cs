@@ -355,9 +355,8 @@ namespace CyroNor.TunerLife
 				}
 				else try
 				{
-					// The unboxing cast throws if the value is not boxed as a float, for example
-					// an int or double from the server. The catch then shows "-".
-					float timeTo100kh = (float)((ArrayList)data["timeTo100kph"])[0];
+					// A missing value throws, and the catch then shows "-".
+					float timeTo100kh = Convert.ToSingle(((ArrayList)data["timeTo100kph"])[0]);
 					// When the server time is not positive, the locally measured time is used, and
 					// a blank is shown if neither is positive.
 					if (Global.Server.Locale != "en")
@@ -521,7 +520,7 @@ namespace CyroNor.TunerLife
 				{
 					// Unlike the player's side, there is no local fallback here: a time that is
 					// not positive shows "-".
-					float timeTo100kh = (float)((ArrayList)data["timeTo100kph"])[1];
+					float timeTo100kh = Convert.ToSingle(((ArrayList)data["timeTo100kph"])[1]);
 					if (Global.Server.Locale != "en")
 
 						SetLabelText(mRightAccelerationLabel, LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%",
@@ -683,7 +682,7 @@ namespace CyroNor.TunerLife
 
 			// A standalone build cannot post, so the player is asked to log in to a social network
 			// first.
-			if (SocialNetwork.NetworkType.Equals(PlayerNetworkType.Type.STANDALONE))
+			if (SocialNetwork.NetworkType.Equals(SocialNetworkType.GAME_CENTER))
 			{
 				SocialAuthNeededWindow.Show();
 			}
@@ -725,15 +724,15 @@ namespace CyroNor.TunerLife
 				0, 0, false);
 			texture.Apply(false);
 
-			if (SocialNetwork.NetworkType.Equals(PlayerNetworkType.Type.VK))
+			if (SocialNetwork.NetworkType.Equals(SocialNetworkType.VKONTAKTE))
 			{
 				(SocialNetwork.Provider as VKProvider).UploadImageToAppAlbumAndWallPost(texture, post_text, post_title, post_text, null);
 			}
-			else if (SocialNetwork.NetworkType.Equals(PlayerNetworkType.Type.FACEBOOK))
+			else if (SocialNetwork.NetworkType.Equals(SocialNetworkType.FACEBOOK))
 			{
 				(SocialNetwork.Provider as FacebookProvider).UploadImageToAppAlbumAndWallPost(texture, post_text, post_title, post_text, null);
 			}
-			else if (SocialNetwork.NetworkType.Equals(PlayerNetworkType.Type.OKNET))
+			else if (SocialNetwork.NetworkType.Equals(SocialNetworkType.ODNOKLASSNIKI))
 			{
 				(SocialNetwork.Provider as OdnoklassnikiProvider).UploadImageToAppAlbumAndWallPost(texture, post_text, post_title, post_text, null);
 			}
@@ -748,7 +747,7 @@ namespace CyroNor.TunerLife
 		{
 			// While an Odnoklassniki widget is active the texture is not destroyed straight away;
 			// destruction is retried later instead.
-			if (SocialNetwork.NetworkType.Equals(PlayerNetworkType.Type.OKNET) && Odnoklassniki.OKWidgets.HasActiveWidget())
+			if (SocialNetwork.NetworkType.Equals(SocialNetworkType.ODNOKLASSNIKI) && Odnoklassniki.OKWidgets.HasActiveWidget())
 			{
 				StartCoroutine(DestroyTextureLater(texture));
 				return;

@@ -1,0 +1,75 @@
+using System.Collections;
+using UnityEngine;
+
+namespace CyroNor.TunerLife
+{
+	/// <summary>
+	/// The player's car in a race. From the start until the finish line, while Throttle is held, its
+	/// speed grows from the current car's power and mass up to its top speed; off the throttle it
+	/// slows. It keeps the distance in RaceState and a log sample each tenth of a second.
+	/// </summary>
+	public class CarPlayerController : MonoBehaviour
+	{
+		public const float WATTS_PER_HP = 735.5f;
+		/// <summary>The tyres' grip: at most 0.8 g.</summary>
+		public const float MAX_ACCELERATION = 9.81f * 0.8f;
+		/// <summary>Off the throttle, in m/s².</summary>
+		public const float COAST_DECELERATION = 1f;
+		public const float SPEED_100KMH = 100f / 3.6f;
+		public const float LOG_INTERVAL = 0.1f;
+
+		public bool Throttle;
+		public RaceCarParameters parameters = new RaceCarParameters();
+		/// <summary>In m/s².</summary>
+		public float acceleration;
+		public int rpm;
+		/// <summary>Samples of {time (ms), distance (m), speed (m/s)}, sent with Race.Finish.</summary>
+		public ArrayList log = new ArrayList();
+
+		private float mNextLogTime;
+
+		/// <summary>
+		/// The acceleration of a car of that power (hp) and mass (kg) at the speed (m/s), with the
+		/// throttle held.
+		/// </summary>
+		public static float Acceleration(float power, float mass, float speed)
+		{
+			return Mathf.Min(MAX_ACCELERATION, power * WATTS_PER_HP / (mass * Mathf.Max(speed, 1f)));
+		}
+
+		void Update()
+		{
+			if (!RaceState.mRaceStarted || RaceState.mRaceFinished) return;
+
+			DC_CarData car = Player.instance.currentCar;
+			float maxSpeed = car.maxSpeed / 3.6f;
+			acceleration = Throttle ? Acceleration(car.enginePower, car.mass, parameters.mSpeed) : -COAST_DECELERATION;
+			parameters.mSpeed = Mathf.Clamp(parameters.mSpeed + acceleration * Time.deltaTime, 0f, maxSpeed);
+			RaceState.mDistance += parameters.mSpeed * Time.deltaTime;
+			if (parameters.Reached100kmhTime == 0f && parameters.mSpeed >= SPEED_100KMH)
+			{
+				parameters.Reached100kmhTime = RaceState.RaceTime;
+			}
+
+			// The engine turns with the speed, up to the rev limit.
+			rpm = Mathf.RoundToInt(Mathf.Lerp(1000f, car.rpmMax, parameters.mSpeed / maxSpeed));
+			CarEngineSoundController sound = GetComponentInChildren<CarEngineSoundController>();
+			if (sound != null)
+			{
+				sound.RPM = rpm;
+				sound.maxRPM = car.rpmMax;
+				sound.throttle = Throttle ? 1f : 0f;
+			}
+
+			if (RaceState.RaceTime >= mNextLogTime)
+			{
+				mNextLogTime += LOG_INTERVAL;
+				ExpandoObject sample = new ExpandoObject();
+				sample["time"] = Mathf.RoundToInt(RaceState.RaceTime * 1000f);
+				sample["distance"] = RaceState.mDistance;
+				sample["speed"] = parameters.mSpeed;
+				log.Add(sample);
+			}
+		}
+	}
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using CyroNor.Social;
+using CyroNor.TunerLife.Net;
+using CyroNor.Utils;
+
+namespace CyroNor.TunerLife
+{
+	/// <summary>
+	/// The "Race" scene: starts the race the globals describe (a championship track, a bet or a
+	/// free race), sends ready once the server has set it up, runs it to the finish line with the
+	/// player's car against the opponent's reports or the bot's log, and shows the result. A race
+	/// that can't be run goes back to the garage, with its message.
+	/// </summary>
+	public class RaceScene : ServerEventQueueMonoBehaviour
+	{
+		/// <summary>How often the player's progress is reported, in seconds.</summary>
+		public const float REPORT_INTERVAL = 0.5f;
+
+		public CarPlayerController carPlayer;
+		public ResultWindow resultWindow;
+		public UILabel labelTime;
+		public UILabel labelSpeed;
+		public UILabel labelDistance;
+		public UILabel labelOpponentDistance;
+
+		private readonly RaceCarParameters mOpponent = new RaceCarParameters();
+		private readonly List<KeyValuePair<EventInfo, Delegate>> mListeners = new List<KeyValuePair<EventInfo, Delegate>>();
+		private float mNextReport;
+		private bool mLeaving;
+
+		private static Race race
+		{
+			get { return Global.Server.Race; }
+		}
+
+		IEnumerator Start()
+		{
+			RaceState.Reset();
+			Listen("RaceInitialized", OnRaceInitialized);
+			Listen("RaceStarted", OnRaceStarted);
+			Listen("RaceFinished", OnRaceFinished);
+			Listen("RaceTrackRewarded", e => resultWindow.FillTrackWin(e.Data));
+			Listen("RaceTrackKingRewarded", e => resultWindow.FillTrackKing(e.Data));
+			Listen("RaceInitFailed", e => Back((string)e.Data["errorCode"] == "notEnoughMoney" ? "NOT_ENOUGH_MONEY" : (string)e.Data["errorCode"] == "notEnoughEnergy" ? null : "RACE_TRACK_INIT_FAILED"));
+			Listen("RaceNotEnoughReputation", e => Back("RACE_NOT_ENOUGH_REPUTATION"));
+			Listen("NotEnoughtReputation", e => Back("RACE_TRACK_NOT_ENOUGH_REPUTATION"));
+			Listen("NotEnoughtMoney", e => Back("NOT_ENOUGH_MONEY"));
+			// The out-of-energy window waits for the garage by itself.
+			Listen("NotEnoughtEnergy", e => Back(null));
+			Listen("RaceBroken", e => Back(null));
+			Listen("RaceCanceled", e => Back(null));
+
+			if (race.championship_challenge)
+				race.StartTrack(race.championship_trackID);
+			else if (Global.race_bet > 0)
+				race.Start(Global.race_distance_long, Global.race_bet, Global.race_bet_eur);
+			else
+				race.StartFreeRace(Global.race_distance_long);
+
+			// The result window finds its labels in its own Start, so it is hidden after that.
+			yield return null;
+			resultWindow.gameObject.SetActive(false);
+		}
+
+		/// <summary>
+		/// The server's race event, handled on the main thread.
+		/// </summary>
+		void Listen(string eventName, Action<DataEventArgs> handler)
+		{
+			EventInfo info = typeof(Server).GetEvent(eventName);
+			Delegate listener = CreateQueuedListener(handler);
+			info.AddEventHandler(Global.Server, listener);
+			mListeners.Add(new KeyValuePair<EventInfo, Delegate>(info, listener));
+		}
+
+		void OnDestroy()
+		{
+			foreach (KeyValuePair<EventInfo, Delegate> listener in mListeners)
+				listener.Key.RemoveEventHandler(Global.Server, listener.Value);
+		}
+
+		void OnRaceInitialized(DataEventArgs e)
+		{
+			RaceState.mDistanceLimit = race.Distance;
+			RaceState.mOpponentIsBot = race.OpponentIsBot;
+			RaceState.mOpponentNetworkID = race.OpponentNetworkID;
+			RaceState.mPlayerNetworkData = SocialNetwork.ViewerProfile;
+			RaceState.mOpponentNetworkData = race.OpponentNetworkInfo != null ? SocialUserProfile.FromObject(race.OpponentNetworkInfo) : null;
+			RaceState.mPlayerName = Global.PrepareName(RaceState.mPlayerNetworkData.first_name + "\n" + RaceState.mPlayerNetworkData.last_name);
+			RaceState.mOpponentName = RaceState.mOpponentNetworkData != null
+				? Global.PrepareName(RaceState.mOpponentNetworkData.first_name + "\n" + RaceState.mOpponentNetworkData.last_name)
+				: Convert.ToString(race.CarOpponent["name"]);
+			RaceState.mRaceInitialized = true;
+			race.Ready();
+			RaceState.mRaceReady = true;
+		}
+
+		void OnRaceStarted(DataEventArgs e)
+		{
+			RaceState.mStartTime = Time.time;
+			RaceState.mRaceStarted = true;
+		}
+
+		void OnRaceFinished(DataEventArgs e)
+		{
+			RaceState.mRaceEnded = true;
+			resultWindow.mPlayerCarParams = carPlayer.parameters;
+			resultWindow.mOpponentCarParams = mOpponent;
+			resultWindow.Clear();
+			resultWindow.Show(e.Data);
+		}
+
+		void Update()
+		{
+			ProcessEventQueue();
+			if (!RaceState.mRaceStarted || RaceState.mRaceFinished) return;
+
+			float time = RaceState.RaceTime;
+			if (race.OpponentIsBot)
+				MoveBot(time);
+			else if (race.CarOpponent.HasMember("distance"))
+			{
+				RaceState.mOpponentDistance = Convert.ToSingle(race.CarOpponent["distance"]);
+				mOpponent.mSpeed = Convert.ToSingle(race.CarOpponent["speed"]);
+			}
+
+			labelTime.text = time.ToString("F2");
+			labelSpeed.text = TextUtil.GetMaxSpeedInt(Mathf.RoundToInt(carPlayer.parameters.mSpeed * 3.6f));
+			labelDistance.text = Mathf.FloorToInt(Mathf.Min(RaceState.mDistance, RaceState.mDistanceLimit)) + " / " + RaceState.mDistanceLimit;
+			labelOpponentDistance.text = Mathf.FloorToInt(Mathf.Min(RaceState.mOpponentDistance, RaceState.mDistanceLimit)).ToString();
+
+			if (RaceState.mDistance >= RaceState.mDistanceLimit)
+			{
+				RaceState.mRaceFinished = true;
+				race.Finish(carPlayer.log, time, carPlayer.parameters.mSpeed, carPlayer.parameters.Reached100kmhTime);
+			}
+			else if (time >= mNextReport)
+			{
+				mNextReport += REPORT_INTERVAL;
+				race.Report(time, RaceState.mDistance, carPlayer.parameters.mSpeed, carPlayer.acceleration, carPlayer.rpm, false);
+			}
+		}
+
+		/// <summary>
+		/// The bot is where its log has it at the race time: the last sample reached.
+		/// </summary>
+		void MoveBot(float time)
+		{
+			foreach (ExpandoObject sample in race.BotLog)
+			{
+				if (Convert.ToSingle(sample["time"]) > time * 1000f) break;
+				RaceState.mOpponentDistance = Convert.ToSingle(sample["distance"]);
+				mOpponent.mSpeed = Convert.ToSingle(sample["speed"]);
+				if (mOpponent.Reached100kmhTime == 0f && mOpponent.mSpeed >= CarPlayerController.SPEED_100KMH)
+					mOpponent.Reached100kmhTime = Convert.ToSingle(sample["time"]) / 1000f;
+			}
+		}
+
+		/// <summary>
+		/// The same race again.
+		/// </summary>
+		public void Restart()
+		{
+			SceneLoader.Load("Race");
+		}
+
+		/// <summary>
+		/// Cancels the race before its start.
+		/// </summary>
+		public void Stop()
+		{
+			race.Stop();
+		}
+
+		public void BackToGarage()
+		{
+			Back(null);
+		}
+
+		/// <summary>
+		/// Back to the garage, which asks for the player's data again; the message, when there is
+		/// one, shows there.
+		/// </summary>
+		void Back(string messageKey)
+		{
+			if (mLeaving) return;
+			mLeaving = true;
+			if (messageKey != null)
+			{
+				DC_Message message = new DC_Message();
+				message.title = LocaleManager.GetString("SYSTEM_MESSAGE_HEADER");
+				message.text = LocaleManager.GetString(messageKey);
+				SceneLoader.AddCallback("Main", () => GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, message));
+			}
+			GarageScene.raceFinished = true;
+			SceneLoader.Load("Main");
+		}
+	}
+}
