@@ -19,7 +19,6 @@ namespace PlayerHost
 
 		private static readonly Dictionary<string, Type[]> Dialogs = new Dictionary<string, Type[]>
 		{
-			{ "UI/_Panels/Ask Energy Window", new[] { typeof(NotEnoughEnergyWindow) } },
 			{ "UI/_Panels/GetAchievementWindow", new[] { typeof(AchievementReachedWindow) } },
 			{ "UI/_Panels/WalletConfirmWindow", new[] { typeof(BalanceIncreasedWindow) } },
 			{ "UI/_Panels/TournamentRatingWindow", new[] { typeof(TournamentRatingWindow) } },
@@ -54,6 +53,13 @@ namespace PlayerHost
 			EngineHost.RegisterScene(MAIN, BuildMain);
 			EngineHost.RegisterScene(RACE, BuildRace);
 			EngineHost.RegisterPrefab("UI/_Panels/Map", RaceMap);
+			// The out-of-energy window's two buttons.
+			EngineHost.RegisterPrefab("UI/_Panels/Ask Energy Window", () => {
+				GameObject go = Filler.Window("NotEnoughEnergyWindow", typeof(CyroNor.UIDialogWindow), typeof(NotEnoughEnergyWindow));
+				foreach (string action in new[] { "BuyCoffee", "AskFriend" })
+					Filler.Child(go.transform.Find("panel"), "button" + action, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<NotEnoughEnergyWindow>(), action));
+				return go;
+			});
 			foreach (KeyValuePair<string, Type[]> dialog in Dialogs)
 			{
 				Type[] scripts = dialog.Value;

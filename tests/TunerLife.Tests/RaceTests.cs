@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+using static TunerLife.Tests.GarageTests;
+
+namespace TunerLife.Tests
+{
+	/// <summary>A player who has bought the first car, kept in a data folder that each test copies.</summary>
+	public class PlayerWithCar
+	{
+		public readonly string Data = Support.TempFolder();
+
+		public PlayerWithCar()
+		{
+			Support.RunPlayer(Data, "", "wait 8\nclick UIDailyBonus.Hide\nclick UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nquit\n");
+		}
+
+		/// <summary>Plays the commands from a copy of the player, its account first changed; returns the screens shown.</summary>
+		public string[] Play(Action<JsonObject> change, string commands)
+		{
+			string data = Support.TempFolder();
+			foreach (string file in Directory.GetFiles(Data))
+				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+			string path = Path.Combine(data, "server.json");
+			JsonNode state = JsonNode.Parse(File.ReadAllText(path));
+			change(state["Accounts"][0].AsObject());
+			File.WriteAllText(path, state.ToJsonString());
+			string output = Support.RunPlayer(data, "", "wait 8\n" + commands + "quit\n");
+			Assert.DoesNotContain("error:", output);
+			return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+		}
+	}
+
+	/// <summary>Races, played from the garage with the first car.</summary>
+	public class RaceTests : IClassFixture<PlayerWithCar>
+	{
+		private const string QuickRace = "click UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.StartRace\n";
+		private readonly PlayerWithCar mPlayer;
+
+		public RaceTests(PlayerWithCar player)
+		{
+			mPlayer = player;
+		}
+
+		private static float Seconds(string window, string label)
+		{
+			return float.Parse(Regex.Match(window, label + @": ([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		[Fact]
+		public void QuickRace_AgainstTheBot_TheFasterWinsTheBetLessTheCommission()
+		{
+			string[] screens = mPlayer.Play(account => { }, QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
+			string result = Window(screens[0], "ResultWindow");
+			Assert.Contains("ResultsRightUsernameLabel: Rookie", result);
+			Assert.Contains("ResultsLeftComissionLabel: -10%", result);
+			// The player's 0-100 time comes from the car's power and mass, and shows in mph here.
+			Assert.Matches(@"ResultsLeftAccelerationLabel: 0-60 mph: [\d.]+ s", result);
+			bool won = Seconds(result, "ResultsLeftTimeValueLabel") < Seconds(result, "ResultsRightTimeValueLabel");
+			Assert.Equal(won, result.Contains("ResultsLeftVictoryLabel: Winner"));
+			Assert.Equal(!won, result.Contains("ResultsRightVictoryLabel: Winner"));
+			Assert.Contains("ResultsLeftRurValueLabel: " + (won ? "+" : "-") + "100", result);
+			Assert.Contains("labelMoneyRUR: " + (won ? "35,590" : "35,400") + " RUB", Window(screens[1], "UITopPanelLeft"));
+			Assert.Contains("labelEnergy: 90%", Window(screens[1], "UITopPanelLeft"));
+		}
+
+		[Fact]
+		public void RaceThatCantRun_GoesBackToTheGarage_WithItsMessageOrTheEnergyWindow()
+		{
+			string[] screens = mPlayer.Play(account => { account["MoneyRU"] = 50; account["Energy"] = 5; },
+				QuickRace + "wait 4\nscreen\nclick NotEnoughEnergyWindow.BuyCoffee\nwait 1\nscreen\n");
+			Assert.Contains("NotEnoughEnergyWindow]\n  buttons: buttonBuyCoffee, buttonAskFriend", screens[0]);
+			Assert.Contains("[UIBottomPanel]", screens[0]);
+			Assert.Contains("labelTitle: Coffee", Window(screens[1], "UIGadgetWindow"));
+
+			// A free race stopped while it waits for an opponent takes nothing.
+			screens = mPlayer.Play(account => account["MoneyRU"] = 50, QuickRace + "wait 4\nscreen\nclick UIMessageWindow.Hide\n"
+				+ "click UIBottomPanel.Race\nwait 1\nclick UIRaceBetListItem#7.Select\nclick UIRaceMenu.StartRace\nwait 2\nclick RaceScene.Stop\nwait 4\nscreen\n");
+			Assert.Contains("labelMessage: Not enough money.", Window(screens[0], "UIMessageWindow"));
+			Assert.Contains("labelMoneyRUR: 50 RUB", Window(screens[0], "UITopPanelLeft"));
+			Assert.Contains("labelEnergy: 100%", Window(screens[1], "UITopPanelLeft"));
+			Assert.DoesNotContain("[RaceScene]", screens[1]);
+		}
+
+		[Fact]
+		public void Championship_WonPaysTheMedalAndShowsItOnTheMap()
+		{
+			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\n"
+				+ "click RaceMapItem#1.OnButtonClick\nwait 1\nscreen\nclick RaceMapPointWindow.OnBtnRaceClick\nwait 1\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\n"
+				+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\nscreen\n");
+			Assert.Contains("labelSilverReward: 3,000 / RUB", Window(screens[0], "UIDialogWindow + RaceMapPointWindow"));
+			string result = Window(screens[1], "ResultWindow");
+			Assert.Contains("ChampionshipWinRewardValue: 3000", result);
+			Assert.Contains("shown: ChampionshipWinContainer", result);
+			Assert.Contains("track1.MedalSilver", Window(screens[2], "UIDialogWindow + RaceMapWindow"));
+			Assert.Contains("labelMoneyRUR: 38,500 RUB", Window(screens[2], "UITopPanelLeft"));
+		}
+	}
+}
