@@ -110,9 +110,10 @@ public class GarageScene : GameEvent
 				break;
 
 			case ClientEvent.GraffitiUpdate:
-				if (sceneType != GarageSceneType.Main) break;
+				if (sceneType != GarageSceneType.Garage) break;
 				if (textureGraffiti == null)
 					return;
+				LoadGraffitiImage();
 				break;
 		}
 	}
@@ -388,9 +389,13 @@ public class GarageScene : GameEvent
 		ImageLoader.Load(url, OnGraffitiImageLoaded, textureGraffiti, true);
 	}
 
+	/// <summary>
+	/// The owner's drawing shows when there is one.
+	/// </summary>
 	void OnGraffitiImageLoaded(DataImage data)
 	{
-		textureGraffiti.gameObject.SetActive(false);
+		textureGraffiti.transform.parent.gameObject.SetActive(true);
+		textureGraffiti.gameObject.SetActive(data.texture != null);
 	}
 
 	System.Collections.IEnumerator WaitForLoadTexture(string url, UITexture uiTexture)

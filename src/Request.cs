@@ -77,6 +77,29 @@ public class Request : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Puts a bought part on the current car.
+	/// </summary>
+	public static void GarageInstall(int itemid)
+	{
+		ShopItem("garage.install", itemid);
+	}
+
+	public static void SetDisks(int diskID)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["diskID"] = diskID;
+		server.Request("customize.setDisks", data);
+	}
+
+	/// <summary>
+	/// A one-time key for uploading or deleting a drawing.
+	/// </summary>
+	public static void GetKey()
+	{
+		server.Request("customize.getKey");
+	}
+
+	/// <summary>
 	/// The under-hood tuning of the current car; Response asks for user.info after each.
 	/// </summary>
 	public static void SetRPM(int rpm)

@@ -258,7 +258,7 @@ public class UIGraffiti : GameEvent
 	}
 
 	/// <summary>
-	/// Builds a multipart/form-data body: boundary header, PNG bytes, closing boundary.
+	/// Builds a multipart/form-data body (boundary header, PNG bytes, closing boundary) and posts it.
 	/// </summary>
 	void SendImage(string url)
 	{
@@ -279,5 +279,9 @@ public class UIGraffiti : GameEvent
 		bytes.CopyTo(formData, curIndex);
 		curIndex += bytes.Length;		
 		endBytes.CopyTo(formData, curIndex);
+
+		Dictionary<string, string> headers = new Dictionary<string, string>();
+		headers["Content-Type"] = "multipart/form-data; boundary=" + strBoundary;
+		new WWW(url, formData, headers);
 	}
 }

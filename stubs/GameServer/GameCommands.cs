@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -64,6 +65,10 @@ namespace TunerLife.GameServer
 		public int[] BestTimes = new int[2];
 		/// <summary>The best finish time in ms per championship track id.</summary>
 		public Dictionary<int, int> TrackTimes = new Dictionary<int, int>();
+		/// <summary>The itemids of the paints and wheels bought.</summary>
+		public HashSet<int> Parts = new HashSet<int>();
+		/// <summary>The last customize.getKey key, good for one upload or delete of a drawing; null once used.</summary>
+		public string UploadKey;
 	}
 
 	internal sealed partial class GameCommands
@@ -110,6 +115,9 @@ namespace TunerLife.GameServer
 				{ "customize.buyRPM", BuyRPM },
 				{ "customize.setRPM", SetRPM },
 				{ "customize.setMaxSpeed", SetMaxSpeed },
+				{ "garage.install", GarageInstall },
+				{ "customize.setDisks", SetDisks },
+				{ "customize.getKey", GetKey },
 				{ "chat.getChannels", ChatGetChannels },
 			};
 			AddRaceHandlers();
@@ -593,7 +601,8 @@ namespace TunerLife.GameServer
 			Account account = connection.Account;
 			int? itemId = Int(args, "id");
 			JsonObject car = FindItem("cars", "itemid", itemId);
-			JsonObject item = car ?? FindItem("gadgets", "itemid", itemId);
+			JsonObject style = FindItem("colors", "itemid", itemId) ?? FindItem("disks", "itemid", itemId);
+			JsonObject item = car ?? style ?? FindItem("gadgets", "itemid", itemId);
 			if (item == null)
 			{
 				return "noSuchItem";
@@ -604,9 +613,19 @@ namespace TunerLife.GameServer
 
 			if (car == null)
 			{
+				// A paint or wheels is bought once.
+				if (style != null && account.Parts.Contains(itemId.Value))
+				{
+					return "ok";
+				}
 				if (!Pay(account, priceRU, priceEU))
 				{
 					return "notEnoughMoney";
+				}
+				if (style != null)
+				{
+					account.Parts.Add(itemId.Value);
+					return "ok";
 				}
 				string stringId = Str(item, "stringID");
 				if (!account.Inventory.Any(gadget => Str(gadget.AsObject(), "stringID") == stringId))
@@ -837,6 +856,72 @@ namespace TunerLife.GameServer
 				car["maxSpeed"] = speed;
 				return "ok";
 			});
+		}
+
+		#endregion
+
+		#region Styling
+
+		/// <summary>Puts a paint or wheels the player bought on the current car.</summary>
+		private string GarageInstall(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			JsonObject car = FindCar(account, account.CurrentCarId);
+			if (car == null)
+			{
+				return "noCar";
+			}
+			int? itemId = Int(args, "id");
+			JsonObject item = FindItem("colors", "itemid", itemId) ?? FindItem("disks", "itemid", itemId);
+			if (item == null || !account.Parts.Contains(itemId.Value))
+			{
+				return "noSuchItem";
+			}
+			string field = item["attrs"]["colorID"] != null ? "colorID" : "diskID";
+			car[field] = item["attrs"][field].DeepClone();
+			return "ok";
+		}
+
+		/// <summary>Puts wheels on the current car by diskID: ones the player bought or already has on.</summary>
+		private string SetDisks(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			JsonObject car = FindCar(account, account.CurrentCarId);
+			if (car == null)
+			{
+				return "noCar";
+			}
+			int? diskId = Int(args, "diskID");
+			if (Int(car, "diskID") != diskId && !mCatalog["disks"].AsArray().Any(disk => account.Parts.Contains((int)disk["itemid"]) && Int(disk["attrs"].AsObject(), "diskID") == diskId))
+			{
+				return "noSuchItem";
+			}
+			car["diskID"] = diskId;
+			return "ok";
+		}
+
+		/// <summary>A new one-time key for the upload server; only the last one given is good.</summary>
+		private static string GetKey(Connection connection, JsonObject args, JsonObject reply)
+		{
+			connection.Account.UploadKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(8)).ToLowerInvariant();
+			reply["key"] = connection.Account.UploadKey;
+			return "ok";
+		}
+
+		/// <summary>Uses up the account's upload key if it is the one given; false when it is not.</summary>
+		public bool TakeUploadKey(int accountId, string key)
+		{
+			lock (mLock)
+			{
+				Account account = mAccounts.Find(a => a.Id == accountId);
+				if (account == null || account.UploadKey == null || account.UploadKey != key)
+				{
+					return false;
+				}
+				account.UploadKey = null;
+				Save();
+				return true;
+			}
 		}
 
 		#endregion

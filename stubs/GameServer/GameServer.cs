@@ -1,8 +1,8 @@
 // Stand-in of the game's servers: one listener on 127.0.0.1 that tells the protocol by the first
-// bytes. An HTTP GET/HEAD is the content server (config, server list, version, locale files, blank
-// images) or is upgraded to a WebSocket carrying the game protocol as JSON text frames; anything
-// else is the game protocol over TCP: one JSON object per message, after its UTF-8 byte length as
-// a 4-byte big-endian integer.
+// bytes. An HTTP GET/HEAD/POST is the content server (config, server list, version, locale files,
+// blank images, the upload server's drawings) or is upgraded to a WebSocket carrying the game
+// protocol as JSON text frames; anything else is the game protocol over TCP: one JSON object per
+// message, after its UTF-8 byte length as a 4-byte big-endian integer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,6 +29,9 @@ namespace TunerLife.GameServer
 		private TcpListener mListener;
 		private Thread mAcceptThread;
 		private static readonly byte[] sBlankPng = MakeBlankPng();
+		/// <summary>Guards the uploaded files and the temp folder made for them without a state file.</summary>
+		private readonly object mUploadLock = new object();
+		private string mTempDir;
 
 		/// <param name="dataDir">the game's data folder (src/Data), holding locale/&lt;lang&gt;/*.properties</param>
 		/// <param name="port">0 picks a free port</param>
@@ -88,6 +91,21 @@ namespace TunerLife.GameServer
 				mClients.Clear();
 			}
 			mAcceptThread.Join();
+			lock (mUploadLock)
+			{
+				try
+				{
+					if (mTempDir != null)
+					{
+						Directory.Delete(mTempDir, true);
+					}
+				}
+				catch (IOException)
+				{
+					// A file still open stays behind in the temp folder.
+				}
+				mTempDir = null;
+			}
 		}
 
 		public void Dispose()
@@ -141,7 +159,7 @@ namespace TunerLife.GameServer
 					return;
 				}
 				string start = Encoding.ASCII.GetString(first);
-				if (start == "GET " || start == "HEAD")
+				if (start == "GET " || start == "HEAD" || start == "POST")
 				{
 					ServeHttp(stream, first);
 				}
@@ -294,17 +312,33 @@ namespace TunerLife.GameServer
 			}
 			int query = target.IndexOf('?');
 			string path = Uri.UnescapeDataString(query >= 0 ? target.Substring(0, query) : target);
+			byte[] posted = request[0] == "POST" ? ReadBody(stream, headers) : null;
+			if (request[0] == "POST" && posted == null)
+			{
+				return;
+			}
 
-			string contentType;
-			byte[] body = GetContent(path, out contentType);
-			int status = (body != null) ? 200 : 404;
+			string contentType = "text/plain; charset=utf-8";
+			byte[] body;
+			int status;
+			if (path == "/upload/upload/index.n")
+			{
+				status = Upload(query >= 0 ? target.Substring(query + 1) : string.Empty, posted, headers);
+				body = Encoding.UTF8.GetBytes(status == 200 ? "ok" : "error " + status);
+			}
+			else
+			{
+				body = GetContent(path, out contentType);
+				status = (body != null) ? 200 : 404;
+			}
 			if (body == null)
 			{
 				body = Encoding.UTF8.GetBytes("Not found: " + path);
 				contentType = "text/plain; charset=utf-8";
 			}
 			WriteLog("[http] " + request[0] + " " + path + " -> " + status);
-			byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + (status == 200 ? " OK" : " Not Found") + "\r\nContent-Type: " + contentType
+			string reason = status == 200 ? " OK" : status == 400 ? " Bad Request" : status == 403 ? " Forbidden" : " Not Found";
+			byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + reason + "\r\nContent-Type: " + contentType
 				+ "\r\nContent-Length: " + body.Length + "\r\nCache-Control: no-cache\r\nConnection: close\r\n\r\n");
 			stream.Write(header, 0, header.Length);
 			if (request[0] != "HEAD")
@@ -343,6 +377,17 @@ namespace TunerLife.GameServer
 				return File.Exists(file) ? File.ReadAllBytes(file) : null;
 			}
 
+			Match drawing = Regex.Match(path, @"^/upload/upload/custom/(\d+)/(\d+_\d+)\.png$");
+			if (drawing.Success)
+			{
+				contentType = "image/png";
+				string file = Path.Combine(UploadFolder(), "custom", drawing.Groups[1].Value, drawing.Groups[2].Value + ".png");
+				lock (mUploadLock)
+				{
+					return File.Exists(file) ? File.ReadAllBytes(file) : null;
+				}
+			}
+
 			string extension = Path.GetExtension(path).ToLowerInvariant();
 			if (extension == ".png" || extension == ".jpg" || extension == ".jpeg")
 			{
@@ -350,6 +395,102 @@ namespace TunerLife.GameServer
 				return sBlankPng;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The upload server's index.n (id = sender, id2 = owner, n = index, key): stores the POSTed
+		/// multipart file as custom/&lt;owner/10000&gt;/&lt;owner&gt;_&lt;n&gt;.png, or deletes it with a=delete,
+		/// when key is the sender's last one-time key. Returns the HTTP status.
+		/// </summary>
+		private int Upload(string queryString, byte[] posted, Dictionary<string, string> headers)
+		{
+			Dictionary<string, string> query = new Dictionary<string, string>();
+			foreach (string pair in queryString.Split('&'))
+			{
+				int equals = pair.IndexOf('=');
+				if (equals > 0)
+				{
+					query[pair.Substring(0, equals)] = Uri.UnescapeDataString(pair.Substring(equals + 1));
+				}
+			}
+			int sender, owner, index;
+			if (!int.TryParse(query.GetValueOrDefault("id"), out sender) || !int.TryParse(query.GetValueOrDefault("id2"), out owner)
+				|| !int.TryParse(query.GetValueOrDefault("n"), out index) || owner <= 0 || index < 0)
+			{
+				return 400;
+			}
+			bool delete = query.GetValueOrDefault("a") == "delete";
+			byte[] file = delete ? null : MultipartFile(posted, headers);
+			if (!delete && file == null)
+			{
+				return 400;
+			}
+			if (!mCommands.TakeUploadKey(sender, query.GetValueOrDefault("key")))
+			{
+				return 403;
+			}
+			string path = Path.Combine(UploadFolder(), "custom", (owner / 10000).ToString(), owner + "_" + index + ".png");
+			lock (mUploadLock)
+			{
+				if (delete && File.Exists(path))
+				{
+					File.Delete(path);
+				}
+				else if (!delete)
+				{
+					Directory.CreateDirectory(Path.GetDirectoryName(path));
+					File.WriteAllBytes(path, file);
+				}
+			}
+			return 200;
+		}
+
+		/// <summary>
+		/// The first part's bytes of a multipart/form-data body: from the end of its head to the next
+		/// "\r\n--boundary", or to the end when that is missing (the game leaves off the closing "--").
+		/// </summary>
+		private static byte[] MultipartFile(byte[] posted, Dictionary<string, string> headers)
+		{
+			Match boundary = Regex.Match(headers.GetValueOrDefault("Content-Type") ?? string.Empty, "boundary=\"?([^\";]+)");
+			if (posted == null || !boundary.Success)
+			{
+				return null;
+			}
+			int start = posted.AsSpan().IndexOf("\r\n\r\n"u8);
+			if (start < 0)
+			{
+				return null;
+			}
+			start += 4;
+			int length = posted.AsSpan(start).IndexOf(Encoding.ASCII.GetBytes("\r\n--" + boundary.Groups[1].Value));
+			return posted.AsSpan(start, length >= 0 ? length : posted.Length - start).ToArray();
+		}
+
+		/// <summary>The uploaded files' folder: "upload" beside the state file, else in a temp folder of this server's.</summary>
+		private string UploadFolder()
+		{
+			if (StatePath != null)
+			{
+				return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(StatePath)), "upload");
+			}
+			lock (mUploadLock)
+			{
+				mTempDir = mTempDir ?? Directory.CreateTempSubdirectory("TunerLife.GameServer.").FullName;
+				return Path.Combine(mTempDir, "upload");
+			}
+		}
+
+		/// <summary>A request body of Content-Length bytes (none is empty); null when too long or cut short.</summary>
+		private static byte[] ReadBody(Stream stream, Dictionary<string, string> headers)
+		{
+			int length = 0;
+			string text;
+			if (headers.TryGetValue("Content-Length", out text) && (!int.TryParse(text, out length) || length < 0 || length > MAX_MESSAGE_LENGTH))
+			{
+				return null;
+			}
+			byte[] body = new byte[length];
+			return ReadFully(stream, body) ? body : null;
 		}
 
 		/// <summary>Reads up to the blank line byte by byte, so nothing after the head is consumed.</summary>

@@ -149,7 +149,7 @@ namespace PlayerHost
 			return o.ToString();
 		}
 
-		/// <summary>The active instance of the game's type with the name; Type#N is the Nth in scene order.</summary>
+		/// <summary>The active instance of the game's (or NGUI's) type with the name; Type#N is the Nth in scene order.</summary>
 		private static Component Find(string typeName)
 		{
 			int n = 1;
@@ -159,7 +159,7 @@ namespace PlayerHost
 				n = int.Parse(typeName.Substring(hash + 1));
 				typeName = typeName.Substring(0, hash);
 			}
-			Type type = Game.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
+			Type type = Game.GetTypes().Concat(typeof(UIWidget).Assembly.GetTypes()).FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
 			if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no script " + typeName);
 			Component found = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
 				.SelectMany(InSceneOrder).SelectMany(t => t.GetComponents<Component>().Where(type.IsInstanceOfType)).Skip(n - 1).FirstOrDefault();
@@ -219,11 +219,11 @@ namespace PlayerHost
 			FieldInfo field = script.GetType().GetField(target.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			if (field == null) throw new ArgumentException("no field " + target);
 			object widget = field.GetValue(script);
-			if (widget is Transform) Drag((Transform)widget, float.Parse(value, CultureInfo.InvariantCulture));
-			else if (widget is UIInput) ((UIInput)widget).value = value;
+			if (widget is UIInput) ((UIInput)widget).value = value;
 			else if (widget is UIToggle) ((UIToggle)widget).value = bool.Parse(value);
 			else if (widget is UIProgressBar) ((UIProgressBar)widget).value = float.Parse(value, CultureInfo.InvariantCulture);
 			else if (widget is UIPopupList) ((UIPopupList)widget).value = value;
+			else if (widget is Component) Drag(((Component)widget).transform, float.Parse(value, CultureInfo.InvariantCulture));
 			else field.SetValue(script, Convert(value, field.FieldType));
 		}
 	}

@@ -140,6 +140,7 @@ namespace PlayerHost
 					BottomPanel(),
 					GadgetBar() } },
 				{ GarageSceneType.CarUnder, new[] { Prefab("ECU", AnchorType.Left, typeof(UIECU)), Gear(), Rpm() } },
+				{ GarageSceneType.Styling, new[] { StylingCarousel() } },
 				{ GarageSceneType.CarShop, new[] { CarShopList(), Prefab("CarShopLock", null, typeof(UICarShopLock)), CarShopCarInfo() } },
 			};
 			Dictionary<GarageSceneType, string> backs = new Dictionary<GarageSceneType, string>();
@@ -155,7 +156,7 @@ namespace PlayerHost
 				if (backs.TryGetValue(scene, out back)) list.backName = back;
 			}
 
-			UICameraObject();
+			Camera uiCamera = UICameraObject();
 			GameObject fade = Filler.Window("LoaderFade", typeof(LoaderFade));
 			fade.GetComponent<LoaderFade>().panel.alpha = 0f;
 			TweenAlpha fadeTween = fade.AddComponent<TweenAlpha>();
@@ -187,6 +188,58 @@ namespace PlayerHost
 			Filler.Window("UICarShopWindowUnlock", typeof(UICarShopWindowUnlock));
 			Filler.Window("UIGadgetWindow", typeof(UIGadgetWindow));
 			RaceMenu();
+			Filler.Window("UIStylingWindow", typeof(UIStylingWindow));
+			GraffitiEditor(uiCamera);
+		}
+
+		/// <summary>The Styling carousel: a strip of items that its spring moves, an item centred by a tap on it;
+		/// an item fades, and its buy button shows, by its distance from the centre.</summary>
+		private static GameObject StylingCarousel()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("Styling", typeof(UIStyling));
+				go.AddComponent<Anchor>().anchor = AnchorType.Bottom;
+				UIStyling styling = go.GetComponent<UIStyling>();
+				Transform strip = Filler.Child(go.transform.Find("panel"), "strip", typeof(UIPanel));
+				strip.gameObject.AddComponent<SpringPanel>();
+				styling.rootItems.SetParent(strip, false);
+				styling.rootItems.gameObject.AddComponent<UIGrid>();
+				UIStylingItem item = styling.item;
+				item.gameObject.AddComponent<UIWidget>();
+				item.gameObject.AddComponent<UICenterOnClick>();
+				item.button.gameObject.AddComponent<UISprite>();
+				item.button.onClick.Add(new EventDelegate(item, "Select"));
+				return go;
+			});
+		}
+
+		/// <summary>The graffiti editor: its panel slides in (tween group 1) and out (group 2); the drawing is
+		/// a blank picture with a collider, painted by the Painter where the pointer is; the colour strip's
+		/// picture is a blank placeholder.</summary>
+		private static void GraffitiEditor(Camera uiCamera)
+		{
+			GameObject go = Filler.Window("UIGraffiti", typeof(UIGraffiti));
+			UIGraffiti graffiti = go.GetComponent<UIGraffiti>();
+			graffiti.rainbow = new Texture2D(350, 1) { name = "rainbow" };
+			graffiti.graffitiClear = new Texture2D(256, 128) { name = "graffiti" };
+			graffiti.graffiti.width = 256;
+			graffiti.graffiti.height = 128;
+			graffiti.graffiti.gameObject.AddComponent<BoxCollider>().size = new Vector3(256f, 128f, 1f);
+			graffiti.graffiti.gameObject.SetActive(false);
+			Transform panel = graffiti.panel.transform;
+			TweenPosition slideIn = panel.GetComponent<TweenPosition>();
+			slideIn.tweenGroup = 1;
+			TweenPosition slideOut = panel.gameObject.AddComponent<TweenPosition>();
+			slideOut.from = slideIn.to;
+			slideOut.to = slideIn.from;
+			slideOut.duration = slideIn.duration;
+			slideOut.tweenGroup = 2;
+			slideOut.enabled = false;
+			panel.localPosition = slideIn.from;
+			Painter painter = go.AddComponent<Painter>();
+			painter.cam = uiCamera;
+			painter.texture = graffiti.graffiti;
+			painter.objBrush = Filler.Child(graffiti.graffiti.transform, "brush", null);
 		}
 
 		/// <summary>The race menu with its bet list, a grid of rows that slides open in its clipped panel.</summary>
@@ -251,7 +304,7 @@ namespace PlayerHost
 		}
 
 		/// <summary>The UI camera: orthographic, a unit a pixel, looking into the screen at the UI.</summary>
-		private static void UICameraObject()
+		private static Camera UICameraObject()
 		{
 			GameObject go = new GameObject("UI Camera");
 			Camera camera = go.AddComponent<Camera>();
@@ -259,6 +312,7 @@ namespace PlayerHost
 			camera.orthographicSize = UnityEngine.Screen.height / 2f;
 			go.transform.position = new Vector3(0f, 0f, -10f);
 			go.AddComponent<UICamera>();
+			return camera;
 		}
 
 		/// <summary>The gadget bar: a button a gadget, and the vip button, each calling its Select_.</summary>

@@ -12,6 +12,8 @@ namespace TunerLife.Tests
 	public class PlayerWithCar
 	{
 		public readonly string Data = Support.TempFolder();
+		/// <summary>The copy the last Play played in.</summary>
+		public string LastData;
 
 		public PlayerWithCar()
 		{
@@ -21,7 +23,7 @@ namespace TunerLife.Tests
 		/// <summary>Plays the commands from a copy of the player, its account first changed; returns the screens shown.</summary>
 		public string[] Play(Action<JsonObject> change, string commands)
 		{
-			string data = Support.TempFolder();
+			string data = LastData = Support.TempFolder();
 			foreach (string file in Directory.GetFiles(Data))
 				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
 			string path = Path.Combine(data, "server.json");

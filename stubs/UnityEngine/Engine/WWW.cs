@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: WWW, a real HTTP GET (a POST with a WWWForm, or file://) on a background task. Host names
+// Stand-in of the Unity engine: WWW, a real HTTP GET (a POST with a WWWForm or of bytes, or file://) on a background task. Host names
 // found in EngineHost.HostMap go to the mapped address, as a hosts file would, https falling back to
 // that plain http address. Images become blank textures of the right size (there is no decoder).
 using System;
@@ -27,6 +27,16 @@ namespace UnityEngine
 		{
 			this.url = url;
 			Task.Run(() => Fetch(url, form.mContent));
+		}
+
+		/// <summary>A POST of the bytes, with the request headers given (Content-Type among them).</summary>
+		public WWW(string url, byte[] postData, System.Collections.Generic.Dictionary<string, string> headers)
+		{
+			this.url = url;
+			ByteArrayContent content = new ByteArrayContent(postData);
+			foreach (System.Collections.Generic.KeyValuePair<string, string> header in headers)
+				content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+			Task.Run(() => Fetch(url, content));
 		}
 
 		private async Task Fetch(string address, HttpContent post)

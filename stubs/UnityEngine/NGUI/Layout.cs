@@ -1,4 +1,4 @@
-// Stand-in of NGUI: layout and scrolling (UIGrid, UIScrollView, SpringPanel).
+// Stand-in of NGUI: layout and scrolling (UIGrid, UIScrollView, SpringPanel, UICenterOnClick).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -153,5 +153,30 @@ public class SpringPanel : MonoBehaviour
 			panel.clipOffset = offset;
 		}
 		if (arrived) enabled = false;
+	}
+}
+
+/// <summary>
+/// Centres its item in the strip it scrolls in when clicked: the strip's spring moves there. The click
+/// is a finger's tap on the item: pressed, and lifted the next frame.
+/// </summary>
+public class UICenterOnClick : MonoBehaviour
+{
+	private bool mLifting;
+
+	public void OnClick()
+	{
+		SpringPanel spring = GetComponentInParent<SpringPanel>();
+		spring.target = new Vector3(-transform.localPosition.x, spring.target.y, spring.target.z);
+		spring.enabled = true;
+		EngineHost.Pointer(UICamera.currentCamera.WorldToScreenPoint(transform.position), true);
+		mLifting = true;
+	}
+
+	void Update()
+	{
+		if (!mLifting) return;
+		mLifting = false;
+		EngineHost.Pointer(Input.mousePosition, false);
 	}
 }

@@ -1,0 +1,46 @@
+using System.IO;
+using Xunit;
+using static TunerLife.Tests.GarageTests;
+
+namespace TunerLife.Tests
+{
+	/// <summary>Paints and graffiti, played from the garage with the first car.</summary>
+	public class StylingTests : IClassFixture<PlayerWithCar>
+	{
+		private readonly PlayerWithCar mPlayer;
+
+		public StylingTests(PlayerWithCar player)
+		{
+			mPlayer = player;
+		}
+
+		[Fact]
+		public void Paint_CentredPreviewsThenBoughtGoesOnTheCar()
+		{
+			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.SelectStyling\nwait 2\nscreen\nclick UICenterOnClick#2.OnClick\nwait 2\nscreen\n"
+				+ "click UIStylingItem#2.Select\nwait 1\nscreen\nclick UIStylingWindow.Buy\nwait 2\nclick UIBottomPanel.SelectGarage\nwait 3\nscreen\n");
+			Assert.Contains("textureCar: side_w1.png + side1.png", Window(screens[0], "GarageScene"));
+			Assert.DoesNotContain("buttons: button", Window(screens[0], "UIStyling"));
+			Assert.Contains("textureCar: side_w1.png + side2.png", Window(screens[1], "GarageScene"));
+			Assert.Contains("buttons: button", Window(screens[1], "UIStyling"));
+			string window = Window(screens[2], "UIStylingWindow");
+			Assert.Contains("labelTitle: Black", window);
+			Assert.Contains("labelPrice: 1,000 RUB", window);
+			Assert.Contains("textureCar: close2.png", Window(screens[3], "GarageScene"));
+			Assert.Contains("labelMoneyRUR: 34,500 RUB", Window(screens[3], "UITopPanelLeft"));
+		}
+
+		[Fact]
+		public void Graffiti_SavedIsHeldByTheServerAndShownInTheGarage_DeletedIsGone()
+		{
+			string again = "click UIBottomPanel.SelectStyling\nwait 2\nclick UIBottomPanel.SelectGarage\nwait 3\nscreen\n";
+			string[] screens = mPlayer.Play(account => { }, "click GarageScene.GraffitiEditShow\nwait 1\nscreen\nclick UIGraffiti.SetColorBlack\nwait 0.1\n"
+				+ "set Painter.texture 100\nclick UIGraffiti.Save\nwait 2\n" + again + "click GarageScene.GraffitiEditShow\nwait 1\nclick UIGraffiti.Delete\nwait 2\n" + again);
+			Assert.Contains("[UIGraffiti + Painter]", screens[0]);
+			// The garage shows the drawing the content server holds, until it is deleted there.
+			Assert.Contains("textureGraffiti: 1001_0.png", Window(screens[1], "GarageScene"));
+			Assert.DoesNotContain("textureGraffiti", Window(screens[2], "GarageScene"));
+			Assert.False(File.Exists(Path.Combine(mPlayer.LastData, "upload", "custom", "0", "1001_0.png")));
+		}
+	}
+}
