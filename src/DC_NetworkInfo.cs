@@ -4,6 +4,7 @@ using CyroNor.Social;
 /// <summary>
 /// A user's social network profile as the game server hands it on (networkinfo).
 /// </summary>
+[System.Serializable]
 public class DC_NetworkInfo : DataClass
 {
 	public string id;

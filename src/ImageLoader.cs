@@ -38,7 +38,13 @@ public class ImageLoader : MonoBehaviour
 
 	public static void Load(string url, Action<DataImage> callback, UITexture texture = null, bool resize = false)
 	{
-		if (string.IsNullOrEmpty(url)) return;
+		// No address loads nothing, as a failed load does.
+		if (string.IsNullOrEmpty(url))
+		{
+			if (callback != null)
+				callback(new DataImage());
+			return;
+		}
 		Instance.StartCoroutine(Instance.LoadImage(url, callback, texture, resize));
 	}
 

@@ -54,6 +54,17 @@ public class Player : GameEvent
 		Request.GetUserInfo();
 	}
 
+	/// <summary>
+	/// A slot machine prize of money or reputation, added to the player's data at once.
+	/// </summary>
+	public static void SetLotteryWin(DC_LotteryWin win)
+	{
+		UserInfo.moneyRU += win.addMoneyRU;
+		UserInfo.moneyEU += win.addMoneyEU;
+		UserInfo.reputation += win.addReputation;
+		GameEventDispatcher.GameEvent(ClientEvent.PlayerDataChanged);
+	}
+
 	public override void OnGameEvent(ClientEvent eName, params object[] args)
 	{
 		switch (eName)

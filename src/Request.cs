@@ -139,6 +139,26 @@ public class Request : MonoBehaviour
 		server.Race.RequestCountActivity();
 	}
 
+	public static void UserRating()
+	{
+		server.Request("user.rating");
+	}
+
+	public static void GambleGet()
+	{
+		server.Request("gamble.get");
+	}
+
+	/// <summary>
+	/// A turn of the slot machine: 0 paid in EUR, 1 paid in RUR, 2 the free turn.
+	/// </summary>
+	public static void GambleRoll(int kind)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["kind"] = kind;
+		server.Request("gamble.roll", data);
+	}
+
 	public static void QuestGet()
 	{
 		server.Request("quest.get");

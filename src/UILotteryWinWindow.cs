@@ -63,7 +63,7 @@ public class UILotteryWinWindow : GameEvent
 		labelPrice.text = lotteryWin.price;
 
 		// Posting is offered on every network except standalone.
-		mCanPost = !SocialNetwork.NetworkType.Equals(SocialNetworkID.standalone);
+		mCanPost = !SocialNetwork.NetworkType.Equals(SocialNetworkType.GAME_CENTER);
 		
 		if (checkerBlock != null)
 			checkerBlock.SetActive(mCanPost);
@@ -104,7 +104,7 @@ public class UILotteryWinWindow : GameEvent
 
 					if (rootNode != null && !string.IsNullOrEmpty(rootNode.InnerText))
 					{
-						if (SocialNetwork.NetworkType.Equals(SocialNetworkID.odnoklassniki))
+						if (SocialNetwork.NetworkType.Equals(SocialNetworkType.ODNOKLASSNIKI))
 						{
 							if (prize.type == "item")
 							{

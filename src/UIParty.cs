@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-
+using CyroNor;
 using CyroNor.Utils;
 //==============================================================================
 public class UIParty : GameEvent

@@ -69,6 +69,12 @@ namespace TunerLife.GameServer
 		public HashSet<int> Parts = new HashSet<int>();
 		/// <summary>The last customize.getKey key, good for one upload or delete of a drawing; null once used.</summary>
 		public string UploadKey;
+		/// <summary>The UTC day that EuroToday (EUR won in races and the lottery) and ReputationToday count.</summary>
+		public DateTime GainsDay;
+		public int EuroToday;
+		public int ReputationToday;
+		/// <summary>When the lottery's free turn was last used; null is never.</summary>
+		public DateTime? FreeTurnTime;
 	}
 
 	internal sealed partial class GameCommands
@@ -121,6 +127,7 @@ namespace TunerLife.GameServer
 				{ "chat.getChannels", ChatGetChannels },
 			};
 			AddRaceHandlers();
+			AddPartyHandlers();
 		}
 
 		private sealed class State
@@ -627,11 +634,7 @@ namespace TunerLife.GameServer
 					account.Parts.Add(itemId.Value);
 					return "ok";
 				}
-				string stringId = Str(item, "stringID");
-				if (!account.Inventory.Any(gadget => Str(gadget.AsObject(), "stringID") == stringId))
-				{
-					account.Inventory.Add(item.DeepClone());
-				}
+				AddGadget(account, item);
 				return "ok";
 			}
 
@@ -717,6 +720,16 @@ namespace TunerLife.GameServer
 			}
 			account.UnlockedCars.Add((int)car["id"]);
 			return "ok";
+		}
+
+		/// <summary>Puts a gadget into the inventory, which holds one of each kind.</summary>
+		private static void AddGadget(Account account, JsonObject gadget)
+		{
+			string stringId = Str(gadget, "stringID");
+			if (!account.Inventory.Any(owned => Str(owned.AsObject(), "stringID") == stringId))
+			{
+				account.Inventory.Add(gadget.DeepClone());
+			}
 		}
 
 		/// <summary>A car with an unlock price stays locked until this player unlocks it.</summary>

@@ -411,6 +411,7 @@ namespace TunerLife.GameServer
 				mRacing.Remove(account.Id);
 				account.Elo = newRatings[i];
 				account.Reputation += gains[i];
+				CountToday(account, gains[i], i == winner && race.Currency == 1 ? race.Bet * (100 - 2 * commission) / 100 : 0);
 				if (time > 0 && (account.BestTimes[race.Type] == 0 || time < account.BestTimes[race.Type]))
 				{
 					account.BestTimes[race.Type] = time;
@@ -470,6 +471,7 @@ namespace TunerLife.GameServer
 				int amountEU = Int(reward, "moneyEU") ?? 0;
 				account.MoneyRU += amountRU;
 				account.MoneyEU += amountEU;
+				CountToday(account, 0, amountEU);
 				if (amountRU > 0)
 				{
 					push["amountRU"] = amountRU;

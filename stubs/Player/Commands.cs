@@ -122,6 +122,8 @@ namespace PlayerHost
 				if (on.Count > 0) w.WriteLine("  on: " + string.Join(", ", on));
 				foreach (UITexture texture in window.GetComponentsInChildren<UITexture>())
 					if (Visible(texture) && texture.mainTexture != null && !string.IsNullOrEmpty(texture.mainTexture.name)) w.WriteLine("  " + texture.name + ": " + texture.mainTexture.name);
+				foreach (UISprite sprite in window.GetComponentsInChildren<UISprite>())
+					if (Visible(sprite) && !string.IsNullOrEmpty(sprite.spriteName)) w.WriteLine("  " + sprite.name + ": " + sprite.spriteName);
 				foreach (UIBasicSprite bar in window.GetComponentsInChildren<UIBasicSprite>())
 					if (Visible(bar) && bar.fillAmount < 1f) w.WriteLine("  " + bar.name + ": " + bar.fillAmount.ToString("P0", CultureInfo.InvariantCulture) + " filled");
 				foreach (UIProgressBar bar in window.GetComponentsInChildren<UIProgressBar>())

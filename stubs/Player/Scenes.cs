@@ -141,6 +141,8 @@ namespace PlayerHost
 					GadgetBar() } },
 				{ GarageSceneType.CarUnder, new[] { Prefab("ECU", AnchorType.Left, typeof(UIECU)), Gear(), Rpm() } },
 				{ GarageSceneType.Styling, new[] { StylingCarousel() } },
+				{ GarageSceneType.Party, new[] { Party() } },
+				{ GarageSceneType.Lottery, new[] { SlotMachine() } },
 				{ GarageSceneType.CarShop, new[] { CarShopList(), Prefab("CarShopLock", null, typeof(UICarShopLock)), CarShopCarInfo() } },
 			};
 			Dictionary<GarageSceneType, string> backs = new Dictionary<GarageSceneType, string>();
@@ -190,6 +192,67 @@ namespace PlayerHost
 			RaceMenu();
 			Filler.Window("UIStylingWindow", typeof(UIStylingWindow));
 			GraffitiEditor(uiCamera);
+			Filler.Window("UILotteryWinWindow", typeof(UILotteryWinWindow));
+			UIWinnersWindow winners = Filler.Window("UIWinnersWindow", typeof(UIWinnersWindow)).GetComponent<UIWinnersWindow>();
+			winners.rootWinners.gameObject.AddComponent<UIGrid>();
+		}
+
+		/// <summary>The party: the king's row and five boards of six rows, which the slider pages through.</summary>
+		private static GameObject Party()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("Party", typeof(UIParty));
+				UIParty party = go.GetComponent<UIParty>();
+				party.slider.value = 0f;
+				PartyRow(party.kingItem);
+				party.groupItems = new UIPartyGroup[5];
+				for (int i = 0; i < party.groupItems.Length; i++)
+				{
+					UIPartyGroup group = Filler.Child(party.rootGroupList, "board" + i, typeof(UIPartyGroup)).GetComponent<UIPartyGroup>();
+					group.partyItems = new UIPartyItem[6];
+					for (int row = 0; row < group.partyItems.Length; row++)
+						group.partyItems[row] = PartyRow(Filler.Child(group.transform, "row" + (row + 1), typeof(UIPartyItem)).GetComponent<UIPartyItem>());
+					party.groupItems[i] = group;
+				}
+				return go;
+			});
+		}
+
+		/// <summary>A party row's parts, and its value label for each board (elo, euro, reputation, two times).</summary>
+		private static UIPartyItem PartyRow(UIPartyItem row)
+		{
+			Filler.Fill(row);
+			row.frame.SetActive(false);
+			foreach (string board in new[] { "elo", "euro", "reputation", "time402", "time1600" })
+			{
+				UIPartyLabel label = Filler.Child(row.transform, board, typeof(UIPartyLabel)).GetComponent<UIPartyLabel>();
+				Filler.Fill(label);
+				row.labelTypes.Add(label.gameObject);
+			}
+			return row;
+		}
+
+		/// <summary>The slot machine: two levers, three reels whose spin fades out as they stop, and the winners' button.</summary>
+		private static GameObject SlotMachine()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("SlotMachine", typeof(UILottery));
+				UILottery lottery = go.GetComponent<UILottery>();
+				for (int i = 0; i < 3; i++)
+				{
+					UISprite reel = Filler.Child(lottery.panel.transform, "reel" + (i + 1), typeof(UISprite)).GetComponent<UISprite>();
+					TweenAlpha spin = Filler.Child(reel.transform, "spin", typeof(UISprite)).gameObject.AddComponent<TweenAlpha>();
+					spin.from = 1f;
+					spin.to = 0f;
+					spin.duration = 1f + i * 0.5f;
+					spin.enabled = false;
+					lottery.spriteSlots.Add(reel);
+					lottery.tweenSlots.Add(spin);
+				}
+				lottery.tweenSlots[2].onFinished.Add(new EventDelegate(lottery, "EndRoll"));
+				Filler.Child(lottery.panel.transform, "buttonWinners", typeof(UIButton)).gameObject.AddComponent<UILotteryWinnersButton>();
+				return go;
+			});
 		}
 
 		/// <summary>The Styling carousel: a strip of items that its spring moves, an item centred by a tap on it;
