@@ -159,6 +159,14 @@ public class Request : MonoBehaviour
 		server.Request("gamble.roll", data);
 	}
 
+	/// <summary>
+	/// Mutes a player in the chat, for a moderator.
+	/// </summary>
+	public static void ChatMute(string networkid, string networktype, string reason)
+	{
+		server.Chat.mute(networkid, networktype, reason);
+	}
+
 	public static void QuestGet()
 	{
 		server.Request("quest.get");

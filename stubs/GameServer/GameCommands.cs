@@ -75,6 +75,10 @@ namespace TunerLife.GameServer
 		public int ReputationToday;
 		/// <summary>When the lottery's free turn was last used; null is never.</summary>
 		public DateTime? FreeTurnTime;
+		/// <summary>May chat.mute others; set by hand in server.json.</summary>
+		public bool IsModerator;
+		/// <summary>Until when chat.say answers "muted"; null is never muted.</summary>
+		public DateTime? MutedUntil;
 	}
 
 	internal sealed partial class GameCommands
@@ -128,6 +132,7 @@ namespace TunerLife.GameServer
 			};
 			AddRaceHandlers();
 			AddPartyHandlers();
+			AddChatHandlers();
 		}
 
 		private sealed class State
@@ -253,6 +258,7 @@ namespace TunerLife.GameServer
 			lock (mLock)
 			{
 				connection.Account = null;
+				mChatChannels.Remove(connection);
 				mPool.RemoveAll(race => race.Sides[0].Common == connection);
 			}
 		}
@@ -273,7 +279,12 @@ namespace TunerLife.GameServer
 			string name = Str(args, "name");
 			if (name == null && args.ContainsKey("id"))
 			{
-				return LoginById(connection, args, "chat");
+				string code = LoginById(connection, args, "chat");
+				if (code == "ok")
+				{
+					AttachChat(connection);
+				}
+				return code;
 			}
 
 			// "$AN$" with loginNetworkID looks the player up by network; a plain name is the account name.
@@ -498,7 +509,7 @@ namespace TunerLife.GameServer
 			reply["level"] = account.Level;
 			reply["reputation"] = account.Reputation;
 			reply["energy"] = Energy(account);
-			reply["isModerator"] = false;
+			reply["isModerator"] = account.IsModerator;
 			reply["isPremium"] = false;
 			reply["premiumLeft"] = 0;
 			CarSummary(account, reply);

@@ -1,5 +1,6 @@
 // Stand-in of the game's servers: the standalone start.
-// dotnet run --project stubs/GameServer -- [--port N] [--data DIR] [--version X.Y.Z]
+// dotnet run --project stubs/GameServer -- [--port N] [--data DIR] [--version X.Y.Z] [--state FILE]
+// (--state keeps the players in that file, as the player's own server keeps them in its server.json)
 using System;
 using System.IO;
 using System.Threading;
@@ -13,6 +14,7 @@ namespace TunerLife.GameServer
 			int port = 0;
 			string dataDir = null;
 			string version = null;
+			string state = null;
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				switch (args[i])
@@ -20,8 +22,9 @@ namespace TunerLife.GameServer
 					case "--port": port = int.Parse(args[i + 1]); break;
 					case "--data": dataDir = args[i + 1]; break;
 					case "--version": version = args[i + 1]; break;
+					case "--state": state = args[i + 1]; break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--version X.Y.Z]");
+						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--version X.Y.Z] [--state FILE]");
 						return 2;
 				}
 			}
@@ -35,6 +38,7 @@ namespace TunerLife.GameServer
 			using (GameServer server = new GameServer(dataDir, port))
 			{
 				server.Log = Console.Out;
+				server.StatePath = state;
 				if (version != null)
 				{
 					server.Version = version;

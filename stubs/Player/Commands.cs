@@ -1,7 +1,7 @@
 // The start (stand-in of the Unity player): the typed commands a player drives the game with.
 //   screen                  every visible window: its labels, buttons, shown parts and actions
 //   click Type.Method [arg] what a button wired to that method does: call it on the active Type
-//   set Type.field value    type into an input, flip a toggle, move a slider, pick a list value,
+//   set Type.field value    type into an input or label, flip a toggle, move a slider, pick a list value,
 //                           drag an object to that x
 //   wait SECONDS            run frames for that long
 //   quit
@@ -212,8 +212,8 @@ namespace PlayerHost
 			EngineHost.Frame();
 		}
 
-		/// <summary>Sets a widget a field holds (input, toggle, slider, popup list), moves an object it holds
-		/// (dragging it to that x), or sets a plain field.</summary>
+		/// <summary>Sets a widget a field holds (input, label, toggle, slider, popup list), moves an object it
+		/// holds (dragging it to that x), or sets a plain field.</summary>
 		public static void Set(string target, string value)
 		{
 			int dot = target.LastIndexOf('.');
@@ -225,6 +225,7 @@ namespace PlayerHost
 			else if (widget is UIToggle) ((UIToggle)widget).value = bool.Parse(value);
 			else if (widget is UIProgressBar) ((UIProgressBar)widget).value = float.Parse(value, CultureInfo.InvariantCulture);
 			else if (widget is UIPopupList) ((UIPopupList)widget).value = value;
+			else if (widget is UILabel) ((UILabel)widget).text = value;
 			else if (widget is Component) Drag(((Component)widget).transform, float.Parse(value, CultureInfo.InvariantCulture));
 			else field.SetValue(script, Convert(value, field.FieldType));
 		}

@@ -143,6 +143,7 @@ namespace PlayerHost
 				{ GarageSceneType.Styling, new[] { StylingCarousel() } },
 				{ GarageSceneType.Party, new[] { Party() } },
 				{ GarageSceneType.Lottery, new[] { SlotMachine() } },
+				{ GarageSceneType.Chat, new[] { Prefab("Chat", null, typeof(UIChat)) } },
 				{ GarageSceneType.CarShop, new[] { CarShopList(), Prefab("CarShopLock", null, typeof(UICarShopLock)), CarShopCarInfo() } },
 			};
 			Dictionary<GarageSceneType, string> backs = new Dictionary<GarageSceneType, string>();
@@ -193,6 +194,7 @@ namespace PlayerHost
 			Filler.Window("UIStylingWindow", typeof(UIStylingWindow));
 			GraffitiEditor(uiCamera);
 			Filler.Window("UILotteryWinWindow", typeof(UILotteryWinWindow));
+			Filler.Window("UIMuteWindow", typeof(UIMuteWindow));
 			UIWinnersWindow winners = Filler.Window("UIWinnersWindow", typeof(UIWinnersWindow)).GetComponent<UIWinnersWindow>();
 			winners.rootWinners.gameObject.AddComponent<UIGrid>();
 		}

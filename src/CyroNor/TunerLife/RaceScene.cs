@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using CyroNor.Social;
 using CyroNor.TunerLife.Net;
@@ -28,7 +27,6 @@ namespace CyroNor.TunerLife
 		public UILabel labelOpponentDistance;
 
 		private readonly RaceCarParameters mOpponent = new RaceCarParameters();
-		private readonly List<KeyValuePair<EventInfo, Delegate>> mListeners = new List<KeyValuePair<EventInfo, Delegate>>();
 		private float mNextReport;
 		private bool mLeaving;
 
@@ -66,21 +64,9 @@ namespace CyroNor.TunerLife
 			resultWindow.gameObject.SetActive(false);
 		}
 
-		/// <summary>
-		/// The server's race event, handled on the main thread.
-		/// </summary>
-		void Listen(string eventName, Action<DataEventArgs> handler)
-		{
-			EventInfo info = typeof(Server).GetEvent(eventName);
-			Delegate listener = CreateQueuedListener(handler);
-			info.AddEventHandler(Global.Server, listener);
-			mListeners.Add(new KeyValuePair<EventInfo, Delegate>(info, listener));
-		}
-
 		void OnDestroy()
 		{
-			foreach (KeyValuePair<EventInfo, Delegate> listener in mListeners)
-				listener.Key.RemoveEventHandler(Global.Server, listener.Value);
+			StopListening();
 		}
 
 		void OnRaceInitialized(DataEventArgs e)
