@@ -48,8 +48,8 @@ public class Player : GameEvent
 	/// </summary>
 	public static void SetPlayer()
 	{
-		Data = new DC_User(SocialNetwork.ViewerID, SocialNetwork.NetworkType.StringID);
-		Data.SetProfile(SocialNetwork.ViewerProfile, true);
+		// The player is one of the known users too.
+		Data = User.SetUser(SocialNetwork.ViewerProfile, true, true);
 		Data.userInfo = UserInfo;
 		Request.GetUserInfo();
 	}
@@ -65,13 +65,34 @@ public class Player : GameEvent
 		GameEventDispatcher.GameEvent(ClientEvent.PlayerDataChanged);
 	}
 
+	/// <summary>
+	/// The current car of another player's user.info, or null.
+	/// </summary>
+	static DC_CarData FriendCar(ExpandoObject data)
+	{
+		if (!data.HasMember("cars")) return null;
+		foreach (ExpandoObject car in (System.Collections.IList)data["cars"])
+			if (object.Equals(car["id"], data["currentCarID"]))
+				return DataClass.Parse<DC_CarData>(car);
+		return null;
+	}
+
 	public override void OnGameEvent(ClientEvent eName, params object[] args)
 	{
 		switch (eName)
 		{
 			case ClientEvent.ResponseUserInfo:
 				ExpandoObject data = (ExpandoObject)args[0];
-				if ((string)data["name"] != Global.Server.MyLoginName) break;
+				if ((string)data["name"] != Global.Server.MyLoginName)
+				{
+					// The friend whose garage is shown: their data and their car.
+					if (curFriend != null && System.Convert.ToString(data["networkid"]) == curFriend.id)
+					{
+						curFriend.userInfo = DataClass.Parse<DC_UserInfo>(data);
+						GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, FriendCar(data));
+					}
+					break;
+				}
 				if (userInfo == null)
 					userInfo = new DC_UserInfo();
 				userInfo.UpdateFields(data, false);
@@ -91,6 +112,8 @@ public class Player : GameEvent
 				// player's data.
 				if (curFriend == null)
 					GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, currentCar);
+				else
+					Request.GetUserInfo(curFriend.id, curFriend.nt);
 				if (curFriend == null && userInfo != null)
 					GameEventDispatcher.GameEvent(ClientEvent.PlayerDataChanged);
 				break;

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
+using CyroNor;
 using CyroNor.TunerLife;
 using CyroNor.Utils;
 
@@ -28,7 +30,12 @@ public class UIRaceMenu : GameEvent
 		switch (eName)
 		{
 		case ClientEvent.RaceSelector:
+		case ClientEvent.RaceChallenge:
 			Show();
+			break;
+
+		case ClientEvent.ResponseRaceChallenged:
+			Challenged((ExpandoObject)args[0]);
 			break;
 
 		case ClientEvent.RaceSelectBet:
@@ -84,6 +91,27 @@ public class UIRaceMenu : GameEvent
 	{
 		Global.Server.Race.championship_challenge = false;
 		SceneLoader.Load("Race");
+	}
+
+	/// <summary>
+	/// Another player's challenge: accepted, the race scene joins it; refused, the challenger hears.
+	/// </summary>
+	void Challenged(ExpandoObject challenge)
+	{
+		DC_DialogData window = new DC_DialogData();
+		window.title = LocaleManager.GetString("RACE_CHALLENGED_HEADER");
+		window.text = LocaleManager.GetString("RACE_CHALLENGED_TEXT").Replace("%name%", (string)challenge["name"]);
+		window.price = Convert.ToInt32(challenge["betCurrency"]) == 2 ? LocaleManager.GetString("RACE_MENU_FREE")
+			: Convert.ToInt32(challenge["betCurrency"]) == 1 ? TextUtil.GetEUR(Convert.ToInt32(challenge["bet"])) : TextUtil.GetRUR(Convert.ToInt32(challenge["bet"]));
+		window.textYes = LocaleManager.GetString("RACE_CHALLENGED_ACCEPT");
+		window.textNo = LocaleManager.GetString("RACE_CHALLENGED_REFUSE");
+		window.callBackYes = () => {
+			Global.Server.Race.championship_challenge = false;
+			RaceScene.acceptChallenge = true;
+			SceneLoader.Load("Race");
+		};
+		window.callBackNo = Global.Server.Race.Refuse;
+		GameEventDispatcher.GameEvent(ClientEvent.WindowDialogShow, window);
 	}
 
 	public void Championship()

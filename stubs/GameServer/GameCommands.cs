@@ -79,6 +79,22 @@ namespace TunerLife.GameServer
 		public bool IsModerator;
 		/// <summary>Until when chat.say answers "muted"; null is never muted.</summary>
 		public DateTime? MutedUntil;
+		/// <summary>When the account was made; one kept from before counts from its first load with this field.</summary>
+		public DateTime Registered = DateTime.UtcNow;
+		/// <summary>The races settled, those won, and the metres driven in them; counted by RaceCommands.</summary>
+		public int Races;
+		public int Wins;
+		public int Mileage;
+		/// <summary>The badge level last announced per badge stringID.</summary>
+		public Dictionary<string, int> BadgeLevels = new Dictionary<string, int>();
+		/// <summary>Races won in the competition that began at CompetitionStart.</summary>
+		public int CompetitionWins;
+		public DateTime CompetitionStart;
+		/// <summary>The UTC day that the garage action counts below are for.</summary>
+		public DateTime GarageDay;
+		public int MoneyReceivedToday;
+		public int BeerSentToday;
+		public int BeerReceivedToday;
 	}
 
 	internal sealed partial class GameCommands
@@ -133,6 +149,7 @@ namespace TunerLife.GameServer
 			AddRaceHandlers();
 			AddPartyHandlers();
 			AddChatHandlers();
+			AddProfileHandlers();
 		}
 
 		private sealed class State

@@ -1,6 +1,7 @@
 // Stand-in of the game's servers: the races. A player waits in the pool for another with the same
 // type and bet, or gets a bot after a few race.check ticks; championship tracks race the track's
-// bot. A live pair's pushes go over each player's race connection once it has logged in.
+// bot; a player challenges another one online, who accepts or refuses. A live pair's pushes go over
+// each player's race connection once it has logged in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +50,11 @@ namespace TunerLife.GameServer
 		private readonly Dictionary<int, Race> mRacing = new Dictionary<int, Race>();
 		private int mNextRaceId = 1;
 		private int mFinishOrder;
+		/// <summary>The pending challenges by the challenger's account id: Sides[0] the challenger, Opponent the challenged account id, Id the challengeID until Begin.</summary>
+		private readonly Dictionary<int, Race> mChallenges = new Dictionary<int, Race>();
+		private int mNextChallengeId = 1;
+		/// <summary>Each account's last common connection, by account id.</summary>
+		private readonly Dictionary<int, Connection> mCommon = new Dictionary<int, Connection>();
 
 		private void AddRaceHandlers()
 		{
@@ -61,6 +67,21 @@ namespace TunerLife.GameServer
 			mHandlers["race.stop"] = RaceStop;
 			mHandlers["track.get"] = TrackGet;
 			mHandlers["track.start"] = TrackStart;
+			mHandlers["race.challenge"] = RaceChallenge;
+			mHandlers["race.accept"] = RaceAccept;
+			mHandlers["race.refuse"] = RaceRefuse;
+
+			// A challenge finds its target among the players logged in on common.
+			Handler login = mHandlers["user.login"];
+			mHandlers["user.login"] = (connection, args, reply) =>
+			{
+				string code = login(connection, args, reply);
+				if (code == "ok" && connection.Role == "common")
+				{
+					mCommon[connection.Account.Id] = connection;
+				}
+				return code;
+			};
 		}
 
 		private JsonObject RaceCatalog
@@ -88,15 +109,9 @@ namespace TunerLife.GameServer
 		{
 			Account account = connection.Account;
 			mPool.RemoveAll(pooled => pooled.Sides[0].Account == account);
-			int currency = Int(args, "betCurrency") ?? 0;
-			Race race = new Race
-			{
-				Type = Int(args, "raceType") == 1 ? 1 : 0,
-				Currency = currency,
-				Bet = currency == 2 ? 0 : Math.Max(0, Int(args, "bet") ?? 0),
-				Opponent = Int(args, "id") ?? 0,
-			};
-			race.Sides[0] = new Racer { Account = account, Common = connection };
+			mChallenges.Remove(account.Id);
+			Race race = NewRace(connection, args);
+			race.Opponent = Int(args, "id") ?? 0;
 			string code = CanRace(race, race.Sides[0]);
 			if (code != "ok")
 			{
@@ -126,6 +141,20 @@ namespace TunerLife.GameServer
 			Push(waiting.Sides[0], StartMessage(waiting, 0, new JsonObject { ["type"] = "race.start", ["errorCode"] = "ok" }));
 			StartMessage(waiting, 1, reply);
 			return "ok";
+		}
+
+		/// <summary>A race of the request's raceType, bet and betCurrency with the player as Sides[0].</summary>
+		private static Race NewRace(Connection connection, JsonObject args)
+		{
+			int currency = Int(args, "betCurrency") ?? 0;
+			Race race = new Race
+			{
+				Type = Int(args, "raceType") == 1 ? 1 : 0,
+				Currency = currency,
+				Bet = currency == 2 ? 0 : Math.Max(0, Int(args, "bet") ?? 0),
+			};
+			race.Sides[0] = new Racer { Account = connection.Account, Common = connection };
+			return race;
 		}
 
 		/// <summary>Checks the racer's current car, energy, level for EUR and money for the bet; "ok" or the error code.</summary>
@@ -412,6 +441,13 @@ namespace TunerLife.GameServer
 				account.Elo = newRatings[i];
 				account.Reputation += gains[i];
 				CountToday(account, gains[i], i == winner && race.Currency == 1 ? race.Bet * (100 - 2 * commission) / 100 : 0);
+				account.Races++;
+				account.Mileage += race.Type == 1 ? 1600 : 402;
+				if (i == winner)
+				{
+					account.Wins++;
+					CompetitionWin(account, sides[i].Car);
+				}
 				if (time > 0 && (account.BestTimes[race.Type] == 0 || time < account.BestTimes[race.Type]))
 				{
 					account.BestTimes[race.Type] = time;
@@ -445,6 +481,7 @@ namespace TunerLife.GameServer
 					["nitroUsed"] = new JsonArray(false, false),
 					["fuelUsed"] = new JsonArray(false, false),
 				});
+				CheckBadges(account, sides[i].Common);
 			}
 		}
 
@@ -512,7 +549,10 @@ namespace TunerLife.GameServer
 		private string RaceStop(Connection connection, JsonObject args, JsonObject reply)
 		{
 			Account account = connection.Account;
-			if (mPool.RemoveAll(pooled => pooled.Sides[0].Account == account) > 0)
+			bool pooled = mPool.RemoveAll(waiting => waiting.Sides[0].Account == account) > 0;
+			// A pending challenge is withdrawn as well, unless its challenger is racing.
+			bool withdrawn = !mRacing.ContainsKey(account.Id) && mChallenges.Remove(account.Id);
+			if (pooled || withdrawn)
 			{
 				return "ok";
 			}
@@ -592,9 +632,127 @@ namespace TunerLife.GameServer
 				return code;
 			}
 			mPool.RemoveAll(pooled => pooled.Sides[0].Account == account);
+			mChallenges.Remove(account.Id);
 			race.Sides[1] = BotRacer(FindItem("bots", "id", Int(track, "bot")), race.Type);
 			Begin(race);
 			Push(race.Sides[0], StartMessage(race, 0, new JsonObject { ["type"] = "race.start", ["errorCode"] = "ok" }));
+			return "ok";
+		}
+
+		/// <summary>The account's common connection while it is logged in there, else null.</summary>
+		private Connection Online(Account account)
+		{
+			Connection connection;
+			return account != null && mCommon.TryGetValue(account.Id, out connection) && connection.Account == account && connection.Role == "common" ? connection : null;
+		}
+
+		/// <summary>Challenges the player of networkid and networktype; he gets race.challenged, and a new challenge replaces the older one.</summary>
+		private string RaceChallenge(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			Account target = FindByNetwork(Str(args, "networktype") ?? string.Empty, Str(args, "networkid"));
+			Connection targetCommon = Online(target);
+			if (targetCommon == null || target == account)
+			{
+				return "userNotOnline";
+			}
+			Race challenge = NewRace(connection, args);
+			challenge.Opponent = target.Id;
+			string code = CanRace(challenge, challenge.Sides[0]);
+			if (code != "ok")
+			{
+				return code;
+			}
+			challenge.Id = mNextChallengeId++;
+			mChallenges[account.Id] = challenge;
+			Push(targetCommon, new JsonObject
+			{
+				["type"] = "race.challenged",
+				["errorCode"] = "ok",
+				["challengeID"] = challenge.Id,
+				["raceType"] = challenge.Type,
+				["bet"] = challenge.Bet,
+				["betCurrency"] = challenge.Currency,
+				["networkid"] = account.NetworkId,
+				["networktype"] = account.NetworkType,
+				["name"] = account.Name,
+				["networkinfo"] = NetworkInfo(account),
+			});
+			return "ok";
+		}
+
+		/// <summary>The challenge of the echoed challengeID made to this player, else null; it goes with the challenger's closed connection.</summary>
+		private Race FindChallenge(Connection connection, JsonObject args)
+		{
+			int? id = Int(args, "challengeID");
+			Race challenge = mChallenges.Values.FirstOrDefault(pending => pending.Id == id && pending.Opponent == connection.Account.Id);
+			// Closed() clears the connection's Account but leaves its Role; user.logout clears both.
+			Connection common = challenge?.Sides[0].Common;
+			if (common != null && common.Account == null && common.Role != null)
+			{
+				mChallenges.Remove(challenge.Sides[0].Account.Id);
+				return null;
+			}
+			return challenge;
+		}
+
+		/// <summary>Starts the challenge as a live race, as the pool pairs two players.</summary>
+		private string RaceAccept(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			Race challenge = FindChallenge(connection, args);
+			if (challenge == null)
+			{
+				return "notChallenger";
+			}
+			Racer challenger = challenge.Sides[0];
+			challenger.Common = Online(challenger.Account);
+			if (challenger.Common == null)
+			{
+				return "challengerNotOnline";
+			}
+			if (mRacing.ContainsKey(challenger.Account.Id) || mPool.Exists(pooled => pooled.Sides[0].Account == challenger.Account))
+			{
+				return "challengerNotIdle";
+			}
+			Racer accepter = new Racer { Account = account, Common = connection };
+			string code = CanRace(challenge, accepter);
+			if (code != "ok")
+			{
+				return code;
+			}
+			mChallenges.Remove(challenger.Account.Id);
+			code = CanRace(challenge, challenger);
+			if (code != "ok")
+			{
+				// The challenger can no longer pay: his start fails.
+				Push(challenger, new JsonObject { ["type"] = "race.start", ["errorCode"] = code });
+				return "challengerNotIdle";
+			}
+			mChallenges.Remove(account.Id);
+			mPool.RemoveAll(pooled => pooled.Sides[0].Account == account);
+			challenge.Sides[1] = accepter;
+			Begin(challenge);
+			Push(challenger, StartMessage(challenge, 0, new JsonObject { ["type"] = "race.start", ["errorCode"] = "ok" }));
+			Push(accepter, StartMessage(challenge, 1, new JsonObject { ["type"] = "race.start", ["errorCode"] = "ok" }));
+			return "ok";
+		}
+
+		/// <summary>Drops the challenge; a challenger still logged in gets race.refused.</summary>
+		private string RaceRefuse(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			Race challenge = FindChallenge(connection, args);
+			if (challenge != null)
+			{
+				Account challenger = challenge.Sides[0].Account;
+				mChallenges.Remove(challenger.Id);
+				Connection common = Online(challenger);
+				if (common != null)
+				{
+					Push(common, new JsonObject { ["type"] = "race.refused", ["errorCode"] = "ok", ["networkid"] = account.NetworkId, ["name"] = account.Name });
+				}
+			}
 			return "ok";
 		}
 	}

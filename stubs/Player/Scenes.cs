@@ -24,7 +24,6 @@ namespace PlayerHost
 			{ "UI/_Panels/TournamentRatingWindow", new[] { typeof(TournamentRatingWindow) } },
 			{ "UI/_Panels/QuestCompleteWindow", new[] { typeof(CyroNor.QuestCompleteWindow) } },
 			{ "UI/_Panels/ReloginWindow", new[] { typeof(CyroNor.SocialAuthNeededWindow) } },
-			{ "UI/_Panels/UserInfo", new[] { typeof(UserInfoWindow) } },
 			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
 			{ UIChooseAccountWindow.PREFAB_PATH, new[] { typeof(UIChooseAccountWindow) } },
 		};
@@ -53,6 +52,19 @@ namespace PlayerHost
 			EngineHost.RegisterScene(MAIN, BuildMain);
 			EngineHost.RegisterScene(RACE, BuildRace);
 			EngineHost.RegisterPrefab("UI/_Panels/Map", RaceMap);
+			// The profile's badges, one cell each, its level's icon shown.
+			EngineHost.RegisterPrefab("UI/_Panels/UserInfo", () => {
+				GameObject go = Filler.Window("UserInfoWindow", typeof(CyroNor.UIDialogWindow), typeof(UserInfoWindow));
+				foreach (string badge in new[] { "badge_races", "badge_wins", "badge_reputation" })
+				{
+					UserInfoWindowBadgeItem item = Filler.Child(go.transform.Find("panel"), badge, typeof(UserInfoWindowBadgeItem)).GetComponent<UserInfoWindowBadgeItem>();
+					item.string_id = badge;
+					Filler.Fill(item);
+					foreach (string level in new[] { "none", "bronze", "silver", "gold" })
+						item.transform.Find("icon_" + level).GetComponent<UISprite>().spriteName = badge + "_" + level;
+				}
+				return go;
+			});
 			// The out-of-energy window's two buttons.
 			EngineHost.RegisterPrefab("UI/_Panels/Ask Energy Window", () => {
 				GameObject go = Filler.Window("NotEnoughEnergyWindow", typeof(CyroNor.UIDialogWindow), typeof(NotEnoughEnergyWindow));
@@ -135,7 +147,7 @@ namespace PlayerHost
 			{
 				{ GarageSceneType.Login, new[] { LoginScreen() } },
 				{ GarageSceneType.Main, new[] {
-					Prefab("TopPanelLeft", AnchorType.TopLeft, typeof(UITopPanelLeft)),
+					Prefab("TopPanelLeft", AnchorType.TopLeft, typeof(UITopPanelLeft), typeof(ShowUserInfoWindow)),
 					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)),
 					BottomPanel(),
 					GadgetBar() } },
@@ -195,6 +207,7 @@ namespace PlayerHost
 			GraffitiEditor(uiCamera);
 			Filler.Window("UILotteryWinWindow", typeof(UILotteryWinWindow));
 			Filler.Window("UIMuteWindow", typeof(UIMuteWindow));
+			Filler.Window("UIPlayerPopup", typeof(UIPlayerPopup));
 			UIWinnersWindow winners = Filler.Window("UIWinnersWindow", typeof(UIWinnersWindow)).GetComponent<UIWinnersWindow>();
 			winners.rootWinners.gameObject.AddComponent<UIGrid>();
 		}

@@ -30,6 +30,9 @@ namespace CyroNor.TunerLife
 		private float mNextReport;
 		private bool mLeaving;
 
+		/// <summary>A challenge accepted in the garage: the scene joins it.</summary>
+		public static bool acceptChallenge;
+
 		private static Race race
 		{
 			get { return Global.Server.Race; }
@@ -51,8 +54,25 @@ namespace CyroNor.TunerLife
 			Listen("NotEnoughtEnergy", e => Back(null));
 			Listen("RaceBroken", e => Back(null));
 			Listen("RaceCanceled", e => Back(null));
+			Listen("RaceChallengeOffline", e => Back("RACE_CHALLENGE_OFFLINE"));
+			Listen("RaceChallengeInTop", e => Back("RACE_CHALLENGE_IN_TOP"));
+			Listen("RaceChallengeCanceled", e => Back("RACE_CHALLENGE_CANCELED"));
+			Listen("RaceChallengeRefused", e => Back("RACE_CHALLENGE_REFUSED"));
 
-			if (race.championship_challenge)
+			if (acceptChallenge)
+			{
+				acceptChallenge = false;
+				race.Accept();
+			}
+			else if (Global.challenge_user_network_id != string.Empty)
+			{
+				if (Global.race_bet > 0)
+					race.Challenge(Global.race_distance_long, Global.race_bet, Global.race_bet_eur, Global.challenge_user_network_id, Global.challenge_user_network_type);
+				else
+					race.ChallengeFreeRace(Global.race_distance_long, Global.challenge_user_network_id, Global.challenge_user_network_type);
+				Global.challenge_user_network_id = string.Empty;
+			}
+			else if (race.championship_challenge)
 				race.StartTrack(race.championship_trackID);
 			else if (Global.race_bet > 0)
 				race.Start(Global.race_distance_long, Global.race_bet, Global.race_bet_eur);
