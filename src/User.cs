@@ -27,7 +27,7 @@ public class User : GameEvent
 			case ClientEvent.ResponseUserInfo:
 				ExpandoObject data = (ExpandoObject)args[0];
 				if ((string)data["name"] == Global.Server.MyLoginName) break;
-				DC_User user = GetUser(System.Convert.ToString(data["networkid"]), (string)data["networktype"]);
+				DC_User user = Find(System.Convert.ToString(data["networkid"]), (string)data["networktype"]);
 				if (user == null)
 				{
 					user = new DC_User(System.Convert.ToString(data["networkid"]), (string)data["networktype"]);
@@ -38,7 +38,21 @@ public class User : GameEvent
 		}
 	}
 
+	/// <summary>
+	/// The user with the network id, made on first sight.
+	/// </summary>
 	public static DC_User GetUser(string networkid, string networktype)
+	{
+		DC_User user = Find(networkid, networktype);
+		if (user == null)
+		{
+			user = new DC_User(networkid, networktype);
+			users.Add(user);
+		}
+		return user;
+	}
+
+	private static DC_User Find(string networkid, string networktype)
 	{
 		foreach (DC_User user in users)
 		{
@@ -54,7 +68,7 @@ public class User : GameEvent
 	/// </summary>
 	public static DC_User SetUser(SocialUserProfile profile, bool loadAvatar = true, bool updateProfile = false)
 	{
-		DC_User user = GetUser(profile.id, profile.network_type.StringID);
+		DC_User user = Find(profile.id, profile.network_type.StringID);
 		if (user == null)
 		{
 			user = new DC_User(profile.id, profile.network_type.StringID);
@@ -70,7 +84,7 @@ public class User : GameEvent
 
 	public static DC_User SetNetworkInfo(DC_NetworkInfo networkInfo)
 	{
-		DC_User user = GetUser(networkInfo.id, networkInfo.networktype);
+		DC_User user = Find(networkInfo.id, networkInfo.networktype);
 		if (user == null)
 		{
 			user = new DC_User(networkInfo.id, networkInfo.networktype);

@@ -1,6 +1,6 @@
 // Stand-in of the game's servers: the profile's statistics and badges, the tournament and the actions
 // on another player's garage. Badges and the tournament count what RaceCommands keeps on the account;
-// the tournament is the catalog calendar's "race.competition", begun when the server started.
+// the tournament is the catalog calendar's "race.competition", begun at midnight UTC.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,8 +10,11 @@ namespace TunerLife.GameServer
 {
 	internal sealed partial class GameCommands
 	{
-		/// <summary>When the running competition began; wins counted before it are not its points.</summary>
-		private readonly DateTime mCompetitionStart = DateTime.UtcNow;
+		/// <summary>When the running competition began, at midnight UTC: a day's competition; wins counted before it are not its points.</summary>
+		private DateTime mCompetitionStart
+		{
+			get { return DateTime.UtcNow.Date; }
+		}
 
 		private void AddProfileHandlers()
 		{

@@ -147,7 +147,7 @@ namespace PlayerHost
 			{
 				{ GarageSceneType.Login, new[] { LoginScreen() } },
 				{ GarageSceneType.Main, new[] {
-					Prefab("TopPanelLeft", AnchorType.TopLeft, typeof(UITopPanelLeft), typeof(ShowUserInfoWindow)),
+					TopPanelLeft(),
 					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)),
 					BottomPanel(),
 					GadgetBar() } },
@@ -442,6 +442,18 @@ namespace PlayerHost
 				item.itemEmpty = Filler.Child(item.transform, "itemEmpty", null).gameObject;
 				item.itemButton = Filler.Child(item.transform, "itemButton", typeof(UIButton)).gameObject;
 				item.itemLock = Filler.Child(item.transform, "itemLock", typeof(UIButton)).GetComponent<UIButton>();
+				return go;
+			});
+		}
+
+		/// <summary>The top panel's left part, its avatar a button that opens the profile.</summary>
+		private static GameObject TopPanelLeft()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("TopPanelLeft", typeof(UITopPanelLeft));
+				go.AddComponent<Anchor>().anchor = AnchorType.TopLeft;
+				Transform profile = Filler.Child(go.transform.Find("panel"), "buttonProfile", typeof(UIButton));
+				profile.GetComponent<UIButton>().onClick.Add(new EventDelegate(profile.gameObject.AddComponent<ShowUserInfoWindow>(), "Show"));
 				return go;
 			});
 		}

@@ -21,14 +21,8 @@ namespace TunerLife.Tests
 			return server;
 		}
 
-		private static string[] Screens(string output)
-		{
-			Assert.DoesNotContain("error:", output);
-			return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
-		}
-
 		[Fact]
-		public void Chat_MessagesReachTheChannel_AModeratorMutes_TheMutedIsRefused_ChannelsSwitch()
+		public async Task Chat_MessagesReachTheChannel_AModeratorMutes_TheMutedIsRefused_ChannelsSwitch()
 		{
 			string state = Path.Combine(Support.TempFolder(), "server.json");
 			string[] data = { Support.TempFolder(), Support.TempFolder() };
@@ -50,10 +44,10 @@ namespace TunerLife.Tests
 				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + users[0], chat
 					+ "set UIChat.input hello\nclick UIChat.Send\nwait 8\nscreen\nclick UIChat.Mute 2\nset UIMuteWindow.labelMessage spam\nclick UIMuteWindow.Yes\nwait 4\nscreen\n" + "quit\n"));
 				Thread.Sleep(1000);
-				screensB = Screens(Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + users[1], chat
+				screensB = Support.Screens(Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + users[1], chat
 					+ "wait 2\nscreen\nset UIChat.input hi\nclick UIChat.Send\nwait 10\nset UIChat.input again\nclick UIChat.Send\nwait 2\nscreen\n"
 					+ "click UIChat.Channel 2\nwait 2\nscreen\nclick UIChat.Channel 3\nwait 2\nscreen\nquit\n"));
-				screensA = Screens(ann.Result);
+				screensA = Support.Screens(await ann);
 			}
 			Assert.Contains("labelMessages: 1. Ann: hello\n", Window(screensB[0], "UIChat"));
 			Assert.Contains("labelMessages: 1. Ann: hello / 2. Bob: hi\n", Window(screensA[0], "UIChat"));

@@ -14,8 +14,7 @@ namespace TunerLife.Tests
 		internal static string[] Play(string commands)
 		{
 			string output = Support.RunPlayer(Support.TempFolder(), "", Start + commands + "quit\n");
-			Assert.DoesNotContain("error:", output);
-			return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+			return Support.Screens(output);
 		}
 
 		private static string Buy(int row)

@@ -31,8 +31,7 @@ namespace TunerLife.Tests
 			change(state["Accounts"][0].AsObject());
 			File.WriteAllText(path, state.ToJsonString());
 			string output = Support.RunPlayer(data, "", "wait 8\n" + commands + "quit\n");
-			Assert.DoesNotContain("error:", output);
-			return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+			return Support.Screens(output);
 		}
 	}
 

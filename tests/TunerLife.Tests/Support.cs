@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -61,6 +62,13 @@ namespace TunerLife.Tests
 				Assert.True(player.WaitForExit(60000), "the player did not quit");
 				return output;
 			}
+		}
+
+		/// <summary>The screens a player's output shows, in order; the player must have met no error.</summary>
+		public static string[] Screens(string output)
+		{
+			Assert.DoesNotContain("error:", output);
+			return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
 		}
 
 		/// <summary>The players the game server stand-in keeps in the data folder.</summary>

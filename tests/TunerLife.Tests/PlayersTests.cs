@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using PlayerHost;
+using Xunit;
+using static TunerLife.Tests.GarageTests;
+using GameServerStandIn = global::TunerLife.GameServer.GameServer;
+
+namespace TunerLife.Tests
+{
+	/// <summary>Other players: their popup and garage, the profile, the tournament and challenges.</summary>
+	public class PlayersTests : IClassFixture<PlayerWithCar>
+	{
+		private readonly PlayerWithCar mPlayer;
+
+		public PlayersTests(PlayerWithCar player)
+		{
+			mPlayer = player;
+		}
+
+		/// <summary>Bob, a kept player with the player's car in another colour, the party's king.</summary>
+		private static void AddBob(JsonObject account)
+		{
+			JsonObject bob = account.DeepClone().AsObject();
+			bob["Id"] = 2001;
+			bob["Name"] = "Bob";
+			bob["NetworkId"] = "Bob";
+			bob["Info"] = null;
+			bob["Reputation"] = 500;
+			bob["Cars"][0]["colorID"] = 3;
+			bob["CompetitionWins"] = 3;
+			bob["CompetitionStart"] = DateTime.UtcNow.Date;
+			((JsonArray)account.Parent).Add(bob);
+		}
+
+		[Fact]
+		public void Popup_VisitsTheFriendsGarage_TheBottomBarGoesBack()
+		{
+			string[] screens = mPlayer.Play(AddBob, "click UIBottomPanel.SelectParty\nwait 5\nclick UIPartyItem#1.Select\nwait 2\nscreen\n"
+				+ "click UIPlayerPopup.VisitGarage\nwait 4\nscreen\nclick UIBottomPanel.SelectGarage\nwait 4\nscreen\n");
+			Assert.Contains("labelName: Bob", Window(screens[0], "UIPlayerPopup"));
+			Assert.Contains("textureCar: close3.png", Window(screens[1], "GarageScene"));
+			Assert.Contains("shown: friendClose", Window(screens[1], "UIGadgets"));
+			Assert.Contains("textureCar: close1.png", Window(screens[2], "GarageScene"));
+		}
+
+		[Fact]
+		public void Profile_FilledFromBadgeGet_ABadgeShowsItsProgress()
+		{
+			string[] screens = mPlayer.Play(account => { account["Races"] = 12; account["Wins"] = 6; },
+				"click ShowUserInfoWindow.Show\nwait 2\nclick UserInfoWindowBadgeItem#1.Select\nwait 1\nscreen\n");
+			string profile = Window(screens[0], "UIDialogWindow + UserInfoWindow");
+			Assert.Contains("txtRacesCount: 12", profile);
+			Assert.Contains("txtWinsCount: 50%", profile);
+			Assert.Contains("icon_bronze: badge_races_bronze", profile);
+			Assert.Contains("txtSelectedBadgeValue: Progress: 12/50", profile);
+		}
+
+		[Fact]
+		public void Tournament_RowsInWinsOrder_TheViewerPlaced()
+		{
+			string[] screens = mPlayer.Play(account => { AddBob(account); account["CompetitionWins"] = 1; account["CompetitionStart"] = DateTime.UtcNow.Date; },
+				"click UITopPanelRight.ShowTournamentWindow\nwait 3\nscreen\n");
+			string window = Window(screens[0], "UIDialogWindow + TournamentRatingWindow");
+			Assert.Contains("labelPlace: 1\n  labelName: Bob \n  labelWins: Wins: 3\n  labelPlace: 2", window);
+			Assert.Contains("labelWins: Wins: 1", window);
+			Assert.Contains("labelWinnerName: Bob", window);
+		}
+
+		[Fact]
+		public async Task Challenge_RefusedReachesTheChallenger_AcceptedRacesBoth()
+		{
+			string state = Path.Combine(Support.TempFolder(), "server.json");
+			string[] data = { Support.TempFolder(), Support.TempFolder() };
+			string[] users = { " --user-id ann --user-name Ann", " --user-id bob --user-name Bob" };
+			using (GameServerStandIn server = new GameServerStandIn(Program.DataFolder(), 0) { StatePath = state })
+			{
+				server.Start();
+				for (int i = 0; i < 2; i++)
+					Support.RunPlayer(data[i], "--server 127.0.0.1:" + server.Port + users[i],
+						"wait 8\nclick UIDailyBonus.Hide\nclick UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nquit\n");
+			}
+			// Bob is the party's king, so Ann finds him first there.
+			JsonNode kept = JsonNode.Parse(File.ReadAllText(state));
+			kept["Accounts"][1]["Reputation"] = 500;
+			File.WriteAllText(state, kept.ToJsonString());
+
+			string challenge = "click UIBottomPanel.SelectParty\nwait 5\nclick UIPartyItem#1.Select\nwait 2\nclick UIPlayerPopup.Challenge\nwait 3\n"
+				+ "click UIRaceBetListItem#7.Select\nclick UIRaceMenu.StartRace\nwait 8\n";
+			string[] screensA, screensB;
+			using (GameServerStandIn server = new GameServerStandIn(Program.DataFolder(), 0) { StatePath = state })
+			{
+				server.Start();
+				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + users[0], "wait 8\n" + challenge
+					+ "screen\nclick UIMessageWindow.Hide\n" + challenge + "click ThrottlePedal.OnButtonDown\nwait 25\nscreen\nquit\n"));
+				Thread.Sleep(1000);
+				screensB = Support.Screens(Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + users[1], "wait 22\nscreen\nclick UIDialogWindow.No\n"
+					+ "wait 16\nscreen\nclick UIDialogWindow.Yes\nwait 6\nclick ThrottlePedal.OnButtonDown\nwait 25\nscreen\nquit\n"));
+				screensA = Support.Screens(await ann);
+			}
+			Assert.Contains("challenges you to a race.", Window(screensB[0], "UIDialogWindow"));
+			Assert.Contains("labelMessage: The player refused the race.", Window(screensA[0], "UIMessageWindow"));
+			Assert.Contains("challenges you to a race.", Window(screensB[1], "UIDialogWindow"));
+			Assert.Contains("ResultsRightUsernameLabel: Bob", Window(screensA[1], "ResultWindow"));
+			Assert.Contains("ResultsRightUsernameLabel: Ann", Window(screensB[2], "ResultWindow"));
+		}
+	}
+}
