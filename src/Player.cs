@@ -77,6 +77,15 @@ public class Player : GameEvent
 		return null;
 	}
 
+	/// <summary>
+	/// The premium time left runs down.
+	/// </summary>
+	void Update()
+	{
+		if (userInfo != null && userInfo.premiumLeft > 0)
+			userInfo.premiumLeft = UnityEngine.Mathf.Max(0f, userInfo.premiumLeft - UnityEngine.Time.deltaTime);
+	}
+
 	public override void OnGameEvent(ClientEvent eName, params object[] args)
 	{
 		switch (eName)

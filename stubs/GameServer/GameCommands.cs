@@ -95,6 +95,10 @@ namespace TunerLife.GameServer
 		public int MoneyReceivedToday;
 		public int BeerSentToday;
 		public int BeerReceivedToday;
+		/// <summary>Until when the account is premium; null is never.</summary>
+		public DateTime? PremiumUntil;
+		/// <summary>The purchase tokens already credited by payment/google.notify.</summary>
+		public HashSet<string> Payments = new HashSet<string>();
 	}
 
 	internal sealed partial class GameCommands
@@ -150,6 +154,7 @@ namespace TunerLife.GameServer
 			AddPartyHandlers();
 			AddChatHandlers();
 			AddProfileHandlers();
+			AddWalletHandlers();
 		}
 
 		private sealed class State
@@ -527,8 +532,8 @@ namespace TunerLife.GameServer
 			reply["reputation"] = account.Reputation;
 			reply["energy"] = Energy(account);
 			reply["isModerator"] = account.IsModerator;
-			reply["isPremium"] = false;
-			reply["premiumLeft"] = 0;
+			reply["isPremium"] = PremiumLeft(account) > 0;
+			reply["premiumLeft"] = PremiumLeft(account);
 			CarSummary(account, reply);
 			reply["cars"] = account.Cars.DeepClone();
 			reply["inventory"] = account.Inventory.DeepClone();

@@ -25,6 +25,7 @@ namespace PlayerHost
 			{ "UI/_Panels/QuestCompleteWindow", new[] { typeof(CyroNor.QuestCompleteWindow) } },
 			{ "UI/_Panels/ReloginWindow", new[] { typeof(CyroNor.SocialAuthNeededWindow) } },
 			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
+			{ "UI/_Panels/StarterPackWindow", new[] { typeof(StarterPackWindow) } },
 			{ UIChooseAccountWindow.PREFAB_PATH, new[] { typeof(UIChooseAccountWindow) } },
 		};
 
@@ -150,7 +151,8 @@ namespace PlayerHost
 					TopPanelLeft(),
 					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)),
 					BottomPanel(),
-					GadgetBar() } },
+					GadgetBar(),
+					StarterPack() } },
 				{ GarageSceneType.CarUnder, new[] { Prefab("ECU", AnchorType.Left, typeof(UIECU)), Gear(), Rpm() } },
 				{ GarageSceneType.Styling, new[] { StylingCarousel() } },
 				{ GarageSceneType.Party, new[] { Party() } },
@@ -208,6 +210,7 @@ namespace PlayerHost
 			Filler.Window("UILotteryWinWindow", typeof(UILotteryWinWindow));
 			Filler.Window("UIMuteWindow", typeof(UIMuteWindow));
 			Filler.Window("UIPlayerPopup", typeof(UIPlayerPopup));
+			new GameObject("UIVipDialog").AddComponent<UIVipDialog>();
 			UIWinnersWindow winners = Filler.Window("UIWinnersWindow", typeof(UIWinnersWindow)).GetComponent<UIWinnersWindow>();
 			winners.rootWinners.gameObject.AddComponent<UIGrid>();
 		}
@@ -442,6 +445,18 @@ namespace PlayerHost
 				item.itemEmpty = Filler.Child(item.transform, "itemEmpty", null).gameObject;
 				item.itemButton = Filler.Child(item.transform, "itemButton", typeof(UIButton)).gameObject;
 				item.itemLock = Filler.Child(item.transform, "itemLock", typeof(UIButton)).GetComponent<UIButton>();
+				return go;
+			});
+		}
+
+		/// <summary>The starter pack's button with its countdown.</summary>
+		private static GameObject StarterPack()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("StarterPackButton", typeof(StarterPackButton));
+				go.AddComponent<Anchor>().anchor = AnchorType.TopRight;
+				StarterPackButton pack = go.GetComponent<StarterPackButton>();
+				pack.button.AddComponent<UIButton>().onClick.Add(new EventDelegate(pack, "ShowStarterPackWindow"));
 				return go;
 			});
 		}

@@ -68,6 +68,21 @@ namespace TunerLife.Tests
 				Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("labelMoneyRUR: 17,500 RUB"), 5), Commands.Screen());
 				Assert.Contains("textureCar: close1.png", Commands.Screen());
 				Assert.Equal(2, events.Events.Count(e => e.Key == ClientEvent.CarShopWindowBuyedShow));
+
+				// A purchase this test approves is verified by the server, credited and confirmed.
+				UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases = true;
+				try
+				{
+					foreach (string line in new[] { "click UITopPanelLeft.WalletShow", "wait 1", "click UIWalletItem#1.Select" })
+						commands.Run(line);
+					Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("BalanceIncreasedWindow]"), 10), Commands.Screen());
+					Assert.Contains("labelMoneyRUR: 20,000 RUB", Commands.Screen());
+					Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("labelMoneyRUR: 37,500 RUB"), 5), Commands.Screen());
+				}
+				finally
+				{
+					UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases = false;
+				}
 			}
 		}
 

@@ -1,0 +1,36 @@
+using Xunit;
+using static TunerLife.Tests.GarageTests;
+
+namespace TunerLife.Tests
+{
+	/// <summary>Buying currency and premium, played from the garage with the first car.</summary>
+	public class WalletTests : IClassFixture<PlayerWithCar>
+	{
+		private readonly PlayerWithCar mPlayer;
+
+		public WalletTests(PlayerWithCar player)
+		{
+			mPlayer = player;
+		}
+
+		[Fact]
+		public void Purchase_DeclinedByTheStore_LeavesTheMoney()
+		{
+			string[] screens = mPlayer.Play(account => { }, "click UITopPanelLeft.WalletShow\nwait 1\nscreen\nclick UIWalletItem#1.Select\nwait 3\nscreen\n");
+			Assert.Contains("labelMoney: 20,000 RUB", Window(screens[0], "UIWallet"));
+			Assert.Contains("labelMoneyRUR: 35,500 RUB", Window(screens[1], "UITopPanelLeft"));
+			Assert.DoesNotContain("BalanceIncreasedWindow", screens[1]);
+		}
+
+		[Fact]
+		public void Premium_BoughtShowsTheVipButtonAndItsTimer()
+		{
+			string[] screens = mPlayer.Play(account => { }, "click UIGadgets.Select_Vip\nwait 1\nscreen\nclick UIDialogWindow.Yes\nwait 3\nscreen\n");
+			Assert.Contains("labelPrice: [01bdfe]10 EUR", Window(screens[0], "UIDialogWindow"));
+			string bar = Window(screens[1], "UIGadgets");
+			Assert.Contains("buttons: vip", bar);
+			Assert.Matches(@"labelTimer: 16[78]:\d\d:\d\d", bar);
+			Assert.Contains("labelMoneyEUR: 20 EUR", Window(screens[1], "UITopPanelLeft"));
+		}
+	}
+}
