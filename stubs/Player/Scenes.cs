@@ -211,6 +211,9 @@ namespace PlayerHost
 			Filler.Window("UIMuteWindow", typeof(UIMuteWindow));
 			Filler.Window("UIPlayerPopup", typeof(UIPlayerPopup));
 			new GameObject("UIVipDialog").AddComponent<UIVipDialog>();
+			// The settings slide in on the top panel's radio button.
+			UIPanel settings = Filler.Window("SettingsWindow", typeof(SettingsWindow)).GetComponent<SettingsWindow>().panel;
+			settings.transform.localPosition = settings.GetComponent<TweenPosition>().from;
 			UIWinnersWindow winners = Filler.Window("UIWinnersWindow", typeof(UIWinnersWindow)).GetComponent<UIWinnersWindow>();
 			winners.rootWinners.gameObject.AddComponent<UIGrid>();
 		}
