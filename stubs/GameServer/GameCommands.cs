@@ -177,10 +177,13 @@ namespace TunerLife.GameServer
 			}
 		}
 
+		/// <summary>Written aside and moved in place, so a reader of the file never finds it half written.</summary>
 		private void Save()
 		{
 			if (mServer.StatePath == null) return;
-			File.WriteAllText(mServer.StatePath, JsonSerializer.Serialize(new State { NextId = mNextId, Accounts = mAccounts }, StateOptions));
+			string written = mServer.StatePath + ".new";
+			File.WriteAllText(written, JsonSerializer.Serialize(new State { NextId = mNextId, Accounts = mAccounts }, StateOptions));
+			File.Move(written, mServer.StatePath, true);
 		}
 
 		/// <summary>Answers one message; called in arrival order per connection, so replies keep request order.</summary>
