@@ -96,7 +96,7 @@ namespace TunerLife.GameServer
 				["channelID"] = channelId,
 				["text"] = text,
 				["name"] = account.Name,
-				["networkInfo"] = PartyInfo(account),
+				["networkInfo"] = NetworkInfo(account),
 				["time"] = DateTime.UtcNow.ToString("HH:mm", CultureInfo.InvariantCulture),
 				["isPrivate"] = !string.IsNullOrEmpty(to),
 			};
@@ -139,7 +139,7 @@ namespace TunerLife.GameServer
 			{
 				return "noSuchUser";
 			}
-			reply["networkInfo"] = PartyInfo(account);
+			reply["networkInfo"] = NetworkInfo(account);
 			return "ok";
 		}
 

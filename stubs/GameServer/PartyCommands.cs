@@ -41,17 +41,9 @@ namespace TunerLife.GameServer
 			account.EuroToday += euro;
 		}
 
-		/// <summary>NetworkInfo with photo_small, which the client loads as the avatar.</summary>
-		private static JsonObject PartyInfo(Account account)
-		{
-			JsonObject info = NetworkInfo(account);
-			info["photo_small"] ??= string.Empty;
-			return info;
-		}
-
 		private static JsonObject Rating(Account account, int rating)
 		{
-			return new JsonObject { ["networkinfo"] = PartyInfo(account), ["rating"] = rating, ["name"] = account.Name };
+			return new JsonObject { ["networkinfo"] = NetworkInfo(account), ["rating"] = rating, ["name"] = account.Name };
 		}
 
 		/// <summary>Up to 6 rows by the value, highest first; times fastest first and only players who have one.</summary>
@@ -99,7 +91,7 @@ namespace TunerLife.GameServer
 		{
 			Account super = mSuperWinner ?? connection.Account;
 			reply["timeLeft"] = FreeTurnLeft(connection.Account);
-			reply["superWinner"] = new JsonObject { ["networkinfo"] = PartyInfo(super), ["reputation"] = super.Reputation };
+			reply["superWinner"] = new JsonObject { ["networkinfo"] = NetworkInfo(super), ["reputation"] = super.Reputation };
 			reply["winnersList"] = new JsonArray(mWinners.Select(winner => winner.DeepClone()).ToArray());
 			return "ok";
 		}
@@ -164,7 +156,7 @@ namespace TunerLife.GameServer
 			bool big = type == "garageSlot" || (type == "moneyRU" && amount >= 100000) || (type == "moneyEU" && amount >= 10);
 			if (big)
 			{
-				mWinners.Add(new JsonObject { ["networkinfo"] = PartyInfo(account), ["time"] = DateTime.UtcNow.ToString("HH:mm", CultureInfo.InvariantCulture), ["prize"] = prize.DeepClone() });
+				mWinners.Add(new JsonObject { ["networkinfo"] = NetworkInfo(account), ["time"] = DateTime.UtcNow.ToString("HH:mm", CultureInfo.InvariantCulture), ["prize"] = prize.DeepClone() });
 				if (mWinners.Count > 10)
 				{
 					mWinners.RemoveAt(0);

@@ -134,14 +134,6 @@ namespace TunerLife.GameServer
 			account.CompetitionStart = mCompetitionStart;
 		}
 
-		/// <summary>PartyInfo with photo_medium, which the tournament window loads as the winner's avatar.</summary>
-		private static JsonObject CompetitionInfo(Account account)
-		{
-			JsonObject info = PartyInfo(account);
-			info["photo_medium"] ??= string.Empty;
-			return info;
-		}
-
 		/// <summary>Up to 6 players by their competition wins, the leader, the player's own wins and the time left.</summary>
 		private string CompetitionRating(Connection connection, JsonObject args, JsonObject reply)
 		{
@@ -151,10 +143,10 @@ namespace TunerLife.GameServer
 				return "noCompetition";
 			}
 			List<Account> ranked = mAccounts.Where(a => CompetitionPoints(a) > 0).OrderByDescending(CompetitionPoints).ToList();
-			reply["top"] = new JsonArray(ranked.Take(6).Select(a => (JsonNode)new JsonObject { ["rating"] = CompetitionPoints(a), ["networkinfo"] = CompetitionInfo(a) }).ToArray());
+			reply["top"] = new JsonArray(ranked.Take(6).Select(a => (JsonNode)new JsonObject { ["rating"] = CompetitionPoints(a), ["networkinfo"] = NetworkInfo(a) }).ToArray());
 			Account leader = ranked.FirstOrDefault();
 			reply["winnerNetworkID"] = leader != null ? leader.NetworkId : string.Empty;
-			reply["winnerNetworkInfo"] = leader != null ? CompetitionInfo(leader) : null;
+			reply["winnerNetworkInfo"] = leader != null ? NetworkInfo(leader) : null;
 			reply["winnerLevel"] = leader != null ? leader.Level : 0;
 			reply["points"] = CompetitionPoints(connection.Account);
 			reply["timeLeft"] = CompetitionLeft(competition);

@@ -248,12 +248,16 @@ namespace TunerLife.GameServer
 			return account.Inventory.Any(gadget => Str(gadget.AsObject(), "stringID") == "gadget_nitro");
 		}
 
-		/// <summary>The Info of user.setInfo, else the name as first_name.</summary>
+		/// <summary>The Info of user.setInfo, else the name as first_name; with the pictures the client loads
+		/// as avatars (photo_small, photo_medium), empty when unknown.</summary>
 		private static JsonObject NetworkInfo(Account account)
 		{
-			return account.Info != null
+			JsonObject info = account.Info != null
 				? (JsonObject)account.Info.DeepClone()
 				: new JsonObject { ["id"] = account.NetworkId, ["networktype"] = account.NetworkType, ["first_name"] = account.Name, ["last_name"] = "" };
+			info["photo_small"] ??= string.Empty;
+			info["photo_medium"] ??= string.Empty;
+			return info;
 		}
 
 		/// <summary>A race push goes over the player's race connection once it logged in, else over common.</summary>

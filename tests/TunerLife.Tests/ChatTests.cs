@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
-using PlayerHost;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
 using GameServerStandIn = global::TunerLife.GameServer.GameServer;
@@ -14,20 +13,13 @@ namespace TunerLife.Tests
 	/// <summary>Two players chatting on one game server.</summary>
 	public class ChatTests
 	{
-		private static GameServerStandIn Start(string state)
-		{
-			GameServerStandIn server = new GameServerStandIn(Program.DataFolder(), 0) { StatePath = state };
-			server.Start();
-			return server;
-		}
-
 		[Fact]
 		public async Task Chat_MessagesReachTheChannel_AModeratorMutes_TheMutedIsRefused_ChannelsSwitch()
 		{
 			string state = Path.Combine(Support.TempFolder(), "server.json");
 			string[] data = { Support.TempFolder(), Support.TempFolder() };
 			string[] users = { " --user-id chata --user-name Ann", " --user-id chatb --user-name Bob" };
-			using (GameServerStandIn server = Start(state))
+			using (GameServerStandIn server = Support.StartServer(state))
 			{
 				for (int i = 0; i < 2; i++)
 					Support.RunPlayer(data[i], "--server 127.0.0.1:" + server.Port + users[i], "wait 8\nquit\n");
@@ -39,7 +31,7 @@ namespace TunerLife.Tests
 
 			string chat = "wait 8\nclick UIDailyBonus.Hide\nclick UIBottomPanel.SelectChat\nwait 2\n";
 			string[] screensA, screensB;
-			using (GameServerStandIn server = Start(state))
+			using (GameServerStandIn server = Support.StartServer(state))
 			{
 				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + users[0], chat
 					+ "set UIChat.input hello\nclick UIChat.Send\nwait 8\nscreen\nclick UIChat.Mute 2\nset UIMuteWindow.labelMessage spam\nclick UIMuteWindow.Yes\nwait 4\nscreen\n" + "quit\n"));

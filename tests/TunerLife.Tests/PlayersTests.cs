@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
-using PlayerHost;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
 using GameServerStandIn = global::TunerLife.GameServer.GameServer;
@@ -76,9 +75,8 @@ namespace TunerLife.Tests
 			string state = Path.Combine(Support.TempFolder(), "server.json");
 			string[] data = { Support.TempFolder(), Support.TempFolder() };
 			string[] users = { " --user-id ann --user-name Ann", " --user-id bob --user-name Bob" };
-			using (GameServerStandIn server = new GameServerStandIn(Program.DataFolder(), 0) { StatePath = state })
+			using (GameServerStandIn server = Support.StartServer(state))
 			{
-				server.Start();
 				for (int i = 0; i < 2; i++)
 					Support.RunPlayer(data[i], "--server 127.0.0.1:" + server.Port + users[i],
 						"wait 8\nclick UIDailyBonus.Hide\nclick UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nquit\n");
@@ -91,9 +89,8 @@ namespace TunerLife.Tests
 			string challenge = "click UIBottomPanel.SelectParty\nwait 5\nclick UIPartyItem#1.Select\nwait 2\nclick UIPlayerPopup.Challenge\nwait 3\n"
 				+ "click UIRaceBetListItem#7.Select\nclick UIRaceMenu.StartRace\nwait 8\n";
 			string[] screensA, screensB;
-			using (GameServerStandIn server = new GameServerStandIn(Program.DataFolder(), 0) { StatePath = state })
+			using (GameServerStandIn server = Support.StartServer(state))
 			{
-				server.Start();
 				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + users[0], "wait 8\n" + challenge
 					+ "screen\nclick UIMessageWindow.Hide\n" + challenge + "click ThrottlePedal.OnButtonDown\nwait 25\nscreen\nquit\n"));
 				Thread.Sleep(1000);

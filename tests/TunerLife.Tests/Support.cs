@@ -64,6 +64,14 @@ namespace TunerLife.Tests
 			}
 		}
 
+		/// <summary>A game server started apart, keeping its players in the state file.</summary>
+		public static global::TunerLife.GameServer.GameServer StartServer(string state)
+		{
+			global::TunerLife.GameServer.GameServer server = new global::TunerLife.GameServer.GameServer(PlayerHost.Program.DataFolder(), 0) { StatePath = state };
+			server.Start();
+			return server;
+		}
+
 		/// <summary>The screens a player's output shows, in order; the player must have met no error.</summary>
 		public static string[] Screens(string output)
 		{
