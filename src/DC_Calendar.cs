@@ -6,6 +6,8 @@ using System.Collections.Generic;
 public class DC_Calendar : DataClass
 {
 	public List<DC_GlobalInfo> list = new List<DC_GlobalInfo>();
+	/// <summary>The events as they came, for the params the classes do not hold.</summary>
+	public IEnumerable<CyroNor.ExpandoObject> rawList = new List<CyroNor.ExpandoObject>();
 
 	/// <summary>
 	/// The first running event of the type, or null.
@@ -33,7 +35,8 @@ public class DC_GlobalInfo : DataClass
 }
 
 /// <summary>
-/// A sale's prices in EUR: price for one item, price0..price5 for the steps of a series.
+/// A sale's prices in EUR: price for one item, price0..price5 for the steps of a series; a news
+/// item's action.
 /// </summary>
 public class DC_GlobalInfoParam : DataClass
 {
@@ -44,4 +47,7 @@ public class DC_GlobalInfoParam : DataClass
 	public int price3;
 	public int price4;
 	public int price5;
+	/// <summary>A news item's action: money, premium, style, shop, shopCar (gotoModelID) or track.</summary>
+	public string buttonGoto;
+	public int gotoModelID;
 }

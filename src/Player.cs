@@ -1,3 +1,4 @@
+using System.Linq;
 using CyroNor;
 using CyroNor.Social;
 using CyroNor.TunerLife;
@@ -129,6 +130,7 @@ public class Player : GameEvent
 
 			case ClientEvent.ResponseCalendarEvents:
 				calendar = DataClass.Parse<DC_Calendar>((ExpandoObject)args[0]);
+				calendar.rawList = ((System.Collections.IList)((ExpandoObject)args[0])["list"]).Cast<ExpandoObject>();
 				break;
 		}
 	}

@@ -172,6 +172,17 @@ public class Request : MonoBehaviour
 		server.Request("quest.get");
 	}
 
+	/// <summary>
+	/// Asks the server to check that the player joined the group of a quest task; it completes
+	/// the task, else answers notInGroup.
+	/// </summary>
+	public static void CheckGroupJoined(string groupName)
+	{
+		ExpandoObject data = new ExpandoObject();
+		data["groupName"] = groupName;
+		server.Request("user.checkGroupJoined", data);
+	}
+
 	public static void FriendGetEnergyInvites()
 	{
 		server.Request("friend.getEnergyInvites");

@@ -61,7 +61,7 @@ public class UIInviteWindow : UIPDABaseListController
 		
 		UpdateInvite();
 		
-		if (SocialNetwork.NetworkType.Equals(SocialNetworkID.vkontakte))
+		if (SocialNetwork.NetworkType.Equals(SocialNetworkType.VKONTAKTE))
 		{
 			if (btnSelectAll != null)
 				btnSelectAll.SetActive(false);

@@ -54,8 +54,7 @@ public bool shown { get; private set; }
 	{
 		switch( eName )
 		{
-			// args[0] is read without a length check, so an empty argument array throws here.
-			case ClientEvent.WindowPDAShow: Show( args != null && args[0] is pagePDA ? (pagePDA)args[0] : pagePDA.None ); break;
+			case ClientEvent.WindowPDAShow: Show( args != null && args.Length > 0 && args[0] is pagePDA ? (pagePDA)args[0] : pagePDA.None ); break;
 			case ClientEvent.WindowPDAHide: Hide(); break;
 			
 			case ClientEvent.ResponseQuestGet: quests = DataClass.Parse<DC_Quests>( (CyroNor.ExpandoObject)args[0] );  UpdateQuests();  break;

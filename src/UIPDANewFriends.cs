@@ -63,7 +63,7 @@ public class UIPDANewFriends : UIPDABaseListController
         UpdateNewFriends();
 
         // On VK each cell sends its own invite when clicked, so the batch send button is hidden.
-        if (SocialNetwork.NetworkType.Equals(SocialNetwork.NetType.VK) && btnSendInvite != null)
+        if (SocialNetwork.NetworkType.Equals(SocialNetworkType.VK) && btnSendInvite != null)
         {
             btnSendInvite.SetActive(false);
         }

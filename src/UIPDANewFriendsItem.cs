@@ -32,7 +32,7 @@ public class UIPDANewFriendsItem : UIPDABaseListItem
 	{
 		// On VK a click sends that friend's invite at once; on other networks it only toggles the
 		// cell for a later batch Send.
-		if (!dont_send && SocialNetwork.NetworkType == SocialNetwork.NetType.VK)
+		if (!dont_send && SocialNetwork.NetworkType == SocialNetworkType.VK)
 		{
 			SocialNetwork.UsersInvitedEvent += OnUserInviteResult;
 			(SocialNetwork.Provider as VKProvider).Invite(CyroNor.Utils.LocaleManager.GetString("FRIENDS_INVITE_MESSAGE"), user.networkInfo.id);

@@ -69,14 +69,19 @@ namespace TunerLife.GameServer
 		public HashSet<int> Parts = new HashSet<int>();
 		/// <summary>The last customize.getKey key, good for one upload or delete of a drawing; null once used.</summary>
 		public string UploadKey;
-		/// <summary>The UTC day that EuroToday (EUR won in races and the lottery) and ReputationToday count.</summary>
+		/// <summary>The UTC day that EuroToday (EUR won in races and the lottery), ReputationToday and WinsToday (races won, for the daily quest) count.</summary>
 		public DateTime GainsDay;
 		public int EuroToday;
 		public int ReputationToday;
+		public int WinsToday;
 		/// <summary>When the lottery's free turn was last used; null is never.</summary>
 		public DateTime? FreeTurnTime;
 		/// <summary>May chat.mute others; set by hand in server.json.</summary>
 		public bool IsModerator;
+		/// <summary>Has joined the game's group in the network, which user.checkGroupJoined asks; set by hand in server.json.</summary>
+		public bool GroupJoined = false;
+		/// <summary>The group quest is done and paid.</summary>
+		public bool GroupQuestDone;
 		/// <summary>Until when chat.say answers "muted"; null is never muted.</summary>
 		public DateTime? MutedUntil;
 		/// <summary>When the account was made; one kept from before counts from its first load with this field.</summary>
@@ -99,6 +104,12 @@ namespace TunerLife.GameServer
 		public DateTime? PremiumUntil;
 		/// <summary>The purchase tokens already credited by payment/google.notify.</summary>
 		public HashSet<string> Payments = new HashSet<string>();
+		/// <summary>When the account last logged in to common; a test may set it back.</summary>
+		public DateTime LastLogin = DateTime.UtcNow;
+		/// <summary>The invitations the player reported sent (invite.sent).</summary>
+		public int InvitesSent;
+		/// <summary>What others did to the player, newest first, at most 100: {id, type, date (unix seconds), value, other (account id)}.</summary>
+		public JsonArray Log = new JsonArray();
 	}
 
 	internal sealed partial class GameCommands
@@ -155,6 +166,7 @@ namespace TunerLife.GameServer
 			AddChatHandlers();
 			AddProfileHandlers();
 			AddWalletHandlers();
+			AddPdaHandlers();
 		}
 
 		private sealed class State
@@ -349,6 +361,7 @@ namespace TunerLife.GameServer
 				notify.Add(daily);
 			}
 			reply["serverNotify"] = notify;
+			account.LastLogin = DateTime.UtcNow;
 			return "ok";
 		}
 

@@ -36,6 +36,7 @@ namespace TunerLife.GameServer
 				account.GainsDay = DateTime.UtcNow.Date;
 				account.EuroToday = 0;
 				account.ReputationToday = 0;
+				account.WinsToday = 0;
 			}
 			account.ReputationToday += reputation;
 			account.EuroToday += euro;

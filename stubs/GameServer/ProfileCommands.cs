@@ -22,8 +22,8 @@ namespace TunerLife.GameServer
 			mHandlers["competition.rating"] = CompetitionRating;
 			mHandlers["garage.giveMoney"] = GiveMoney;
 			mHandlers["garage.giveBeer"] = GiveBeer;
-			mHandlers["garage.punctureTire"] = (c, a, r) => Prank(c, a, "punctureTireReputation");
-			mHandlers["garage.callCops"] = (c, a, r) => Prank(c, a, "callCopsReputation");
+			mHandlers["garage.punctureTire"] = (c, a, r) => Prank(c, a, "punctureTire");
+			mHandlers["garage.callCops"] = (c, a, r) => Prank(c, a, "callCops");
 			mHandlers["garage.steal"] = Steal;
 		}
 
@@ -233,6 +233,7 @@ namespace TunerLife.GameServer
 			target.MoneyRU += amount;
 			target.MoneyReceivedToday += amount;
 			reply["amount"] = amount;
+			AddLog(target, "giveMoney", amount, self);
 			return "ok";
 		}
 
@@ -259,11 +260,12 @@ namespace TunerLife.GameServer
 			target.BeerReceivedToday++;
 			target.Reputation += reputation;
 			CountToday(target, reputation, 0);
+			AddLog(target, "giveBeer", 0, self);
 			return "ok";
 		}
 
-		/// <summary>Punctured tires or the cops: costs the player prankEnergy, the other player loses the catalog's reputation (not below 0).</summary>
-		private string Prank(Connection connection, JsonObject args, string reputationKey)
+		/// <summary>Punctured tires or the cops (the prank): costs the player prankEnergy, the other player loses the catalog's prank + "Reputation" (not below 0).</summary>
+		private string Prank(Connection connection, JsonObject args, string prank)
 		{
 			Account self = connection.Account;
 			Account target;
@@ -278,7 +280,8 @@ namespace TunerLife.GameServer
 				return "notEnoughEnergy";
 			}
 			self.Energy -= energy;
-			target.Reputation = Math.Max(0, target.Reputation - (int)GarageCatalog[reputationKey]);
+			target.Reputation = Math.Max(0, target.Reputation - (int)GarageCatalog[prank + "Reputation"]);
+			AddLog(target, prank, 0, self);
 			return "ok";
 		}
 
@@ -306,6 +309,7 @@ namespace TunerLife.GameServer
 			target.MoneyRU -= stolen;
 			self.MoneyRU += stolen;
 			reply["moneyStolen"] = stolen;
+			AddLog(target, "steal", stolen, self);
 			return "ok";
 		}
 

@@ -486,6 +486,14 @@ namespace TunerLife.GameServer
 					["fuelUsed"] = new JsonArray(false, false),
 				});
 				CheckBadges(account, sides[i].Common);
+				if (i == winner)
+				{
+					DailyWin(account);
+				}
+				if (other.Account != null)
+				{
+					AddLog(account, i == winner ? "raceWin" : "raceLose", race.Currency == 0 ? race.Bet : 0, other.Account);
+				}
 			}
 		}
 
@@ -682,6 +690,7 @@ namespace TunerLife.GameServer
 				["name"] = account.Name,
 				["networkinfo"] = NetworkInfo(account),
 			});
+			AddLog(target, "challenge", 0, account);
 			return "ok";
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in of the game's servers: payments, premium and the starter-pack quest. A Google purchase
+// Stand-in of the game's servers: payments and premium. A Google purchase
 // arrives as the store's product id (serviceID) and purchase token only, so the check is the token's
 // form as the stand-in store issues it (two random GUIDs, 64 hex digits) and a product the catalog's
 // "packs" table sells; each token is credited once. Both refusals are "purchaseCancelled", the one
@@ -19,7 +19,6 @@ namespace TunerLife.GameServer
 		{
 			mHandlers["common/payment/google.notify"] = GoogleNotify;
 			mHandlers["premium.buy"] = PremiumBuy;
-			mHandlers["quest.get"] = QuestGet;
 		}
 
 		/// <summary>Credits the pack of serviceID once per token; pushes bank.convertNetwork with the amounts and a fresh user.info.</summary>
@@ -69,30 +68,6 @@ namespace TunerLife.GameServer
 			reply["isPremium"] = true;
 			reply["moneyRU"] = account.MoneyRU;
 			reply["moneyEU"] = account.MoneyEU;
-			return "ok";
-		}
-
-		/// <summary>The starter-pack quest while it runs (starterPackSeconds from registration) and the player has not paid; else none.</summary>
-		private string QuestGet(Connection connection, JsonObject args, JsonObject reply)
-		{
-			Account account = connection.Account;
-			int left = (int)mCatalog["starterPackSeconds"] - (int)(DateTime.UtcNow - account.Registered).TotalSeconds;
-			JsonArray quests = new JsonArray();
-			if (left > 0 && !account.HasPayed)
-			{
-				quests.Add(new JsonObject
-				{
-					["id"] = 1,
-					["tags"] = new JsonArray("starter_pack"),
-					["isVisible"] = true,
-					["isDaily"] = false,
-					["note"] = "Starter pack",
-					["results"] = new JsonArray(),
-					["vars"] = new JsonArray(new JsonObject { ["type"] = "timer", ["value"] = left }),
-				});
-			}
-			reply["questAmount"] = quests.Count;
-			reply["userQuests"] = quests;
 			return "ok";
 		}
 	}

@@ -29,10 +29,14 @@ namespace PlayerHost
 					case "--data": data = args[i + 1]; break;
 					case "--user-id": userId = args[i + 1]; break;
 					case "--user-name": userName = args[i + 1]; break;
+					case "--friends":
+						foreach (string friend in args[i + 1].Split(','))
+							EngineHost.SocialFriends[friend.Split('=')[0]] = friend.Substring(friend.IndexOf('=') + 1);
+						break;
 					case "--version": version = args[i + 1]; break;
 					case "--lang": Application.systemLanguage = args[i + 1] == "ru" ? SystemLanguage.Russian : SystemLanguage.English; break;
 					default:
-						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--lang en|ru] [--version X.Y.Z]");
+						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--friends ID=NAME,...] [--lang en|ru] [--version X.Y.Z]");
 						return 2;
 				}
 			}

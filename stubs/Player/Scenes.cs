@@ -22,7 +22,6 @@ namespace PlayerHost
 			{ "UI/_Panels/GetAchievementWindow", new[] { typeof(AchievementReachedWindow) } },
 			{ "UI/_Panels/WalletConfirmWindow", new[] { typeof(BalanceIncreasedWindow) } },
 			{ "UI/_Panels/TournamentRatingWindow", new[] { typeof(TournamentRatingWindow) } },
-			{ "UI/_Panels/QuestCompleteWindow", new[] { typeof(CyroNor.QuestCompleteWindow) } },
 			{ "UI/_Panels/ReloginWindow", new[] { typeof(CyroNor.SocialAuthNeededWindow) } },
 			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
 			{ "UI/_Panels/StarterPackWindow", new[] { typeof(StarterPackWindow) } },
@@ -71,6 +70,13 @@ namespace PlayerHost
 				GameObject go = Filler.Window("NotEnoughEnergyWindow", typeof(CyroNor.UIDialogWindow), typeof(NotEnoughEnergyWindow));
 				foreach (string action in new[] { "BuyCoffee", "AskFriend" })
 					Filler.Child(go.transform.Find("panel"), "button" + action, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<NotEnoughEnergyWindow>(), action));
+				return go;
+			});
+			// The quest's name and prize go to the labels the window names.
+			EngineHost.RegisterPrefab(CyroNor.QuestCompleteWindow.PREFAB_PATH, () => {
+				GameObject go = Filler.Window("QuestCompleteWindow", typeof(CyroNor.UIDialogWindow), typeof(CyroNor.QuestCompleteWindow));
+				foreach (string label in new[] { "Label QuestName", "Label Reward", "Label Reward Value" })
+					Filler.Child(go.transform.Find("panel"), label, typeof(UILabel));
 				return go;
 			});
 			foreach (KeyValuePair<string, Type[]> dialog in Dialogs)
@@ -214,8 +220,62 @@ namespace PlayerHost
 			// The settings slide in on the top panel's radio button.
 			UIPanel settings = Filler.Window("SettingsWindow", typeof(SettingsWindow)).GetComponent<SettingsWindow>().panel;
 			settings.transform.localPosition = settings.GetComponent<TweenPosition>().from;
+			Pda();
+			News();
+			Filler.Window("UIInviteWindow", typeof(UIInviteWindow));
+			Filler.Window("UIFBInviteWindow", typeof(UIFBInviteWindow));
 			UIWinnersWindow winners = Filler.Window("UIWinnersWindow", typeof(UIWinnersWindow)).GetComponent<UIWinnersWindow>();
 			winners.rootWinners.gameObject.AddComponent<UIGrid>();
+		}
+
+		/// <summary>The phone: its pages in one panel, the quest cards in a clipped, spring-scrolled panel of their own
+		/// container, the lists laid out by grids.</summary>
+		private static void Pda()
+		{
+			GameObject go = new GameObject("UIPDA");
+			Transform panel = Filler.Child(go.transform, "panel", typeof(UIPanel));
+			UIPDA pda = go.AddComponent<UIPDA>();
+			pda.panelQuests = Filler.Child(Filler.Child(panel, "Quests", null), "panelQuests", typeof(UIPanel)).GetComponent<UIPanel>();
+			pda.panelQuests.gameObject.AddComponent<SpringPanel>();
+			pda.rootQuests = Filler.Child(pda.panelQuests.transform, "rootQuests", typeof(UIGrid));
+			pda.prefQuestItem = EngineHost.BuildAsset(() => {
+				UIPDAQuest quest = new GameObject("quest").AddComponent<UIPDAQuest>();
+				quest.rootList = Filler.Child(quest.transform, "rootList", typeof(UIGrid));
+				Filler.Fill(quest);
+				return quest.gameObject;
+			}).GetComponent<UIPDAQuest>();
+			pda.panelInactive = Page<UIPDAFriendInactive>(panel, "panelInactive");
+			pda.panelEnergy = Page<UIPDAFriendEnergy>(panel, "panelEnergy");
+			pda.panelNewFriends = Page<UIPDANewFriends>(panel, "panelNewFriends");
+			pda.panelLog = Page<UIPDALogPage>(panel, "panelLog");
+			Filler.Fill(pda);
+			// The tabs are one group; News is on at first.
+			foreach (UIToggle tab in new[] { pda.btnNews, pda.btnQuests, pda.btnFriends, pda.btnNewFriends, pda.btnEnergy, pda.btnLog })
+				tab.group = 1;
+			pda.btnNews.startsActive = true;
+		}
+
+		/// <summary>A page of the phone: its script on a panel, its rows in a grid.</summary>
+		private static T Page<T>(Transform parent, string name) where T : MonoBehaviour
+		{
+			Transform page = Filler.Child(parent, name, typeof(UIPanel));
+			Filler.Child(page, typeof(T) == typeof(UIPDALogPage) ? "rootRows" : "rootItems", typeof(UIGrid));
+			T script = page.gameObject.AddComponent<T>();
+			foreach (System.Reflection.FieldInfo field in typeof(T).GetFields())
+				if (field.FieldType == typeof(Transform)) field.SetValue(script, page.Find(field.Name));
+			Filler.Fill(script);
+			return script;
+		}
+
+		/// <summary>The news carousel: its items in a spring-scrolled list.</summary>
+		private static void News()
+		{
+			GameObject go = new GameObject("UINews");
+			UINews news = go.AddComponent<UINews>();
+			news.panel = Filler.Child(go.transform, "panel", typeof(UIPanel)).GetComponent<UIPanel>();
+			Transform scroll = Filler.Child(news.panel.transform, "scroll", typeof(SpringPanel));
+			news.rootList = Filler.Child(scroll, "rootList", typeof(UIGrid));
+			Filler.Fill(news);
 		}
 
 		/// <summary>The party: the king's row and five boards of six rows, which the slider pages through.</summary>

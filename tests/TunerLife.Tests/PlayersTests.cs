@@ -10,7 +10,7 @@ using GameServerStandIn = global::TunerLife.GameServer.GameServer;
 
 namespace TunerLife.Tests
 {
-	/// <summary>Other players: their popup and garage, the profile, the tournament and challenges.</summary>
+	/// <summary>Other players: their popup and garage, the profile, the tournament, challenges and the phone's log of them.</summary>
 	public class PlayersTests : IClassFixture<PlayerWithCar>
 	{
 		private readonly PlayerWithCar mPlayer;
@@ -95,7 +95,8 @@ namespace TunerLife.Tests
 					+ "screen\nclick UIMessageWindow.Hide\n" + challenge + "click ThrottlePedal.OnButtonDown\nwait 25\nscreen\nquit\n"));
 				Thread.Sleep(1000);
 				screensB = Support.Screens(Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + users[1], "wait 22\nscreen\nclick UIDialogWindow.No\n"
-					+ "wait 16\nscreen\nclick UIDialogWindow.Yes\nwait 6\nclick ThrottlePedal.OnButtonDown\nwait 25\nscreen\nquit\n"));
+					+ "wait 16\nscreen\nclick UIDialogWindow.Yes\nwait 6\nclick ThrottlePedal.OnButtonDown\nwait 25\nscreen\n"
+					+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.PDA\nwait 2\nclick UIPDA.LogPage\nwait 2\nscreen\nquit\n"));
 				screensA = Support.Screens(await ann);
 			}
 			Assert.Contains("challenges you to a race.", Window(screensB[0], "UIDialogWindow"));
@@ -103,6 +104,9 @@ namespace TunerLife.Tests
 			Assert.Contains("challenges you to a race.", Window(screensB[1], "UIDialogWindow"));
 			Assert.Contains("ResultsRightUsernameLabel: Bob", Window(screensA[1], "ResultWindow"));
 			Assert.Contains("ResultsRightUsernameLabel: Ann", Window(screensB[2], "ResultWindow"));
+			// Bob's phone logs both challenges and the race, with Ann's name.
+			Assert.Matches("prefRow\\(Clone\\): [\\d.: ]+(Ann lost a race to you|You lost a race to Ann)", Window(screensB[3], "UIPDA"));
+			Assert.Contains("Ann challenged you to a race", Window(screensB[3], "UIPDA"));
 		}
 	}
 }

@@ -28,6 +28,8 @@ namespace UnityEngine
 		public static string SocialUserId;
 		/// <summary>Name of that player.</summary>
 		public static string SocialUserName;
+		/// <summary>That player's friends on the game service: id -> name.</summary>
+		public static readonly Dictionary<string, string> SocialFriends = new Dictionary<string, string>();
 
 		internal static readonly object Sync = new object();
 

@@ -1,9 +1,10 @@
 // Stand-in of Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): the device's game
 // service (Google Play Games / Game Center). The signed-in player is the one the host names in
-// EngineHost.SocialUserId / SocialUserName; with no id set, nobody is signed in and Authenticate
-// answers false. Answers come on the next frame, as the service's do.
+// EngineHost.SocialUserId / SocialUserName, with the friends of EngineHost.SocialFriends; with no id
+// set, nobody is signed in and Authenticate answers false. Answers come on the next frame, as the service's do.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -48,15 +49,35 @@ namespace UnityEngine.SocialPlatforms
 		public UserState state { get { return mState; } }
 		/// <summary>No picture has been loaded from the service: null.</summary>
 		public Texture2D image { get { return mImage; } }
+
+		public UserProfile()
+		{
+		}
+
+		public UserProfile(string id, string name, bool isFriend)
+		{
+			mID = id;
+			mUserName = name;
+			mIsFriend = isFriend;
+		}
 	}
 
 	public class LocalUser : UserProfile, ILocalUser
 	{
-		/// <summary>The service lists no friends for the signed-in player here.</summary>
-		private readonly IUserProfile[] mFriends = new IUserProfile[0];
 		private bool mAuthenticated;
 
-		public IUserProfile[] friends { get { return mFriends; } }
+		/// <summary>The signed-in player's friends that the host names in EngineHost.SocialFriends.</summary>
+		public IUserProfile[] friends
+		{
+			get
+			{
+				List<IUserProfile> found = new List<IUserProfile>();
+				if (mAuthenticated)
+					foreach (KeyValuePair<string, string> friend in EngineHost.SocialFriends)
+						found.Add(new UserProfile(friend.Key, friend.Value, true));
+				return found.ToArray();
+			}
+		}
 		public bool authenticated { get { return mAuthenticated; } }
 		public bool underage { get { return false; } }
 
@@ -95,7 +116,7 @@ namespace UnityEngine.SocialPlatforms
 
 		public ILocalUser localUser { get { return mLocalUser; } }
 
-		/// <summary>Answers the profiles of the ids the service knows (the signed-in player's own), in the order asked.</summary>
+		/// <summary>Answers the profiles of the ids the service knows (the signed-in player's own and his friends'), in the order asked.</summary>
 		public void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
 		{
 			EngineHost.RunOnMainThread(() =>
@@ -103,7 +124,10 @@ namespace UnityEngine.SocialPlatforms
 				List<IUserProfile> found = new List<IUserProfile>();
 				if (userIDs != null && mLocalUser.authenticated)
 					foreach (string id in userIDs)
+					{
 						if (id == mLocalUser.id) found.Add(mLocalUser);
+						else found.AddRange(mLocalUser.friends.Where(friend => friend.id == id));
+					}
 				if (callback != null) callback(found.ToArray());
 			});
 		}
