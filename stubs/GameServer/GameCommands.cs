@@ -140,6 +140,7 @@ namespace TunerLife.GameServer
 				{ "user.register", Register },
 				{ "user.setInfo", SetInfo },
 				{ "user.dailyMoney", DailyMoney },
+				{ "user.setTutorialStage", (c, a, r) => { c.Account.TutorialStage = a["stage"]?.DeepClone() ?? new JsonObject(); return "ok"; } },
 				{ "user.ping", Ok },
 				{ "activity.active", (c, a, r) => { c.Account.Idle = false; return "ok"; } },
 				{ "activity.idle", (c, a, r) => { c.Account.Idle = true; return "ok"; } },
@@ -353,12 +354,28 @@ namespace TunerLife.GameServer
 			reply["chatHost"] = "127.0.0.1";
 			reply["chatPort"] = mServer.Port;
 			// Inside the reply the client dispatches these before the login itself, and picks them up
-			// once the login is handled: the running events, and the daily money once a day.
+			// once the login is handled: the running events, the daily money once a day, and the
+			// come-back money after a day or more away.
 			JsonArray notify = new JsonArray(new JsonObject { ["type"] = "calendar.events", ["errorCode"] = "ok", ["list"] = mCatalog["calendar"].DeepClone() });
 			JsonObject daily = GrantDailyMoney(account);
 			if (daily != null)
 			{
 				notify.Add(daily);
+			}
+			if (DateTime.UtcNow - account.LastLogin >= TimeSpan.FromDays(1))
+			{
+				JsonObject comeback = mCatalog["moneyOnReturn"].AsObject();
+				account.MoneyRU += (int)comeback["moneyRU"];
+				account.MoneyEU += (int)comeback["moneyEU"];
+				notify.Add(new JsonObject
+				{
+					["type"] = "user.moneyOnReturn",
+					["errorCode"] = "ok",
+					["amountRU"] = (int)comeback["moneyRU"],
+					["amountEU"] = (int)comeback["moneyEU"],
+					["moneyRU"] = account.MoneyRU,
+					["moneyEU"] = account.MoneyEU,
+				});
 			}
 			reply["serverNotify"] = notify;
 			account.LastLogin = DateTime.UtcNow;

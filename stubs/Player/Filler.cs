@@ -43,6 +43,8 @@ namespace PlayerHost
 				if (value is Object ? (Object)value != null : value != null) continue;
 				if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) continue;
 				if (type.IsAbstract || type == typeof(Component) || type == typeof(MonoBehaviour)) continue;
+				// A script's own type (a pooled row's previous and next) links siblings the code sets.
+				if (type == script.GetType()) continue;
 
 				if (Prototype.IsMatch(field.Name) && type != typeof(Transform))
 				{

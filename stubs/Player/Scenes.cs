@@ -158,7 +158,8 @@ namespace PlayerHost
 					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)),
 					BottomPanel(),
 					GadgetBar(),
-					StarterPack() } },
+					StarterPack(),
+					Pda() } },
 				{ GarageSceneType.CarUnder, new[] { Prefab("ECU", AnchorType.Left, typeof(UIECU)), Gear(), Rpm() } },
 				{ GarageSceneType.Styling, new[] { StylingCarousel() } },
 				{ GarageSceneType.Party, new[] { Party() } },
@@ -188,6 +189,8 @@ namespace PlayerHost
 			fadeTween.duration = 0.3f;
 			fadeTween.enabled = false;
 
+			// The ambient music the settings start and stop.
+			new GameObject("AmbientSound").AddComponent<AudioSource>();
 			Filler.Window("UILoading", typeof(UILoading));
 			ConnectWindow();
 			Filler.Window("UIMessageWindow", typeof(UIMessageWindow));
@@ -220,39 +223,41 @@ namespace PlayerHost
 			// The settings slide in on the top panel's radio button.
 			UIPanel settings = Filler.Window("SettingsWindow", typeof(SettingsWindow)).GetComponent<SettingsWindow>().panel;
 			settings.transform.localPosition = settings.GetComponent<TweenPosition>().from;
-			Pda();
 			News();
-			Filler.Window("UIInviteWindow", typeof(UIInviteWindow));
-			Filler.Window("UIFBInviteWindow", typeof(UIFBInviteWindow));
+			Filler.Window("UIInviteWindow", typeof(UIInviteWindow)).GetComponent<UIInviteWindow>().rootItems.gameObject.AddComponent<UIGrid>();
+			Filler.Window("UIFBInviteWindow", typeof(UIFBInviteWindow)).GetComponent<UIFBInviteWindow>().rootItems.gameObject.AddComponent<UIGrid>();
 			UIWinnersWindow winners = Filler.Window("UIWinnersWindow", typeof(UIWinnersWindow)).GetComponent<UIWinnersWindow>();
 			winners.rootWinners.gameObject.AddComponent<UIGrid>();
 		}
 
 		/// <summary>The phone: its pages in one panel, the quest cards in a clipped, spring-scrolled panel of their own
 		/// container, the lists laid out by grids.</summary>
-		private static void Pda()
+		private static GameObject Pda()
 		{
-			GameObject go = new GameObject("UIPDA");
-			Transform panel = Filler.Child(go.transform, "panel", typeof(UIPanel));
-			UIPDA pda = go.AddComponent<UIPDA>();
-			pda.panelQuests = Filler.Child(Filler.Child(panel, "Quests", null), "panelQuests", typeof(UIPanel)).GetComponent<UIPanel>();
-			pda.panelQuests.gameObject.AddComponent<SpringPanel>();
-			pda.rootQuests = Filler.Child(pda.panelQuests.transform, "rootQuests", typeof(UIGrid));
-			pda.prefQuestItem = EngineHost.BuildAsset(() => {
-				UIPDAQuest quest = new GameObject("quest").AddComponent<UIPDAQuest>();
-				quest.rootList = Filler.Child(quest.transform, "rootList", typeof(UIGrid));
-				Filler.Fill(quest);
-				return quest.gameObject;
-			}).GetComponent<UIPDAQuest>();
-			pda.panelInactive = Page<UIPDAFriendInactive>(panel, "panelInactive");
-			pda.panelEnergy = Page<UIPDAFriendEnergy>(panel, "panelEnergy");
-			pda.panelNewFriends = Page<UIPDANewFriends>(panel, "panelNewFriends");
-			pda.panelLog = Page<UIPDALogPage>(panel, "panelLog");
-			Filler.Fill(pda);
-			// The tabs are one group; News is on at first.
-			foreach (UIToggle tab in new[] { pda.btnNews, pda.btnQuests, pda.btnFriends, pda.btnNewFriends, pda.btnEnergy, pda.btnLog })
-				tab.group = 1;
-			pda.btnNews.startsActive = true;
+			return EngineHost.BuildAsset(() => {
+				GameObject go = new GameObject("UIPDA");
+				Transform panel = Filler.Child(go.transform, "panel", typeof(UIPanel));
+				UIPDA pda = go.AddComponent<UIPDA>();
+				pda.panelQuests = Filler.Child(Filler.Child(panel, "Quests", null), "panelQuests", typeof(UIPanel)).GetComponent<UIPanel>();
+				pda.panelQuests.gameObject.AddComponent<SpringPanel>();
+				pda.rootQuests = Filler.Child(pda.panelQuests.transform, "rootQuests", typeof(UIGrid));
+				pda.prefQuestItem = EngineHost.BuildAsset(() => {
+					UIPDAQuest quest = new GameObject("quest").AddComponent<UIPDAQuest>();
+					quest.rootList = Filler.Child(quest.transform, "rootList", typeof(UIGrid));
+					Filler.Fill(quest);
+					return quest.gameObject;
+				}).GetComponent<UIPDAQuest>();
+				pda.panelInactive = Page<UIPDAFriendInactive>(panel, "panelInactive");
+				pda.panelEnergy = Page<UIPDAFriendEnergy>(panel, "panelEnergy");
+				pda.panelNewFriends = Page<UIPDANewFriends>(panel, "panelNewFriends");
+				pda.panelLog = Page<UIPDALogPage>(panel, "panelLog");
+				Filler.Fill(pda);
+				// The tabs are one group; News is on at first.
+				foreach (UIToggle tab in new[] { pda.btnNews, pda.btnQuests, pda.btnFriends, pda.btnNewFriends, pda.btnEnergy, pda.btnLog })
+					tab.group = 1;
+				pda.btnNews.startsActive = true;
+				return go;
+			});
 		}
 
 		/// <summary>A page of the phone: its script on a panel, its rows in a grid.</summary>

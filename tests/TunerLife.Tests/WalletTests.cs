@@ -3,7 +3,7 @@ using static TunerLife.Tests.GarageTests;
 
 namespace TunerLife.Tests
 {
-	/// <summary>Buying currency and premium, played from the garage with the first car.</summary>
+	/// <summary>Buying currency, premium and the starter pack, played from the garage with the first car.</summary>
 	public class WalletTests : IClassFixture<PlayerWithCar>
 	{
 		private readonly PlayerWithCar mPlayer;
@@ -31,6 +31,17 @@ namespace TunerLife.Tests
 			Assert.Contains("buttons: vip", bar);
 			Assert.Matches(@"labelTimer: 16[78]:\d\d:\d\d", bar);
 			Assert.Contains("labelMoneyEUR: 20 EUR", Window(screens[1], "UITopPanelLeft"));
+		}
+
+		[Fact]
+		public void StarterPack_ItsButtonCountsDown_ItsWindowShowsThePrice_BuyDeclinedTurnsItOff()
+		{
+			string[] screens = mPlayer.Play(account => { }, "click StarterPackButton.ShowStarterPackWindow\nwait 2\nscreen\nclick StarterPackWindow.Buy\nwait 3\nscreen\n");
+			Assert.Matches(@"txtTimer: 4\d:\d\d:\d\d", Window(screens[0], "StarterPackButton"));
+			Assert.Contains("txtPrice: $0.99", Window(screens[0], "UIDialogWindow + StarterPackWindow"));
+			Assert.DoesNotContain("[UIDialogWindow + StarterPackWindow]", screens[1]);
+			Assert.DoesNotContain("shown: button", Window(screens[1], "StarterPackButton"));
+			Assert.Contains("labelMoneyEUR: 30 EUR", Window(screens[1], "UITopPanelLeft"));
 		}
 	}
 }

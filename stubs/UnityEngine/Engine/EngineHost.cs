@@ -601,6 +601,8 @@ namespace UnityEngine
 
 			if (sPendingScene != null)
 			{
+				// What was destroyed before the load asked for is gone by the end of that frame.
+				RunDestroys();
 				string scene = sPendingScene;
 				sPendingScene = null;
 				LoadSceneNow(scene);
