@@ -1,8 +1,8 @@
 // Stand-in of the game's servers: one listener on 127.0.0.1 that tells the protocol by the first
 // bytes. An HTTP GET/HEAD/POST is the content server (config, server list, version, locale files,
-// blank images, the upload server's drawings) or is upgraded to a WebSocket carrying the game
-// protocol as JSON text frames; anything else is the game protocol over TCP: one JSON object per
-// message, after its UTF-8 byte length as a 4-byte big-endian integer.
+// blank images, silent voice lines, the upload server's drawings) or is upgraded to a WebSocket
+// carrying the game protocol as JSON text frames; anything else is the game protocol over TCP: one
+// JSON object per message, after its UTF-8 byte length as a 4-byte big-endian integer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -393,6 +393,12 @@ namespace TunerLife.GameServer
 			{
 				contentType = "image/png";
 				return sBlankPng;
+			}
+			if (extension == ".mp3")
+			{
+				// A voice line: silence.
+				contentType = "audio/mpeg";
+				return new byte[0];
 			}
 			return null;
 		}

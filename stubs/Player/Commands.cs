@@ -3,6 +3,8 @@
 //   click Type.Method [arg] what a button wired to that method does: call it on the active Type
 //   set Type.field value    type into an input or label, flip a toggle, move a slider, pick a list value,
 //                           drag an object to that x
+//   tap                     touch the screen
+//   pause, resume           the app goes to the background and comes back
 //   wait SECONDS            run frames for that long
 //   quit
 using System;
@@ -44,8 +46,11 @@ namespace PlayerHost
 					case "click": Click(words[1], words.Length > 2 ? words[2] : null); break;
 					case "set": Set(words[1], words.Length > 2 ? words[2] : string.Empty); break;
 					case "wait": EngineHost.RunFor(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+					case "tap": Tap(); break;
+					case "pause": EngineHost.Broadcast("OnApplicationPause", true); break;
+					case "resume": EngineHost.Broadcast("OnApplicationPause", false); break;
 					case "quit": return false;
-					default: mOut.WriteLine("unknown command; use screen, click Type.Method [arg], set Type.field value, wait SECONDS, quit"); break;
+					default: mOut.WriteLine("unknown command; use screen, click Type.Method [arg], set Type.field value, tap, pause, resume, wait SECONDS, quit"); break;
 				}
 			}
 			catch (Exception e)
@@ -195,6 +200,17 @@ namespace PlayerHost
 			ParameterInfo[] parameters = method.GetParameters();
 			object[] values = parameters.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
 			method.Invoke(script, values);
+		}
+
+		/// <summary>A touch of the screen's middle: pressed for a frame, let go.</summary>
+		private static void Tap()
+		{
+			Vector3 middle = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+			EngineHost.Pointer(middle, true);
+			EngineHost.Frame();
+			EngineHost.Frame();
+			EngineHost.Pointer(middle, false);
+			EngineHost.Frame();
 		}
 
 		/// <summary>Drags the object with the pointer, through the UI camera, to the local x: pressed on it, moved, let go.</summary>

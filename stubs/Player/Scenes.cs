@@ -72,6 +72,28 @@ namespace PlayerHost
 					Filler.Child(go.transform.Find("panel"), "button" + action, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<NotEnoughEnergyWindow>(), action));
 				return go;
 			});
+			// The tutorial's hint panels, their text in "Label", and its arrow.
+			foreach (string side in new[] { "Left", "Right" })
+				EngineHost.RegisterPrefab("UI/_Panels/Tutorial" + side, () => {
+					GameObject hint = new GameObject("Tutorial" + side);
+					Filler.Child(Filler.Child(hint.transform, "panel", typeof(UIPanel)), "Label", typeof(UILabel));
+					return hint;
+				});
+			EngineHost.RegisterPrefab("UI/_Panels/TutorialArrow", () => {
+				GameObject arrow = new GameObject("TutorialArrow");
+				arrow.AddComponent<UISprite>().spriteName = "tutorial_arrow";
+				return arrow;
+			});
+			// The rate prompt: its text and its two buttons.
+			EngineHost.RegisterPrefab("UI/_Panels/RateWindow", () => {
+				GameObject go = Filler.Window("RateGameWindow", typeof(CyroNor.UIDialogWindow), typeof(RateGameWindow));
+				Transform panel = go.transform.Find("panel");
+				Filler.Child(panel, "Label", typeof(UILabel)).gameObject.AddComponent<LocaleLabel>().text = "RATE_WINDOW_TEXT";
+				RateGameWindow rate = go.GetComponent<RateGameWindow>();
+				Filler.Child(panel, "buttonRate", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(rate, "GoRate"));
+				Filler.Child(panel, "buttonNever", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(rate, "DontAsk"));
+				return go;
+			});
 			// The quest's name and prize go to the labels the window names.
 			EngineHost.RegisterPrefab(CyroNor.QuestCompleteWindow.PREFAB_PATH, () => {
 				GameObject go = Filler.Window("QuestCompleteWindow", typeof(CyroNor.UIDialogWindow), typeof(CyroNor.QuestCompleteWindow));
@@ -106,6 +128,11 @@ namespace PlayerHost
 		private static void BuildFirst()
 		{
 			Filler.Window("InitialCheckConnection", typeof(InitialCheckConnection));
+			// The log viewer, kept across scenes as its asset is.
+			GameObject reporter = new GameObject("Reporter");
+			reporter.AddComponent<Reporter>();
+			reporter.AddComponent<ReporterGUI>();
+			Object.DontDestroyOnLoad(reporter);
 		}
 
 		/// <summary>The MainApp prefab: the app and the singletons found with FindObjectOfType.</summary>
@@ -115,7 +142,7 @@ namespace PlayerHost
 			{
 				sMainApp = EngineHost.BuildAsset(() => {
 					GameObject app = new GameObject("MainApp");
-					foreach (Type type in new[] { typeof(MainApp), typeof(Response), typeof(Request), typeof(Player), typeof(User), typeof(Wallet), typeof(ShopModule) })
+					foreach (Type type in new[] { typeof(MainApp), typeof(Response), typeof(Request), typeof(Player), typeof(User), typeof(Wallet), typeof(ShopModule), typeof(Tutorial) })
 						Filler.Fill(app.AddComponent(type));
 					return app;
 				});
@@ -155,7 +182,7 @@ namespace PlayerHost
 				{ GarageSceneType.Login, new[] { LoginScreen() } },
 				{ GarageSceneType.Main, new[] {
 					TopPanelLeft(),
-					Prefab("TopPanelRight", AnchorType.TopRight, typeof(UITopPanelRight)),
+					TopPanelRight(),
 					BottomPanel(),
 					GadgetBar(),
 					StarterPack(),
@@ -221,7 +248,9 @@ namespace PlayerHost
 			Filler.Window("UIPlayerPopup", typeof(UIPlayerPopup));
 			new GameObject("UIVipDialog").AddComponent<UIVipDialog>();
 			// The settings slide in on the top panel's radio button.
-			UIPanel settings = Filler.Window("SettingsWindow", typeof(SettingsWindow)).GetComponent<SettingsWindow>().panel;
+			SettingsWindow settingsWindow = Filler.Window("SettingsWindow", typeof(SettingsWindow)).GetComponent<SettingsWindow>();
+			settingsWindow.popupLanguages.onChange.Add(new EventDelegate(settingsWindow, "OnLanguageSelected"));
+			UIPanel settings = settingsWindow.panel;
 			settings.transform.localPosition = settings.GetComponent<TweenPosition>().from;
 			News();
 			Filler.Window("UIInviteWindow", typeof(UIInviteWindow)).GetComponent<UIInviteWindow>().rootItems.gameObject.AddComponent<UIGrid>();
@@ -272,7 +301,7 @@ namespace PlayerHost
 			return script;
 		}
 
-		/// <summary>The news carousel: its items in a spring-scrolled list.</summary>
+		/// <summary>The news carousel: its pages in a spring-scrolled list.</summary>
 		private static void News()
 		{
 			GameObject go = new GameObject("UINews");
@@ -280,6 +309,12 @@ namespace PlayerHost
 			news.panel = Filler.Child(go.transform, "panel", typeof(UIPanel)).GetComponent<UIPanel>();
 			Transform scroll = Filler.Child(news.panel.transform, "scroll", typeof(SpringPanel));
 			news.rootList = Filler.Child(scroll, "rootList", typeof(UIGrid));
+			// The page shown in the phone when there is no news, cloned like the news pages.
+			news.blankItem = EngineHost.BuildAsset(() => {
+				UINewsItem blank = new GameObject("blankItem").AddComponent<UINewsItem>();
+				Filler.Fill(blank);
+				return blank.gameObject;
+			}).GetComponent<UINewsItem>();
 			Filler.Fill(news);
 		}
 
@@ -484,6 +519,7 @@ namespace PlayerHost
 					button.GetComponent<UIButton>().onClick.Add(new EventDelegate(bar, gadgets[i, 1]));
 					bar.buttons.Add(gadget);
 				}
+				ArrowPlace(go, TutorialArrowPlace.Gadgets);
 				return go;
 			});
 		}
@@ -529,6 +565,23 @@ namespace PlayerHost
 			});
 		}
 
+		/// <summary>The top panel's right part, where the friends' list opens.</summary>
+		private static GameObject TopPanelRight()
+		{
+			return EngineHost.BuildAsset(() => {
+				GameObject go = Filler.Window("TopPanelRight", typeof(UITopPanelRight));
+				go.AddComponent<Anchor>().anchor = AnchorType.TopRight;
+				ArrowPlace(go, TutorialArrowPlace.Friendslist);
+				return go;
+			});
+		}
+
+		/// <summary>A place of the window where the tutorial's arrow shows.</summary>
+		private static void ArrowPlace(GameObject window, TutorialArrowPlace place)
+		{
+			Filler.Child(window.transform.Find("panel") ?? window.transform, "arrow" + place, typeof(TutorialArrowHolder)).GetComponent<TutorialArrowHolder>().place = place;
+		}
+
 		/// <summary>The top panel's left part, its avatar a button that opens the profile.</summary>
 		private static GameObject TopPanelLeft()
 		{
@@ -537,6 +590,7 @@ namespace PlayerHost
 				go.AddComponent<Anchor>().anchor = AnchorType.TopLeft;
 				Transform profile = Filler.Child(go.transform.Find("panel"), "buttonProfile", typeof(UIButton));
 				profile.GetComponent<UIButton>().onClick.Add(new EventDelegate(profile.gameObject.AddComponent<ShowUserInfoWindow>(), "Show"));
+				ArrowPlace(go, TutorialArrowPlace.TopPanel);
 				return go;
 			});
 		}
@@ -558,6 +612,8 @@ namespace PlayerHost
 					panel.buttons.Add(button.GetComponent<UIBottomButton>());
 				}
 				panel.buttonRace.onClick.Add(new EventDelegate(panel, "Race"));
+				ArrowPlace(go, TutorialArrowPlace.RaceButton);
+				ArrowPlace(go, TutorialArrowPlace.BottomPanel);
 				return go;
 			});
 		}
@@ -571,6 +627,7 @@ namespace PlayerHost
 				UICarShopCarInfo info = go.GetComponent<UICarShopCarInfo>();
 				info.buttonUnlockLabel.transform.SetParent(info.buttonUnlock.transform, false);
 				info.buttonUnlockLabel.gameObject.AddComponent<LocaleLabel>().text = "CARSHOP_BTN_UNLOCK";
+				ArrowPlace(go, TutorialArrowPlace.Carshop);
 				return go;
 			});
 		}
@@ -594,6 +651,7 @@ namespace PlayerHost
 			hood.onFinished.Add(new EventDelegate(back, "EndMoving"));
 			Filler.Fill(back);
 			back.iconLoading.SetActive(false);
+			if (scene == GarageSceneType.CarFront) ArrowPlace(go, TutorialArrowPlace.Underhood);
 			return go;
 		}
 

@@ -12,11 +12,17 @@ namespace CyroNor.TunerLife {
     public static bool shown { get; private set; }
 
     /// <summary>
-    /// Only the first call per session can show the window; later calls return at once, even if
-    /// this one was deferred or skipped.
+    /// Only the first call per session that gets past a race can show the window; later calls
+    /// return at once, even if this one was skipped.
     /// </summary>
     public static void Show() {
       if (mDontShowThisGameSession) {
+        return;
+      }
+
+      // During a race the prompt is deferred until the main scene loads.
+      if (!string.IsNullOrEmpty(SceneLoader.loadedSceneName) && SceneLoader.loadedSceneName.Contains("Race")) {
+        SceneLoader.AddCallback("Main", Show);
         return;
       }
 
@@ -24,12 +30,6 @@ namespace CyroNor.TunerLife {
 
       // Once the player rated or declined, the prompt is never shown again on this device.
       if (PlayerPrefs.GetInt(RATE_GAME_PERFORMED, 0) > 0) {
-        return;
-      }
-
-      // During a race the prompt is deferred until the main scene loads.
-      if (!string.IsNullOrEmpty(SceneLoader.loadedSceneName) && SceneLoader.loadedSceneName.Contains("Race")) {
-        SceneLoader.AddCallback("Main", Show);
         return;
       }
       

@@ -6,8 +6,21 @@ namespace UnityEngine
 
 	public enum SystemLanguage { English = 10, French = 14, German = 15, Russian = 30, Spanish = 34, Unknown = 42 }
 
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		/// <summary>Every line written with Debug.</summary>
+		public static event LogCallback logMessageReceived;
+
+		internal static void RaiseLogMessage(string text, LogType type)
+		{
+			LogCallback listeners = logMessageReceived;
+			if (listeners != null) listeners(text, string.Empty, type);
+		}
+
 		public static string version = "1.0.0";
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;

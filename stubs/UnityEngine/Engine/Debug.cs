@@ -1,5 +1,5 @@
 // Stand-in of the Unity engine: Debug writes to the player's log file (EngineHost.LogPath), never to
-// the screen. String arrays, which the game logs a lot, are written joined.
+// the screen, and to the listeners of Application.logMessageReceived. String arrays, which the game logs a lot, are written joined.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +28,7 @@ namespace UnityEngine
 			{
 				File.AppendAllText(path, DateTime.Now.ToString("HH:mm:ss.fff") + " [" + kind + "] " + text + Environment.NewLine);
 			}
+			Application.RaiseLogMessage(text, kind == "Exception" ? LogType.Exception : kind == "Error" ? LogType.Error : kind == "Warning" ? LogType.Warning : LogType.Log);
 		}
 	}
 }

@@ -630,6 +630,8 @@ namespace UnityEngine
 			RunInvokes();
 			StepCoroutines(Phase.Update);
 			RunMessage("LateUpdate");
+			// The immediate-mode GUI's pass: nothing is drawn.
+			RunMessage("OnGUI");
 			StepCoroutines(Phase.EndOfFrame);
 			RunDestroys();
 		}

@@ -144,13 +144,20 @@ public class UIInput : MonoBehaviour
 public class UIPopupList : MonoBehaviour
 {
 	public List<string> items = new List<string>();
+	/// <summary>Called when the player picks another item.</summary>
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected string mSelectedItem;
 
 	public string value
 	{
 		get { return mSelectedItem; }
-		set { mSelectedItem = value; }
+		set
+		{
+			if (mSelectedItem == value) return;
+			mSelectedItem = value;
+			EventDelegate.Execute(onChange);
+		}
 	}
 
 	protected virtual void Start()
