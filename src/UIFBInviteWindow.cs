@@ -113,7 +113,7 @@ public class UIFBInviteWindow : UIPDABaseListController
 		// filled per row index.
 		for (var i = 0; i < mList.Count && i < ROWS_VISIVLE; i++) 
 		{
-			UIScrollViewPoolItem poolItem = Lib.AddObject<UIScrollViewPoolItem>(gridItem, rootItems);
+			UIScrollViewPoolItem poolItem = Lib.AddObject<UIScrollViewPoolItem>(gridItem, rootItems, true);
 			if (poolItem != null)
 			{
 				poolItem.itemDataIndex = i;
@@ -139,7 +139,7 @@ public class UIFBInviteWindow : UIPDABaseListController
 					if (dataIndex < mList.Count)
 					{
 						PDAUserCell list_item = mList[dataIndex];
-						UIFBInviteWindowItem item = Lib.AddObject<UIFBInviteWindowItem>(prefItem, poolItem.transform);
+						UIFBInviteWindowItem item = Lib.AddObject<UIFBInviteWindowItem>(prefItem, poolItem.transform, true);
 						item.SetData(list_item.user);
 						item.transform.localPosition = mSubItemPosition[j];
 						item.selected = list_item.selected;
@@ -197,7 +197,7 @@ public class UIFBInviteWindow : UIPDABaseListController
 			PDAUserCell cell = mList[dataIndex];
 			if (cell != null)
 			{
-				UIFBInviteWindowItem item = Lib.AddObject<UIFBInviteWindowItem>(prefItem, pool_item.transform);
+				UIFBInviteWindowItem item = Lib.AddObject<UIFBInviteWindowItem>(prefItem, pool_item.transform, true);
 				item.SetData(cell.user);
 				item.transform.localPosition = mSubItemPosition[j];
 				item.selected = cell.selected;

@@ -50,6 +50,8 @@ namespace TunerLife.GameServer
 		public int Level;
 		public int LoginCount;
 		public bool HasPayed;
+		/// <summary>The network ("VK", "OD", "FB") this account is linked to and must log in through; set by hand in server.json.</summary>
+		public string LinkedNetwork = null;
 		public bool Idle;
 		public JsonNode TutorialStage = new JsonObject();
 		public JsonObject Info;
@@ -337,6 +339,11 @@ namespace TunerLife.GameServer
 			if (!string.Equals(account.Password, Str(args, "password"), StringComparison.OrdinalIgnoreCase))
 			{
 				return "wrongPassword";
+			}
+			if (!string.IsNullOrEmpty(account.LinkedNetwork))
+			{
+				reply["networktype"] = account.LinkedNetwork;
+				return "userLinked";
 			}
 
 			connection.Account = account;

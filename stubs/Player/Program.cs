@@ -21,6 +21,7 @@ namespace PlayerHost
 			string userId = Environment.UserName;
 			string userName = Environment.UserName;
 			string version = null;
+			string fakeNetwork = null;
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				switch (args[i])
@@ -33,10 +34,24 @@ namespace PlayerHost
 						foreach (string friend in args[i + 1].Split(','))
 							EngineHost.SocialFriends[friend.Split('=')[0]] = friend.Substring(friend.IndexOf('=') + 1);
 						break;
+					case "--vk":
+						EngineHost.VkUserId = args[i + 1].Split('=')[0];
+						EngineHost.VkUserName = args[i + 1].Substring(args[i + 1].IndexOf('=') + 1);
+						break;
+					case "--vk-friends":
+						foreach (string friend in args[i + 1].Split(','))
+						{
+							string id = friend.Split('=')[0], name = friend.Substring(friend.IndexOf('=') + 1);
+							if (name.EndsWith("*")) EngineHost.VkAppUsers.Add(id);
+							EngineHost.VkFriends[id] = name.TrimEnd('*');
+						}
+						break;
 					case "--version": version = args[i + 1]; break;
+					case "--fake-network": fakeNetwork = args[i + 1]; break;
+					case "--play-services": EngineHost.PlayServicesMissing = args[i + 1] == "missing"; break;
 					case "--lang": Application.systemLanguage = args[i + 1] == "ru" ? SystemLanguage.Russian : SystemLanguage.English; break;
 					default:
-						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--friends ID=NAME,...] [--lang en|ru] [--version X.Y.Z]");
+						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--friends ID=NAME,...] [--vk ID=NAME] [--vk-friends ID=NAME[*],...] [--fake-network 0|1] [--play-services installed|missing] [--lang en|ru] [--version X.Y.Z]");
 						return 2;
 				}
 			}
@@ -44,6 +59,13 @@ namespace PlayerHost
 			using (TunerLife.GameServer.GameServer servers = StartServers(server, data))
 			{
 				if (version != null) servers.Version = version;
+				if (fakeNetwork != null)
+				{
+					// As a tester sets it on the device.
+					EngineHost.PersistentDataPath = data;
+					PlayerPrefs.SetInt("fake_network", int.Parse(fakeNetwork));
+					PlayerPrefs.Save();
+				}
 				StartGame(data, userId, userName);
 				Console.WriteLine("TunerLife started; the game log is " + EngineHost.LogPath);
 				Commands commands = new Commands(Console.Out);

@@ -1,10 +1,12 @@
 using System;
+using System.IO;
+using System.Text.Json.Nodes;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
 
 namespace TunerLife.Tests
 {
-	/// <summary>The phone: news, quests and their completion.</summary>
+	/// <summary>The phone: news, quests and their completion, the friends' tabs.</summary>
 	public class PdaTests : IClassFixture<PlayerWithCar>
 	{
 		private readonly PlayerWithCar mPlayer;
@@ -42,6 +44,34 @@ namespace TunerLife.Tests
 			Assert.Contains("labelName: Races won 3/3", Window(screens[1], "UIPDA"));
 			Assert.Contains("labelQuestAmount: 1", Window(screens[1], "UIPDA"));
 			Assert.Contains("labelMoneyRUR: 39,500 RUB", Window(screens[1], "UITopPanelLeft"));
+		}
+
+		[Fact]
+		public void FriendsTabs_OnVK_ListTheFriendsWhoDontPlay_AndTheInactivePlayers_AnInviteReachesTheServer()
+		{
+			// The Google Play account is linked to VK, so the player is sent to log in through VK.
+			string[] screens = mPlayer.Play(account => {
+					account["LinkedNetwork"] = "VK";
+					JsonObject bob = account.DeepClone().AsObject();
+					bob["Id"] = 2001;
+					bob["Name"] = "Bob";
+					bob["NetworkType"] = "VK";
+					bob["NetworkId"] = "5002";
+					bob["Info"] = null;
+					bob["LinkedNetwork"] = null;
+					bob["LastLogin"] = DateTime.UtcNow.AddDays(-5);
+					((JsonArray)account.Parent).Add(bob);
+				},
+				"screen\nclick UIMessageWindow.Hide\nwait 6\nclick UILogin.SetVK\nwait 8\nclick UIDailyBonus.Hide\nclick UIBottomPanel.PDA\nwait 2\n"
+				+ "click UIPDA.NewFriends\nwait 1\nscreen\nclick UIPDANewFriendsItem#1.Select\nwait 2\nclick UIPDA.Inactive\nwait 2\nscreen\n",
+				"--vk 5001=Ann --vk-friends \"5002=Bob Ray*,5003=Carl Fox,5004=Dan Oak\"");
+			Assert.Contains("labelMessage: This account is linked to VK. Log in through VK.", Window(screens[0], "UIMessageWindow"));
+			string newFriends = Window(screens[1], "UIPDA");
+			Assert.Contains("labelName: Carl / Fox", newFriends);
+			Assert.Contains("labelName: Dan / Oak", newFriends);
+			Assert.DoesNotContain("Bob", newFriends);
+			Assert.Contains("labelName: Bob / ", Window(screens[2], "UIPDA"));
+			Assert.Contains("common/invite.sent (ok)", File.ReadAllText(Path.Combine(mPlayer.LastData, "player.log")));
 		}
 	}
 }

@@ -20,8 +20,8 @@ namespace TunerLife.Tests
 			Support.RunPlayer(Data, "", "wait 8\nclick UIDailyBonus.Hide\nclick UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nquit\n");
 		}
 
-		/// <summary>Plays the commands from a copy of the player, its account first changed; returns the screens shown.</summary>
-		public string[] Play(Action<JsonObject> change, string commands)
+		/// <summary>Plays the commands from a copy of the player, its account first changed, started with the options; returns the screens shown.</summary>
+		public string[] Play(Action<JsonObject> change, string commands, string options = "")
 		{
 			string data = LastData = Support.TempFolder();
 			foreach (string file in Directory.GetFiles(Data))
@@ -30,7 +30,7 @@ namespace TunerLife.Tests
 			JsonNode state = JsonNode.Parse(File.ReadAllText(path));
 			change(state["Accounts"][0].AsObject());
 			File.WriteAllText(path, state.ToJsonString());
-			string output = Support.RunPlayer(data, "", "wait 8\n" + commands + "quit\n");
+			string output = Support.RunPlayer(data, options, "wait 8\n" + commands + "quit\n");
 			return Support.Screens(output);
 		}
 	}

@@ -78,6 +78,10 @@ namespace TunerLife.Tests
 					Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("BalanceIncreasedWindow]"), 10), Commands.Screen());
 					Assert.Contains("labelMoneyRUR: 20,000 RUB", Commands.Screen());
 					Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("labelMoneyRUR: 37,500 RUB"), 5), Commands.Screen());
+					// Paid once, the wallet offers the regular packs instead of the first-purchase ones.
+					commands.Run("click UITopPanelLeft.WalletShow");
+					commands.Run("wait 1");
+					Assert.Contains("labelMoney: 10,000 RUB", Commands.Screen());
 				}
 				finally
 				{

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text.Json.Nodes;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
 
@@ -31,6 +33,24 @@ namespace TunerLife.Tests
 			Assert.Contains("buttons: vip", bar);
 			Assert.Matches(@"labelTimer: 16[78]:\d\d:\d\d", bar);
 			Assert.Contains("labelMoneyEUR: 20 EUR", Window(screens[1], "UITopPanelLeft"));
+		}
+
+		[Fact]
+		public void PendingPayment_ResentAtTheNextStart_ARefusedOneIsDropped()
+		{
+			string data = Support.TempFolder();
+			foreach (string file in Directory.GetFiles(mPlayer.Data))
+				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+			string prefs = Path.Combine(data, "playerprefs.json");
+			JsonNode kept = JsonNode.Parse(File.ReadAllText(prefs));
+			kept["wallet.pending_id"] = "tlmoney_101";
+			kept["wallet.pending_token"] = "not-a-token-of-the-store";
+			File.WriteAllText(prefs, kept.ToJsonString());
+
+			string screen = Support.Screens(Support.RunPlayer(data, "", "wait 10\nscreen\nquit\n"))[0];
+			Assert.Contains("common/payment/google.notify (purchaseCancelled)", File.ReadAllText(Path.Combine(data, "player.log")));
+			Assert.DoesNotContain("wallet.pending_id", File.ReadAllText(prefs));
+			Assert.Contains("labelMoneyRUR: 35,500 RUB", Window(screen, "UITopPanelLeft"));
 		}
 
 		[Fact]

@@ -1,7 +1,7 @@
 // Stand-in of the Unity engine: AndroidJavaClass / AndroidJavaObject, the bridge to the device's Java
-// classes. The device is an Android phone with Google Play services installed: the members the
-// game asks for answer as that device does; any other class or member is logged and answers the
-// default value.
+// classes. The device is an Android phone with Google Play services installed (unless the host says
+// they are missing): the members the game asks for answer as that device does; any other class or
+// member is logged and answers the default value.
 using System;
 using System.Collections.Generic;
 
@@ -15,8 +15,8 @@ namespace UnityEngine
 			{
 				{ "com.google.android.gms.common.GoogleApiAvailability.getInstance",
 					(self, args) => new AndroidJavaObject("com.google.android.gms.common.GoogleApiAvailability", true) },
-				// ConnectionResult.SUCCESS: the services are installed and up to date.
-				{ "com.google.android.gms.common.GoogleApiAvailability.isGooglePlayServicesAvailable", (self, args) => 0 },
+				// ConnectionResult.SUCCESS (0): the services are installed and up to date; SERVICE_MISSING (1).
+				{ "com.google.android.gms.common.GoogleApiAvailability.isGooglePlayServicesAvailable", (self, args) => EngineHost.PlayServicesMissing ? 1 : 0 },
 				{ "com.unity3d.player.UnityPlayer.currentActivity",
 					(self, args) => new AndroidJavaObject("com.unity3d.player.UnityPlayerActivity", true) },
 			};

@@ -28,8 +28,18 @@ namespace UnityEngine
 		public static string SocialUserId;
 		/// <summary>Name of that player.</summary>
 		public static string SocialUserName;
+		/// <summary>The device has no Google Play services.</summary>
+		public static bool PlayServicesMissing;
 		/// <summary>That player's friends on the game service: id -> name.</summary>
 		public static readonly Dictionary<string, string> SocialFriends = new Dictionary<string, string>();
+		/// <summary>Id of the VK account signed in on the device (VK plugin); null or empty: none, so VK sign-in is denied.</summary>
+		public static string VkUserId;
+		/// <summary>Name of that account ("First Last" or "First").</summary>
+		public static string VkUserName;
+		/// <summary>That account's VK friends: id -> name.</summary>
+		public static readonly Dictionary<string, string> VkFriends = new Dictionary<string, string>();
+		/// <summary>Ids of those friends who have the game installed (VK's app users).</summary>
+		public static readonly HashSet<string> VkAppUsers = new HashSet<string>();
 
 		internal static readonly object Sync = new object();
 

@@ -1,7 +1,14 @@
-// Stand-in of the VK plugin (com.playGenesis.VkUnityPlugin), the sign-in service of VKontakte. The
-// service is not rebuilt: there is no VK account here, so Login answers AccessDenied on the next
-// frame and every API call answers an authorization error.
+// Stand-in of the VK plugin (com.playGenesis.VkUnityPlugin), the sign-in service of VKontakte. It
+// signs in the VK account the player names (EngineHost.VkUserId, VkUserName) and answers the API
+// calls on the next frame, as VK would, from that account and its friends (EngineHost.VkFriends,
+// the app users among them in VkAppUsers). It keeps in memory what the game sends: the app
+// requests, the wall posts, the photo albums and the saved photos. With no account, Login answers
+// AccessDenied and every call answers the authorization error.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 namespace com.playGenesis.VkUnityPlugin
@@ -42,11 +49,56 @@ namespace com.playGenesis.VkUnityPlugin
 		}
 	}
 
+	/// <summary>An app request (apps.sendRequest) sent to a friend.</summary>
+	public class VkAppRequest
+	{
+		public int id;
+		public string user_id;
+		public string type;
+		public string text;
+		public string name;
+		public string key;
+	}
+
+	/// <summary>A post on a wall (wall.post).</summary>
+	public class VkPost
+	{
+		public int post_id;
+		public string owner_id;
+		public string message;
+		public string attachments;
+	}
+
+	/// <summary>A photo album of the account (photos.createAlbum).</summary>
+	public class VkAlbum
+	{
+		public int id;
+		public string title;
+		public string description;
+	}
+
+	/// <summary>A photo saved to an album (photos.save).</summary>
+	public class VkPhoto
+	{
+		public int id;
+		public long album_id;
+		public string text;
+	}
+
 	public class VkApi : MonoBehaviour
 	{
+		/// <summary>Where photos.getUploadServer sends uploads (the player maps the host to its content server).</summary>
+		public const string UPLOAD_URL = "http://cdn.game.example/vk/upload";
+
 		private static VkApi sInstance;
 
 		public static VKToken CurrentToken = new VKToken();
+
+		/// <summary>What the account has sent, in order.</summary>
+		public static readonly List<VkAppRequest> Requests = new List<VkAppRequest>();
+		public static readonly List<VkPost> Posts = new List<VkPost>();
+		public static readonly List<VkAlbum> Albums = new List<VkAlbum>();
+		public static readonly List<VkPhoto> Photos = new List<VkPhoto>();
 
 		public event Action LoggedIn;
 		public event EventHandler<Error> AccessDenied;
@@ -73,34 +125,168 @@ namespace com.playGenesis.VkUnityPlugin
 
 		public bool IsUserLoggedIn { get { return CurrentToken.TokenValidFor() > 0; } }
 
-		/// <summary>No VK account: access is denied on the next frame.</summary>
+		/// <summary>On the next frame: with an account, a token for it for a day and LoggedIn; else AccessDenied.</summary>
 		public void Login()
 		{
 			EngineHost.RunOnMainThread(() =>
 			{
-				if (AccessDenied != null) AccessDenied(this, NoAccount());
+				if (string.IsNullOrEmpty(EngineHost.VkUserId))
+				{
+					if (AccessDenied != null) AccessDenied(this, Fail(5, "User authorization failed: no access_token passed."));
+					return;
+				}
+				CurrentToken = new VKToken
+				{
+					access_token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant(),
+					user_id = EngineHost.VkUserId,
+					expires_in = 86400,
+					tokenRecievedTime = DateTime.Now
+				};
+				if (LoggedIn != null) LoggedIn();
 			});
 		}
 
-		/// <summary>No token: the request answers the authorization error on the next frame.</summary>
+		/// <summary>On the next frame: the response (or the error) VK gives to the account signed in.</summary>
 		public void Call(VKRequest request)
 		{
 			EngineHost.RunOnMainThread(() =>
 			{
 				request.response = null;
-				request.error = NoAccount();
+				request.error = null;
+				if (!IsUserLoggedIn || string.IsNullOrEmpty(EngineHost.VkUserId) || CurrentToken.user_id != EngineHost.VkUserId)
+					request.error = Fail(5, "User authorization failed: no access_token passed.");
+				else
+				{
+					JsonNode response = Answer(request.url);
+					if (response == null) request.error = Fail(3, "Unknown method passed.");
+					else request.response = new JsonObject { ["response"] = response }.ToJsonString();
+				}
 				if (request.CallBackFunction != null) request.CallBackFunction(request);
 			});
 		}
 
-		private static Error NoAccount()
+		/// <summary>The answer to "method?key=value&amp;..." (values unescaped, as the game sends them); null for an unknown method.</summary>
+		private static JsonNode Answer(string url)
 		{
-			const string message = "User authorization failed: no access_token passed.";
+			int query = url.IndexOf('?');
+			string method = query < 0 ? url : url.Substring(0, query);
+			Dictionary<string, string> p = new Dictionary<string, string>();
+			if (query >= 0)
+				foreach (string pair in url.Substring(query + 1).Split('&'))
+				{
+					int eq = pair.IndexOf('=');
+					if (eq < 0) p[pair] = string.Empty;
+					else p[pair.Substring(0, eq)] = pair.Substring(eq + 1);
+				}
+			string me = EngineHost.VkUserId;
+			bool extended = p.ContainsKey("fields") || Param(p, "extended") == "1";
+			List<string> invitable = EngineHost.VkFriends.Keys.Where(id => !EngineHost.VkAppUsers.Contains(id)).ToList();
+
+			switch (method)
+			{
+				case "users.get":
+					string ids = Param(p, "user_ids");
+					return new JsonArray((string.IsNullOrEmpty(ids) ? new[] { me } : ids.Split(','))
+						.Where(id => id == me || EngineHost.VkFriends.ContainsKey(id)).Select(Profile).ToArray());
+				case "friends.get":
+					return Page(EngineHost.VkFriends.Keys.ToList(), extended, 0, int.MaxValue);
+				case "friends.getAppUsers":
+					return new JsonArray(EngineHost.VkFriends.Keys.Where(EngineHost.VkAppUsers.Contains).Select(Id).ToArray());
+				case "friends.getOnline":
+					// Strings, not numbers: VKProvider.OnOnlineFriends copies the ids into a string[].
+					return new JsonArray(EngineHost.VkFriends.Keys.Where(EngineHost.VkAppUsers.Contains).Select(id => (JsonNode)id).ToArray());
+				case "apps.getFriendsList":
+					int offset, count;
+					if (!int.TryParse(Param(p, "offset"), out offset)) offset = 0;
+					if (!int.TryParse(Param(p, "count"), out count)) count = 20;
+					return Page(invitable, extended, offset, count);
+				case "apps.sendRequest":
+					Requests.Add(new VkAppRequest { id = Requests.Count + 1, user_id = Param(p, "user_id"), type = Param(p, "type"), text = Param(p, "text"), name = Param(p, "name"), key = Param(p, "key") });
+					return Requests.Count;
+				case "wall.post":
+					Posts.Add(new VkPost { post_id = Posts.Count + 1, owner_id = Param(p, "owner_id") ?? me, message = Param(p, "message"), attachments = Param(p, "attachments") });
+					return new JsonObject { ["post_id"] = Posts.Count };
+				case "photos.getAlbums":
+					return new JsonObject { ["count"] = Albums.Count, ["items"] = new JsonArray(Albums.Select(Album).ToArray()) };
+				case "photos.createAlbum":
+					Albums.Add(new VkAlbum { id = Albums.Count + 1, title = Param(p, "title") ?? string.Empty, description = Param(p, "description") ?? string.Empty });
+					return Album(Albums[Albums.Count - 1]);
+				case "photos.getUploadServer":
+					return new JsonObject { ["upload_url"] = UPLOAD_URL, ["album_id"] = Number(Param(p, "album_id")), ["user_id"] = Id(me) };
+				case "photos.save":
+					VkPhoto photo = new VkPhoto { id = Photos.Count + 1, album_id = Number(Param(p, "album_id")), text = Param(p, "description") ?? string.Empty };
+					Photos.Add(photo);
+					return new JsonArray(new JsonObject { ["id"] = photo.id, ["album_id"] = photo.album_id, ["owner_id"] = Id(me), ["text"] = photo.text });
+				default:
+					return null;
+			}
+		}
+
+		private static string Param(Dictionary<string, string> p, string key)
+		{
+			string value;
+			return p.TryGetValue(key, out value) ? value : null;
+		}
+
+		private static long Number(string text)
+		{
+			long n;
+			return long.TryParse(text, out n) ? n : 0;
+		}
+
+		/// <summary>An id as VK gives it: a number (kept as text if it is not one).</summary>
+		private static JsonNode Id(string id)
+		{
+			long n;
+			return long.TryParse(id, out n) ? (JsonNode)n : id;
+		}
+
+		/// <summary>{count, items}: the ids from offset on, as profiles when fields are asked for.</summary>
+		private static JsonObject Page(List<string> ids, bool extended, int offset, int count)
+		{
+			IEnumerable<string> page = ids.Skip(Math.Max(0, offset)).Take(Math.Max(0, count));
+			return new JsonObject { ["count"] = ids.Count, ["items"] = new JsonArray(page.Select(id => extended ? Profile(id) : Id(id)).ToArray()) };
+		}
+
+		/// <summary>The user's profile with the fields VKProvider asks for; app users count as online.</summary>
+		private static JsonNode Profile(string id)
+		{
+			string name = id == EngineHost.VkUserId ? EngineHost.VkUserName : EngineHost.VkFriends[id];
+			name = (name ?? string.Empty).Trim();
+			int space = name.IndexOf(' ');
+			bool online = id == EngineHost.VkUserId || EngineHost.VkAppUsers.Contains(id);
+			return new JsonObject
+			{
+				["id"] = Id(id),
+				["first_name"] = space < 0 ? name : name.Substring(0, space),
+				["last_name"] = space < 0 ? string.Empty : name.Substring(space + 1).Trim(),
+				["domain"] = "id" + id,
+				["sex"] = 0,
+				["photo_50"] = "http://cdn.game.example/vk/camera_50.png",
+				["photo_100"] = "http://cdn.game.example/vk/camera_100.png",
+				["online"] = online ? 1 : 0
+			};
+		}
+
+		private static JsonNode Album(VkAlbum album)
+		{
+			return new JsonObject
+			{
+				["id"] = album.id,
+				["owner_id"] = Id(EngineHost.VkUserId),
+				["title"] = album.title,
+				["description"] = album.description,
+				["size"] = Photos.Count(photo => photo.album_id == album.id)
+			};
+		}
+
+		private static Error Fail(int code, string message)
+		{
 			return new Error
 			{
-				error_code = "5",
+				error_code = code.ToString(),
 				error_msg = message,
-				fullJson = "{\"error\":{\"error_code\":5,\"error_msg\":\"" + message + "\"}}"
+				fullJson = new JsonObject { ["error"] = new JsonObject { ["error_code"] = code, ["error_msg"] = message } }.ToJsonString()
 			};
 		}
 	}
