@@ -56,6 +56,8 @@ namespace TunerLife.GameServer
 		public JsonNode TutorialStage = new JsonObject();
 		public JsonObject Info;
 		public DateTime? LastDailyMoney;
+		/// <summary>The UTC day of the last paid wall post.</summary>
+		public DateTime? LastWallPost;
 		public JsonArray Cars = new JsonArray();
 		public int CarSlots;
 		public int CurrentCarId;

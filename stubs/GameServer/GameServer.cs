@@ -1,8 +1,8 @@
 // Stand-in of the game's servers: one listener on 127.0.0.1 that tells the protocol by the first
 // bytes. An HTTP GET/HEAD/POST is the content server (config, server list, version, locale files,
-// blank images, silent voice lines, the upload server's drawings) or is upgraded to a WebSocket
-// carrying the game protocol as JSON text frames; anything else is the game protocol over TCP: one
-// JSON object per message, after its UTF-8 byte length as a 4-byte big-endian integer.
+// blank images, silent voice lines, the upload server's drawings, VK's photo uploads) or is upgraded
+// to a WebSocket carrying the game protocol as JSON text frames; anything else is the game protocol
+// over TCP: one JSON object per message, after its UTF-8 byte length as a 4-byte big-endian integer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -326,6 +326,11 @@ namespace TunerLife.GameServer
 				status = Upload(query >= 0 ? target.Substring(query + 1) : string.Empty, posted, headers);
 				body = Encoding.UTF8.GetBytes(status == 200 ? "ok" : "error " + status);
 			}
+			else if (path == "/vk/upload" && posted != null)
+			{
+				body = Encoding.UTF8.GetBytes(VkUpload(query >= 0 ? target.Substring(query + 1) : string.Empty, posted, headers).ToJsonString());
+				status = 200;
+			}
 			else
 			{
 				body = GetContent(path, out contentType);
@@ -449,6 +454,31 @@ namespace TunerLife.GameServer
 				}
 			}
 			return 200;
+		}
+
+		/// <summary>
+		/// VK's photo upload server (the address the VK plugin stand-in gives): keeps the file as
+		/// vk/&lt;n&gt;.jpg and answers what photos.save takes: server, photos_list, aid (of the
+		/// address's query) and hash.
+		/// </summary>
+		private JsonObject VkUpload(string query, byte[] posted, Dictionary<string, string> headers)
+		{
+			string folder = Path.Combine(UploadFolder(), "vk");
+			string name;
+			lock (mUploadLock)
+			{
+				Directory.CreateDirectory(folder);
+				name = (Directory.GetFiles(folder).Length + 1) + ".jpg";
+				File.WriteAllBytes(Path.Combine(folder, name), MultipartFile(posted, headers) ?? new byte[0]);
+			}
+			Match aid = Regex.Match(query, @"(?:^|&)aid=(\d+)");
+			return new JsonObject
+			{
+				["server"] = 1,
+				["photos_list"] = new JsonArray(new JsonObject { ["photo"] = name }).ToJsonString(),
+				["aid"] = aid.Success ? int.Parse(aid.Groups[1].Value) : 0,
+				["hash"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(name))).ToLowerInvariant(),
+			};
 		}
 
 		/// <summary>

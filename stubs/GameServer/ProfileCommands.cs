@@ -1,6 +1,7 @@
-// Stand-in of the game's servers: the profile's statistics and badges, the tournament and the actions
-// on another player's garage. Badges and the tournament count what RaceCommands keeps on the account;
-// the tournament is the catalog calendar's "race.competition", begun at midnight UTC.
+// Stand-in of the game's servers: the profile's statistics and badges, the tournament, the wall post's
+// reward and the actions on another player's garage. Badges and the tournament count what
+// RaceCommands keeps on the account; the tournament is the catalog calendar's "race.competition",
+// begun at midnight UTC.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,7 @@ namespace TunerLife.GameServer
 		private void AddProfileHandlers()
 		{
 			mHandlers["badge.get"] = BadgeGet;
+			mHandlers["user.postWall"] = PostWall;
 			mHandlers["competition.rating"] = CompetitionRating;
 			mHandlers["garage.giveMoney"] = GiveMoney;
 			mHandlers["garage.giveBeer"] = GiveBeer;
@@ -182,6 +184,22 @@ namespace TunerLife.GameServer
 		}
 
 		/// <summary>The other player acted on, by id or else by networkid and networktype; "ok" or the error code.</summary>
+		/// <summary>A post on the player's wall pays the catalog's postWall once per UTC day; answers the fields asked for in get.</summary>
+		private string PostWall(Connection connection, JsonObject args, JsonObject reply)
+		{
+			Account account = connection.Account;
+			if (account.LastWallPost != DateTime.UtcNow.Date)
+			{
+				account.LastWallPost = DateTime.UtcNow.Date;
+				account.MoneyRU += (int)mCatalog["postWall"]["moneyRU"];
+				account.MoneyEU += (int)mCatalog["postWall"]["moneyEU"];
+			}
+			reply["moneyRU"] = account.MoneyRU;
+			reply["moneyEU"] = account.MoneyEU;
+			reply["reputation"] = account.Reputation;
+			return "ok";
+		}
+
 		private string GarageTarget(Connection connection, JsonObject args, out Account target)
 		{
 			int? id = Int(args, "id");

@@ -46,12 +46,36 @@ namespace PlayerHost
 							EngineHost.VkFriends[id] = name.TrimEnd('*');
 						}
 						break;
+					case "--fb":
+						EngineHost.FbUserId = args[i + 1].Split('=')[0];
+						EngineHost.FbUserName = args[i + 1].Substring(args[i + 1].IndexOf('=') + 1);
+						break;
+					case "--fb-friends":
+						foreach (string friend in args[i + 1].Split(','))
+						{
+							string id = friend.Split('=')[0], name = friend.Substring(friend.IndexOf('=') + 1);
+							if (name.EndsWith("*")) EngineHost.FbAppUsers.Add(id);
+							EngineHost.FbFriends[id] = name.TrimEnd('*');
+						}
+						break;
+					case "--ok":
+						EngineHost.OkUserId = args[i + 1].Split('=')[0];
+						EngineHost.OkUserName = args[i + 1].Substring(args[i + 1].IndexOf('=') + 1);
+						break;
+					case "--ok-friends":
+						foreach (string friend in args[i + 1].Split(','))
+						{
+							string id = friend.Split('=')[0], name = friend.Substring(friend.IndexOf('=') + 1);
+							if (name.EndsWith("*")) EngineHost.OkAppUsers.Add(id);
+							EngineHost.OkFriends[id] = name.TrimEnd('*');
+						}
+						break;
 					case "--version": version = args[i + 1]; break;
 					case "--fake-network": fakeNetwork = args[i + 1]; break;
 					case "--play-services": EngineHost.PlayServicesMissing = args[i + 1] == "missing"; break;
 					case "--lang": Application.systemLanguage = args[i + 1] == "ru" ? SystemLanguage.Russian : SystemLanguage.English; break;
 					default:
-						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--friends ID=NAME,...] [--vk ID=NAME] [--vk-friends ID=NAME[*],...] [--fake-network 0|1] [--play-services installed|missing] [--lang en|ru] [--version X.Y.Z]");
+						Console.Error.WriteLine("usage: [--server HOST:PORT] [--data DIR] [--user-id ID] [--user-name NAME] [--friends ID=NAME,...] [--vk ID=NAME] [--vk-friends ID=NAME[*],...] [--fb ID=NAME] [--fb-friends ID=NAME[*],...] [--ok ID=NAME] [--ok-friends ID=NAME[*],...] [--fake-network 0|1] [--play-services installed|missing] [--lang en|ru] [--version X.Y.Z]");
 						return 2;
 				}
 			}

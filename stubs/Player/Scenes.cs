@@ -22,7 +22,6 @@ namespace PlayerHost
 			{ "UI/_Panels/GetAchievementWindow", new[] { typeof(AchievementReachedWindow) } },
 			{ "UI/_Panels/WalletConfirmWindow", new[] { typeof(BalanceIncreasedWindow) } },
 			{ "UI/_Panels/TournamentRatingWindow", new[] { typeof(TournamentRatingWindow) } },
-			{ "UI/_Panels/ReloginWindow", new[] { typeof(CyroNor.SocialAuthNeededWindow) } },
 			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
 			{ "UI/_Panels/StarterPackWindow", new[] { typeof(StarterPackWindow) } },
 			{ UIChooseAccountWindow.PREFAB_PATH, new[] { typeof(UIChooseAccountWindow) } },
@@ -83,6 +82,14 @@ namespace PlayerHost
 				GameObject arrow = new GameObject("TutorialArrow");
 				arrow.AddComponent<UISprite>().spriteName = "tutorial_arrow";
 				return arrow;
+			});
+			// The log-in prompt of a post that needs a network: its text and its button.
+			EngineHost.RegisterPrefab(CyroNor.SocialAuthNeededWindow.PREFAB_PATH, () => {
+				GameObject go = Filler.Window("SocialAuthNeededWindow", typeof(CyroNor.UIDialogWindow), typeof(CyroNor.SocialAuthNeededWindow));
+				Transform panel = go.transform.Find("panel");
+				Filler.Child(panel, "Label", typeof(UILabel)).gameObject.AddComponent<LocaleLabel>().text = "RELOGIN_WINDOW_TEXT";
+				Filler.Child(panel, "buttonAuth", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<CyroNor.SocialAuthNeededWindow>(), "OnButtonAuth"));
+				return go;
 			});
 			// The rate prompt: its text and its two buttons.
 			EngineHost.RegisterPrefab("UI/_Panels/RateWindow", () => {
@@ -473,6 +480,8 @@ namespace PlayerHost
 				Filler.Child(result.transform, "Btn" + side + "Help", null);
 				Filler.Child(result.transform, "Result" + side + "AvatarBack", typeof(UI2DSprite));
 			}
+			// The screenshot's frame.
+			Filler.Child(result.transform, "ResultBack", typeof(UISprite));
 
 			// The championship's parts show only when the result asks for them.
 			foreach (GameObject part in new[] { result.ChampionshipHideContainer, result.ChampionshipLoseContainer, result.ChampionshipLoseMedal, result.ChampionshipLoseCrown,

@@ -478,6 +478,7 @@ namespace CyroNor.TunerLife
 				
 				SocialNetwork.UsersRequestSentEvent += OnSocNetRequestSent;
 				SocialNetwork.UsersRequestFailedEvent += OnSocNetRequestFailed;
+				SocialNetwork.NonLocalLoginNeededEvent += OnSocNetNonLocalLoginNeeded;
 			}
 		}
 		
@@ -588,6 +589,10 @@ namespace CyroNor.TunerLife
 			errMessage.text = LocaleManager.GetString( "USER_REQUEST_SUCCESS" );
 			
 			GameEventDispatcher.GameEvent( ClientEvent.WindowMessageShow, new object[]{errMessage} );
+		}
+		
+		private void OnSocNetNonLocalLoginNeeded(DataEventArgs e) {
+			SocialAuthNeededWindow.Show();
 		}
 		
 		private void OnSocNetRequestFailed(DataEventArgs e) {

@@ -40,6 +40,22 @@ namespace UnityEngine
 		public static readonly Dictionary<string, string> VkFriends = new Dictionary<string, string>();
 		/// <summary>Ids of those friends who have the game installed (VK's app users).</summary>
 		public static readonly HashSet<string> VkAppUsers = new HashSet<string>();
+		/// <summary>Id of the Facebook account signed in on the device; null or empty: none, so Facebook sign-in fails.</summary>
+		public static string FbUserId;
+		/// <summary>Name of that account ("First Last" or "First").</summary>
+		public static string FbUserName;
+		/// <summary>That account's Facebook friends: id -> name.</summary>
+		public static readonly Dictionary<string, string> FbFriends = new Dictionary<string, string>();
+		/// <summary>Ids of those friends who have the game installed.</summary>
+		public static readonly HashSet<string> FbAppUsers = new HashSet<string>();
+		/// <summary>Id of the Odnoklassniki account signed in on the device; null or empty: none, so OK sign-in fails.</summary>
+		public static string OkUserId;
+		/// <summary>Name of that account ("First Last" or "First").</summary>
+		public static string OkUserName;
+		/// <summary>That account's Odnoklassniki friends: id -> name.</summary>
+		public static readonly Dictionary<string, string> OkFriends = new Dictionary<string, string>();
+		/// <summary>Ids of those friends who have the game installed.</summary>
+		public static readonly HashSet<string> OkAppUsers = new HashSet<string>();
 
 		internal static readonly object Sync = new object();
 

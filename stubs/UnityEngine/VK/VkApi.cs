@@ -212,7 +212,7 @@ namespace com.playGenesis.VkUnityPlugin
 					Albums.Add(new VkAlbum { id = Albums.Count + 1, title = Param(p, "title") ?? string.Empty, description = Param(p, "description") ?? string.Empty });
 					return Album(Albums[Albums.Count - 1]);
 				case "photos.getUploadServer":
-					return new JsonObject { ["upload_url"] = UPLOAD_URL, ["album_id"] = Number(Param(p, "album_id")), ["user_id"] = Id(me) };
+					return new JsonObject { ["upload_url"] = UPLOAD_URL + "?aid=" + Param(p, "album_id"), ["album_id"] = Number(Param(p, "album_id")), ["user_id"] = Id(me) };
 				case "photos.save":
 					VkPhoto photo = new VkPhoto { id = Photos.Count + 1, album_id = Number(Param(p, "album_id")), text = Param(p, "description") ?? string.Empty };
 					Photos.Add(photo);
