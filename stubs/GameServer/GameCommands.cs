@@ -579,10 +579,10 @@ namespace TunerLife.GameServer
 			CarSummary(account, reply);
 			reply["cars"] = account.Cars.DeepClone();
 			reply["inventory"] = account.Inventory.DeepClone();
+			reply["moneyRU"] = account.MoneyRU;
+			reply["moneyEU"] = account.MoneyEU;
 			if (own)
 			{
-				reply["moneyRU"] = account.MoneyRU;
-				reply["moneyEU"] = account.MoneyEU;
 				reply["tutorialStage"] = account.TutorialStage.DeepClone();
 				reply["variables"] = new JsonArray();
 				reply["carSlotPrice"] = mCatalog["carSlotPrice"].DeepClone();

@@ -464,42 +464,61 @@ namespace TunerLife.GameServer
 		private JsonObject VkUpload(string query, byte[] posted, Dictionary<string, string> headers)
 		{
 			string folder = Path.Combine(UploadFolder(), "vk");
-			string name;
+			JsonArray photos = new JsonArray();
 			lock (mUploadLock)
 			{
 				Directory.CreateDirectory(folder);
-				name = (Directory.GetFiles(folder).Length + 1) + ".jpg";
-				File.WriteAllBytes(Path.Combine(folder, name), MultipartFile(posted, headers) ?? new byte[0]);
+				foreach (byte[] file in MultipartFiles(posted, headers))
+				{
+					string name = (Directory.GetFiles(folder).Length + 1) + ".jpg";
+					File.WriteAllBytes(Path.Combine(folder, name), file);
+					photos.Add(new JsonObject { ["photo"] = name });
+				}
 			}
 			Match aid = Regex.Match(query, @"(?:^|&)aid=(\d+)");
+			string list = photos.ToJsonString();
 			return new JsonObject
 			{
 				["server"] = 1,
-				["photos_list"] = new JsonArray(new JsonObject { ["photo"] = name }).ToJsonString(),
+				["photos_list"] = list,
 				["aid"] = aid.Success ? int.Parse(aid.Groups[1].Value) : 0,
-				["hash"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(name))).ToLowerInvariant(),
+				["hash"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(list))).ToLowerInvariant(),
 			};
 		}
 
-		/// <summary>
-		/// The first part's bytes of a multipart/form-data body: from the end of its head to the next
-		/// "\r\n--boundary", or to the end when that is missing (the game leaves off the closing "--").
-		/// </summary>
 		private static byte[] MultipartFile(byte[] posted, Dictionary<string, string> headers)
 		{
+			List<byte[]> files = MultipartFiles(posted, headers);
+			return files.Count > 0 ? files[0] : null;
+		}
+
+		/// <summary>
+		/// The parts' bytes of a multipart/form-data body: each from the end of its head to the next
+		/// "\r\n--boundary", or to the end when that is missing (the game leaves off the closing "--").
+		/// </summary>
+		private static List<byte[]> MultipartFiles(byte[] posted, Dictionary<string, string> headers)
+		{
+			List<byte[]> files = new List<byte[]>();
 			Match boundary = Regex.Match(headers.GetValueOrDefault("Content-Type") ?? string.Empty, "boundary=\"?([^\";]+)");
 			if (posted == null || !boundary.Success)
 			{
-				return null;
+				return files;
 			}
-			int start = posted.AsSpan().IndexOf("\r\n\r\n"u8);
-			if (start < 0)
+			byte[] next = Encoding.ASCII.GetBytes("\r\n--" + boundary.Groups[1].Value);
+			int start = 0;
+			while (start < posted.Length)
 			{
-				return null;
+				int head = posted.AsSpan(start).IndexOf("\r\n\r\n"u8);
+				if (head < 0)
+				{
+					break;
+				}
+				start += head + 4;
+				int length = posted.AsSpan(start).IndexOf(next);
+				files.Add(posted.AsSpan(start, length >= 0 ? length : posted.Length - start).ToArray());
+				start = length >= 0 ? start + length + next.Length : posted.Length;
 			}
-			start += 4;
-			int length = posted.AsSpan(start).IndexOf(Encoding.ASCII.GetBytes("\r\n--" + boundary.Groups[1].Value));
-			return posted.AsSpan(start, length >= 0 ? length : posted.Length - start).ToArray();
+			return files;
 		}
 
 		/// <summary>The uploaded files' folder: "upload" beside the state file, else in a temp folder of this server's.</summary>

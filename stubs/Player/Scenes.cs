@@ -91,6 +91,32 @@ namespace PlayerHost
 				Filler.Child(panel, "buttonAuth", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<CyroNor.SocialAuthNeededWindow>(), "OnButtonAuth"));
 				return go;
 			});
+			// The photo magazine's cover (the viewer's name, the quote, the girl, the avatar, the cover's
+			// camera) and the car's three views it shoots, each on its background.
+			EngineHost.RegisterPrefab(PhotoMagazineWindow.PREFAB_PATH, () => {
+				GameObject go = Filler.Window("PhotoMagazineWindow", typeof(CyroNor.UIDialogWindow), typeof(PhotoMagazineWindow));
+				Transform cover = go.GetComponent<PhotoMagazineWindow>().content.transform;
+				Filler.Child(cover, "User Name", typeof(UILabel));
+				Filler.Fill(Filler.Child(cover, "Girl", typeof(PhotoMagazineGirl)).GetComponent<PhotoMagazineGirl>());
+				Filler.Fill(Filler.Child(cover, "Avatar", typeof(PhotoMagazineUserAvatar)).GetComponent<PhotoMagazineUserAvatar>());
+				return go;
+			});
+			foreach (PhotoMagazineCar.CarView view in new[] { PhotoMagazineCar.CarView.Front, PhotoMagazineCar.CarView.Angle, PhotoMagazineCar.CarView.Side })
+				EngineHost.RegisterPrefab("PhotoMagazine/PhotoMagazineCar " + view, () => {
+					PhotoMagazineCar car = new GameObject("PhotoMagazineCar " + view).AddComponent<PhotoMagazineCar>();
+					car.view = view;
+					car.textureBack = Sprite.Create(new Texture2D(1024, 512) { name = "PhotoMagazine/back_" + view }, new Rect(0, 0, 1024, 512), new Vector2(0.5f, 0.5f));
+					Filler.Fill(car);
+					return car.gameObject;
+				});
+			// The question before the VK album is made: its text and its button.
+			EngineHost.RegisterPrefab("UI/_Panels/VKCreatePhotoAlbumConfirmWindow", () => {
+				GameObject go = Filler.Window("VKCreatePhotoAlbumConfirmWindow", typeof(CyroNor.UIDialogWindow), typeof(VKCreatePhotoAlbumConfirmWindow));
+				Transform panel = go.transform.Find("panel");
+				Filler.Child(panel, "Label", typeof(UILabel)).gameObject.AddComponent<LocaleLabel>().text = "VK_PHOTO_ALBUM_CONFIRM";
+				Filler.Child(panel, "buttonCreate", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<VKCreatePhotoAlbumConfirmWindow>(), "CreateAlbum"));
+				return go;
+			});
 			// The rate prompt: its text and its two buttons.
 			EngineHost.RegisterPrefab("UI/_Panels/RateWindow", () => {
 				GameObject go = Filler.Window("RateGameWindow", typeof(CyroNor.UIDialogWindow), typeof(RateGameWindow));
@@ -254,6 +280,8 @@ namespace PlayerHost
 			Filler.Window("UIMuteWindow", typeof(UIMuteWindow));
 			Filler.Window("UIPlayerPopup", typeof(UIPlayerPopup));
 			new GameObject("UIVipDialog").AddComponent<UIVipDialog>();
+			// The camera that shoots the photo magazine's car pictures.
+			new GameObject("PhotoMagazineRoot").AddComponent<Camera>().gameObject.AddComponent<PhotoMagazineRoot>();
 			// The settings slide in on the top panel's radio button.
 			SettingsWindow settingsWindow = Filler.Window("SettingsWindow", typeof(SettingsWindow)).GetComponent<SettingsWindow>();
 			settingsWindow.popupLanguages.onChange.Add(new EventDelegate(settingsWindow, "OnLanguageSelected"));

@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+using static TunerLife.Tests.GarageTests;
+
+namespace TunerLife.Tests
+{
+	/// <summary>The sign-in networks: VK through its plugin, its posts and album, the choose-account window, the fake network.</summary>
+	public class NetworksTests : IClassFixture<PlayerWithCar>
+	{
+		private const string Vk = "--vk 5001=Ann --vk-friends \"5002=Bob Ray*,5003=Carl Fox\"";
+		private readonly PlayerWithCar mPlayer;
+
+		public NetworksTests(PlayerWithCar player)
+		{
+			mPlayer = player;
+		}
+
+		private static void Change(string file, System.Action<JsonNode> change)
+		{
+			JsonNode node = JsonNode.Parse(File.ReadAllText(file));
+			change(node);
+			File.WriteAllText(file, node.ToJsonString());
+		}
+
+		[Fact]
+		public void VK_SignsInThroughThePlugin_AQuestShareAndThePhotoMagazineArePosted()
+		{
+			string data = Support.TempFolder();
+			foreach (string file in Directory.GetFiles(mPlayer.Data))
+				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+			// The device last signed in through VK, as after a VK log-in.
+			Change(Path.Combine(data, "playerprefs.json"), prefs => prefs["last_login_network"] = "VK");
+			string screen = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nclick UIDailyBonus.Hide\nscreen\n"
+				+ "click UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nquit\n"))[0];
+			JsonNode ann = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server.json")))["Accounts"].AsArray().Single(a => (string)a["NetworkType"] == "VK");
+			Assert.Equal("5001", (string)ann["NetworkId"]);
+			Assert.Contains("labelMoneyRUR: 50,500 RUB", Window(screen, "UITopPanelLeft"));
+
+			// Ann has some reputation, so the Google Play account of the device is offered too; she joined the group.
+			Change(Path.Combine(data, "server.json"), state => {
+				JsonNode vk = state["Accounts"].AsArray().Single(a => (string)a["NetworkType"] == "VK");
+				vk["GroupJoined"] = true;
+				vk["Reputation"] = 10;
+			});
+			string[] screens = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nscreen\nclick UIChooseAccountWindow.KeepCurrent\n"
+				+ "click UIBottomPanel.PDA\nwait 2\nclick UIPDA.Quests\nwait 1\nclick UIPDAQuestTask#2.OnBtnCheckClick\nwait 2\nscreen\n"
+				+ "set QuestCompleteWindow.toggleShare true\nclick QuestCompleteWindow.OnButtonCloseClick\nwait 2\n"
+				+ "click MainApp.ShowPhotoMagazine\nwait 2\nclick PhotoMagazineWindow.Post\nwait 5\nclick VKCreatePhotoAlbumConfirmWindow.CreateAlbum\nwait 4\nquit\n"));
+			string choose = Window(screens[0], "UIDialogWindow + UIChooseAccountWindow");
+			Assert.Contains("labelCurrent: Ann", choose);
+			Assert.Matches("labelOther: .* / 1 / 35,500 RUB 30 EUR", choose);
+			Assert.Contains("Label QuestName: Join the group", Window(screens[1], "UIDialogWindow + QuestCompleteWindow"));
+			string log = File.ReadAllText(Path.Combine(data, "player.log"));
+			Assert.Contains("[VK] Request wall.post", log);
+			Assert.Contains("user.postWall (ok)", log);
+			// The cover and the car's three pictures, uploaded to the album.
+			Assert.Equal(4, Directory.GetFiles(Path.Combine(data, "upload", "vk")).Length);
+		}
+
+		[Fact]
+		public void FakeNetwork_KeepsItsViewerIdAcrossStarts()
+		{
+			string data = Support.TempFolder();
+			for (int i = 0; i < 2; i++)
+				Support.RunPlayer(data, "--fake-network 1", "wait 9\nquit\n");
+			string id = (string)JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["com.cyronor.social.DummyUnitySocialAPIProvider.fake_uid"];
+			Assert.Matches("^[0-9a-f-]{36}$", id);
+			Assert.Equal(1, Support.Accounts(data).GetArrayLength());
+			Assert.Equal(id, Support.Accounts(data)[0].GetProperty("NetworkId").GetString());
+			Assert.Equal(2, Support.Accounts(data)[0].GetProperty("LoginCount").GetInt32());
+		}
+	}
+}
