@@ -3,6 +3,7 @@
 // first scene and runs frames, reading typed commands from standard input.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -30,46 +31,13 @@ namespace PlayerHost
 					case "--data": data = args[i + 1]; break;
 					case "--user-id": userId = args[i + 1]; break;
 					case "--user-name": userName = args[i + 1]; break;
-					case "--friends":
-						foreach (string friend in args[i + 1].Split(','))
-							EngineHost.SocialFriends[friend.Split('=')[0]] = friend.Substring(friend.IndexOf('=') + 1);
-						break;
-					case "--vk":
-						EngineHost.VkUserId = args[i + 1].Split('=')[0];
-						EngineHost.VkUserName = args[i + 1].Substring(args[i + 1].IndexOf('=') + 1);
-						break;
-					case "--vk-friends":
-						foreach (string friend in args[i + 1].Split(','))
-						{
-							string id = friend.Split('=')[0], name = friend.Substring(friend.IndexOf('=') + 1);
-							if (name.EndsWith("*")) EngineHost.VkAppUsers.Add(id);
-							EngineHost.VkFriends[id] = name.TrimEnd('*');
-						}
-						break;
-					case "--fb":
-						EngineHost.FbUserId = args[i + 1].Split('=')[0];
-						EngineHost.FbUserName = args[i + 1].Substring(args[i + 1].IndexOf('=') + 1);
-						break;
-					case "--fb-friends":
-						foreach (string friend in args[i + 1].Split(','))
-						{
-							string id = friend.Split('=')[0], name = friend.Substring(friend.IndexOf('=') + 1);
-							if (name.EndsWith("*")) EngineHost.FbAppUsers.Add(id);
-							EngineHost.FbFriends[id] = name.TrimEnd('*');
-						}
-						break;
-					case "--ok":
-						EngineHost.OkUserId = args[i + 1].Split('=')[0];
-						EngineHost.OkUserName = args[i + 1].Substring(args[i + 1].IndexOf('=') + 1);
-						break;
-					case "--ok-friends":
-						foreach (string friend in args[i + 1].Split(','))
-						{
-							string id = friend.Split('=')[0], name = friend.Substring(friend.IndexOf('=') + 1);
-							if (name.EndsWith("*")) EngineHost.OkAppUsers.Add(id);
-							EngineHost.OkFriends[id] = name.TrimEnd('*');
-						}
-						break;
+					case "--friends": Friends(args[i + 1], EngineHost.SocialFriends, new HashSet<string>()); break;
+					case "--vk": Account(args[i + 1], out EngineHost.VkUserId, out EngineHost.VkUserName); break;
+					case "--vk-friends": Friends(args[i + 1], EngineHost.VkFriends, EngineHost.VkAppUsers); break;
+					case "--fb": Account(args[i + 1], out EngineHost.FbUserId, out EngineHost.FbUserName); break;
+					case "--fb-friends": Friends(args[i + 1], EngineHost.FbFriends, EngineHost.FbAppUsers); break;
+					case "--ok": Account(args[i + 1], out EngineHost.OkUserId, out EngineHost.OkUserName); break;
+					case "--ok-friends": Friends(args[i + 1], EngineHost.OkFriends, EngineHost.OkAppUsers); break;
 					case "--version": version = args[i + 1]; break;
 					case "--fake-network": fakeNetwork = args[i + 1]; break;
 					case "--play-services": EngineHost.PlayServicesMissing = args[i + 1] == "missing"; break;
@@ -111,6 +79,25 @@ namespace PlayerHost
 				EngineHost.Quit();
 			}
 			return 0;
+		}
+
+		/// <summary>An account of a network: ID=NAME.</summary>
+		private static void Account(string value, out string id, out string name)
+		{
+			id = value.Split('=')[0];
+			name = value.Substring(value.IndexOf('=') + 1);
+		}
+
+		/// <summary>Friends: ID=NAME,...; a trailing * on a name marks a friend who has the game.</summary>
+		private static void Friends(string value, Dictionary<string, string> friends, HashSet<string> appUsers)
+		{
+			foreach (string friend in value.Split(','))
+			{
+				string id, name;
+				Account(friend, out id, out name);
+				if (name.EndsWith("*")) appUsers.Add(id);
+				friends[id] = name.TrimEnd('*');
+			}
 		}
 
 		/// <summary>The content server always runs here, with the players kept in the data folder; the
