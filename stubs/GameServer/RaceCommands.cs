@@ -71,13 +71,20 @@ namespace TunerLife.GameServer
 			mHandlers["race.accept"] = RaceAccept;
 			mHandlers["race.refuse"] = RaceRefuse;
 
-			// A challenge finds its target among the players logged in on common.
+			// A challenge finds its target among the players logged in on common. An account that logs
+			// in again drops its older link, which is told userDisconnecting.
 			Handler login = mHandlers["user.login"];
 			mHandlers["user.login"] = (connection, args, reply) =>
 			{
 				string code = login(connection, args, reply);
 				if (code == "ok" && connection.Role == "common")
 				{
+					Connection older = Online(connection.Account);
+					if (older != null && older != connection)
+					{
+						older.Account = null;
+						Push(older, new JsonObject { ["type"] = "user.login", ["errorCode"] = "userDisconnecting" });
+					}
 					mCommon[connection.Account.Id] = connection;
 				}
 				return code;
