@@ -55,8 +55,9 @@ namespace TunerLife.Tests
 			string log = File.ReadAllText(Path.Combine(data, "player.log"));
 			Assert.Contains("[VK] Request wall.post", log);
 			Assert.Contains("user.postWall (ok)", log);
-			// The cover and the car's three pictures, uploaded to the album.
+			// The cover and the car's three pictures, uploaded to the album and attached to the post.
 			Assert.Equal(4, Directory.GetFiles(Path.Combine(data, "upload", "vk")).Length);
+			Assert.Matches("wall.post.*\"attachments\":\"photo5001_\\d+(,photo5001_\\d+){3}\"", log);
 		}
 
 		[Fact]

@@ -214,9 +214,15 @@ namespace com.playGenesis.VkUnityPlugin
 				case "photos.getUploadServer":
 					return new JsonObject { ["upload_url"] = UPLOAD_URL + "?aid=" + Param(p, "album_id"), ["album_id"] = Number(Param(p, "album_id")), ["user_id"] = Id(me) };
 				case "photos.save":
-					VkPhoto photo = new VkPhoto { id = Photos.Count + 1, album_id = Number(Param(p, "album_id")), text = Param(p, "description") ?? string.Empty };
-					Photos.Add(photo);
-					return new JsonArray(new JsonObject { ["id"] = photo.id, ["album_id"] = photo.album_id, ["owner_id"] = Id(me), ["text"] = photo.text });
+					// One saved photo for each picture of the upload server's photos_list.
+					JsonArray saved = new JsonArray();
+					foreach (JsonNode uploaded in JsonNode.Parse(Param(p, "photos_list") ?? "[]").AsArray())
+					{
+						VkPhoto photo = new VkPhoto { id = Photos.Count + 1, album_id = Number(Param(p, "album_id")), text = Param(p, "description") ?? string.Empty };
+						Photos.Add(photo);
+						saved.Add(new JsonObject { ["id"] = photo.id, ["album_id"] = photo.album_id, ["owner_id"] = Id(me), ["text"] = photo.text });
+					}
+					return saved;
 				default:
 					return null;
 			}
