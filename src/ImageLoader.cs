@@ -38,23 +38,27 @@ public class ImageLoader : MonoBehaviour
 
 	public static void Load(string url, Action<DataImage> callback, UITexture texture = null, bool resize = false)
 	{
-		// No address loads nothing, as a failed load does.
-		if (string.IsNullOrEmpty(url))
-		{
-			if (callback != null)
-				callback(new DataImage());
-			return;
-		}
 		Instance.StartCoroutine(Instance.LoadImage(url, callback, texture, resize));
 	}
 
 	private IEnumerator LoadImage(string url, Action<DataImage> callback, UITexture texture, bool resize)
 	{
+		DataImage data = new DataImage();
+		data.url = url;
+		// No address gives a blank picture on the next frame, so a caller that loads again when it
+		// has none does not load forever.
+		if (string.IsNullOrEmpty(url))
+		{
+			yield return null;
+			data.texture = new Texture2D(2, 2);
+			if (callback != null)
+				callback(data);
+			yield break;
+		}
+
 		WWW loader = new WWW(url);
 		yield return loader;
 
-		DataImage data = new DataImage();
-		data.url = url;
 		if (loader.error == null)
 		{
 			data.texture = new Texture2D(2, 2);
