@@ -7,11 +7,8 @@ public class UIGadgetButton : MonoBehaviour
 {
 	public string stringID;
 	public Transform rootSaleIcon;
-	/// <summary>The owned gadget, once the inventory has one.</summary>
-	public DC_ShopGadget gadget;
 
 	public void SetData(DC_ShopGadget data)
 	{
-		gadget = data;
 	}
 }

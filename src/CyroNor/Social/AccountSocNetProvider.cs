@@ -1,8 +1,8 @@
 // Stand-in of a sign-in service (Facebook, Odnoklassniki): it signs in the account the player names
 // for that network and answers on the next frame, as the service would, from that account and its
-// friends (those with the game among them). It keeps in memory what the game sends: the user
-// requests, the wall posts and the photos of the app album. With no account, Init answers that the
-// network could not be initialized.
+// friends (those with the game among them). User requests, wall posts and album pictures are
+// answered as sent while signed in. With no account, Init answers that the network could not be
+// initialized.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -16,39 +16,6 @@ namespace CyroNor.Social
 		private readonly string mUserName;
 		private readonly Dictionary<string, string> mFriends;
 		private readonly HashSet<string> mAppUsers;
-
-		/// <summary>A request sent to friends (SendUserRequest).</summary>
-		public class UserRequest
-		{
-			public string[] user_ids;
-			public string title;
-			public string text;
-			public ExpandoObject extra_data;
-		}
-
-		/// <summary>A post on the viewer's wall, with the photos it shows from the app album.</summary>
-		public class Post
-		{
-			public string title;
-			public string text;
-			public string image_url;
-			public Photo[] photos;
-			public ExpandoObject extra_params;
-		}
-
-		/// <summary>A picture uploaded to the app album.</summary>
-		public class Photo
-		{
-			public string name;
-			public int width;
-			public int height;
-			public string description;
-		}
-
-		/// <summary>What the account has sent, in order; Photos is the app album.</summary>
-		public static readonly List<UserRequest> Requests = new List<UserRequest>();
-		public static readonly List<Post> Posts = new List<Post>();
-		public static readonly List<Photo> Photos = new List<Photo>();
 
 		/// <summary>The account of the network (id, name, friends: id -> name, and those with the game), its pictures under avatar_url.</summary>
 		protected AccountSocNetProvider(int network, string avatar_url, string user_id, string user_name, Dictionary<string, string> friends, HashSet<string> app_users)
@@ -138,18 +105,16 @@ namespace CyroNor.Social
 		public void SendUserRequest(string[] user_ids, string title, string text, ExpandoObject extra_data = null)
 		{
 			bool sent = mInitialized && user_ids != null && user_ids.Length > 0;
-			if (sent)
-				Requests.Add(new UserRequest { user_ids = (string[])user_ids.Clone(), title = title, text = text, extra_data = extra_data });
 			EngineHost.RunOnMainThread(() => DispatchEvent(sent ? SocialNetwork.UsersRequestSentEvent : SocialNetwork.UsersRequestFailedEvent, Result(sent)));
 		}
 
 		public override void WallPost(string title, string text, string image_url = "", ExpandoObject extra_params = null)
 		{
-			KeepPost(title, text, image_url, new Photo[0], extra_params);
+			Post();
 		}
 
 		/// <summary>
-		/// Puts the picture in the app album and posts it on the wall.
+		/// Posts the picture on the wall.
 		/// </summary>
 		public void UploadImageToAppAlbumAndWallPost(UnityEngine.Texture2D texture, string image_description, string post_title, string post_text, ExpandoObject extra_params = null)
 		{
@@ -157,25 +122,17 @@ namespace CyroNor.Social
 		}
 
 		/// <summary>
-		/// Puts the pictures in the app album and posts them on the wall.
+		/// Posts the pictures on the wall.
 		/// </summary>
 		public void UploadImagesToAppAlbumAndWallPost(UnityEngine.Texture2D[] textures, string image_description, string post_title, string post_text, ExpandoObject extra_params = null)
 		{
-			List<Photo> photos = new List<Photo>();
-			if (mInitialized && textures != null)
-				foreach (UnityEngine.Texture2D texture in textures)
-					if (texture != null)
-						photos.Add(new Photo { name = texture.name, width = texture.width, height = texture.height, description = image_description });
-			Photos.AddRange(photos);
-			KeepPost(post_title, post_text, string.Empty, photos.ToArray(), extra_params);
+			Post();
 		}
 
-		/// <summary>Keeps the post (when signed in) and answers WallPostEvent on the next frame.</summary>
-		protected void KeepPost(string title, string text, string image_url, Photo[] photos, ExpandoObject extra_params)
+		/// <summary>Answers WallPostEvent on the next frame: posted when signed in.</summary>
+		protected void Post()
 		{
 			bool posted = mInitialized;
-			if (posted)
-				Posts.Add(new Post { title = title, text = text, image_url = image_url, photos = photos, extra_params = extra_params });
 			EngineHost.RunOnMainThread(() => DispatchEvent(SocialNetwork.WallPostEvent, Result(posted)));
 		}
 	}

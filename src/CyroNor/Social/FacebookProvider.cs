@@ -15,11 +15,11 @@ namespace CyroNor.Social
 		}
 
 		/// <summary>
-		/// An Open Graph action of this app ("namespace:action"): kept as a post titled with the action.
+		/// An Open Graph action of this app ("namespace:action"): answered as a wall post.
 		/// </summary>
 		public void PostOpenGraph(string action, ExpandoObject data)
 		{
-			KeepPost(action, string.Empty, string.Empty, new Photo[0], data);
+			Post();
 		}
 	}
 }

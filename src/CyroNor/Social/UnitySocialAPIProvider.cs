@@ -79,16 +79,6 @@ namespace CyroNor.Social
 			return result;
 		}
 
-		public override void ShowPaymentWindow(float price = 0f, string id = "", string name = "")
-		{
-			DispatchEvent(SocialNetwork.NonLocalLoginNeededEvent);
-		}
-
-		public override void ShowInviteWindow(string text = "")
-		{
-			DispatchEvent(SocialNetwork.NonLocalLoginNeededEvent);
-		}
-
 		public override void WallPost(string title, string text, string image_url = "", ExpandoObject extra_params = null)
 		{
 			DispatchEvent(SocialNetwork.NonLocalLoginNeededEvent);

@@ -10,10 +10,5 @@ namespace CyroNor.Utils
 		{
 			UnityEngine.Debug.Log(string.Join(" ", parts));
 		}
-
-		public static void LogError(params string[] parts)
-		{
-			UnityEngine.Debug.LogError(string.Join(" ", parts));
-		}
 	}
 }
