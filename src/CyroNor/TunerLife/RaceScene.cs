@@ -29,6 +29,22 @@ namespace CyroNor.TunerLife
 		private readonly RaceCarParameters mOpponent = new RaceCarParameters();
 		private float mNextReport;
 		private bool mLeaving;
+		private Server.ServerEventHandler mRaceInitializedHandler;
+		private Server.ServerEventHandler mRaceStartedHandler;
+		private Server.ServerEventHandler mRaceFinishedHandler;
+		private Server.ServerEventHandler mRaceTrackRewardedHandler;
+		private Server.ServerEventHandler mRaceTrackKingRewardedHandler;
+		private Server.ServerEventHandler mRaceInitFailedHandler;
+		private Server.ServerEventHandler mRaceNotEnoughReputationHandler;
+		private Server.ServerEventHandler mNotEnoughtReputationHandler;
+		private Server.ServerEventHandler mNotEnoughtMoneyHandler;
+		private Server.ServerEventHandler mNotEnoughtEnergyHandler;
+		private Server.ServerEventHandler mRaceBrokenHandler;
+		private Server.ServerEventHandler mRaceCanceledHandler;
+		private Server.ServerEventHandler mRaceChallengeOfflineHandler;
+		private Server.ServerEventHandler mRaceChallengeInTopHandler;
+		private Server.ServerEventHandler mRaceChallengeCanceledHandler;
+		private Server.ServerEventHandler mRaceChallengeRefusedHandler;
 
 		/// <summary>A challenge accepted in the garage: the scene joins it.</summary>
 		public static bool acceptChallenge;
@@ -41,23 +57,23 @@ namespace CyroNor.TunerLife
 		IEnumerator Start()
 		{
 			RaceState.Reset();
-			Listen("RaceInitialized", OnRaceInitialized);
-			Listen("RaceStarted", OnRaceStarted);
-			Listen("RaceFinished", OnRaceFinished);
-			Listen("RaceTrackRewarded", e => resultWindow.FillTrackWin(e.Data));
-			Listen("RaceTrackKingRewarded", e => resultWindow.FillTrackKing(e.Data));
-			Listen("RaceInitFailed", e => Back((string)e.Data["errorCode"] == "notEnoughMoney" ? "NOT_ENOUGH_MONEY" : (string)e.Data["errorCode"] == "notEnoughEnergy" ? null : "RACE_TRACK_INIT_FAILED"));
-			Listen("RaceNotEnoughReputation", e => Back("RACE_NOT_ENOUGH_REPUTATION"));
-			Listen("NotEnoughtReputation", e => Back("RACE_TRACK_NOT_ENOUGH_REPUTATION"));
-			Listen("NotEnoughtMoney", e => Back("NOT_ENOUGH_MONEY"));
+			Global.Server.RaceInitialized += mRaceInitializedHandler = CreateQueuedListener(OnRaceInitialized);
+			Global.Server.RaceStarted += mRaceStartedHandler = CreateQueuedListener(OnRaceStarted);
+			Global.Server.RaceFinished += mRaceFinishedHandler = CreateQueuedListener(OnRaceFinished);
+			Global.Server.RaceTrackRewarded += mRaceTrackRewardedHandler = CreateQueuedListener(OnRaceTrackRewarded);
+			Global.Server.RaceTrackKingRewarded += mRaceTrackKingRewardedHandler = CreateQueuedListener(OnRaceTrackKingRewarded);
+			Global.Server.RaceInitFailed += mRaceInitFailedHandler = CreateQueuedListener(OnRaceInitFailed);
+			Global.Server.RaceNotEnoughReputation += mRaceNotEnoughReputationHandler = CreateQueuedListener(OnRaceNotEnoughReputation);
+			Global.Server.NotEnoughtReputation += mNotEnoughtReputationHandler = CreateQueuedListener(OnNotEnoughtReputation);
+			Global.Server.NotEnoughtMoney += mNotEnoughtMoneyHandler = CreateQueuedListener(OnNotEnoughtMoney);
 			// The out-of-energy window waits for the garage by itself.
-			Listen("NotEnoughtEnergy", e => Back(null));
-			Listen("RaceBroken", e => Back(null));
-			Listen("RaceCanceled", e => Back(null));
-			Listen("RaceChallengeOffline", e => Back("RACE_CHALLENGE_OFFLINE"));
-			Listen("RaceChallengeInTop", e => Back("RACE_CHALLENGE_IN_TOP"));
-			Listen("RaceChallengeCanceled", e => Back("RACE_CHALLENGE_CANCELED"));
-			Listen("RaceChallengeRefused", e => Back("RACE_CHALLENGE_REFUSED"));
+			Global.Server.NotEnoughtEnergy += mNotEnoughtEnergyHandler = CreateQueuedListener(OnRaceLeft);
+			Global.Server.RaceBroken += mRaceBrokenHandler = CreateQueuedListener(OnRaceLeft);
+			Global.Server.RaceCanceled += mRaceCanceledHandler = CreateQueuedListener(OnRaceLeft);
+			Global.Server.RaceChallengeOffline += mRaceChallengeOfflineHandler = CreateQueuedListener(OnRaceChallengeOffline);
+			Global.Server.RaceChallengeInTop += mRaceChallengeInTopHandler = CreateQueuedListener(OnRaceChallengeInTop);
+			Global.Server.RaceChallengeCanceled += mRaceChallengeCanceledHandler = CreateQueuedListener(OnRaceChallengeCanceled);
+			Global.Server.RaceChallengeRefused += mRaceChallengeRefusedHandler = CreateQueuedListener(OnRaceChallengeRefused);
 
 			if (acceptChallenge)
 			{
@@ -86,7 +102,22 @@ namespace CyroNor.TunerLife
 
 		void OnDestroy()
 		{
-			StopListening();
+			Global.Server.RaceInitialized -= mRaceInitializedHandler;
+			Global.Server.RaceStarted -= mRaceStartedHandler;
+			Global.Server.RaceFinished -= mRaceFinishedHandler;
+			Global.Server.RaceTrackRewarded -= mRaceTrackRewardedHandler;
+			Global.Server.RaceTrackKingRewarded -= mRaceTrackKingRewardedHandler;
+			Global.Server.RaceInitFailed -= mRaceInitFailedHandler;
+			Global.Server.RaceNotEnoughReputation -= mRaceNotEnoughReputationHandler;
+			Global.Server.NotEnoughtReputation -= mNotEnoughtReputationHandler;
+			Global.Server.NotEnoughtMoney -= mNotEnoughtMoneyHandler;
+			Global.Server.NotEnoughtEnergy -= mNotEnoughtEnergyHandler;
+			Global.Server.RaceBroken -= mRaceBrokenHandler;
+			Global.Server.RaceCanceled -= mRaceCanceledHandler;
+			Global.Server.RaceChallengeOffline -= mRaceChallengeOfflineHandler;
+			Global.Server.RaceChallengeInTop -= mRaceChallengeInTopHandler;
+			Global.Server.RaceChallengeCanceled -= mRaceChallengeCanceledHandler;
+			Global.Server.RaceChallengeRefused -= mRaceChallengeRefusedHandler;
 		}
 
 		void OnRaceInitialized(DataEventArgs e)
@@ -118,6 +149,61 @@ namespace CyroNor.TunerLife
 			resultWindow.mOpponentCarParams = mOpponent;
 			resultWindow.Clear();
 			resultWindow.Show(e.Data);
+		}
+
+		void OnRaceTrackRewarded(DataEventArgs e)
+		{
+			resultWindow.FillTrackWin(e.Data);
+		}
+
+		void OnRaceTrackKingRewarded(DataEventArgs e)
+		{
+			resultWindow.FillTrackKing(e.Data);
+		}
+
+		void OnRaceInitFailed(DataEventArgs e)
+		{
+			Back((string)e.Data["errorCode"] == "notEnoughMoney" ? "NOT_ENOUGH_MONEY" : (string)e.Data["errorCode"] == "notEnoughEnergy" ? null : "RACE_TRACK_INIT_FAILED");
+		}
+
+		void OnRaceNotEnoughReputation(DataEventArgs e)
+		{
+			Back("RACE_NOT_ENOUGH_REPUTATION");
+		}
+
+		void OnNotEnoughtReputation(DataEventArgs e)
+		{
+			Back("RACE_TRACK_NOT_ENOUGH_REPUTATION");
+		}
+
+		void OnNotEnoughtMoney(DataEventArgs e)
+		{
+			Back("NOT_ENOUGH_MONEY");
+		}
+
+		void OnRaceLeft(DataEventArgs e)
+		{
+			Back(null);
+		}
+
+		void OnRaceChallengeOffline(DataEventArgs e)
+		{
+			Back("RACE_CHALLENGE_OFFLINE");
+		}
+
+		void OnRaceChallengeInTop(DataEventArgs e)
+		{
+			Back("RACE_CHALLENGE_IN_TOP");
+		}
+
+		void OnRaceChallengeCanceled(DataEventArgs e)
+		{
+			Back("RACE_CHALLENGE_CANCELED");
+		}
+
+		void OnRaceChallengeRefused(DataEventArgs e)
+		{
+			Back("RACE_CHALLENGE_REFUSED");
 		}
 
 		void Update()
