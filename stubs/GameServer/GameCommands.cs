@@ -709,6 +709,10 @@ namespace TunerLife.GameServer
 					account.Parts.Add(itemId.Value);
 					return "ok";
 				}
+				if (Str(item, "stringID") == "gadget_coffee")
+				{
+					account.Energy = (int)mCatalog["energy"]["max"];
+				}
 				AddGadget(account, item);
 				return "ok";
 			}

@@ -72,10 +72,12 @@ namespace TunerLife.Tests
 		public void RaceThatCantRun_GoesBackToTheGarage_WithItsMessageOrTheEnergyWindow()
 		{
 			string[] screens = mPlayer.Play(account => { account["MoneyRU"] = 50; account["Energy"] = 5; },
-				QuickRace + "wait 4\nscreen\nclick NotEnoughEnergyWindow.BuyCoffee\nwait 1\nscreen\n");
+				QuickRace + "wait 4\nscreen\nclick NotEnoughEnergyWindow.BuyCoffee\nwait 1\nscreen\nclick UIGadgetWindow.Buy\nwait 2\nscreen\n");
 			Assert.Contains("NotEnoughEnergyWindow]\n  buttons: buttonBuyCoffee, buttonAskFriend", screens[0]);
 			Assert.Contains("[UIBottomPanel]", screens[0]);
 			Assert.Contains("labelTitle: Coffee", Window(screens[1], "UIGadgetWindow"));
+			// The coffee fills the energy.
+			Assert.Contains("labelEnergy: 100%", Window(screens[2], "UITopPanelLeft"));
 
 			// A free race stopped while it waits for an opponent takes nothing.
 			screens = mPlayer.Play(account => account["MoneyRU"] = 50, QuickRace + "wait 4\nscreen\nclick UIMessageWindow.Hide\n"
