@@ -43,6 +43,8 @@ namespace TunerLife.GameServer
 			public double Speed;
 			public double TimeTo100;
 			public int Order;
+			/// <summary>Fired its nitro in this race.</summary>
+			public bool Nitro;
 		}
 
 		private readonly List<Race> mPool = new List<Race>();
@@ -381,12 +383,18 @@ namespace TunerLife.GameServer
 			return "ok";
 		}
 
-		/// <summary>Relayed to a live opponent; never answered (an empty race.report resets the opponent).</summary>
+		/// <summary>Relayed to a live opponent; never answered (an empty race.report resets the opponent). A report with nitro uses up the player's nitro.</summary>
 		private string RaceReport(Connection connection, JsonObject args, JsonObject reply)
 		{
 			Race race;
 			if (mRacing.TryGetValue(connection.Account.Id, out race))
 			{
+				Racer self = Side(race, connection.Account);
+				if (args["nitro"] != null && !self.Nitro)
+				{
+					self.Nitro = true;
+					connection.Account.Inventory.Remove(connection.Account.Inventory.FirstOrDefault(gadget => Str(gadget.AsObject(), "stringID") == "gadget_nitro"));
+				}
 				Racer other = Other(race, connection.Account);
 				if (other.Account != null)
 				{
@@ -489,7 +497,7 @@ namespace TunerLife.GameServer
 					["isWinner"] = i == winner,
 					["ratings"] = new JsonArray(ratings[i], ratings[1 - i]),
 					["newRatings"] = new JsonArray(newRatings[i], newRatings[1 - i]),
-					["nitroUsed"] = new JsonArray(false, false),
+					["nitroUsed"] = new JsonArray(sides[i].Nitro, other.Nitro),
 					["fuelUsed"] = new JsonArray(false, false),
 				});
 				CheckBadges(account, sides[i].Common);

@@ -503,8 +503,9 @@ namespace PlayerHost
 				foreach (string label in new[] { "Username", "CarInfo", "TimeValue", "SpeedValue", "Acceleration", "RurValue", "Rur", "Comission", "Reputation", "ReputationValue", "Rating" })
 					Filler.Child(result.transform, "Results" + side + label + "Label", typeof(UILabel));
 				Filler.Child(Filler.Child(result.transform, "Results" + side + "Victory", null), "Results" + side + "VictoryLabel", typeof(UILabel));
-				Filler.Child(result.transform, "Results" + side + "NosSign", null);
-				Filler.Child(result.transform, "Results" + side + "FuelSign", null);
+				// The signs of the nitro and the fuel used, pictures that show on the screen.
+				Filler.Child(result.transform, "Results" + side + "NosSign", typeof(UISprite)).GetComponent<UISprite>().spriteName = "nitro";
+				Filler.Child(result.transform, "Results" + side + "FuelSign", typeof(UISprite)).GetComponent<UISprite>().spriteName = "fuel";
 				Filler.Child(result.transform, "Btn" + side + "Help", null);
 				Filler.Child(result.transform, "Result" + side + "AvatarBack", typeof(UI2DSprite));
 			}

@@ -54,8 +54,13 @@ namespace TunerLife.Tests
 		[Fact]
 		public void QuickRace_AgainstTheBot_TheFasterWinsTheBetLessTheCommission()
 		{
-			string[] screens = mPlayer.Play(account => { }, QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
+			string nitro = "{ \"id\": 503, \"itemid\": 503, \"stringID\": \"gadget_nitro\", \"name\": \"Nitro\", \"note\": \"\", \"attrs\": { \"priceRU\": 5000, \"priceEU\": 0, \"onSale\": true } }";
+			string[] screens = mPlayer.Play(account => account["Inventory"] = JsonNode.Parse("[" + nitro + "]"),
+				QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
 			string result = Window(screens[0], "ResultWindow");
+			// The nitro fired with the throttle is used up.
+			Assert.Contains("ResultsLeftNosSign: nitro", result);
+			Assert.DoesNotContain("[UIGadgets]", screens[1]);
 			Assert.Contains("ResultsRightUsernameLabel: Rookie", result);
 			Assert.Contains("ResultsLeftComissionLabel: -10%", result);
 			// The player's 0-100 time comes from the car's power and mass, and shows in mph here.

@@ -1,12 +1,15 @@
+using System;
 using System.Collections;
 using UnityEngine;
+using CyroNor.TunerLife.Net;
 
 namespace CyroNor.TunerLife
 {
 	/// <summary>
 	/// The player's car in a race. From the start until the finish line, while Throttle is held, its
 	/// speed grows from the current car's power and mass up to its top speed; off the throttle it
-	/// slows. It keeps the distance in RaceState and a log sample each tenth of a second.
+	/// slows. A car with nitro fires it once, when the throttle is first held. It keeps the distance
+	/// in RaceState and a log sample each tenth of a second.
 	/// </summary>
 	public class CarPlayerController : MonoBehaviour
 	{
@@ -27,6 +30,13 @@ namespace CyroNor.TunerLife
 		public ArrayList log = new ArrayList();
 
 		private float mNextLogTime;
+		private float mNitroEndTime;
+
+		/// <summary>While the nitro burns.</summary>
+		public bool Nitro
+		{
+			get { return parameters.NitroUsed && RaceState.RaceTime < mNitroEndTime; }
+		}
 
 		/// <summary>
 		/// The acceleration of a car of that power (hp) and mass (kg) at the speed (m/s), with the
@@ -42,8 +52,14 @@ namespace CyroNor.TunerLife
 			if (!RaceState.mRaceStarted || RaceState.mRaceFinished) return;
 
 			DC_CarData car = Player.instance.currentCar;
+			Race race = Global.Server.Race;
+			if (Throttle && !parameters.NitroUsed && Convert.ToBoolean(race.CarPlayer["nitro"]))
+			{
+				parameters.NitroUsed = true;
+				mNitroEndTime = RaceState.RaceTime + race.nitroTime;
+			}
 			float maxSpeed = car.maxSpeed / 3.6f;
-			acceleration = Throttle ? Acceleration(car.enginePower, car.mass, parameters.mSpeed) : -COAST_DECELERATION;
+			acceleration = Throttle ? Acceleration(car.enginePower, car.mass, parameters.mSpeed) * (Nitro ? race.nitroForceCoef : 1f) : -COAST_DECELERATION;
 			parameters.mSpeed = Mathf.Clamp(parameters.mSpeed + acceleration * Time.deltaTime, 0f, maxSpeed);
 			RaceState.mDistance += parameters.mSpeed * Time.deltaTime;
 			if (parameters.Reached100kmhTime == 0f && parameters.mSpeed >= SPEED_100KMH)

@@ -147,7 +147,7 @@ namespace CyroNor.TunerLife
 			else if (time >= mNextReport)
 			{
 				mNextReport += REPORT_INTERVAL;
-				race.Report(time, RaceState.mDistance, carPlayer.parameters.mSpeed, carPlayer.acceleration, carPlayer.rpm, false);
+				race.Report(time, RaceState.mDistance, carPlayer.parameters.mSpeed, carPlayer.acceleration, carPlayer.rpm, carPlayer.Nitro);
 			}
 		}
 
