@@ -225,8 +225,9 @@ namespace TunerLife.GameServer
 			Racer self = race.Sides[side];
 			Racer other = race.Sides[1 - side];
 			message["carSelf"] = self.Car.DeepClone();
-			message["selfHasNitro"] = HasNitro(self.Account) && !(race.Track != null && (bool)race.Track["nitroDisabled"]);
-			message["selfHasFuel"] = false;
+			message["selfHasNitro"] = Gadget(self.Account, "gadget_nitro") != null && !(race.Track != null && (bool)race.Track["nitroDisabled"]);
+			// Fuel counts only on a championship track that allows it.
+			message["selfHasFuel"] = Gadget(self.Account, "gadget_fuel") != null && race.Track != null && !(bool)race.Track["fuelDisabled"];
 			message["nitroTime"] = RaceCatalog["nitroTime"].DeepClone();
 			message["nitroForceBonus"] = RaceCatalog["nitroForceBonus"].DeepClone();
 			message["raceType"] = race.Type;
@@ -245,16 +246,17 @@ namespace TunerLife.GameServer
 			message["otherNetworkID"] = other.Account.NetworkId;
 			message["otherNetworkInfo"] = NetworkInfo(other.Account);
 			message["carOther"] = other.Car.DeepClone();
-			message["otherHasNitro"] = HasNitro(other.Account);
+			message["otherHasNitro"] = Gadget(other.Account, "gadget_nitro") != null;
 			message["raceID"] = race.Id;
 			message["raceHost"] = "127.0.0.1";
 			message["racePort"] = mServer.Port;
 			return message;
 		}
 
-		private static bool HasNitro(Account account)
+		/// <summary>The account's gadget of that stringID, else null.</summary>
+		private static JsonNode Gadget(Account account, string stringId)
 		{
-			return account.Inventory.Any(gadget => Str(gadget.AsObject(), "stringID") == "gadget_nitro");
+			return account.Inventory.FirstOrDefault(gadget => Str(gadget.AsObject(), "stringID") == stringId);
 		}
 
 		/// <summary>The Info of user.setInfo, else the name as first_name; with the pictures the client loads
@@ -393,7 +395,7 @@ namespace TunerLife.GameServer
 				if (args["nitro"] != null && !self.Nitro)
 				{
 					self.Nitro = true;
-					connection.Account.Inventory.Remove(connection.Account.Inventory.FirstOrDefault(gadget => Str(gadget.AsObject(), "stringID") == "gadget_nitro"));
+					connection.Account.Inventory.Remove(Gadget(connection.Account, "gadget_nitro"));
 				}
 				Racer other = Other(race, connection.Account);
 				if (other.Account != null)

@@ -51,11 +51,16 @@ namespace TunerLife.Tests
 			return float.Parse(Regex.Match(window, label + @": ([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>An inventory of the one gadget.</summary>
+		private static JsonNode Inventory(int id, string stringId)
+		{
+			return JsonNode.Parse("[{ \"id\": " + id + ", \"itemid\": " + id + ", \"stringID\": \"" + stringId + "\", \"name\": \"\", \"note\": \"\", \"attrs\": { \"priceRU\": 0, \"priceEU\": 0, \"onSale\": false } }]");
+		}
+
 		[Fact]
 		public void QuickRace_AgainstTheBot_TheFasterWinsTheBetLessTheCommission()
 		{
-			string nitro = "{ \"id\": 503, \"itemid\": 503, \"stringID\": \"gadget_nitro\", \"name\": \"Nitro\", \"note\": \"\", \"attrs\": { \"priceRU\": 5000, \"priceEU\": 0, \"onSale\": true } }";
-			string[] screens = mPlayer.Play(account => account["Inventory"] = JsonNode.Parse("[" + nitro + "]"),
+			string[] screens = mPlayer.Play(account => account["Inventory"] = Inventory(503, "gadget_nitro"),
 				QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
 			string result = Window(screens[0], "ResultWindow");
 			// The nitro fired with the throttle is used up.
@@ -96,13 +101,14 @@ namespace TunerLife.Tests
 		[Fact]
 		public void Championship_WonPaysTheMedalAndShowsItOnTheMap()
 		{
-			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\n"
+			string[] screens = mPlayer.Play(account => account["Inventory"] = Inventory(502, "gadget_fuel"), "click UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\n"
 				+ "click RaceMapItem#1.OnButtonClick\nwait 1\nscreen\nclick RaceMapPointWindow.OnBtnRaceClick\nwait 1\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\n"
 				+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\nscreen\n");
 			Assert.Contains("labelSilverReward: 3,000 / RUB", Window(screens[0], "UIDialogWindow + RaceMapPointWindow"));
 			string result = Window(screens[1], "ResultWindow");
 			Assert.Contains("ChampionshipWinRewardValue: 3000", result);
 			Assert.Contains("shown: ChampionshipWinContainer", result);
+			Assert.Contains("ResultsLeftFuelSign: fuel", result);
 			Assert.Contains("track1.MedalSilver", Window(screens[2], "UIDialogWindow + RaceMapWindow"));
 			Assert.Contains("labelMoneyRUR: 38,500 RUB", Window(screens[2], "UITopPanelLeft"));
 		}
