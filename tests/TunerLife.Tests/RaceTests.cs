@@ -46,7 +46,7 @@ namespace TunerLife.Tests
 			mPlayer = player;
 		}
 
-		private static float Seconds(string window, string label)
+		internal static float Seconds(string window, string label)
 		{
 			return float.Parse(Regex.Match(window, label + @": ([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 		}

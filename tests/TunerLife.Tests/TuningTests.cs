@@ -44,8 +44,11 @@ namespace TunerLife.Tests
 		[Fact]
 		public void RevLimiter_BuysTheFirstLockedStepThenSelectsIt()
 		{
+			// The throttle pressed until the race takes it, at the start.
+			string throttle = string.Concat(System.Linq.Enumerable.Repeat("click ThrottlePedal.OnButtonDown\nwait 0.2\n", 40));
 			string[] screens = Play(UnderHood + "screen\nclick UIRPMItem#3.Buy\nscreen\nclick UIDialogWindow.Yes\nwait 2\nscreen\n"
-				+ "click UIRPMItem#3.Select\nclick UIDialogWindow.Yes\nwait 2\nscreen\n");
+				+ "click UIRPMItem#3.Select\nclick UIDialogWindow.Yes\nwait 2\nscreen\n"
+				+ "click GarageScene.SetFront\nwait 2\nclick UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.StartRace\nwait 5\n" + throttle + "wait 20\nscreen\n");
 			string before = Window(screens[0], "UIRPM");
 			Assert.Contains("labelRPM: 7000\n  labelPrice: 10 EUR", before);
 			Assert.Contains("buttons: itemButton, itemLock\n", before);
@@ -56,6 +59,8 @@ namespace TunerLife.Tests
 			string selected = Window(screens[3], "UIRPM");
 			Assert.Contains("bar: 41 % filled", selected);
 			Assert.Contains("2.checkMark", selected);
+			// The higher rev limit gives more power: the car untuned runs the quarter mile in 17.1 s or more.
+			Assert.InRange(RaceTests.Seconds(Window(screens[4], "ResultWindow"), "ResultsLeftTimeValueLabel"), 15f, 16.9f);
 		}
 
 		[Fact]

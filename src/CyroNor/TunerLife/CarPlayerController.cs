@@ -7,9 +7,9 @@ namespace CyroNor.TunerLife
 {
 	/// <summary>
 	/// The player's car in a race. From the start until the finish line, while Throttle is held, its
-	/// speed grows from the current car's power and mass up to its top speed; off the throttle it
-	/// slows. A car with nitro fires it once, when the throttle is first held. It keeps the distance
-	/// in RaceState and a log sample each tenth of a second.
+	/// speed grows from the current car's tuned power and mass up to its top speed; off the throttle
+	/// it slows. A car with nitro fires it once, when the throttle is first held. It keeps the
+	/// distance in RaceState and a log sample each tenth of a second.
 	/// </summary>
 	public class CarPlayerController : MonoBehaviour
 	{
@@ -59,7 +59,9 @@ namespace CyroNor.TunerLife
 				mNitroEndTime = RaceState.RaceTime + race.nitroTime;
 			}
 			float maxSpeed = car.maxSpeed / 3.6f;
-			acceleration = Throttle ? Acceleration(car.enginePower, car.mass, parameters.mSpeed) * (Nitro ? race.nitroForceCoef : 1f) : -COAST_DECELERATION;
+			// The chip's torque bonus (a percent) and a rev limit above the model's raise the power.
+			float power = car.enginePower * (1f + 0.01f * car.momentBonus) * car.rpmMax / car.rpmMaxModel;
+			acceleration = Throttle ? Acceleration(power, car.mass, parameters.mSpeed) * (Nitro ? race.nitroForceCoef : 1f) : -COAST_DECELERATION;
 			parameters.mSpeed = Mathf.Clamp(parameters.mSpeed + acceleration * Time.deltaTime, 0f, maxSpeed);
 			RaceState.mDistance += parameters.mSpeed * Time.deltaTime;
 			if (parameters.Reached100kmhTime == 0f && parameters.mSpeed >= SPEED_100KMH)
