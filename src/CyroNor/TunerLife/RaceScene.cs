@@ -29,6 +29,7 @@ namespace CyroNor.TunerLife
 		private readonly RaceCarParameters mOpponent = new RaceCarParameters();
 		private float mNextReport;
 		private bool mLeaving;
+		private Server.ServerEventHandler mRaceOpponentFinishedHandler;
 
 		/// <summary>A challenge accepted in the garage: the scene joins it.</summary>
 		public static bool acceptChallenge;
@@ -58,6 +59,7 @@ namespace CyroNor.TunerLife
 			Listen("RaceChallengeInTop", e => Back("RACE_CHALLENGE_IN_TOP"));
 			Listen("RaceChallengeCanceled", e => Back("RACE_CHALLENGE_CANCELED"));
 			Listen("RaceChallengeRefused", e => Back("RACE_CHALLENGE_REFUSED"));
+			Global.Server.RaceOpponentFinished += mRaceOpponentFinishedHandler = CreateQueuedListener(OnRaceOpponentFinished);
 
 			if (acceptChallenge)
 			{
@@ -87,6 +89,7 @@ namespace CyroNor.TunerLife
 		void OnDestroy()
 		{
 			StopListening();
+			Global.Server.RaceOpponentFinished -= mRaceOpponentFinishedHandler;
 		}
 
 		void OnRaceInitialized(DataEventArgs e)
@@ -118,6 +121,14 @@ namespace CyroNor.TunerLife
 			resultWindow.mOpponentCarParams = mOpponent;
 			resultWindow.Clear();
 			resultWindow.Show(e.Data);
+		}
+
+		/// <summary>
+		/// A live opponent is at the line, which his last report falls short of.
+		/// </summary>
+		void OnRaceOpponentFinished(DataEventArgs e)
+		{
+			race.CarOpponent["distance"] = RaceState.mDistanceLimit;
 		}
 
 		void Update()
