@@ -734,9 +734,6 @@ namespace CyroNor.TunerLife.Net
 					OnRegister (data);
 					break;
 
-				case "race.start":
-					OnRaceStart (data);
-					break;
 				case "race.broken":
 				case "race.finished":
 					DestroyRaceCommunicator ();
@@ -763,6 +760,10 @@ namespace CyroNor.TunerLife.Net
 				}
 				if (response != "server.notify")
 					DispatchEvent(DataReceived, data);
+				// The race server is joined only once the race module has taken the race from
+				// race.start: its login reply, on the race link's own thread, asks mRace.Initialized.
+				if (response == "race.start")
+					OnRaceStart (data);
 			}
 		}
 
