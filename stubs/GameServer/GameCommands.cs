@@ -299,9 +299,12 @@ namespace TunerLife.GameServer
 		{
 			lock (mLock)
 			{
+				LeaveRace(connection);
 				connection.Account = null;
 				mChatChannels.Remove(connection);
 				mPool.RemoveAll(race => race.Sides[0].Common == connection);
+				SendPushes();
+				Save();
 			}
 		}
 
@@ -455,6 +458,7 @@ namespace TunerLife.GameServer
 
 		private string Logout(Connection connection, JsonObject args, JsonObject reply)
 		{
+			LeaveRace(connection);
 			connection.Account = null;
 			connection.Role = null;
 			return "ok";

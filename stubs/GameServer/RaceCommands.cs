@@ -594,6 +594,13 @@ namespace TunerLife.GameServer
 			{
 				return "waitingCannotStop";
 			}
+			CallOff(race, account);
+			return "ok";
+		}
+
+		/// <summary>Gives each player his stake and energy back and ends the race; the account's live opponent gets race.broken.</summary>
+		private void CallOff(Race race, Account account)
+		{
 			int max = (int)mCatalog["energy"]["max"];
 			foreach (Racer racer in race.Sides.Where(side => side.Account != null))
 			{
@@ -605,7 +612,17 @@ namespace TunerLife.GameServer
 					Push(racer, new JsonObject { ["type"] = "race.broken", ["errorCode"] = "ok" });
 				}
 			}
-			return "ok";
+		}
+
+		/// <summary>A racer whose common or race link logs out or closes before the result calls his race off.</summary>
+		private void LeaveRace(Connection connection)
+		{
+			Race race;
+			if (connection.Account != null && mRacing.TryGetValue(connection.Account.Id, out race)
+				&& (Side(race, connection.Account).Common == connection || Side(race, connection.Account).Link == connection))
+			{
+				CallOff(race, connection.Account);
+			}
 		}
 
 		/// <summary>The catalog tracks with this player's medal, and each track's king: the best time anyone has there.</summary>

@@ -69,18 +69,26 @@ namespace TunerLife.Tests
 			Assert.Contains("labelWinnerName: Bob", window);
 		}
 
-		[Fact]
-		public async Task Challenge_RefusedReachesTheChallenger_AcceptedRacesBoth()
+		private static readonly string[] Users = { " --user-id ann --user-name Ann", " --user-id bob --user-name Bob" };
+
+		/// <summary>Ann and Bob, each with the first car bought on a game server started apart; returns the file that keeps them.</summary>
+		private static string AnnAndBob(string[] data)
 		{
 			string state = Path.Combine(Support.TempFolder(), "server.json");
-			string[] data = { Support.TempFolder(), Support.TempFolder() };
-			string[] users = { " --user-id ann --user-name Ann", " --user-id bob --user-name Bob" };
 			using (GameServerStandIn server = Support.StartServer(state))
 			{
 				for (int i = 0; i < 2; i++)
-					Support.RunPlayer(data[i], "--server 127.0.0.1:" + server.Port + users[i],
+					Support.RunPlayer(data[i], "--server 127.0.0.1:" + server.Port + Users[i],
 						"wait 8\nclick UIDailyBonus.Hide\nclick UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nquit\n");
 			}
+			return state;
+		}
+
+		[Fact]
+		public async Task Challenge_RefusedReachesTheChallenger_AcceptedRacesBoth()
+		{
+			string[] data = { Support.TempFolder(), Support.TempFolder() };
+			string state = AnnAndBob(data);
 			// Bob is the party's king, so Ann finds him first there.
 			JsonNode kept = JsonNode.Parse(File.ReadAllText(state));
 			kept["Accounts"][1]["Reputation"] = 500;
@@ -91,11 +99,11 @@ namespace TunerLife.Tests
 			string[] screensA, screensB;
 			using (GameServerStandIn server = Support.StartServer(state))
 			{
-				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + users[0], "wait 8\n" + challenge
-					+ "screen\nclick UIMessageWindow.Hide\n" + challenge + "click ThrottlePedal.OnButtonDown\nwait 25\nscreen\nquit\n"));
+				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + Users[0], "wait 8\n" + challenge
+					+ "screen\nclick UIMessageWindow.Hide\n" + challenge + "click ThrottlePedal.OnButtonDown\nwait 30\nscreen\nquit\n"));
 				Thread.Sleep(1000);
-				screensB = Support.Screens(Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + users[1], "wait 22\nscreen\nclick UIDialogWindow.No\n"
-					+ "wait 16\nscreen\nclick UIDialogWindow.Yes\nwait 6\nclick ThrottlePedal.OnButtonDown\nwait 25\nscreen\n"
+				screensB = Support.Screens(Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + Users[1], "wait 22\nscreen\nclick UIDialogWindow.No\n"
+					+ "wait 16\nscreen\nclick UIDialogWindow.Yes\nwait 12\nclick ThrottlePedal.OnButtonDown\nwait 13\nscreen\nwait 12\nscreen\n"
 					+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.PDA\nwait 2\nclick UIPDA.LogPage\nwait 2\nscreen\nquit\n"));
 				screensA = Support.Screens(await ann);
 			}
@@ -103,10 +111,33 @@ namespace TunerLife.Tests
 			Assert.Contains("labelMessage: The player refused the race.", Window(screensA[0], "UIMessageWindow"));
 			Assert.Contains("challenges you to a race.", Window(screensB[1], "UIDialogWindow"));
 			Assert.Contains("ResultsRightUsernameLabel: Bob", Window(screensA[1], "ResultWindow"));
-			Assert.Contains("ResultsRightUsernameLabel: Ann", Window(screensB[2], "ResultWindow"));
+			// Ann, who has finished, is at the line on Bob's screen.
+			Assert.Contains("labelOpponentDistance: 402", Window(screensB[2], "RaceScene"));
+			Assert.Contains("ResultsRightUsernameLabel: Ann", Window(screensB[3], "ResultWindow"));
 			// Bob's phone logs both challenges and the race, with Ann's name.
-			Assert.Matches("prefRow\\(Clone\\): [\\d.: ]+(Ann lost a race to you|You lost a race to Ann)", Window(screensB[3], "UIPDA"));
-			Assert.Contains("Ann challenged you to a race", Window(screensB[3], "UIPDA"));
+			Assert.Matches("prefRow\\(Clone\\): [\\d.: ]+You lost a race to Ann", Window(screensB[4], "UIPDA"));
+			Assert.Contains("Ann challenged you to a race", Window(screensB[4], "UIPDA"));
+		}
+
+		[Fact]
+		public async Task LiveRace_ARacerWhoQuits_CallsItOffForTheOther()
+		{
+			string[] data = { Support.TempFolder(), Support.TempFolder() };
+			string state = AnnAndBob(data);
+			string race = "wait 8\nclick UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.StartRace\nwait 3\n";
+			string[] screens;
+			using (GameServerStandIn server = Support.StartServer(state))
+			{
+				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + Users[0], race + "click ThrottlePedal.OnButtonDown\nwait 8\nscreen\nquit\n"));
+				Thread.Sleep(1000);
+				Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + Users[1], race + "quit\n");
+				screens = Support.Screens(await ann);
+			}
+			// Ann is back in the garage with her stake and energy.
+			Assert.DoesNotContain("[RaceScene]", screens[0]);
+			string panel = Window(screens[0], "UITopPanelLeft");
+			Assert.Contains("labelMoneyRUR: 35,500 RUB", panel);
+			Assert.Contains("labelEnergy: 100%", panel);
 		}
 	}
 }
