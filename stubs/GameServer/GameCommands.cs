@@ -299,9 +299,12 @@ namespace TunerLife.GameServer
 		{
 			lock (mLock)
 			{
+				LeaveRace(connection);
 				connection.Account = null;
 				mChatChannels.Remove(connection);
 				mPool.RemoveAll(race => race.Sides[0].Common == connection);
+				SendPushes();
+				Save();
 			}
 		}
 
@@ -455,6 +458,7 @@ namespace TunerLife.GameServer
 
 		private string Logout(Connection connection, JsonObject args, JsonObject reply)
 		{
+			LeaveRace(connection);
 			connection.Account = null;
 			connection.Role = null;
 			return "ok";
@@ -708,6 +712,10 @@ namespace TunerLife.GameServer
 				{
 					account.Parts.Add(itemId.Value);
 					return "ok";
+				}
+				if (Str(item, "stringID") == "gadget_coffee")
+				{
+					account.Energy = (int)mCatalog["energy"]["max"];
 				}
 				AddGadget(account, item);
 				return "ok";

@@ -43,6 +43,8 @@ namespace TunerLife.GameServer
 			public double Speed;
 			public double TimeTo100;
 			public int Order;
+			/// <summary>Fired its nitro in this race.</summary>
+			public bool Nitro;
 		}
 
 		private readonly List<Race> mPool = new List<Race>();
@@ -223,8 +225,9 @@ namespace TunerLife.GameServer
 			Racer self = race.Sides[side];
 			Racer other = race.Sides[1 - side];
 			message["carSelf"] = self.Car.DeepClone();
-			message["selfHasNitro"] = HasNitro(self.Account) && !(race.Track != null && (bool)race.Track["nitroDisabled"]);
-			message["selfHasFuel"] = false;
+			message["selfHasNitro"] = Gadget(self.Account, "gadget_nitro") != null && !(race.Track != null && (bool)race.Track["nitroDisabled"]);
+			// Fuel counts only on a championship track that allows it.
+			message["selfHasFuel"] = Gadget(self.Account, "gadget_fuel") != null && race.Track != null && !(bool)race.Track["fuelDisabled"];
 			message["nitroTime"] = RaceCatalog["nitroTime"].DeepClone();
 			message["nitroForceBonus"] = RaceCatalog["nitroForceBonus"].DeepClone();
 			message["raceType"] = race.Type;
@@ -243,16 +246,17 @@ namespace TunerLife.GameServer
 			message["otherNetworkID"] = other.Account.NetworkId;
 			message["otherNetworkInfo"] = NetworkInfo(other.Account);
 			message["carOther"] = other.Car.DeepClone();
-			message["otherHasNitro"] = HasNitro(other.Account);
+			message["otherHasNitro"] = Gadget(other.Account, "gadget_nitro") != null;
 			message["raceID"] = race.Id;
 			message["raceHost"] = "127.0.0.1";
 			message["racePort"] = mServer.Port;
 			return message;
 		}
 
-		private static bool HasNitro(Account account)
+		/// <summary>The account's gadget of that stringID, else null.</summary>
+		private static JsonNode Gadget(Account account, string stringId)
 		{
-			return account.Inventory.Any(gadget => Str(gadget.AsObject(), "stringID") == "gadget_nitro");
+			return account.Inventory.FirstOrDefault(gadget => Str(gadget.AsObject(), "stringID") == stringId);
 		}
 
 		/// <summary>The Info of user.setInfo, else the name as first_name; with the pictures the client loads
@@ -381,12 +385,18 @@ namespace TunerLife.GameServer
 			return "ok";
 		}
 
-		/// <summary>Relayed to a live opponent; never answered (an empty race.report resets the opponent).</summary>
+		/// <summary>Relayed to a live opponent; never answered (an empty race.report resets the opponent). A report with nitro uses up the player's nitro.</summary>
 		private string RaceReport(Connection connection, JsonObject args, JsonObject reply)
 		{
 			Race race;
 			if (mRacing.TryGetValue(connection.Account.Id, out race))
 			{
+				Racer self = Side(race, connection.Account);
+				if (args["nitro"] != null && !self.Nitro)
+				{
+					self.Nitro = true;
+					connection.Account.Inventory.Remove(Gadget(connection.Account, "gadget_nitro"));
+				}
 				Racer other = Other(race, connection.Account);
 				if (other.Account != null)
 				{
@@ -489,7 +499,7 @@ namespace TunerLife.GameServer
 					["isWinner"] = i == winner,
 					["ratings"] = new JsonArray(ratings[i], ratings[1 - i]),
 					["newRatings"] = new JsonArray(newRatings[i], newRatings[1 - i]),
-					["nitroUsed"] = new JsonArray(false, false),
+					["nitroUsed"] = new JsonArray(sides[i].Nitro, other.Nitro),
 					["fuelUsed"] = new JsonArray(false, false),
 				});
 				CheckBadges(account, sides[i].Common);
@@ -584,6 +594,13 @@ namespace TunerLife.GameServer
 			{
 				return "waitingCannotStop";
 			}
+			CallOff(race, account);
+			return "ok";
+		}
+
+		/// <summary>Gives each player his stake and energy back and ends the race; the account's live opponent gets race.broken.</summary>
+		private void CallOff(Race race, Account account)
+		{
 			int max = (int)mCatalog["energy"]["max"];
 			foreach (Racer racer in race.Sides.Where(side => side.Account != null))
 			{
@@ -595,7 +612,17 @@ namespace TunerLife.GameServer
 					Push(racer, new JsonObject { ["type"] = "race.broken", ["errorCode"] = "ok" });
 				}
 			}
-			return "ok";
+		}
+
+		/// <summary>A racer whose common or race link logs out or closes before the result calls his race off.</summary>
+		private void LeaveRace(Connection connection)
+		{
+			Race race;
+			if (connection.Account != null && mRacing.TryGetValue(connection.Account.Id, out race)
+				&& (Side(race, connection.Account).Common == connection || Side(race, connection.Account).Link == connection))
+			{
+				CallOff(race, connection.Account);
+			}
 		}
 
 		/// <summary>The catalog tracks with this player's medal, and each track's king: the best time anyone has there.</summary>

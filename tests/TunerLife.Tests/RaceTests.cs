@@ -46,16 +46,26 @@ namespace TunerLife.Tests
 			mPlayer = player;
 		}
 
-		private static float Seconds(string window, string label)
+		internal static float Seconds(string window, string label)
 		{
 			return float.Parse(Regex.Match(window, label + @": ([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>An inventory of the one gadget.</summary>
+		private static JsonNode Inventory(int id, string stringId)
+		{
+			return JsonNode.Parse("[{ \"id\": " + id + ", \"itemid\": " + id + ", \"stringID\": \"" + stringId + "\", \"name\": \"\", \"note\": \"\", \"attrs\": { \"priceRU\": 0, \"priceEU\": 0, \"onSale\": false } }]");
 		}
 
 		[Fact]
 		public void QuickRace_AgainstTheBot_TheFasterWinsTheBetLessTheCommission()
 		{
-			string[] screens = mPlayer.Play(account => { }, QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
+			string[] screens = mPlayer.Play(account => account["Inventory"] = Inventory(503, "gadget_nitro"),
+				QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
 			string result = Window(screens[0], "ResultWindow");
+			// The nitro fired with the throttle is used up.
+			Assert.Contains("ResultsLeftNosSign: nitro", result);
+			Assert.DoesNotContain("[UIGadgets]", screens[1]);
 			Assert.Contains("ResultsRightUsernameLabel: Rookie", result);
 			Assert.Contains("ResultsLeftComissionLabel: -10%", result);
 			// The player's 0-100 time comes from the car's power and mass, and shows in mph here.
@@ -72,10 +82,12 @@ namespace TunerLife.Tests
 		public void RaceThatCantRun_GoesBackToTheGarage_WithItsMessageOrTheEnergyWindow()
 		{
 			string[] screens = mPlayer.Play(account => { account["MoneyRU"] = 50; account["Energy"] = 5; },
-				QuickRace + "wait 4\nscreen\nclick NotEnoughEnergyWindow.BuyCoffee\nwait 1\nscreen\n");
+				QuickRace + "wait 4\nscreen\nclick NotEnoughEnergyWindow.BuyCoffee\nwait 1\nscreen\nclick UIGadgetWindow.Buy\nwait 2\nscreen\n");
 			Assert.Contains("NotEnoughEnergyWindow]\n  buttons: buttonBuyCoffee, buttonAskFriend", screens[0]);
 			Assert.Contains("[UIBottomPanel]", screens[0]);
 			Assert.Contains("labelTitle: Coffee", Window(screens[1], "UIGadgetWindow"));
+			// The coffee fills the energy.
+			Assert.Contains("labelEnergy: 100%", Window(screens[2], "UITopPanelLeft"));
 
 			// A free race stopped while it waits for an opponent takes nothing.
 			screens = mPlayer.Play(account => account["MoneyRU"] = 50, QuickRace + "wait 4\nscreen\nclick UIMessageWindow.Hide\n"
@@ -89,13 +101,14 @@ namespace TunerLife.Tests
 		[Fact]
 		public void Championship_WonPaysTheMedalAndShowsItOnTheMap()
 		{
-			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\n"
+			string[] screens = mPlayer.Play(account => account["Inventory"] = Inventory(502, "gadget_fuel"), "click UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\n"
 				+ "click RaceMapItem#1.OnButtonClick\nwait 1\nscreen\nclick RaceMapPointWindow.OnBtnRaceClick\nwait 1\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\n"
 				+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\nscreen\n");
 			Assert.Contains("labelSilverReward: 3,000 / RUB", Window(screens[0], "UIDialogWindow + RaceMapPointWindow"));
 			string result = Window(screens[1], "ResultWindow");
 			Assert.Contains("ChampionshipWinRewardValue: 3000", result);
 			Assert.Contains("shown: ChampionshipWinContainer", result);
+			Assert.Contains("ResultsLeftFuelSign: fuel", result);
 			Assert.Contains("track1.MedalSilver", Window(screens[2], "UIDialogWindow + RaceMapWindow"));
 			Assert.Contains("labelMoneyRUR: 38,500 RUB", Window(screens[2], "UITopPanelLeft"));
 		}

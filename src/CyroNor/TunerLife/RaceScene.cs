@@ -45,6 +45,7 @@ namespace CyroNor.TunerLife
 		private Server.ServerEventHandler mRaceChallengeInTopHandler;
 		private Server.ServerEventHandler mRaceChallengeCanceledHandler;
 		private Server.ServerEventHandler mRaceChallengeRefusedHandler;
+		private Server.ServerEventHandler mRaceOpponentFinishedHandler;
 
 		/// <summary>A challenge accepted in the garage: the scene joins it.</summary>
 		public static bool acceptChallenge;
@@ -74,6 +75,7 @@ namespace CyroNor.TunerLife
 			Global.Server.RaceChallengeInTop += mRaceChallengeInTopHandler = CreateQueuedListener(OnRaceChallengeInTop);
 			Global.Server.RaceChallengeCanceled += mRaceChallengeCanceledHandler = CreateQueuedListener(OnRaceChallengeCanceled);
 			Global.Server.RaceChallengeRefused += mRaceChallengeRefusedHandler = CreateQueuedListener(OnRaceChallengeRefused);
+			Global.Server.RaceOpponentFinished += mRaceOpponentFinishedHandler = CreateQueuedListener(OnRaceOpponentFinished);
 
 			if (acceptChallenge)
 			{
@@ -118,6 +120,7 @@ namespace CyroNor.TunerLife
 			Global.Server.RaceChallengeInTop -= mRaceChallengeInTopHandler;
 			Global.Server.RaceChallengeCanceled -= mRaceChallengeCanceledHandler;
 			Global.Server.RaceChallengeRefused -= mRaceChallengeRefusedHandler;
+			Global.Server.RaceOpponentFinished -= mRaceOpponentFinishedHandler;
 		}
 
 		void OnRaceInitialized(DataEventArgs e)
@@ -149,6 +152,14 @@ namespace CyroNor.TunerLife
 			resultWindow.mOpponentCarParams = mOpponent;
 			resultWindow.Clear();
 			resultWindow.Show(e.Data);
+		}
+
+		/// <summary>
+		/// A live opponent is at the line, which his last report falls short of.
+		/// </summary>
+		void OnRaceOpponentFinished(DataEventArgs e)
+		{
+			race.CarOpponent["distance"] = RaceState.mDistanceLimit;
 		}
 
 		void OnRaceTrackRewarded(DataEventArgs e)
@@ -233,7 +244,7 @@ namespace CyroNor.TunerLife
 			else if (time >= mNextReport)
 			{
 				mNextReport += REPORT_INTERVAL;
-				race.Report(time, RaceState.mDistance, carPlayer.parameters.mSpeed, carPlayer.acceleration, carPlayer.rpm, false);
+				race.Report(time, RaceState.mDistance, carPlayer.parameters.mSpeed, carPlayer.acceleration, carPlayer.rpm, carPlayer.Nitro);
 			}
 		}
 
