@@ -153,6 +153,8 @@ public class Response : ServerEventQueueMonoBehaviour
 			message.title = LocaleManager.GetString ("SYSTEM_MESSAGE_HEADER");
 			message.error = errorCode;
 			Debug.Log (MITStaticExtensions.SetFormating ("ERROR: " + errorCode + " IN " + typeStr, "color:red;style:b"));
+			if (typeStr == "shop.buy")
+				bought_car = null;
 			switch (errorCode)
 			{
 			case "networkidExists":

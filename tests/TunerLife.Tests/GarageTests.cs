@@ -92,11 +92,14 @@ namespace TunerLife.Tests
 		public void TooManyCars_BuysASlotThenTheCar()
 		{
 			string[] screens = Play(Buy(1) + "click UICarShopWindowBuyed.Hide\nwait 2\n" + Buy(1) + "screen\nclick UIMessageWindow.Hide\nscreen\n"
-				+ "click UIDialogWindow.Yes\nwait 1\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nscreen\n");
+				+ "click UIDialogWindow.Yes\nwait 1\nclick UIBottomPanel.SelectGarage\nwait 2\nclick UIGadgets.Select_Coffee\nclick UIGadgetWindow.Buy\nwait 2\nscreen\n"
+				+ Buy(1) + "screen\n");
 			Assert.Contains("Your garage is full", Window(screens[0], "UIMessageWindow"));
 			Assert.Contains("labelPrice: [01bdfe]5 EUR", Window(screens[1], "UIDialogWindow"));
-			Assert.Contains("[UICarShopWindowBuyed]", screens[2]);
-			Assert.Contains("labelMoneyEUR: 25 EUR", Window(screens[2], "UITopPanelLeft"));
+			// The refused car is not shown as bought by the next purchase.
+			Assert.DoesNotContain("[UICarShopWindowBuyed]", screens[2]);
+			Assert.Contains("[UICarShopWindowBuyed]", screens[3]);
+			Assert.Contains("labelMoneyEUR: 24 EUR", Window(screens[3], "UITopPanelLeft"));
 		}
 
 		[Fact]
