@@ -752,6 +752,9 @@ namespace TunerLife.GameServer
 				["priceRU"] = priceRU,
 				["priceEU"] = priceEU,
 			};
+			int reputation = Int(attrs, "reputation") ?? 0;
+			account.Reputation += reputation;
+			CountToday(account, reputation, 0);
 			account.Cars.Add(owned);
 			if (account.Cars.Count == 1)
 			{

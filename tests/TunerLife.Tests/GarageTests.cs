@@ -46,6 +46,7 @@ namespace TunerLife.Tests
 			Assert.Contains("labelMessage1: You bought Volna 21. / Reputation +10", Window(screens[1], "UICarShopWindowBuyed"));
 			Assert.Contains("labelValue: -15000", Window(screens[1], "UIBubbles"));
 			Assert.Contains("labelMoneyRUR: 35,500 RUB", Window(screens[1], "UITopPanelLeft"));
+			Assert.Contains("labelReputation: 10 / 3700", Window(screens[1], "UITopPanelLeft"));
 
 			Assert.Contains("on: buttonGarage", Window(screens[2], "UIBottomPanel"));
 			Assert.Contains("labelCarName: Volna 21", Window(screens[2], "UITopPanelLeft"));
