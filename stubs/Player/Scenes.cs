@@ -160,7 +160,12 @@ namespace PlayerHost
 
 		private static void BuildFirst()
 		{
-			Filler.Window("InitialCheckConnection", typeof(InitialCheckConnection));
+			// The new-version panel's button; its label holds the English text, the code sets the Russian one.
+			InitialCheckConnection check = Filler.Window("InitialCheckConnection", typeof(InitialCheckConnection)).GetComponent<InitialCheckConnection>();
+			Transform download = Filler.Child(check.panelNewVersion.transform, "buttonDownload", typeof(UIButton));
+			download.GetComponent<UIButton>().onClick.Add(new EventDelegate(check, "GoToDownload"));
+			check.labelBtnDownload.transform.SetParent(download, false);
+			check.labelBtnDownload.text = "Update";
 			// The log viewer, kept across scenes as its asset is.
 			GameObject reporter = new GameObject("Reporter");
 			reporter.AddComponent<Reporter>();

@@ -125,6 +125,10 @@ namespace TunerLife.Tests
 
 				Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("panelNewVersion"), 10), Commands.Screen());
 				Assert.Contains("(9.0.1)", Commands.Screen());
+				// Its button, labelled in English, opens the store page.
+				Assert.Contains("labelBtnDownload: Update", Commands.Screen());
+				GameObject.Find("buttonDownload").SendMessage("OnClick");
+				Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.cyronor.tunerlife", File.ReadAllText(Path.Combine(data, "player.log")));
 			}
 		}
 
