@@ -21,7 +21,7 @@ public class NotEnoughEnergyWindow : MonoBehaviour {
         }
 
         GameObject panel = CyroNor.UIDialogWindow.Show("UI/_Panels/Ask Energy Window", false);
-        // Kept across scene loads so a scene change does not close the window.
+        // The window is under the scene's root, so this keeps nothing: a scene change closes it.
         GameObject.DontDestroyOnLoad(panel);
 
         CyroNor.UIDialogWindow window = panel.GetComponent<CyroNor.UIDialogWindow>();

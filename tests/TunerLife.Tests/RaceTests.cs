@@ -72,10 +72,13 @@ namespace TunerLife.Tests
 		public void RaceThatCantRun_GoesBackToTheGarage_WithItsMessageOrTheEnergyWindow()
 		{
 			string[] screens = mPlayer.Play(account => { account["MoneyRU"] = 50; account["Energy"] = 5; },
-				QuickRace + "wait 4\nscreen\nclick NotEnoughEnergyWindow.BuyCoffee\nwait 1\nscreen\n");
+				QuickRace + "wait 4\nscreen\nclick NotEnoughEnergyWindow.BuyCoffee\nwait 1\nscreen\nclick UIGadgetWindow.Hide\n" + QuickRace + "wait 4\nscreen\n");
 			Assert.Contains("NotEnoughEnergyWindow]\n  buttons: buttonBuyCoffee, buttonAskFriend", screens[0]);
 			Assert.Contains("[UIBottomPanel]", screens[0]);
 			Assert.Contains("labelTitle: Coffee", Window(screens[1], "UIGadgetWindow"));
+			// The garage the window was shown in goes with the next scene load: its windows are not doubled.
+			Assert.Contains("NotEnoughEnergyWindow]", screens[2]);
+			Assert.Single(Regex.Matches(screens[2], @"\[UIBottomPanel\]"));
 
 			// A free race stopped while it waits for an opponent takes nothing.
 			screens = mPlayer.Play(account => account["MoneyRU"] = 50, QuickRace + "wait 4\nscreen\nclick UIMessageWindow.Hide\n"

@@ -35,7 +35,7 @@ namespace CyroNor.TunerLife
 		public static void Show()
 		{
 			GameObject panel = UIDialogWindow.Show("UI/_Panels/UserInfo", false);
-			// Kept across scene loads, so a scene change does not destroy the window.
+			// The window is under the scene's root, so this keeps nothing: a scene change destroys it.
 			GameObject.DontDestroyOnLoad(panel);
 			
 			UIDialogWindow dialog = panel.GetComponent<UIDialogWindow>();

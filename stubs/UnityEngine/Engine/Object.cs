@@ -69,7 +69,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.mDontDestroyOnLoad = true;
+			// The engine keeps root objects only; a call on a child does nothing.
+			if (go != null && go.transform.parent == null) go.mDontDestroyOnLoad = true;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null); }
