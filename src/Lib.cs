@@ -30,14 +30,15 @@ public static class Lib
 	}
 
 	/// <summary>
-	/// Destroys the children; they leave the parent at once, so a list rebuilt in the same frame
-	/// lays out only its new children.
+	/// Destroys the children; they are deactivated and leave the parent at once, so they run no
+	/// more updates and a list rebuilt in the same frame lays out only its new children.
 	/// </summary>
 	public static void RemoveObjects(Transform parent)
 	{
 		for (int i = parent.childCount - 1; i >= 0; i--)
 		{
 			Transform child = parent.GetChild(i);
+			child.gameObject.SetActive(false);
 			child.SetParent(null);
 			Object.Destroy(child.gameObject);
 		}

@@ -28,6 +28,8 @@ namespace TunerLife.Tests
 			Assert.Contains("labelPrice: 1,000 RUB", window);
 			Assert.Contains("textureCar: close2.png", Window(screens[3], "GarageScene"));
 			Assert.Contains("labelMoneyRUR: 34,500 RUB", Window(screens[3], "UITopPanelLeft"));
+			// The carousel refilled after the purchase drops its old items without an error.
+			Assert.DoesNotContain("NullReferenceException", File.ReadAllText(Path.Combine(mPlayer.LastData, "player.log")));
 		}
 
 		[Fact]
