@@ -75,6 +75,7 @@ public enum ClientEvent
 	ResponseQuestGet,
 	ResponseRaceChallenged,
 	ResponseRaceGetCount,
+	ResponseShopBuy,
 	ResponseShopGet,
 	ResponseUserCheckInactive,
 	ResponseUserInfo,

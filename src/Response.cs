@@ -154,7 +154,10 @@ public class Response : ServerEventQueueMonoBehaviour
 			message.error = errorCode;
 			Debug.Log (MITStaticExtensions.SetFormating ("ERROR: " + errorCode + " IN " + typeStr, "color:red;style:b"));
 			if (typeStr == "shop.buy")
+			{
 				bought_car = null;
+				GameEventDispatcher.GameEvent (ClientEvent.ResponseShopBuy, false);
+			}
 			switch (errorCode)
 			{
 			case "networkidExists":
@@ -425,6 +428,7 @@ public class Response : ServerEventQueueMonoBehaviour
 			break;
 		case "shop.buy":
 			Request.GetUserInfo ();
+			GameEventDispatcher.GameEvent (ClientEvent.ResponseShopBuy, true);
 			// Part list and purchase window apply only when a car purchase was recorded in
 			// bought_car.
 			if (bought_car != null)

@@ -14,6 +14,8 @@ public class UIStylingWindow : GameEvent
 	public UILabel labelPrice;
 
 	private DC_ShopPart part;
+	/// <summary>The part whose purchase awaits the server's answer.</summary>
+	private DC_ShopPart mBuying;
 
 	void Start()
 	{
@@ -31,6 +33,18 @@ public class UIStylingWindow : GameEvent
 
 		case ClientEvent.StylingDiskSet:
 			Request.SetDisks((int)args[0]);
+			break;
+
+		case ClientEvent.ResponseShopBuy:
+			if (mBuying == null)
+				break;
+			if ((bool)args[0])
+				Fit(mBuying);
+			else if (state == StylingState.Paints)
+				GameEventDispatcher.GameEvent(ClientEvent.StylingColorView, Player.instance.currentCar.colorID);
+			else
+				GameEventDispatcher.GameEvent(ClientEvent.StylingDiskView, Player.instance.currentCar.diskID);
+			mBuying = null;
 			break;
 		}
 	}
@@ -50,15 +64,21 @@ public class UIStylingWindow : GameEvent
 	}
 
 	/// <summary>
-	/// The purchase, then the part on the car; the server refuses the second when the first failed.
+	/// The purchase; the part goes on the car once the server accepts it, a refused one leaves the
+	/// car showing its own part.
 	/// </summary>
 	public void Buy()
 	{
+		mBuying = part;
 		Request.ShopBuy(part.id);
-		if (state == StylingState.Paints)
-			Request.GarageInstall(part.id);
-		else
-			Request.SetDisks(part.attrs.diskID);
 		Hide();
+	}
+
+	void Fit(DC_ShopPart bought)
+	{
+		if (state == StylingState.Paints)
+			Request.GarageInstall(bought.id);
+		else
+			Request.SetDisks(bought.attrs.diskID);
 	}
 }

@@ -17,19 +17,26 @@ namespace TunerLife.Tests
 		[Fact]
 		public void Paint_CentredPreviewsThenBoughtGoesOnTheCar()
 		{
-			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.SelectStyling\nwait 2\nscreen\nclick UICenterOnClick#2.OnClick\nwait 2\nscreen\n"
+			string[] screens = mPlayer.Play(account => account["MoneyEU"] = 1, "click UIBottomPanel.SelectStyling\nwait 2\nscreen\n"
+				+ "click UICenterOnClick#3.OnClick\nwait 2\nclick UIStylingItem#3.Select\nclick UIStylingWindow.Buy\nwait 2\nscreen\nclick UIMessageWindow.Hide\n"
+				+ "click UICenterOnClick#2.OnClick\nwait 2\nscreen\n"
 				+ "click UIStylingItem#2.Select\nwait 1\nscreen\nclick UIStylingWindow.Buy\nwait 2\nclick UIBottomPanel.SelectGarage\nwait 3\nscreen\n");
 			Assert.Contains("textureCar: side_w1.png + side1.png", Window(screens[0], "GarageScene"));
 			Assert.DoesNotContain("buttons: button", Window(screens[0], "UIStyling"));
-			Assert.Contains("textureCar: side_w1.png + side2.png", Window(screens[1], "GarageScene"));
-			Assert.Contains("buttons: button", Window(screens[1], "UIStyling"));
-			string window = Window(screens[2], "UIStylingWindow");
+			// A paint the player can't pay for is not fitted: the car shows its own again.
+			Assert.Contains("labelMessage: Not enough money.", Window(screens[1], "UIMessageWindow"));
+			Assert.Contains("textureCar: side_w1.png + side1.png", Window(screens[1], "GarageScene"));
+			Assert.Contains("textureCar: side_w1.png + side2.png", Window(screens[2], "GarageScene"));
+			Assert.Contains("buttons: button", Window(screens[2], "UIStyling"));
+			string window = Window(screens[3], "UIStylingWindow");
 			Assert.Contains("labelTitle: Black", window);
 			Assert.Contains("labelPrice: 1,000 RUB", window);
-			Assert.Contains("textureCar: close2.png", Window(screens[3], "GarageScene"));
-			Assert.Contains("labelMoneyRUR: 34,500 RUB", Window(screens[3], "UITopPanelLeft"));
+			Assert.Contains("textureCar: close2.png", Window(screens[4], "GarageScene"));
+			Assert.Contains("labelMoneyRUR: 34,500 RUB", Window(screens[4], "UITopPanelLeft"));
+			string log = File.ReadAllText(Path.Combine(mPlayer.LastData, "player.log"));
+			Assert.DoesNotContain("garage.install - noSuchItem", log);
 			// The carousel refilled after the purchase drops its old items without an error.
-			Assert.DoesNotContain("NullReferenceException", File.ReadAllText(Path.Combine(mPlayer.LastData, "player.log")));
+			Assert.DoesNotContain("NullReferenceException", log);
 		}
 
 		[Fact]
