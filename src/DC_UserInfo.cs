@@ -18,6 +18,8 @@ public class DC_UserInfo : DataClass
 	public float premiumLeft;
 	public List<DC_CarData> cars = new List<DC_CarData>();
 	public List<DC_ShopGadget> inventory = new List<DC_ShopGadget>();
+	/// <summary>The shop ids of the paints and wheels bought.</summary>
+	public List<int> parts = new List<int>();
 
 	/// <summary>
 	/// Overwrites the fields present in data; notify raises PlayerDataChanged so the panels redraw.

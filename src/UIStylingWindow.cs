@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Buys the paint or wheels a Styling item offers and puts them on the current car; wheels already
-/// bought go on when the carousel stops on them.
+/// Buys the paint or wheels a Styling item offers and puts them on the current car, or only puts
+/// them on when the player owns them; wheels owned go on when the carousel stops on them.
 /// </summary>
 public class UIStylingWindow : GameEvent
 {
@@ -64,13 +64,18 @@ public class UIStylingWindow : GameEvent
 	}
 
 	/// <summary>
-	/// The purchase; the part goes on the car once the server accepts it, a refused one leaves the
-	/// car showing its own part.
+	/// An owned part goes on the car; another is bought first and goes on once the server accepts
+	/// the purchase, a refused one leaving the car showing its own part.
 	/// </summary>
 	public void Buy()
 	{
-		mBuying = part;
-		Request.ShopBuy(part.id);
+		if (UIStyling.Owned(part, state))
+			Fit(part);
+		else
+		{
+			mBuying = part;
+			Request.ShopBuy(part.id);
+		}
 		Hide();
 	}
 

@@ -587,6 +587,7 @@ namespace TunerLife.GameServer
 				reply["variables"] = new JsonArray();
 				reply["carSlotPrice"] = mCatalog["carSlotPrice"].DeepClone();
 				reply["grade3minPower"] = mCatalog["grade3minPower"].DeepClone();
+				reply["parts"] = new JsonArray(account.Parts.Select(id => (JsonNode)id).ToArray());
 			}
 			return "ok";
 		}

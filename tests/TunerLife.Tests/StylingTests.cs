@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
@@ -17,10 +18,12 @@ namespace TunerLife.Tests
 		[Fact]
 		public void Paint_CentredPreviewsThenBoughtGoesOnTheCar()
 		{
+			Func<int, string> choose = n => "click UICenterOnClick#" + n + ".OnClick\nwait 2\nclick UIStylingItem#" + n + ".Select\nclick UIStylingWindow.Buy\nwait 2\nscreen\n";
 			string[] screens = mPlayer.Play(account => account["MoneyEU"] = 1, "click UIBottomPanel.SelectStyling\nwait 2\nscreen\n"
-				+ "click UICenterOnClick#3.OnClick\nwait 2\nclick UIStylingItem#3.Select\nclick UIStylingWindow.Buy\nwait 2\nscreen\nclick UIMessageWindow.Hide\n"
+				+ choose(3) + "click UIMessageWindow.Hide\n"
 				+ "click UICenterOnClick#2.OnClick\nwait 2\nscreen\n"
-				+ "click UIStylingItem#2.Select\nwait 1\nscreen\nclick UIStylingWindow.Buy\nwait 2\nclick UIBottomPanel.SelectGarage\nwait 3\nscreen\n");
+				+ "click UIStylingItem#2.Select\nwait 1\nscreen\nclick UIStylingWindow.Buy\nwait 2\nclick UIBottomPanel.SelectGarage\nwait 3\nscreen\n"
+				+ "click UIBottomPanel.SelectStyling\nwait 2\n" + choose(1) + choose(2));
 			Assert.Contains("textureCar: side_w1.png + side1.png", Window(screens[0], "GarageScene"));
 			Assert.DoesNotContain("buttons: button", Window(screens[0], "UIStyling"));
 			// A paint the player can't pay for is not fitted: the car shows its own again.
@@ -33,6 +36,11 @@ namespace TunerLife.Tests
 			Assert.Contains("labelPrice: 1,000 RUB", window);
 			Assert.Contains("textureCar: close2.png", Window(screens[4], "GarageScene"));
 			Assert.Contains("labelMoneyRUR: 34,500 RUB", Window(screens[4], "UITopPanelLeft"));
+			// Red bought over Black: both show as bought, and Black chosen again goes on without being paid again.
+			Assert.Contains("shown: 1000.bought, 1000.bought\n", Window(screens[5], "UIStyling"));
+			Assert.Contains("labelMoneyRUR: 33,500 RUB", Window(screens[5], "UITopPanelLeft"));
+			Assert.Contains("textureCar: side_w1.png + side2.png", Window(screens[6], "GarageScene"));
+			Assert.Contains("labelMoneyRUR: 33,500 RUB", Window(screens[6], "UITopPanelLeft"));
 			string log = File.ReadAllText(Path.Combine(mPlayer.LastData, "player.log"));
 			Assert.DoesNotContain("garage.install - noSuchItem", log);
 			// The carousel refilled after the purchase drops its old items without an error.
