@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Buys the paint or wheels a Styling item offers and puts them on the current car; wheels already
-/// bought go on when the carousel stops on them.
+/// Buys the paint or wheels a Styling item offers and puts them on the current car, or only puts
+/// them on when the player owns them; wheels owned go on when the carousel stops on them.
 /// </summary>
 public class UIStylingWindow : GameEvent
 {
@@ -14,6 +14,8 @@ public class UIStylingWindow : GameEvent
 	public UILabel labelPrice;
 
 	private DC_ShopPart part;
+	/// <summary>The part whose purchase awaits the server's answer.</summary>
+	private DC_ShopPart mBuying;
 
 	void Start()
 	{
@@ -31,6 +33,18 @@ public class UIStylingWindow : GameEvent
 
 		case ClientEvent.StylingDiskSet:
 			Request.SetDisks((int)args[0]);
+			break;
+
+		case ClientEvent.ResponseShopBuy:
+			if (mBuying == null)
+				break;
+			if ((bool)args[0])
+				Fit(mBuying);
+			else if (state == StylingState.Paints)
+				GameEventDispatcher.GameEvent(ClientEvent.StylingColorView, Player.instance.currentCar.colorID);
+			else
+				GameEventDispatcher.GameEvent(ClientEvent.StylingDiskView, Player.instance.currentCar.diskID);
+			mBuying = null;
 			break;
 		}
 	}
@@ -50,15 +64,26 @@ public class UIStylingWindow : GameEvent
 	}
 
 	/// <summary>
-	/// The purchase, then the part on the car; the server refuses the second when the first failed.
+	/// An owned part goes on the car; another is bought first and goes on once the server accepts
+	/// the purchase, a refused one leaving the car showing its own part.
 	/// </summary>
 	public void Buy()
 	{
-		Request.ShopBuy(part.id);
-		if (state == StylingState.Paints)
-			Request.GarageInstall(part.id);
+		if (UIStyling.Owned(part, state))
+			Fit(part);
 		else
-			Request.SetDisks(part.attrs.diskID);
+		{
+			mBuying = part;
+			Request.ShopBuy(part.id);
+		}
 		Hide();
+	}
+
+	void Fit(DC_ShopPart bought)
+	{
+		if (state == StylingState.Paints)
+			Request.GarageInstall(bought.id);
+		else
+			Request.SetDisks(bought.attrs.diskID);
 	}
 }

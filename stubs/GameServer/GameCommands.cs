@@ -591,6 +591,7 @@ namespace TunerLife.GameServer
 				reply["variables"] = new JsonArray();
 				reply["carSlotPrice"] = mCatalog["carSlotPrice"].DeepClone();
 				reply["grade3minPower"] = mCatalog["grade3minPower"].DeepClone();
+				reply["parts"] = new JsonArray(account.Parts.Select(id => (JsonNode)id).ToArray());
 			}
 			return "ok";
 		}
@@ -760,6 +761,9 @@ namespace TunerLife.GameServer
 				["priceRU"] = priceRU,
 				["priceEU"] = priceEU,
 			};
+			int reputation = Int(attrs, "reputation") ?? 0;
+			account.Reputation += reputation;
+			CountToday(account, reputation, 0);
 			account.Cars.Add(owned);
 			if (account.Cars.Count == 1)
 			{
