@@ -99,6 +99,7 @@ public class Player : GameEvent
 					if (curFriend != null && System.Convert.ToString(data["networkid"]) == curFriend.id)
 					{
 						curFriend.userInfo = DataClass.Parse<DC_UserInfo>(data);
+						curFriend.level = curFriend.userInfo.level;
 						GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, FriendCar(data));
 					}
 					break;

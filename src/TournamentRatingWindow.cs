@@ -114,7 +114,7 @@ public class TournamentRatingWindow : ServerEventQueueMonoBehaviour
 		{
 			DC_NetworkInfo networkinfo = DataClass.Parse<DC_NetworkInfo>(CyroNor.TunerLife.Global.Server.Tournament.Winner.networkInfo);
 			
-			mWinnerUser = User.GetUser(networkinfo.id, networkinfo.networktype);
+			mWinnerUser = User.SetNetworkInfo(networkinfo);
 			
 			string name = networkinfo.first_name + " " + networkinfo.last_name;
 			// Names are transliterated for every locale except Russian.

@@ -21,7 +21,7 @@ public class TournamentRatingWindowItem : MonoBehaviour
 	/// </summary>
 	public void SetData(int place, DC_NetworkInfo networkinfo, int wins)
 	{
-		mUser = User.GetUser(networkinfo.id, networkinfo.networktype);
+		mUser = User.SetNetworkInfo(networkinfo);
 		
 		string name = networkinfo.first_name + " " + networkinfo.last_name;
 		if(CyroNor.TunerLife.AppConfig.locale != "ru")

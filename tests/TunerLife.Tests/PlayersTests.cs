@@ -39,11 +39,12 @@ namespace TunerLife.Tests
 		public void Popup_VisitsTheFriendsGarage_TheBottomBarGoesBack()
 		{
 			string[] screens = mPlayer.Play(AddBob, "click UIBottomPanel.SelectParty\nwait 5\nclick UIPartyItem#1.Select\nwait 2\nscreen\n"
-				+ "click UIPlayerPopup.VisitGarage\nwait 4\nscreen\nclick UIBottomPanel.SelectGarage\nwait 4\nscreen\n");
+				+ "click UIPlayerPopup.VisitGarage\nwait 4\nscreen\nclick ShowUserInfoWindow.Show\nwait 2\nscreen\nclick UIBottomPanel.SelectGarage\nwait 4\nscreen\n");
 			Assert.Contains("labelName: Bob", Window(screens[0], "UIPlayerPopup"));
 			Assert.Contains("textureCar: close3.png", Window(screens[1], "GarageScene"));
 			Assert.Contains("shown: friendClose", Window(screens[1], "UIGadgets"));
-			Assert.Contains("textureCar: close1.png", Window(screens[2], "GarageScene"));
+			Assert.Contains("txtLevel: 1", Window(screens[2], "UIDialogWindow + UserInfoWindow"));
+			Assert.Contains("textureCar: close1.png", Window(screens[3], "GarageScene"));
 		}
 
 		[Fact]
@@ -62,11 +63,12 @@ namespace TunerLife.Tests
 		public void Tournament_RowsInWinsOrder_TheViewerPlaced()
 		{
 			string[] screens = mPlayer.Play(account => { AddBob(account); account["CompetitionWins"] = 1; account["CompetitionStart"] = DateTime.UtcNow.Date; },
-				"click UITopPanelRight.ShowTournamentWindow\nwait 3\nscreen\n");
+				"click UITopPanelRight.ShowTournamentWindow\nwait 3\nscreen\nclick TournamentRatingWindowItem#1.ShowPopUp\nwait 2\nscreen\n");
 			string window = Window(screens[0], "UIDialogWindow + TournamentRatingWindow");
 			Assert.Contains("labelPlace: 1\n  labelName: Bob \n  labelWins: Wins: 3\n  labelPlace: 2", window);
 			Assert.Contains("labelWins: Wins: 1", window);
 			Assert.Contains("labelWinnerName: Bob", window);
+			Assert.Contains("labelName: Bob", Window(screens[1], "UIPlayerPopup"));
 		}
 
 		[Fact]
@@ -99,7 +101,7 @@ namespace TunerLife.Tests
 					+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.PDA\nwait 2\nclick UIPDA.LogPage\nwait 2\nscreen\nquit\n"));
 				screensA = Support.Screens(await ann);
 			}
-			Assert.Contains("challenges you to a race.", Window(screensB[0], "UIDialogWindow"));
+			Assert.Contains("Ann challenges you to a race.", Window(screensB[0], "UIDialogWindow"));
 			Assert.Contains("labelMessage: The player refused the race.", Window(screensA[0], "UIMessageWindow"));
 			Assert.Contains("challenges you to a race.", Window(screensB[1], "UIDialogWindow"));
 			Assert.Contains("ResultsRightUsernameLabel: Bob", Window(screensA[1], "ResultWindow"));
