@@ -684,6 +684,7 @@ namespace TunerLife.GameServer
 			}
 			challenge.Id = mNextChallengeId++;
 			mChallenges[account.Id] = challenge;
+			JsonObject info = NetworkInfo(account);
 			Push(targetCommon, new JsonObject
 			{
 				["type"] = "race.challenged",
@@ -694,8 +695,8 @@ namespace TunerLife.GameServer
 				["betCurrency"] = challenge.Currency,
 				["networkid"] = account.NetworkId,
 				["networktype"] = account.NetworkType,
-				["name"] = account.Name,
-				["networkinfo"] = NetworkInfo(account),
+				["name"] = (Str(info, "first_name") + " " + Str(info, "last_name")).Trim(),
+				["networkinfo"] = info,
 			});
 			AddLog(target, "challenge", 0, account);
 			return "ok";
