@@ -166,10 +166,12 @@ namespace PlayerHost
 				n = int.Parse(typeName.Substring(hash + 1));
 				typeName = typeName.Substring(0, hash);
 			}
-			Type type = Game.GetTypes().Concat(typeof(UIWidget).Assembly.GetTypes()).FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
-			if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no script " + typeName);
+			// The screen names a script by its short name, which scripts of two namespaces may share.
+			Type[] types = Game.GetTypes().Concat(typeof(UIWidget).Assembly.GetTypes())
+				.Where(t => (t.Name == typeName || t.FullName == typeName) && typeof(Component).IsAssignableFrom(t)).ToArray();
+			if (types.Length == 0) throw new ArgumentException("no script " + typeName);
 			Component found = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
-				.SelectMany(InSceneOrder).SelectMany(t => t.GetComponents<Component>().Where(type.IsInstanceOfType)).Skip(n - 1).FirstOrDefault();
+				.SelectMany(InSceneOrder).SelectMany(t => t.GetComponents<Component>().Where(c => types.Any(type => type.IsInstanceOfType(c)))).Skip(n - 1).FirstOrDefault();
 			if (found == null) throw new ArgumentException("no active " + typeName + (hash >= 0 ? " #" + n : ""));
 			return found;
 		}
