@@ -19,7 +19,6 @@ namespace PlayerHost
 
 		private static readonly Dictionary<string, Type[]> Dialogs = new Dictionary<string, Type[]>
 		{
-			{ "UI/_Panels/GetAchievementWindow", new[] { typeof(AchievementReachedWindow) } },
 			{ "UI/_Panels/WalletConfirmWindow", new[] { typeof(BalanceIncreasedWindow) } },
 			{ "UI/_Panels/TournamentRatingWindow", new[] { typeof(TournamentRatingWindow) } },
 			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
@@ -42,6 +41,9 @@ namespace PlayerHost
 			{ GarageSceneType.CarShop, null },
 		};
 
+		/// <summary>The badges of the server's catalog.</summary>
+		private static readonly string[] Badges = { "badge_races", "badge_wins", "badge_reputation" };
+
 		private static GameObject sMainApp;
 
 		/// <summary>Registers the scenes (the first one gets build index 0, "Main" 1) and the prefabs.</summary>
@@ -54,7 +56,7 @@ namespace PlayerHost
 			// The profile's badges, one cell each, its level's icon shown.
 			EngineHost.RegisterPrefab("UI/_Panels/UserInfo", () => {
 				GameObject go = Filler.Window("UserInfoWindow", typeof(CyroNor.UIDialogWindow), typeof(UserInfoWindow));
-				foreach (string badge in new[] { "badge_races", "badge_wins", "badge_reputation" })
+				foreach (string badge in Badges)
 				{
 					UserInfoWindowBadgeItem item = Filler.Child(go.transform.Find("panel"), badge, typeof(UserInfoWindowBadgeItem)).GetComponent<UserInfoWindowBadgeItem>();
 					item.string_id = badge;
@@ -62,6 +64,18 @@ namespace PlayerHost
 					foreach (string level in new[] { "none", "bronze", "silver", "gold" })
 						item.transform.Find("icon_" + level).GetComponent<UISprite>().spriteName = badge + "_" + level;
 				}
+				return go;
+			});
+			// The badge reached: a picture for each badge, a colour for each level (bronze, silver, gold).
+			EngineHost.RegisterPrefab("UI/_Panels/GetAchievementWindow", () => {
+				GameObject go = Filler.Window("AchievementReachedWindow", typeof(CyroNor.UIDialogWindow), typeof(AchievementReachedWindow));
+				AchievementReachedWindow window = go.GetComponent<AchievementReachedWindow>();
+				window.sprites = Badges.Select(badge => {
+					UISprite sprite = new GameObject(badge).AddComponent<UISprite>();
+					sprite.spriteName = badge;
+					return new AchievementReachedWindow.AchievementBadgeSprite { sprite = sprite, string_id = badge };
+				}).ToArray();
+				window.colors = new[] { new Color(0.8f, 0.5f, 0.2f), new Color(0.75f, 0.75f, 0.75f), new Color(1f, 0.84f, 0f) };
 				return go;
 			});
 			// The out-of-energy window's two buttons.
