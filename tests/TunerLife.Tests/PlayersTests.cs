@@ -63,12 +63,16 @@ namespace TunerLife.Tests
 		public void Tournament_RowsInWinsOrder_TheViewerPlaced()
 		{
 			string[] screens = mPlayer.Play(account => { AddBob(account); account["CompetitionWins"] = 1; account["CompetitionStart"] = DateTime.UtcNow.Date; },
-				"click UITopPanelRight.ShowTournamentWindow\nwait 3\nscreen\nclick TournamentRatingWindowItem#1.ShowPopUp\nwait 2\nscreen\n");
+				"click UITopPanelRight.ShowTournamentWindow\nwait 3\nscreen\nclick TournamentRatingWindowItem#1.ShowPopUp\nwait 2\nscreen\n"
+				+ "click UIDialogWindow.Hide\nwait 2\nscreen\nclick UITopPanelRight.ShowTournamentWindow\nwait 3\nscreen\n");
 			string window = Window(screens[0], "UIDialogWindow + TournamentRatingWindow");
 			Assert.Contains("labelPlace: 1\n  labelName: Bob \n  labelWins: Wins: 3\n  labelPlace: 2", window);
 			Assert.Contains("labelWins: Wins: 1", window);
 			Assert.Contains("labelWinnerName: Bob", window);
 			Assert.Contains("labelName: Bob", Window(screens[1], "UIPlayerPopup"));
+			// Closed, it opens again with its rows.
+			Assert.DoesNotContain("TournamentRatingWindow", screens[2]);
+			Assert.Contains("labelName: Bob", Window(screens[3], "UIDialogWindow + TournamentRatingWindow"));
 		}
 
 		[Fact]

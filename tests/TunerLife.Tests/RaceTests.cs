@@ -54,8 +54,10 @@ namespace TunerLife.Tests
 		[Fact]
 		public void QuickRace_AgainstTheBot_TheFasterWinsTheBetLessTheCommission()
 		{
-			string[] screens = mPlayer.Play(account => { }, QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
+			string[] screens = mPlayer.Play(account => account["Races"] = 9, QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
 			string result = Window(screens[0], "ResultWindow");
+			// The tenth race reaches the races badge.
+			Assert.Contains("imgSelectedBadge: badge_races", Window(screens[0], "UIDialogWindow + AchievementReachedWindow"));
 			Assert.Contains("ResultsRightUsernameLabel: Rookie", result);
 			Assert.Contains("ResultsLeftComissionLabel: -10%", result);
 			// The player's 0-100 time comes from the car's power and mass, and shows in mph here.
