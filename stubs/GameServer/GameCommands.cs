@@ -583,7 +583,6 @@ namespace TunerLife.GameServer
 			reply["moneyEU"] = account.MoneyEU;
 			if (own)
 			{
-				reply["tutorialStage"] = account.TutorialStage.DeepClone();
 				reply["variables"] = new JsonArray();
 				reply["carSlotPrice"] = mCatalog["carSlotPrice"].DeepClone();
 				reply["grade3minPower"] = mCatalog["grade3minPower"].DeepClone();

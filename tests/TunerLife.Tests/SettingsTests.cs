@@ -27,10 +27,13 @@ namespace TunerLife.Tests
 			Assert.DoesNotContain("tutorial_arrow", Window(screens[2], "UITopPanelLeft"));
 			Assert.Equal(3, Support.Accounts(data)[0].GetProperty("TutorialStage").GetProperty("carshop").GetInt32());
 
-			// The next start goes on with the step after the last one shown: the arrow at the buy button.
-			string screen = Support.Screens(Support.RunPlayer(data, "--user-id tutor", "wait 8\nscreen\nquit\n"))[0];
-			Assert.Contains("TutorialArrow(Clone): tutorial_arrow", Window(screen, "UICarShopCarInfo"));
-			Assert.DoesNotContain("[UITutorialPanel]", screen);
+			// The next start goes on with the step after the last one shown: the arrow at the buy button; a car
+			// bought, the car shop shows the step after the arrow.
+			screens = Support.Screens(Support.RunPlayer(data, "--user-id tutor", "wait 8\nscreen\nclick UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\n"
+				+ "click UICarShopWindowBuy.Buy\nwait 1\nclick UICarShopWindowBuyed.Hide\nwait 3\ntap\nwait 1\nclick UIBottomPanel.SelectCarShop\nwait 3\nscreen\nquit\n"));
+			Assert.Contains("TutorialArrow(Clone): tutorial_arrow", Window(screens[0], "UICarShopCarInfo"));
+			Assert.DoesNotContain("[UITutorialPanel]", screens[0]);
+			Assert.Contains("Label: Pick a car you like and press Buy.", Window(screens[1], "UITutorialPanel"));
 		}
 
 		[Fact]
