@@ -19,8 +19,10 @@ namespace TunerLife.Tests
 		[Fact]
 		public void Phone_OpensOnNews_QuestsListed_GroupCheckRefused()
 		{
-			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.PDA\nwait 2\nscreen\nclick UIPDA.Quests\nwait 1\nscreen\n"
+			// The garage's tutorial done, the phone shows its hint.
+			string[] screens = mPlayer.Play(account => account["TutorialStage"]["garage"] = 8, "click UIBottomPanel.PDA\nwait 2\nscreen\nclick UIPDA.Quests\nwait 1\nscreen\n"
 				+ "click UIPDAQuestTask#2.OnBtnCheckClick\nwait 1\nscreen\n");
+			Assert.Contains("Label: Your phone: news, quests and friends.", Window(screens[0], "UITutorialPanel"));
 			Assert.Contains("texture: 3.jpg", Window(screens[0], "UINews"));
 			Assert.Contains("on: btnNews", Window(screens[0], "UIPDA"));
 			string quests = Window(screens[1], "UIPDA");

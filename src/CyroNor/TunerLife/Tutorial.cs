@@ -267,8 +267,8 @@ namespace CyroNor.TunerLife {
 		}
 		
 		/// <summary>
-		/// Maps scene changes to stage starts; the garage stage needs a car and the player's own
-		/// garage.
+		/// Maps scene changes and the phone opening to stage starts; the garage stage needs a car and
+		/// the player's own garage.
 		/// </summary>
 		public override void OnGameEvent(ClientEvent eName, params object[] args) {
 		
@@ -316,6 +316,10 @@ namespace CyroNor.TunerLife {
 
 				case ClientEvent.FriendGarageEnter:
 					Show(STAGE_FRIEND_GARAGE);
+					break;
+
+				case ClientEvent.WindowPDAShow:
+					Show(STAGE_PDA);
 					break;
 			}
 		}
