@@ -15,7 +15,7 @@ public class DC_UserInfo : DataClass
 	public int carSlotPrice;
 	public float grade3minPower;
 	public bool isPremium;
-	public float premiumLeft;
+	public double premiumLeft;
 	public List<DC_CarData> cars = new List<DC_CarData>();
 	public List<DC_ShopGadget> inventory = new List<DC_ShopGadget>();
 

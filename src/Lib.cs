@@ -46,9 +46,9 @@ public static class Lib
 	/// <summary>
 	/// Seconds as "hh:mm:ss"; a timer that has run out shows zero.
 	/// </summary>
-	public static string FloatToTime(float seconds)
+	public static string FloatToTime(double seconds)
 	{
-		return CyroNor.TunerLife.Global.TimeToString((int)Mathf.Max(0f, seconds));
+		return CyroNor.TunerLife.Global.TimeToString((int)System.Math.Max(0, seconds));
 	}
 
 	/// <summary>

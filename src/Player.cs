@@ -84,7 +84,7 @@ public class Player : GameEvent
 	void Update()
 	{
 		if (userInfo != null && userInfo.premiumLeft > 0)
-			userInfo.premiumLeft = UnityEngine.Mathf.Max(0f, userInfo.premiumLeft - UnityEngine.Time.deltaTime);
+			userInfo.premiumLeft = System.Math.Max(0, userInfo.premiumLeft - UnityEngine.Time.deltaTime);
 	}
 
 	public override void OnGameEvent(ClientEvent eName, params object[] args)
