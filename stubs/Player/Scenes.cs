@@ -612,6 +612,7 @@ namespace PlayerHost
 				go.AddComponent<Anchor>().anchor = AnchorType.TopRight;
 				StarterPackButton pack = go.GetComponent<StarterPackButton>();
 				pack.button.AddComponent<UIButton>().onClick.Add(new EventDelegate(pack, "ShowStarterPackWindow"));
+				pack.txtTimer.transform.SetParent(pack.button.transform, false);
 				return go;
 			});
 		}

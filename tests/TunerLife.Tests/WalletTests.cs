@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
 
@@ -27,12 +28,14 @@ namespace TunerLife.Tests
 		[Fact]
 		public void Premium_BoughtShowsTheVipButtonAndItsTimer()
 		{
-			string[] screens = mPlayer.Play(account => { }, "click UIGadgets.Select_Vip\nwait 1\nscreen\nclick UIDialogWindow.Yes\nwait 3\nscreen\n");
+			string[] screens = mPlayer.Play(account => { }, "click UIGadgets.Select_Vip\nwait 1\nscreen\nclick UIDialogWindow.Yes\nwait 3\nscreen\nwait 3\nscreen\n");
 			Assert.Contains("labelPrice: [01bdfe]10 EUR", Window(screens[0], "UIDialogWindow"));
 			string bar = Window(screens[1], "UIGadgets");
 			Assert.Contains("buttons: vip", bar);
 			Assert.Matches(@"labelTimer: 16[78]:\d\d:\d\d", bar);
 			Assert.Contains("labelMoneyEUR: 20 EUR", Window(screens[1], "UITopPanelLeft"));
+			// The timer counts down.
+			Assert.NotEqual(Regex.Match(bar, "labelTimer: .*").Value, Regex.Match(Window(screens[2], "UIGadgets"), "labelTimer: .*").Value);
 		}
 
 		[Fact]
@@ -60,7 +63,8 @@ namespace TunerLife.Tests
 			Assert.Matches(@"txtTimer: 4\d:\d\d:\d\d", Window(screens[0], "StarterPackButton"));
 			Assert.Contains("txtPrice: $0.99", Window(screens[0], "UIDialogWindow + StarterPackWindow"));
 			Assert.DoesNotContain("[UIDialogWindow + StarterPackWindow]", screens[1]);
-			Assert.DoesNotContain("shown: button", Window(screens[1], "StarterPackButton"));
+			// The button goes with its timer.
+			Assert.DoesNotContain("[StarterPackButton]", screens[1]);
 			Assert.Contains("labelMoneyEUR: 30 EUR", Window(screens[1], "UITopPanelLeft"));
 		}
 	}
