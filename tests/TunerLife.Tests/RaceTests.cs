@@ -100,6 +100,8 @@ namespace TunerLife.Tests
 			Assert.Contains("shown: ChampionshipWinContainer", result);
 			Assert.Contains("track1.MedalSilver", Window(screens[2], "UIDialogWindow + RaceMapWindow"));
 			Assert.Contains("labelMoneyRUR: 38,500 RUB", Window(screens[2], "UITopPanelLeft"));
+			// Won, the player is asked for a rating back in the garage.
+			Assert.Contains("[UIDialogWindow + RateGameWindow]", screens[2]);
 		}
 	}
 }

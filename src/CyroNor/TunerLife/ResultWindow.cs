@@ -285,6 +285,10 @@ namespace CyroNor.TunerLife
 		{
 			if (data != null)
 			{
+				// A won race asks for a rating once back in the garage.
+				if ((bool)data["isWinner"])
+					RateGameWindow.Show();
+
 				// When the player's bet is zero or negative, both commission entries are forced to
 				// 0 so that the commission labels and help buttons below stay hidden.
 				if ((int)((ArrayList)data["bet"])[0] <= 0)
