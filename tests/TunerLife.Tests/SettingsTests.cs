@@ -41,6 +41,7 @@ namespace TunerLife.Tests
 		{
 			string[] screens = mPlayer.Play(account => { }, "click UITopPanelRight.RadioShow\nwait 1\nscreen\nclick SettingsWindow.SoundOn\nclick SettingsWindow.Logout\nwait 1.5\nscreen\n");
 			Assert.DoesNotContain("buttonSoundOff", Window(screens[0], "SettingsWindow"));
+			Assert.DoesNotContain("preloader", Window(screens[0], "SettingsWindow"));
 			Assert.Contains("[UILogin + UILoginLocalization]", screens[1]);
 			Assert.DoesNotContain("[UITopPanelLeft]", screens[1]);
 

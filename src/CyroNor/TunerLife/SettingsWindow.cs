@@ -146,7 +146,7 @@ namespace CyroNor.TunerLife
 						preloader.SetActive(true);
 					}
 	
-					ImageLoader.Load(SocialNetwork.ViewerProfile.photo_small, avatar, true);
+					ImageLoader.Load(SocialNetwork.ViewerProfile.photo_small, OnAvatarLoaded, avatar, true);
 				}
 
 				if(labelUserName != null)
