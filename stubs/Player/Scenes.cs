@@ -20,7 +20,6 @@ namespace PlayerHost
 		private static readonly Dictionary<string, Type[]> Dialogs = new Dictionary<string, Type[]>
 		{
 			{ "UI/_Panels/WalletConfirmWindow", new[] { typeof(BalanceIncreasedWindow) } },
-			{ "UI/_Panels/TournamentRatingWindow", new[] { typeof(TournamentRatingWindow) } },
 			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
 			{ "UI/_Panels/StarterPackWindow", new[] { typeof(StarterPackWindow) } },
 			{ UIChooseAccountWindow.PREFAB_PATH, new[] { typeof(UIChooseAccountWindow) } },
@@ -76,6 +75,14 @@ namespace PlayerHost
 					return new AchievementReachedWindow.AchievementBadgeSprite { sprite = sprite, string_id = badge };
 				}).ToArray();
 				window.colors = new[] { new Color(0.8f, 0.5f, 0.2f), new Color(0.75f, 0.75f, 0.75f), new Color(1f, 0.84f, 0f) };
+				return go;
+			});
+			// The tournament's row prototypes lie in its grid, so each window gets its own.
+			EngineHost.RegisterPrefab("UI/_Panels/TournamentRatingWindow", () => {
+				GameObject go = Filler.Window("TournamentRatingWindow", typeof(CyroNor.UIDialogWindow), typeof(TournamentRatingWindow));
+				TournamentRatingWindow window = go.GetComponent<TournamentRatingWindow>();
+				window.itemPrototype.transform.SetParent(window.grid.transform, false);
+				window.itemPrototypeEmpty.transform.SetParent(window.grid.transform, false);
 				return go;
 			});
 			// The out-of-energy window's two buttons.
