@@ -345,14 +345,15 @@ namespace PlayerHost
 			});
 		}
 
-		/// <summary>A page of the phone: its script on a panel, its rows in a grid.</summary>
+		/// <summary>A page of the phone: its script on a panel, its rows in a grid (the log's in a scroll view).</summary>
 		private static T Page<T>(Transform parent, string name) where T : MonoBehaviour
 		{
 			Transform page = Filler.Child(parent, name, typeof(UIPanel));
-			Filler.Child(page, typeof(T) == typeof(UIPDALogPage) ? "rootRows" : "rootItems", typeof(UIGrid));
+			Transform rows = typeof(T) == typeof(UIPDALogPage) ? Filler.Child(page, "scroll", typeof(UIScrollView)) : page;
+			Filler.Child(rows, typeof(T) == typeof(UIPDALogPage) ? "rootRows" : "rootItems", typeof(UIGrid));
 			T script = page.gameObject.AddComponent<T>();
 			foreach (System.Reflection.FieldInfo field in typeof(T).GetFields())
-				if (field.FieldType == typeof(Transform)) field.SetValue(script, page.Find(field.Name));
+				if (field.FieldType == typeof(Transform)) field.SetValue(script, rows.Find(field.Name));
 			Filler.Fill(script);
 			return script;
 		}

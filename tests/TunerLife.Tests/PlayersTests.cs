@@ -76,6 +76,18 @@ namespace TunerLife.Tests
 		}
 
 		[Fact]
+		public void Log_OlderEntriesFetched_DraggedIntoView()
+		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			string[] screens = mPlayer.Play(account => {
+				AddBob(account);
+				account["Log"] = new JsonArray(Enumerable.Range(1, 30).Select(i => (JsonNode)new JsonObject
+					{ ["id"] = 31 - i, ["type"] = "giveMoney", ["date"] = now - 60 * i, ["value"] = i, ["other"] = 2001 }).ToArray());
+			}, "click UIBottomPanel.PDA\nwait 2\nclick UIPDA.LogPage\nwait 2\nclick UIPDALogPage.More\nwait 2\nset UIPDALogPage.rootRows -4800\nwait 1\nscreen\n");
+			Assert.Contains("Bob gave you 30 RUB", Window(screens[0], "UIPDA"));
+		}
+
+		[Fact]
 		public async Task Challenge_RefusedReachesTheChallenger_AcceptedRacesBoth()
 		{
 			string state = Path.Combine(Support.TempFolder(), "server.json");

@@ -64,8 +64,9 @@ public class UIGrid : MonoBehaviour
 
 /// <summary>
 /// Scrolls its panel: moving the panel's transform moves the content, and the clip offset moves the
-/// other way, so the visible region stays put. A momentum moves the content and dies away; there is
-/// no dragging. ResetPosition puts the content back where it was when the view woke up.
+/// other way, so the visible region stays put. A momentum moves the content and dies away. A pointer
+/// pressed on one of its widgets drags the content along x (NGUI's default movement) while it moves.
+/// ResetPosition puts the content back where it was when the view woke up.
 /// </summary>
 [RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
@@ -78,6 +79,8 @@ public class UIScrollView : MonoBehaviour
 	protected UIPanel mPanel;
 	protected Vector3 mStartPosition;
 	protected Vector2 mStartClipOffset;
+	/// <summary>Where the pointer dragging the content was the frame before; null when none drags it.</summary>
+	protected Vector3? mDragFrom;
 
 	public UIPanel panel { get { return mPanel; } }
 
@@ -112,6 +115,36 @@ public class UIScrollView : MonoBehaviour
 			offset.x -= relative.x;
 			offset.y -= relative.y;
 			mPanel.clipOffset = offset;
+		}
+	}
+
+	protected virtual void Update()
+	{
+		Camera camera = UICamera.currentCamera;
+		if (camera == null || !Input.GetMouseButton(0))
+		{
+			mDragFrom = null;
+			return;
+		}
+		Vector3 pointer = Input.mousePosition;
+		if (Input.GetMouseButtonDown(0))
+		{
+			mDragFrom = null;
+			foreach (UIWidget widget in GetComponentsInChildren<UIWidget>())
+			{
+				Vector3 a = camera.WorldToScreenPoint(widget.worldCorners[0]);
+				Vector3 b = camera.WorldToScreenPoint(widget.worldCorners[2]);
+				if (pointer.x >= Mathf.Min(a.x, b.x) && pointer.x <= Mathf.Max(a.x, b.x) && pointer.y >= Mathf.Min(a.y, b.y) && pointer.y <= Mathf.Max(a.y, b.y))
+					mDragFrom = pointer;
+			}
+		}
+		else if (mDragFrom != null)
+		{
+			Transform parent = transform.parent;
+			float from = parent.InverseTransformPoint(camera.ViewportToWorldPoint(camera.ScreenToViewportPoint(mDragFrom.Value))).x;
+			float to = parent.InverseTransformPoint(camera.ViewportToWorldPoint(camera.ScreenToViewportPoint(pointer))).x;
+			MoveRelative(new Vector3(to - from, 0f, 0f));
+			mDragFrom = pointer;
 		}
 	}
 
