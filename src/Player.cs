@@ -84,7 +84,7 @@ public class Player : GameEvent
 	void Update()
 	{
 		if (userInfo != null && userInfo.premiumLeft > 0)
-			userInfo.premiumLeft = UnityEngine.Mathf.Max(0f, userInfo.premiumLeft - UnityEngine.Time.deltaTime);
+			userInfo.premiumLeft = System.Math.Max(0, userInfo.premiumLeft - UnityEngine.Time.deltaTime);
 	}
 
 	public override void OnGameEvent(ClientEvent eName, params object[] args)
@@ -99,6 +99,7 @@ public class Player : GameEvent
 					if (curFriend != null && System.Convert.ToString(data["networkid"]) == curFriend.id)
 					{
 						curFriend.userInfo = DataClass.Parse<DC_UserInfo>(data);
+						curFriend.level = curFriend.userInfo.level;
 						GameEventDispatcher.GameEvent(ClientEvent.CarCurrentUpdated, FriendCar(data));
 					}
 					break;

@@ -19,9 +19,7 @@ namespace PlayerHost
 
 		private static readonly Dictionary<string, Type[]> Dialogs = new Dictionary<string, Type[]>
 		{
-			{ "UI/_Panels/GetAchievementWindow", new[] { typeof(AchievementReachedWindow) } },
 			{ "UI/_Panels/WalletConfirmWindow", new[] { typeof(BalanceIncreasedWindow) } },
-			{ "UI/_Panels/TournamentRatingWindow", new[] { typeof(TournamentRatingWindow) } },
 			{ "UI/_Panels/MapSelectPoint", new[] { typeof(RaceMapPointWindow) } },
 			{ "UI/_Panels/StarterPackWindow", new[] { typeof(StarterPackWindow) } },
 			{ UIChooseAccountWindow.PREFAB_PATH, new[] { typeof(UIChooseAccountWindow) } },
@@ -42,6 +40,9 @@ namespace PlayerHost
 			{ GarageSceneType.CarShop, null },
 		};
 
+		/// <summary>The badges of the server's catalog.</summary>
+		private static readonly string[] Badges = { "badge_races", "badge_wins", "badge_reputation" };
+
 		private static GameObject sMainApp;
 
 		/// <summary>Registers the scenes (the first one gets build index 0, "Main" 1) and the prefabs.</summary>
@@ -54,7 +55,7 @@ namespace PlayerHost
 			// The profile's badges, one cell each, its level's icon shown.
 			EngineHost.RegisterPrefab("UI/_Panels/UserInfo", () => {
 				GameObject go = Filler.Window("UserInfoWindow", typeof(CyroNor.UIDialogWindow), typeof(UserInfoWindow));
-				foreach (string badge in new[] { "badge_races", "badge_wins", "badge_reputation" })
+				foreach (string badge in Badges)
 				{
 					UserInfoWindowBadgeItem item = Filler.Child(go.transform.Find("panel"), badge, typeof(UserInfoWindowBadgeItem)).GetComponent<UserInfoWindowBadgeItem>();
 					item.string_id = badge;
@@ -62,6 +63,26 @@ namespace PlayerHost
 					foreach (string level in new[] { "none", "bronze", "silver", "gold" })
 						item.transform.Find("icon_" + level).GetComponent<UISprite>().spriteName = badge + "_" + level;
 				}
+				return go;
+			});
+			// The badge reached: a picture for each badge, a colour for each level (bronze, silver, gold).
+			EngineHost.RegisterPrefab("UI/_Panels/GetAchievementWindow", () => {
+				GameObject go = Filler.Window("AchievementReachedWindow", typeof(CyroNor.UIDialogWindow), typeof(AchievementReachedWindow));
+				AchievementReachedWindow window = go.GetComponent<AchievementReachedWindow>();
+				window.sprites = Badges.Select(badge => {
+					UISprite sprite = new GameObject(badge).AddComponent<UISprite>();
+					sprite.spriteName = badge;
+					return new AchievementReachedWindow.AchievementBadgeSprite { sprite = sprite, string_id = badge };
+				}).ToArray();
+				window.colors = new[] { new Color(0.8f, 0.5f, 0.2f), new Color(0.75f, 0.75f, 0.75f), new Color(1f, 0.84f, 0f) };
+				return go;
+			});
+			// The tournament's row prototypes lie in its grid, so each window gets its own.
+			EngineHost.RegisterPrefab("UI/_Panels/TournamentRatingWindow", () => {
+				GameObject go = Filler.Window("TournamentRatingWindow", typeof(CyroNor.UIDialogWindow), typeof(TournamentRatingWindow));
+				TournamentRatingWindow window = go.GetComponent<TournamentRatingWindow>();
+				window.itemPrototype.transform.SetParent(window.grid.transform, false);
+				window.itemPrototypeEmpty.transform.SetParent(window.grid.transform, false);
 				return go;
 			});
 			// The out-of-energy window's two buttons.
@@ -329,14 +350,15 @@ namespace PlayerHost
 			});
 		}
 
-		/// <summary>A page of the phone: its script on a panel, its rows in a grid.</summary>
+		/// <summary>A page of the phone: its script on a panel, its rows in a grid (the log's in a scroll view).</summary>
 		private static T Page<T>(Transform parent, string name) where T : MonoBehaviour
 		{
 			Transform page = Filler.Child(parent, name, typeof(UIPanel));
-			Filler.Child(page, typeof(T) == typeof(UIPDALogPage) ? "rootRows" : "rootItems", typeof(UIGrid));
+			Transform rows = typeof(T) == typeof(UIPDALogPage) ? Filler.Child(page, "scroll", typeof(UIScrollView)) : page;
+			Filler.Child(rows, typeof(T) == typeof(UIPDALogPage) ? "rootRows" : "rootItems", typeof(UIGrid));
 			T script = page.gameObject.AddComponent<T>();
 			foreach (System.Reflection.FieldInfo field in typeof(T).GetFields())
-				if (field.FieldType == typeof(Transform)) field.SetValue(script, page.Find(field.Name));
+				if (field.FieldType == typeof(Transform)) field.SetValue(script, rows.Find(field.Name));
 			Filler.Fill(script);
 			return script;
 		}
@@ -604,6 +626,7 @@ namespace PlayerHost
 				go.AddComponent<Anchor>().anchor = AnchorType.TopRight;
 				StarterPackButton pack = go.GetComponent<StarterPackButton>();
 				pack.button.AddComponent<UIButton>().onClick.Add(new EventDelegate(pack, "ShowStarterPackWindow"));
+				pack.txtTimer.transform.SetParent(pack.button.transform, false);
 				return go;
 			});
 		}

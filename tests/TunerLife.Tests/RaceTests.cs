@@ -60,12 +60,14 @@ namespace TunerLife.Tests
 		[Fact]
 		public void QuickRace_AgainstTheBot_TheFasterWinsTheBetLessTheCommission()
 		{
-			string[] screens = mPlayer.Play(account => account["Inventory"] = Inventory(503, "gadget_nitro"),
+			string[] screens = mPlayer.Play(account => { account["Inventory"] = Inventory(503, "gadget_nitro"); account["Races"] = 9; },
 				QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
 			string result = Window(screens[0], "ResultWindow");
 			// The nitro fired with the throttle is used up.
 			Assert.Contains("ResultsLeftNosSign: nitro", result);
 			Assert.DoesNotContain("[UIGadgets]", screens[1]);
+			// The tenth race reaches the races badge.
+			Assert.Contains("imgSelectedBadge: badge_races", Window(screens[0], "UIDialogWindow + AchievementReachedWindow"));
 			Assert.Contains("ResultsRightUsernameLabel: Rookie", result);
 			Assert.Contains("ResultsLeftComissionLabel: -10%", result);
 			// The player's 0-100 time comes from the car's power and mass, and shows in mph here.
@@ -115,6 +117,8 @@ namespace TunerLife.Tests
 			Assert.Contains("ResultsLeftFuelSign: fuel", result);
 			Assert.Contains("track1.MedalSilver", Window(screens[2], "UIDialogWindow + RaceMapWindow"));
 			Assert.Contains("labelMoneyRUR: 38,500 RUB", Window(screens[2], "UITopPanelLeft"));
+			// Won, the player is asked for a rating back in the garage.
+			Assert.Contains("[UIDialogWindow + RateGameWindow]", screens[2]);
 		}
 	}
 }
