@@ -434,6 +434,9 @@ public class UILogin : GameEvent {
 	{
 		Debug.Log("OnSocNetInitFailed");
 
+		CyroNor.Social.SocialNetwork.InitializedEvent -= OnSocNetInit;
+		CyroNor.Social.SocialNetwork.InitializationFailedEvent -= OnSocNetInitFailed;
+
         SceneLoader.GoToLogin(); 
 	}
 

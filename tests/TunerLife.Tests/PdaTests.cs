@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
@@ -49,7 +50,7 @@ namespace TunerLife.Tests
 		[Fact]
 		public void FriendsTabs_OnVK_ListTheFriendsWhoDontPlay_AndTheInactivePlayers_AnInviteReachesTheServer()
 		{
-			// The Google Play account is linked to VK, so the player is sent to log in through VK.
+			// The Google Play account is linked to VK, so the player is sent to log in through VK; Odnoklassniki, tried first, has no account.
 			string[] screens = mPlayer.Play(account => {
 					account["LinkedNetwork"] = "VK";
 					JsonObject bob = account.DeepClone().AsObject();
@@ -62,7 +63,7 @@ namespace TunerLife.Tests
 					bob["LastLogin"] = DateTime.UtcNow.AddDays(-5);
 					((JsonArray)account.Parent).Add(bob);
 				},
-				"screen\nclick UIMessageWindow.Hide\nwait 6\nclick UILogin.SetVK\nwait 8\nclick UIDailyBonus.Hide\nclick UIBottomPanel.PDA\nwait 2\n"
+				"screen\nclick UIMessageWindow.Hide\nwait 6\nclick UILogin.SetOD\nwait 4\nclick UILogin.SetVK\nwait 8\nclick UIDailyBonus.Hide\nclick UIBottomPanel.PDA\nwait 2\n"
 				+ "click UIPDA.NewFriends\nwait 1\nscreen\nclick UIPDANewFriendsItem#1.Select\nwait 2\nclick UIPDA.Inactive\nwait 2\nscreen\n",
 				"--vk 5001=Ann --vk-friends \"5002=Bob Ray*,5003=Carl Fox,5004=Dan Oak\"");
 			Assert.Contains("labelMessage: This account is linked to VK. Log in through VK.", Window(screens[0], "UIMessageWindow"));
@@ -71,7 +72,9 @@ namespace TunerLife.Tests
 			Assert.Contains("labelName: Dan / Oak", newFriends);
 			Assert.DoesNotContain("Bob", newFriends);
 			Assert.Contains("labelName: Bob / ", Window(screens[2], "UIPDA"));
-			Assert.Contains("common/invite.sent (ok)", File.ReadAllText(Path.Combine(mPlayer.LastData, "player.log")));
+			string log = File.ReadAllText(Path.Combine(mPlayer.LastData, "player.log"));
+			Assert.Contains("common/invite.sent (ok)", log);
+			Assert.Single(Regex.Matches(log.Substring(log.IndexOf("OnSocNetInitFailed")), "InitApp \\("));
 		}
 	}
 }
