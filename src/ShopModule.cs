@@ -3,8 +3,8 @@ using UnityEngine;
 public class ShopModule : GameEvent
 {
     /// <summary>
-    /// Set to true only once a response brings at least one car, and never reset here, so it stays
-    /// true after the first such load.
+    /// Set to true once a response brings at least one car; MainApp.DestroyInstance clears it for the
+    /// next session.
     /// </summary>
     public static bool loaded = false;
     

@@ -24,14 +24,20 @@ namespace TunerLife.Tests
 			File.WriteAllText(file, node.ToJsonString());
 		}
 
-		[Fact]
-		public void VK_SignsInThroughThePlugin_AQuestShareAndThePhotoMagazineArePosted()
+		/// <summary>A copy of the player whose device last signed in through VK, as after a VK log-in.</summary>
+		private string SignedInThroughVK()
 		{
 			string data = Support.TempFolder();
 			foreach (string file in Directory.GetFiles(mPlayer.Data))
 				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-			// The device last signed in through VK, as after a VK log-in.
 			Change(Path.Combine(data, "playerprefs.json"), prefs => prefs["last_login_network"] = "VK");
+			return data;
+		}
+
+		[Fact]
+		public void VK_SignsInThroughThePlugin_AQuestShareAndThePhotoMagazineArePosted()
+		{
+			string data = SignedInThroughVK();
 			string screen = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nclick UIDailyBonus.Hide\nscreen\n"
 				+ "click UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nquit\n"))[0];
 			JsonNode ann = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server.json")))["Accounts"].AsArray().Single(a => (string)a["NetworkType"] == "VK");
@@ -58,6 +64,28 @@ namespace TunerLife.Tests
 			// The cover and the car's three pictures, uploaded to the album and attached to the post.
 			Assert.Equal(4, Directory.GetFiles(Path.Combine(data, "upload", "vk")).Length);
 			Assert.Matches("wall.post.*\"attachments\":\"photo5001_\\d+(,photo5001_\\d+){3}\"", log);
+		}
+
+		[Fact]
+		public void ChooseAccount_TheOtherAccountWithoutACar_ShowsTheShopsCars()
+		{
+			string data = SignedInThroughVK();
+			// Ann of VK has some reputation and a car; the device's Google Play account has no car.
+			Change(Path.Combine(data, "server.json"), state => {
+				JsonNode ann = state["Accounts"][0].DeepClone();
+				ann["Id"] = 1002;
+				ann["NetworkType"] = "VK";
+				ann["NetworkId"] = "5001";
+				ann["Password"] = UILogin.GeneratePassword("5001");
+				ann["Name"] = "VK5001";
+				ann["Info"] = null;
+				ann["Reputation"] = 10;
+				state["Accounts"].AsArray().Add(ann);
+				state["NextId"] = 1003;
+				state["Accounts"][0]["Cars"] = new JsonArray();
+			});
+			string screen = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nclick UIChooseAccountWindow.ChooseOther\nwait 10\nscreen\nquit\n"))[0];
+			Assert.Contains("labelName: Volna 21", Window(screen, "UICarShopCarsList"));
 		}
 
 		[Fact]

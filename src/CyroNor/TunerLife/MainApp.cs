@@ -74,6 +74,7 @@ namespace CyroNor.TunerLife
 				}
 				if(User.instance != null) Destroy(User.instance);
 				if(Player.instance != null) Destroy(Player.instance);
+				ShopModule.loaded = false;
 
 				if(mInstance.mServer != null)
 				{
