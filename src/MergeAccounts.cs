@@ -11,6 +11,7 @@ public static class MergeAccounts
 	public static void ShowLoginScreen()
 	{
 		PlayerPrefs.SetString(UILogin.LAST_LOGIN_NETWORK_KEY, string.Empty);
+		PlayerPrefs.SetInt(UILogin.ASK_LOGIN_NETWORK_KEY, 1);
 		PlayerPrefs.Save();
 		SceneLoader.GoToLogin();
 	}

@@ -249,6 +249,6 @@ public bool shown { get; private set; }
 	
 	public void Relogin()
 	{
-		SceneLoader.GoToLogin();
+		MergeAccounts.ShowLoginScreen();
 	}
 }

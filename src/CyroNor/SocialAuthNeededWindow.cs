@@ -25,7 +25,7 @@ namespace CyroNor
 		// Messages
 		public void OnButtonAuth()
 		{
-			SceneLoader.GoToLogin();
+			MergeAccounts.ShowLoginScreen();
 		}
 		
 		// Constants

@@ -48,6 +48,14 @@ namespace TunerLife.Tests
 		}
 
 		[Fact]
+		public void FriendsTab_OnGooglePlay_TheLogInLeadsToTheLoginScreen_WaitingForTheNetworksChoice()
+		{
+			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.PDA\nwait 2\nclick UIPDA.NewFriends\nwait 1\nclick UIPDA.Relogin\nwait 8\nscreen\n");
+			Assert.Contains("UILogin.SetVK", Window(screens[0], "UILogin + UILoginLocalization"));
+			Assert.DoesNotContain("[UIBottomPanel]", screens[0]);
+		}
+
+		[Fact]
 		public void FriendsTabs_OnVK_ListTheFriendsWhoDontPlay_AndTheInactivePlayers_AnInviteReachesTheServer()
 		{
 			// The Google Play account is linked to VK, so the player is sent to log in through VK; Odnoklassniki, tried first, has no account.
