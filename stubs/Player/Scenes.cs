@@ -608,6 +608,8 @@ namespace PlayerHost
 			return EngineHost.BuildAsset(() => {
 				GameObject go = Filler.Window("TopPanelRight", typeof(UITopPanelRight));
 				go.AddComponent<Anchor>().anchor = AnchorType.TopRight;
+				// The photo magazine's button, wired to the MainApp prefab as a scene's button is.
+				Filler.Child(go.transform.Find("panel"), "buttonPhotoMagazine", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(MainAppPrefab().GetComponent<MainApp>(), "ShowPhotoMagazine"));
 				ArrowPlace(go, TutorialArrowPlace.Friendslist);
 				return go;
 			});

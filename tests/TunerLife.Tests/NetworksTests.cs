@@ -43,6 +43,7 @@ namespace TunerLife.Tests
 			JsonNode ann = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "server.json")))["Accounts"].AsArray().Single(a => (string)a["NetworkType"] == "VK");
 			Assert.Equal("5001", (string)ann["NetworkId"]);
 			Assert.Contains("labelMoneyRUR: 50,500 RUB", Window(screen, "UITopPanelLeft"));
+			Assert.Contains("buttons: buttonPhotoMagazine", Window(screen, "UITopPanelRight"));
 
 			// Ann has some reputation, so the Google Play account of the device is offered too; she joined the group.
 			Change(Path.Combine(data, "server.json"), state => {
