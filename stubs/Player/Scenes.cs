@@ -98,6 +98,7 @@ namespace PlayerHost
 				Transform cover = go.GetComponent<PhotoMagazineWindow>().content.transform;
 				Filler.Child(cover, "User Name", typeof(UILabel));
 				Filler.Fill(Filler.Child(cover, "Girl", typeof(PhotoMagazineGirl)).GetComponent<PhotoMagazineGirl>());
+				Filler.Child(cover, "Avatar", typeof(UITexture));
 				Filler.Fill(Filler.Child(cover, "Avatar", typeof(PhotoMagazineUserAvatar)).GetComponent<PhotoMagazineUserAvatar>());
 				return go;
 			});

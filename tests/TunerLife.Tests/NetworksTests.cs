@@ -54,11 +54,12 @@ namespace TunerLife.Tests
 			string[] screens = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nscreen\nclick UIChooseAccountWindow.KeepCurrent\n"
 				+ "click UIBottomPanel.PDA\nwait 2\nclick UIPDA.Quests\nwait 1\nclick UIPDAQuestTask#2.OnBtnCheckClick\nwait 2\nscreen\n"
 				+ "set QuestCompleteWindow.toggleShare true\nclick QuestCompleteWindow.OnButtonCloseClick\nwait 2\n"
-				+ "click MainApp.ShowPhotoMagazine\nwait 2\nclick PhotoMagazineWindow.Post\nwait 5\nclick VKCreatePhotoAlbumConfirmWindow.CreateAlbum\nwait 4\nquit\n"));
+				+ "click MainApp.ShowPhotoMagazine\nwait 2\nscreen\nclick PhotoMagazineWindow.Post\nwait 5\nclick VKCreatePhotoAlbumConfirmWindow.CreateAlbum\nwait 4\nquit\n"));
 			string choose = Window(screens[0], "UIDialogWindow + UIChooseAccountWindow");
 			Assert.Contains("labelCurrent: Ann", choose);
 			Assert.Matches("labelOther: .* / 1 / 35,500 RUB 30 EUR", choose);
 			Assert.Contains("Label QuestName: Join the group", Window(screens[1], "UIDialogWindow + QuestCompleteWindow"));
+			Assert.Contains("Avatar: camera_50.png", Window(screens[2], "UIDialogWindow + PhotoMagazineWindow"));
 			string log = File.ReadAllText(Path.Combine(data, "player.log"));
 			Assert.Contains("[VK] Request wall.post", log);
 			Assert.Contains("user.postWall (ok)", log);
