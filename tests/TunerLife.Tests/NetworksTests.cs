@@ -66,6 +66,12 @@ namespace TunerLife.Tests
 			// The cover and the car's three pictures, uploaded to the album and attached to the post.
 			Assert.Equal(4, Directory.GetFiles(Path.Combine(data, "upload", "vk")).Length);
 			Assert.Matches("wall.post.*\"attachments\":\"photo5001_\\d+(,photo5001_\\d+){3}\"", log);
+
+			// The next start finds the album, so the post goes without the album's question.
+			string again = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nclick UIChooseAccountWindow.KeepCurrent\n"
+				+ "click MainApp.ShowPhotoMagazine\nwait 2\nclick PhotoMagazineWindow.Post\nwait 5\nscreen\nquit\n"))[0];
+			Assert.DoesNotContain("VKCreatePhotoAlbumConfirmWindow", again);
+			Assert.Equal(8, Directory.GetFiles(Path.Combine(data, "upload", "vk")).Length);
 		}
 
 		[Fact]

@@ -1,13 +1,16 @@
 // Stand-in of the VK plugin (com.playGenesis.VkUnityPlugin), the sign-in service of VKontakte. It
 // signs in the VK account the player names (EngineHost.VkUserId, VkUserName) and answers the API
 // calls on the next frame, as VK would, from that account and its friends (EngineHost.VkFriends,
-// the app users among them in VkAppUsers). It keeps in memory what the game sends: the app
-// requests, the wall posts, the photo albums and the saved photos. With no account, Login answers
-// AccessDenied and every call answers the authorization error.
+// the app users among them in VkAppUsers). It keeps what the game sends: the app requests and the
+// wall posts in memory, the account's photo albums and saved photos with the device's other files
+// (vk_ID.json under Application.persistentDataPath). With no account, Login answers AccessDenied and
+// every call answers the authorization error.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -142,6 +145,7 @@ namespace com.playGenesis.VkUnityPlugin
 					expires_in = 86400,
 					tokenRecievedTime = DateTime.Now
 				};
+				LoadAlbums();
 				if (LoggedIn != null) LoggedIn();
 			});
 		}
@@ -210,6 +214,7 @@ namespace com.playGenesis.VkUnityPlugin
 					return new JsonObject { ["count"] = Albums.Count, ["items"] = new JsonArray(Albums.Select(Album).ToArray()) };
 				case "photos.createAlbum":
 					Albums.Add(new VkAlbum { id = Albums.Count + 1, title = Param(p, "title") ?? string.Empty, description = Param(p, "description") ?? string.Empty });
+					SaveAlbums();
 					return Album(Albums[Albums.Count - 1]);
 				case "photos.getUploadServer":
 					return new JsonObject { ["upload_url"] = UPLOAD_URL + "?aid=" + Param(p, "album_id"), ["album_id"] = Number(Param(p, "album_id")), ["user_id"] = Id(me) };
@@ -222,10 +227,35 @@ namespace com.playGenesis.VkUnityPlugin
 						Photos.Add(photo);
 						saved.Add(new JsonObject { ["id"] = photo.id, ["album_id"] = photo.album_id, ["owner_id"] = Id(me), ["text"] = photo.text });
 					}
+					SaveAlbums();
 					return saved;
 				default:
 					return null;
 			}
+		}
+
+		/// <summary>The file of the device that keeps the signed-in account's albums and photos.</summary>
+		private static string AlbumsPath
+		{
+			get { return Path.Combine(Application.persistentDataPath, "vk_" + EngineHost.VkUserId + ".json"); }
+		}
+
+		private static readonly JsonSerializerOptions Fields = new JsonSerializerOptions { IncludeFields = true };
+
+		/// <summary>The account's albums and photos as the device keeps them (none before its first album).</summary>
+		private static void LoadAlbums()
+		{
+			Albums.Clear();
+			Photos.Clear();
+			if (!File.Exists(AlbumsPath)) return;
+			JsonNode kept = JsonNode.Parse(File.ReadAllText(AlbumsPath));
+			Albums.AddRange(kept["albums"].Deserialize<List<VkAlbum>>(Fields));
+			Photos.AddRange(kept["photos"].Deserialize<List<VkPhoto>>(Fields));
+		}
+
+		private static void SaveAlbums()
+		{
+			File.WriteAllText(AlbumsPath, new JsonObject { ["albums"] = JsonSerializer.SerializeToNode(Albums, Fields), ["photos"] = JsonSerializer.SerializeToNode(Photos, Fields) }.ToJsonString());
 		}
 
 		private static string Param(Dictionary<string, string> p, string key)
