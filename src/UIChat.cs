@@ -45,6 +45,8 @@ public class UIChat : ServerEventQueueMonoBehaviour
 		Listen("ChatMuteError", e => labelStatus.text = LocaleManager.GetString("CHAT_MUTE_TIMEOUT"));
 		Listen("UserNetworkInfoReceived", e => GameEventDispatcher.GameEvent(ClientEvent.PopUpShow, User.SetNetworkInfo(DataClass.Parse<DC_NetworkInfo>(e.Data))));
 		Global.Server.Chat.RequestChannelList();
+		// Joining the channel again brings its latest messages, those said while the chat was closed too.
+		Global.Server.Chat.Channel = Global.Server.Chat.Channel;
 	}
 
 	void OnDestroy()

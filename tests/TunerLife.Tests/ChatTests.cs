@@ -34,7 +34,8 @@ namespace TunerLife.Tests
 			using (GameServerStandIn server = Support.StartServer(state))
 			{
 				Task<string> ann = Task.Run(() => Support.RunPlayer(data[0], "--server 127.0.0.1:" + server.Port + users[0], chat
-					+ "set UIChat.input hello\nclick UIChat.Send\nwait 8\nscreen\nclick UIChat.Mute 2\nset UIMuteWindow.labelMessage spam\nclick UIMuteWindow.Yes\nwait 4\nscreen\n" + "quit\n"));
+					+ "set UIChat.input hello\nclick UIChat.Send\nwait 8\nscreen\nclick UIChat.Mute 2\nset UIMuteWindow.labelMessage spam\nclick UIMuteWindow.Yes\nwait 4\nscreen\n"
+					+ "click UIBottomPanel.SelectGarage\nwait 2\nclick UIBottomPanel.SelectChat\nwait 2\nscreen\nquit\n"));
 				Thread.Sleep(1000);
 				screensB = Support.Screens(Support.RunPlayer(data[1], "--server 127.0.0.1:" + server.Port + users[1], chat
 					+ "wait 2\nscreen\nset UIChat.input hi\nclick UIChat.Send\nwait 10\nset UIChat.input again\nclick UIChat.Send\nwait 2\nscreen\n"
@@ -44,6 +45,8 @@ namespace TunerLife.Tests
 			Assert.Contains("labelMessages: 1. Ann: hello\n", Window(screensB[0], "UIChat"));
 			Assert.Contains("labelMessages: 1. Ann: hello / 2. Bob: hi\n", Window(screensA[0], "UIChat"));
 			Assert.Contains("labelStatus: The player is muted.", Window(screensA[1], "UIChat"));
+			// Opened again, the chat shows the channel's messages.
+			Assert.Contains("labelMessages: 1. Ann: hello / 2. Bob: hi\n", Window(screensA[2], "UIChat"));
 			// The muted player's message is refused.
 			string muted = Window(screensB[1], "UIChat");
 			Assert.Contains("labelStatus: You are muted in the chat.", muted);
