@@ -64,7 +64,7 @@ namespace TunerLife.GameServer
 			Account king = mAccounts.OrderByDescending(a => a.Reputation).First();
 			reply["king"] = Rating(king, king.Reputation);
 			reply["eloRatings"] = Board(a => a.Elo, false);
-			reply["euroRatings"] = Board(a => a.EuroToday, false);
+			reply["euroRatings"] = Board(a => a.ReputationToday, false);
 			reply["ratings"] = Board(a => a.Reputation, false);
 			foreach (int type in new[] { 0, 1 })
 			{

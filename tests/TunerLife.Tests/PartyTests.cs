@@ -34,7 +34,16 @@ namespace TunerLife.Tests
 		[Fact]
 		public void Party_TheBoardHoldsTheKeptPlayersInOrder_ThePlayerPlacedAmongThem()
 		{
-			string[] screens = mPlayer.Play(account => { AddPlayer(account, 2001, "Ann", 1200); AddPlayer(account, 2002, "Bob", 900); },
+			// Today the player gained 3 reputation and 50 EUR, Ann and Bob 7 and 1 reputation.
+			string[] screens = mPlayer.Play(account => {
+					account["GainsDay"] = DateTime.UtcNow.Date;
+					AddPlayer(account, 2001, "Ann", 1200);
+					AddPlayer(account, 2002, "Bob", 900);
+					account["ReputationToday"] = 3;
+					account["EuroToday"] = 50;
+					account.Parent[1]["ReputationToday"] = 7;
+					account.Parent[2]["ReputationToday"] = 1;
+				},
 				"click UIBottomPanel.SelectParty\nwait 6\nscreen\n");
 			string party = Window(screens[0], "UIParty");
 			Assert.Contains("labelTitle: Best rating", party);
@@ -42,6 +51,9 @@ namespace TunerLife.Tests
 			int player = party.IndexOf("label: 1000\n", StringComparison.Ordinal);
 			int bob = party.IndexOf("labelName: Bob", StringComparison.Ordinal);
 			Assert.True(ann >= 0 && ann < party.IndexOf("label: 1200\n", StringComparison.Ordinal) && ann < player && player < bob, party);
+			// "Best today" ranks by the reputation gained today, the player once among them.
+			Assert.Matches("label: 7\n.*\n.*\n  label: 3\n.*\n.*\n  label: 1\n", party);
+			Assert.Single(Regex.Matches(party, "label: 3\n"));
 		}
 
 		/// <summary>The money the top panel shows.</summary>
