@@ -87,12 +87,14 @@ namespace TunerLife.GameServer
 			return Math.Max(0, (int)Math.Ceiling(left));
 		}
 
-		/// <summary>The free turn's countdown and the winners; before any big win the player is the super winner.</summary>
+		/// <summary>The free turn's countdown and the winners; before any big win there is no super winner.</summary>
 		private string GambleGet(Connection connection, JsonObject args, JsonObject reply)
 		{
-			Account super = mSuperWinner ?? connection.Account;
 			reply["timeLeft"] = FreeTurnLeft(connection.Account);
-			reply["superWinner"] = new JsonObject { ["networkinfo"] = NetworkInfo(super), ["reputation"] = super.Reputation };
+			if (mSuperWinner != null)
+			{
+				reply["superWinner"] = new JsonObject { ["networkinfo"] = NetworkInfo(mSuperWinner), ["reputation"] = mSuperWinner.Reputation };
+			}
 			reply["winnersList"] = new JsonArray(mWinners.Select(winner => winner.DeepClone()).ToArray());
 			return "ok";
 		}

@@ -73,8 +73,10 @@ namespace TunerLife.Tests
 		public void SlotMachine_TheFreeTurnOnceThenPaidTurns_StakesTakenAndPrizesCredited()
 		{
 			string roll = "wait 5\nscreen\nclick UILotteryWinWindow.OnButtonCloseClick\nwait 1\n";
-			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.SelectLottery\nwait 2\nscreen\nclick UILottery.Lever2\n" + roll
-				+ "click UILottery.Lever2\n" + roll + "click UILottery.Lever1\n" + roll + "click UILotteryWinnersButton.Select\nwait 1\nscreen\n");
+			string[] screens = mPlayer.Play(account => { }, "click UIBottomPanel.SelectLottery\nwait 2\nclick UILotteryWinnersButton.Select\nwait 1\nscreen\n"
+				+ "click UIWinnersWindow.Hide\nclick UILottery.Lever2\n" + roll + "click UILottery.Lever2\n" + roll + "click UILottery.Lever1\n" + roll);
+			// Before anyone has won big there is no super winner.
+			Assert.DoesNotContain("labelName", Window(screens[0], "UIWinnersWindow"));
 			Assert.Contains("labelLever2: Free spin", Window(screens[0], "UILottery"));
 			Assert.Contains("labelLever2: Spin for RUB", Window(screens[1], "UILottery"));
 			int[] stakeRU = { 0, 10000, 0 };
@@ -84,7 +86,6 @@ namespace TunerLife.Tests
 				Assert.Equal(Money(screens[i - 1], "RUR") - stakeRU[i - 1] + Won(screens[i], "RUB"), Money(screens[i], "RUR"));
 				Assert.Equal(Money(screens[i - 1], "EUR") - stakeEU[i - 1] + Won(screens[i], "EUR"), Money(screens[i], "EUR"));
 			}
-			Assert.Contains("[UIWinnersWindow]\n  labelName: ", screens[4]);
 		}
 	}
 }
