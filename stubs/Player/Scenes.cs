@@ -119,6 +119,7 @@ namespace PlayerHost
 				Transform cover = go.GetComponent<PhotoMagazineWindow>().content.transform;
 				Filler.Child(cover, "User Name", typeof(UILabel));
 				Filler.Fill(Filler.Child(cover, "Girl", typeof(PhotoMagazineGirl)).GetComponent<PhotoMagazineGirl>());
+				Filler.Child(cover, "Avatar", typeof(UITexture));
 				Filler.Fill(Filler.Child(cover, "Avatar", typeof(PhotoMagazineUserAvatar)).GetComponent<PhotoMagazineUserAvatar>());
 				return go;
 			});
@@ -637,6 +638,8 @@ namespace PlayerHost
 			return EngineHost.BuildAsset(() => {
 				GameObject go = Filler.Window("TopPanelRight", typeof(UITopPanelRight));
 				go.AddComponent<Anchor>().anchor = AnchorType.TopRight;
+				// The photo magazine's button, wired to the MainApp prefab as a scene's button is.
+				Filler.Child(go.transform.Find("panel"), "buttonPhotoMagazine", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(MainAppPrefab().GetComponent<MainApp>(), "ShowPhotoMagazine"));
 				ArrowPlace(go, TutorialArrowPlace.Friendslist);
 				return go;
 			});
