@@ -24,26 +24,27 @@ public class UIChat : ServerEventQueueMonoBehaviour
 	private readonly List<DC_ChatMessage> mMessages = new List<DC_ChatMessage>();
 	private ArrayList mChannels;
 	private DC_ChatMessage mTo;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatChannelListHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatChannelChangedHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatInitialMessagesReceivedHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatMessageReceivedHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatMutedHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatChannelChangeErrorHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatUserMutedHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mChatMuteErrorHandler;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mUserNetworkInfoReceivedHandler;
 
 	void Start()
 	{
-		Listen("ChatChannelList", OnChannelList);
-		Listen("ChatChannelChanged", e => ShowChannel());
-		Listen("ChatInitialMessagesReceived", e => {
-			mMessages.Clear();
-			foreach (ExpandoObject message in (ArrayList)e.Data["data"])
-				mMessages.Add(DataClass.Parse<DC_ChatMessage>(message));
-			ShowMessages();
-		});
-		Listen("ChatMessageReceived", e => {
-			mMessages.Add(DataClass.Parse<DC_ChatMessage>(e.Data));
-			ShowMessages();
-		});
-		Listen("ChatMuted", e => labelStatus.text = LocaleManager.GetString("CHAT_MUTED"));
-		Listen("ChatChannelChangeError", e => labelStatus.text = LocaleManager.GetString("CHAT_CHANNEL_NOT_ALLOWED"));
-		Listen("ChatUserMuted", e => labelStatus.text = LocaleManager.GetString("CHAT_USER_MUTED"));
-		Listen("ChatMuteError", e => labelStatus.text = LocaleManager.GetString("CHAT_MUTE_TIMEOUT"));
-		Listen("UserNetworkInfoReceived", e => GameEventDispatcher.GameEvent(ClientEvent.PopUpShow, User.SetNetworkInfo(DataClass.Parse<DC_NetworkInfo>(e.Data))));
+		Global.Server.ChatChannelList += mChatChannelListHandler = CreateQueuedListener(OnChannelList);
+		Global.Server.ChatChannelChanged += mChatChannelChangedHandler = CreateQueuedListener(OnChannelChanged);
+		Global.Server.ChatInitialMessagesReceived += mChatInitialMessagesReceivedHandler = CreateQueuedListener(OnInitialMessagesReceived);
+		Global.Server.ChatMessageReceived += mChatMessageReceivedHandler = CreateQueuedListener(OnMessageReceived);
+		Global.Server.ChatMuted += mChatMutedHandler = CreateQueuedListener(OnMuted);
+		Global.Server.ChatChannelChangeError += mChatChannelChangeErrorHandler = CreateQueuedListener(OnChannelChangeError);
+		Global.Server.ChatUserMuted += mChatUserMutedHandler = CreateQueuedListener(OnUserMuted);
+		Global.Server.ChatMuteError += mChatMuteErrorHandler = CreateQueuedListener(OnMuteError);
+		Global.Server.UserNetworkInfoReceived += mUserNetworkInfoReceivedHandler = CreateQueuedListener(OnUserNetworkInfoReceived);
 		Global.Server.Chat.RequestChannelList();
 		// Joining the channel again brings its latest messages, those said while the chat was closed too.
 		Global.Server.Chat.Channel = Global.Server.Chat.Channel;
@@ -51,7 +52,15 @@ public class UIChat : ServerEventQueueMonoBehaviour
 
 	void OnDestroy()
 	{
-		StopListening();
+		Global.Server.ChatChannelList -= mChatChannelListHandler;
+		Global.Server.ChatChannelChanged -= mChatChannelChangedHandler;
+		Global.Server.ChatInitialMessagesReceived -= mChatInitialMessagesReceivedHandler;
+		Global.Server.ChatMessageReceived -= mChatMessageReceivedHandler;
+		Global.Server.ChatMuted -= mChatMutedHandler;
+		Global.Server.ChatChannelChangeError -= mChatChannelChangeErrorHandler;
+		Global.Server.ChatUserMuted -= mChatUserMutedHandler;
+		Global.Server.ChatMuteError -= mChatMuteErrorHandler;
+		Global.Server.UserNetworkInfoReceived -= mUserNetworkInfoReceivedHandler;
 	}
 
 	void Update()
@@ -67,6 +76,50 @@ public class UIChat : ServerEventQueueMonoBehaviour
 			names.Add((names.Count + 1) + ". " + channel["name"]);
 		labelChannels.text = string.Join("\n", names.ToArray());
 		ShowChannel();
+	}
+
+	void OnChannelChanged(DataEventArgs e)
+	{
+		ShowChannel();
+	}
+
+	void OnInitialMessagesReceived(DataEventArgs e)
+	{
+		mMessages.Clear();
+		foreach (ExpandoObject message in (ArrayList)e.Data["data"])
+			mMessages.Add(DataClass.Parse<DC_ChatMessage>(message));
+		ShowMessages();
+	}
+
+	void OnMessageReceived(DataEventArgs e)
+	{
+		mMessages.Add(DataClass.Parse<DC_ChatMessage>(e.Data));
+		ShowMessages();
+	}
+
+	void OnMuted(DataEventArgs e)
+	{
+		labelStatus.text = LocaleManager.GetString("CHAT_MUTED");
+	}
+
+	void OnChannelChangeError(DataEventArgs e)
+	{
+		labelStatus.text = LocaleManager.GetString("CHAT_CHANNEL_NOT_ALLOWED");
+	}
+
+	void OnUserMuted(DataEventArgs e)
+	{
+		labelStatus.text = LocaleManager.GetString("CHAT_USER_MUTED");
+	}
+
+	void OnMuteError(DataEventArgs e)
+	{
+		labelStatus.text = LocaleManager.GetString("CHAT_MUTE_TIMEOUT");
+	}
+
+	void OnUserNetworkInfoReceived(DataEventArgs e)
+	{
+		GameEventDispatcher.GameEvent(ClientEvent.PopUpShow, User.SetNetworkInfo(DataClass.Parse<DC_NetworkInfo>(e.Data)));
 	}
 
 	void ShowChannel()

@@ -18,6 +18,7 @@ public class UIPDALogPage : ServerEventQueueMonoBehaviour
 	private static readonly DateTime Epoch = new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
 	private ArrayList mShownLog;
 	private int mRows;
+	private CyroNor.TunerLife.Net.Server.ServerEventHandler mLogUpdatedHandler;
 
 	public void Show()
 	{
@@ -26,13 +27,13 @@ public class UIPDALogPage : ServerEventQueueMonoBehaviour
 		Lib.RemoveObjects( rootRows );
 		mRows = 0;
 		mShownLog = Global.Server.PDALog.Log;
-		Listen( "LogUpdated", OnLogUpdated );
+		Global.Server.LogUpdated += mLogUpdatedHandler = CreateQueuedListener( OnLogUpdated );
 		Global.Server.PDALog.RequestLog( 0 );
 	}
 
 	public void Hide()
 	{
-		StopListening();
+		Global.Server.LogUpdated -= mLogUpdatedHandler;
 		gameObject.SetActive( false );
 	}
 

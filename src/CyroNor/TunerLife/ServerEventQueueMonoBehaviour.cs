@@ -39,24 +39,6 @@ namespace CyroNor.TunerLife {
 			return cb;
 		}
 		
-		private readonly List<KeyValuePair<System.Reflection.EventInfo, Delegate>> mListeners = new List<KeyValuePair<System.Reflection.EventInfo, Delegate>>();
-
-		/// <summary>
-		/// Queues the server's event by its name for the handler, until StopListening.
-		/// </summary>
-		protected void Listen(string eventName, Action<DataEventArgs> handler) {
-			System.Reflection.EventInfo info = typeof(Server).GetEvent(eventName);
-			Delegate listener = CreateQueuedListener(handler);
-			info.AddEventHandler(Global.Server, listener);
-			mListeners.Add(new KeyValuePair<System.Reflection.EventInfo, Delegate>(info, listener));
-		}
-
-		protected void StopListening() {
-			foreach (KeyValuePair<System.Reflection.EventInfo, Delegate> listener in mListeners)
-				listener.Key.RemoveEventHandler(Global.Server, listener.Value);
-			mListeners.Clear();
-		}
-		
 		protected void ProcessEventQueue() {
 			while(mEventQueue.Count > 0) {
 				EventQueueElement element = mEventQueue.Dequeue();
