@@ -7,8 +7,8 @@ using CyroNor.TunerLife;
 using CyroNor.Utils;
 
 /// <summary>
-/// The PDA's event log: one row per entry of log.get (a race, a challenge, a visit to the garage)
-/// with the other player's name; More asks for the next portion.
+/// The PDA's event log: one row per entry of log.get (a race, a challenge, money or beer given, a
+/// prank or a theft) with the other player's name; More asks for the next portion.
 /// </summary>
 public class UIPDALogPage : ServerEventQueueMonoBehaviour
 {

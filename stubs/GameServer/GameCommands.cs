@@ -621,7 +621,7 @@ namespace TunerLife.GameServer
 			reply["currentCarID"] = car["id"].DeepClone();
 			reply["carID"] = car["modelID"].DeepClone();
 			reply["carName"] = car["name"].DeepClone();
-			reply["carPower"] = car["enginePower"].DeepClone();
+			reply["carPower"] = Gadget(account, "gadget_fuel") != null ? Num(car, "enginePower") * FuelPower : car["enginePower"].DeepClone();
 			reply["carColorID"] = car["colorID"].DeepClone();
 			reply["carDiskID"] = car["diskID"].DeepClone();
 			reply["carVinylID"] = car["vinylID"].DeepClone();
@@ -808,14 +808,10 @@ namespace TunerLife.GameServer
 			return "ok";
 		}
 
-		/// <summary>Puts a gadget into the inventory, which holds one of each kind.</summary>
+		/// <summary>Puts a gadget into the inventory, which keeps each one bought.</summary>
 		private static void AddGadget(Account account, JsonObject gadget)
 		{
-			string stringId = Str(gadget, "stringID");
-			if (!account.Inventory.Any(owned => Str(owned.AsObject(), "stringID") == stringId))
-			{
-				account.Inventory.Add(gadget.DeepClone());
-			}
+			account.Inventory.Add(gadget.DeepClone());
 		}
 
 		/// <summary>A car with an unlock price stays locked until this player unlocks it.</summary>

@@ -45,7 +45,12 @@ namespace TunerLife.GameServer
 			public int Order;
 			/// <summary>Fired its nitro in this race.</summary>
 			public bool Nitro;
+			/// <summary>Races on its racing fuel, used up at the finish.</summary>
+			public bool Fuel;
 		}
+
+		/// <summary>Racing fuel's power factor, which RaceMapPointWindow takes out of carPower.</summary>
+		private const double FuelPower = 1.2;
 
 		private readonly List<Race> mPool = new List<Race>();
 		/// <summary>The race each account is in, by account id, from the start until race.finished.</summary>
@@ -224,10 +229,16 @@ namespace TunerLife.GameServer
 		{
 			Racer self = race.Sides[side];
 			Racer other = race.Sides[1 - side];
+			// Fuel counts only on a championship track that allows it, and raises the car's power for the race.
+			self.Fuel = Gadget(self.Account, "gadget_fuel") != null && race.Track != null && !(bool)race.Track["fuelDisabled"];
+			if (self.Fuel)
+			{
+				self.Car = self.Car.DeepClone().AsObject();
+				self.Car["enginePower"] = Num(self.Car, "enginePower") * FuelPower;
+			}
 			message["carSelf"] = self.Car.DeepClone();
 			message["selfHasNitro"] = Gadget(self.Account, "gadget_nitro") != null && !(race.Track != null && (bool)race.Track["nitroDisabled"]);
-			// Fuel counts only on a championship track that allows it.
-			message["selfHasFuel"] = Gadget(self.Account, "gadget_fuel") != null && race.Track != null && !(bool)race.Track["fuelDisabled"];
+			message["selfHasFuel"] = self.Fuel;
 			message["nitroTime"] = RaceCatalog["nitroTime"].DeepClone();
 			message["nitroForceBonus"] = RaceCatalog["nitroForceBonus"].DeepClone();
 			message["raceType"] = race.Type;
@@ -500,8 +511,12 @@ namespace TunerLife.GameServer
 					["ratings"] = new JsonArray(ratings[i], ratings[1 - i]),
 					["newRatings"] = new JsonArray(newRatings[i], newRatings[1 - i]),
 					["nitroUsed"] = new JsonArray(sides[i].Nitro, other.Nitro),
-					["fuelUsed"] = new JsonArray(false, false),
+					["fuelUsed"] = new JsonArray(sides[i].Fuel, other.Fuel),
 				});
+				if (sides[i].Fuel)
+				{
+					account.Inventory.Remove(Gadget(account, "gadget_fuel"));
+				}
 				CheckBadges(account, sides[i].Common);
 				if (i == winner)
 				{

@@ -88,5 +88,27 @@ namespace TunerLife.Tests
 			Assert.Empty(gone.Events);
 			EngineHost.Quit();
 		}
+
+		/// <summary>Counts what its queued listener hands on.</summary>
+		public class QueueCounter : CyroNor.TunerLife.ServerEventQueueMonoBehaviour
+		{
+			public int Handled;
+			public CyroNor.TunerLife.Net.Server.ServerEventHandler Listener() { return CreateQueuedListener(e => Handled++); }
+			public void Process() { ProcessEventQueue(); }
+		}
+
+		[Fact]
+		public void ServerEventQueue_HandsOnEveryReplyQueuedOnTheReadingThread()
+		{
+			QueueCounter queue = new GameObject("queue").AddComponent<QueueCounter>();
+			CyroNor.TunerLife.Net.Server.ServerEventHandler listener = queue.Listener();
+			System.Threading.Thread reader = new System.Threading.Thread(() => { for (int i = 0; i < 200000; i++) listener(new DataEventArgs(null)); });
+			reader.Start();
+			while (reader.IsAlive)
+				queue.Process();
+			queue.Process();
+			Assert.Equal(200000, queue.Handled);
+			EngineHost.Quit();
+		}
 	}
 }

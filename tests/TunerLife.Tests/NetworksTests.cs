@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 using static TunerLife.Tests.GarageTests;
 
@@ -92,8 +93,11 @@ namespace TunerLife.Tests
 				state["NextId"] = 1003;
 				state["Accounts"][0]["Cars"] = new JsonArray();
 			});
-			string screen = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nclick UIChooseAccountWindow.ChooseOther\nwait 10\nscreen\nquit\n"))[0];
-			Assert.Contains("labelName: Volna 21", Window(screen, "UICarShopCarsList"));
+			string[] screens = Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nclick UIChooseAccountWindow.ChooseOther\nwait 10\nscreen\n"
+				+ "click UICarsListItem#1.Select\nclick UICarShopCarInfo.Buy\nclick UICarShopWindowBuy.Buy\nwait 1\nset UICarShopWindowBuyed.chkBoast true\nclick UICarShopWindowBuyed.Hide\nwait 2\nscreen\nquit\n"));
+			Assert.Contains("labelName: Volna 21", Window(screens[0], "UICarShopCarsList"));
+			// The session answers the network's log-in need once, not once for each session before it.
+			Assert.Single(Regex.Matches(screens[1], @"\[UIDialogWindow \+ SocialAuthNeededWindow\]"));
 		}
 
 		[Fact]

@@ -60,12 +60,14 @@ namespace TunerLife.Tests
 		[Fact]
 		public void QuickRace_AgainstTheBot_TheFasterWinsTheBetLessTheCommission()
 		{
+			// A second nitro bought is kept beside the first.
 			string[] screens = mPlayer.Play(account => { account["Inventory"] = Inventory(503, "gadget_nitro"); account["Races"] = 9; },
-				QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
+				"click UIGadgets.Select_Nos\nwait 1\nclick UIGadgetWindow.Buy\nwait 2\n" + QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
 			string result = Window(screens[0], "ResultWindow");
-			// The nitro fired with the throttle is used up.
+			// The nitro fired with the throttle is used up, one of the two.
 			Assert.Contains("ResultsLeftNosSign: nitro", result);
-			Assert.DoesNotContain("[UIGadgets]", screens[1]);
+			Assert.Contains("buttons: gadget_nitro", Window(screens[1], "UIGadgets"));
+			Assert.Single(JsonNode.Parse(File.ReadAllText(Path.Combine(mPlayer.LastData, "server.json")))["Accounts"][0]["Inventory"].AsArray());
 			// The tenth race reaches the races badge.
 			Assert.Contains("imgSelectedBadge: badge_races", Window(screens[0], "UIDialogWindow + AchievementReachedWindow"));
 			Assert.Contains("ResultsRightUsernameLabel: Rookie", result);
@@ -76,7 +78,7 @@ namespace TunerLife.Tests
 			Assert.Equal(won, result.Contains("ResultsLeftVictoryLabel: Winner"));
 			Assert.Equal(!won, result.Contains("ResultsRightVictoryLabel: Winner"));
 			Assert.Contains("ResultsLeftRurValueLabel: " + (won ? "+" : "-") + "100", result);
-			Assert.Contains("labelMoneyRUR: " + (won ? "35,590" : "35,400") + " RUB", Window(screens[1], "UITopPanelLeft"));
+			Assert.Contains("labelMoneyRUR: " + (won ? "30,590" : "30,400") + " RUB", Window(screens[1], "UITopPanelLeft"));
 			Assert.Contains("labelEnergy: 90%", Window(screens[1], "UITopPanelLeft"));
 		}
 
@@ -108,17 +110,23 @@ namespace TunerLife.Tests
 		public void Championship_WonPaysTheMedalAndShowsItOnTheMap()
 		{
 			string[] screens = mPlayer.Play(account => account["Inventory"] = Inventory(502, "gadget_fuel"), "click UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\n"
-				+ "click RaceMapItem#1.OnButtonClick\nwait 1\nscreen\nclick RaceMapPointWindow.OnBtnRaceClick\nwait 1\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\n"
-				+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\nscreen\n");
+				+ "click RaceMapItem#1.OnButtonClick\nwait 1\nscreen\nclick RaceMapPointWindow.OnBtnRaceClick\nwait 0.5\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\n"
+				+ "click RaceScene.BackToGarage\nwait 4\nclick UIBottomPanel.Race\nwait 1\nclick UIRaceMenu.Championship\nwait 2\nscreen\n"
+				+ "click RaceMapItem#2.OnButtonClick\nwait 1\nclick RaceMapPointWindow.OnBtnRaceClick\nwait 2\nscreen\n");
 			Assert.Contains("labelSilverReward: 3,000 / RUB", Window(screens[0], "UIDialogWindow + RaceMapPointWindow"));
 			string result = Window(screens[1], "ResultWindow");
-			Assert.Contains("ChampionshipWinRewardValue: 3000", result);
+			Assert.Contains("ChampionshipWinRewardValue: 2\n", result);
 			Assert.Contains("shown: ChampionshipWinContainer", result);
+			// The fuel raises the car's power, to a gold medal: 70 hp finishes at 79 mph, for silver.
 			Assert.Contains("ResultsLeftFuelSign: fuel", result);
-			Assert.Contains("track1.MedalSilver", Window(screens[2], "UIDialogWindow + RaceMapWindow"));
-			Assert.Contains("labelMoneyRUR: 38,500 RUB", Window(screens[2], "UITopPanelLeft"));
+			Assert.Contains("ResultsLeftCarInfoLabel: Volna 21 / 84 hp", result);
+			Assert.True(Seconds(result, "ResultsLeftSpeedValueLabel") > 82);
+			Assert.Contains("track1.MedalGold", Window(screens[2], "UIDialogWindow + RaceMapWindow"));
+			Assert.Contains("labelMoneyEUR: 32 EUR", Window(screens[2], "UITopPanelLeft"));
 			// Won, the player is asked for a rating back in the garage.
 			Assert.Contains("[UIDialogWindow + RateGameWindow]", screens[2]);
+			// Used up, the fuel no longer keeps the player off the Airfield, where it is not allowed.
+			Assert.Contains("[RaceScene]", screens[3]);
 		}
 	}
 }

@@ -59,8 +59,8 @@ namespace CyroNor.TunerLife
 				mNitroEndTime = RaceState.RaceTime + race.nitroTime;
 			}
 			float maxSpeed = car.maxSpeed / 3.6f;
-			// The chip's torque bonus (a percent) and a rev limit above the model's raise the power.
-			float power = car.enginePower * (1f + 0.01f * car.momentBonus) * car.rpmMax / car.rpmMaxModel;
+			// The race's power (with its fuel), raised by the chip's torque bonus (a percent) and a rev limit above the model's.
+			float power = Convert.ToSingle(race.CarPlayer["enginePower"]) * (1f + 0.01f * car.momentBonus) * car.rpmMax / car.rpmMaxModel;
 			acceleration = Throttle ? Acceleration(power, car.mass, parameters.mSpeed) * (Nitro ? race.nitroForceCoef : 1f) : -COAST_DECELERATION;
 			parameters.mSpeed = Mathf.Clamp(parameters.mSpeed + acceleration * Time.deltaTime, 0f, maxSpeed);
 			RaceState.mDistance += parameters.mSpeed * Time.deltaTime;

@@ -75,6 +75,9 @@ namespace CyroNor.TunerLife
 				if(User.instance != null) Destroy(User.instance);
 				if(Player.instance != null) Destroy(Player.instance);
 				ShopModule.loaded = false;
+				SocialNetwork.UsersRequestSentEvent -= mInstance.OnSocNetRequestSent;
+				SocialNetwork.UsersRequestFailedEvent -= mInstance.OnSocNetRequestFailed;
+				SocialNetwork.NonLocalLoginNeededEvent -= mInstance.OnSocNetNonLocalLoginNeeded;
 
 				if(mInstance.mServer != null)
 				{

@@ -32,7 +32,7 @@ namespace CyroNor.TunerLife {
 		protected ServerEventHandler CreateQueuedListener(Action<DataEventArgs> handler) {
 			ServerEventHandler cb = new ServerEventHandler(
 				(e) => {
-					mEventQueue.Enqueue(new EventQueueElement(handler, e));
+					lock(mEventQueue) mEventQueue.Enqueue(new EventQueueElement(handler, e));
 				}
 			);
 			
@@ -40,8 +40,13 @@ namespace CyroNor.TunerLife {
 		}
 		
 		protected void ProcessEventQueue() {
-			while(mEventQueue.Count > 0) {
-				EventQueueElement element = mEventQueue.Dequeue();
+			while(true) {
+				EventQueueElement element;
+				// The listeners enqueue on the connection's reading thread.
+				lock(mEventQueue) {
+					if(mEventQueue.Count == 0) return;
+					element = mEventQueue.Dequeue();
+				}
 				try {
 					// Exceptions are swallowed, so one failing handler does not stop the rest of
 					// the queue from draining.
