@@ -195,13 +195,20 @@ namespace TunerLife.GameServer
 			return "ok";
 		}
 
-		/// <summary>Sets the race up: a new id, and each player's stake and energy taken.</summary>
+		/// <summary>Sets the race up: a new id, each player's stake and energy taken, and his fuel's power on his car.</summary>
 		private void Begin(Race race)
 		{
 			race.Id = mNextRaceId++;
 			foreach (Racer racer in race.Sides.Where(side => side.Account != null))
 			{
 				Account account = racer.Account;
+				// Fuel counts only on a championship track that allows it.
+				racer.Fuel = Gadget(account, "gadget_fuel") != null && race.Track != null && !(bool)race.Track["fuelDisabled"];
+				if (racer.Fuel)
+				{
+					racer.Car = racer.Car.DeepClone().AsObject();
+					racer.Car["enginePower"] = Num(racer.Car, "enginePower") * FuelPower;
+				}
 				if (Energy(account) >= (int)mCatalog["energy"]["max"])
 				{
 					account.EnergyTime = DateTime.UtcNow;
@@ -229,13 +236,6 @@ namespace TunerLife.GameServer
 		{
 			Racer self = race.Sides[side];
 			Racer other = race.Sides[1 - side];
-			// Fuel counts only on a championship track that allows it, and raises the car's power for the race.
-			self.Fuel = Gadget(self.Account, "gadget_fuel") != null && race.Track != null && !(bool)race.Track["fuelDisabled"];
-			if (self.Fuel)
-			{
-				self.Car = self.Car.DeepClone().AsObject();
-				self.Car["enginePower"] = Num(self.Car, "enginePower") * FuelPower;
-			}
 			message["carSelf"] = self.Car.DeepClone();
 			message["selfHasNitro"] = Gadget(self.Account, "gadget_nitro") != null && !(race.Track != null && (bool)race.Track["nitroDisabled"]);
 			message["selfHasFuel"] = self.Fuel;
