@@ -29,7 +29,7 @@ public class LoaderFade : GameEvent
 					callBacks = new Queue<Action>();
 				// A null entry is still queued so each show request takes one slot in the queue.
 				callBacks.Enqueue((args != null && args.Length > 0) ? (Action)args[0] : null);
-				if (shown)
+				if (shown && panel.alpha == 1)
 					CallCallbacks();
 				else
 					Show();
@@ -59,8 +59,8 @@ public class LoaderFade : GameEvent
 		{
 			Action callback = callBacks.Dequeue();
 			// Callbacks whose target prints "null" are dropped; Unity objects print so once
-			// destroyed.
-			if (callback != null && callback.Target.ToString() != "null")
+			// destroyed. A static method has no target and always runs.
+			if (callback != null && (callback.Target == null || callback.Target.ToString() != "null"))
 				callback();
 			return true;
 		}

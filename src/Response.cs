@@ -94,6 +94,7 @@ public class Response : ServerEventQueueMonoBehaviour
 		SocialNetwork.UsersInvitedEvent -= OnSocUsersInvited;
 		SocialNetwork.UsersRequestSentEvent -= OnSocUsersRequestSent;
 		SocialNetwork.ErrorEvent -= OnSocNetError;
+		SocialNetwork.ProfilesEvent -= OnWebAppFriendsProfiles;
 	}
 
 	private void Update()
@@ -148,9 +149,10 @@ public class Response : ServerEventQueueMonoBehaviour
 		// A null errorCode counts as success, the same as "ok".
 		if ((errorCode != null) && (errorCode != "ok"))
 		{
-			// message is one shared instance. Its text is set by the switch below and cleared
-			// after it is shown, so stale text is not shown for a later error.
+			// message is one shared instance, also used for success messages. Its text is cleared
+			// here and set by the switch below, so stale text is not shown for a later error.
 			message.title = LocaleManager.GetString ("SYSTEM_MESSAGE_HEADER");
+			message.text = string.Empty;
 			message.error = errorCode;
 			Debug.Log (MITStaticExtensions.SetFormating ("ERROR: " + errorCode + " IN " + typeStr, "color:red;style:b"));
 			if (typeStr == "shop.buy")
@@ -715,6 +717,7 @@ public class Response : ServerEventQueueMonoBehaviour
 			if (count > 50)
 				count = 50;
 			dc_check.count = count;
+			dc_check.list.Clear();
 			for (int i = 0; i < count; i++)
 			{
 				dc_check.list.Add (app_friends[i].networkInfo.id);

@@ -48,6 +48,18 @@ namespace TunerLife.Tests
 		}
 
 		[Fact]
+		public void ChallengeOffline_ItsMessageIsNotShownAgainForALaterError()
+		{
+			string[] screens = mPlayer.Play(AddBob, "click UIBottomPanel.SelectParty\nwait 5\nclick UIPartyItem#1.Select\nwait 2\nclick UIPlayerPopup.Challenge\nwait 3\n"
+				+ "click UIRaceBetListItem#7.Select\nclick UIRaceMenu.StartRace\nwait 3\nscreen\nclick UIMessageWindow.Hide\nwait 4\n"
+				+ "click UIBottomPanel.SelectChat\nwait 2\nclick UIChat.Channel 3\nwait 2\nscreen\n");
+			Assert.Contains("labelMessage: The player is offline.", Window(screens[0], "UIMessageWindow"));
+			// The chat's refusal has no message window of its own.
+			Assert.Contains("labelStatus: This channel is not open to you.", Window(screens[1], "UIChat"));
+			Assert.DoesNotContain("[UIMessageWindow]", screens[1]);
+		}
+
+		[Fact]
 		public void Profile_FilledFromBadgeGet_ABadgeShowsItsProgress()
 		{
 			string[] screens = mPlayer.Play(account => { account["Races"] = 12; account["Wins"] = 6; },

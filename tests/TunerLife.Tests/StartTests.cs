@@ -132,6 +132,27 @@ namespace TunerLife.Tests
 			}
 		}
 
+		private static int sFadeCallbacks;
+
+		private static void CountFadeCallback()
+		{
+			sFadeCallbacks++;
+		}
+
+		[Fact]
+		public void LoaderFade_RunsAStaticMethodsCallback()
+		{
+			string data = Support.TempFolder();
+			using (Program.StartServers(null, data))
+			{
+				Program.StartGame(data, "p5", "Pilot");
+				Assert.True(EngineHost.RunUntil(() => Commands.Screen().Contains("labelMoneyRUR"), 30), Commands.Screen());
+
+				GameEventDispatcher.GameEvent(ClientEvent.LoaderFadeShow, (Action)CountFadeCallback);
+				Assert.True(EngineHost.RunUntil(() => sFadeCallbacks == 1, 5));
+			}
+		}
+
 		/// <summary>Runs MainApp's pick over a server list and returns the server it took.</summary>
 		private static ServerParameters Pick(string list)
 		{
