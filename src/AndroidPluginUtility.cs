@@ -20,9 +20,8 @@ public class AndroidPluginUtility
 			if(null != _plugin) 
 			{
 				_instance = _plugin.CallStatic<AndroidJavaObject>(_methodName);
-				// Add throws on a duplicate key, reached only if a null instance was cached
-				// before.
-				sSingletonInstances.Add(_className, _instance);
+				// Replaces a null instance cached by an earlier lookup.
+				sSingletonInstances[_className] = _instance;
 			} 
 			else 
 			{

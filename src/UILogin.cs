@@ -437,7 +437,8 @@ public class UILogin : GameEvent {
 		CyroNor.Social.SocialNetwork.InitializedEvent -= OnSocNetInit;
 		CyroNor.Social.SocialNetwork.InitializationFailedEvent -= OnSocNetInitFailed;
 
-        SceneLoader.GoToLogin(); 
+        // The login screen then waits for the player's choice instead of trying this network again.
+        MergeAccounts.ShowLoginScreen();
 	}
 
 	private void OnSocNetPers(CyroNor.DataEventArgs e)

@@ -58,6 +58,8 @@ public class UILoginLocalization : MonoBehaviour {
 		PlayerPrefs.SetString("localization", localization);
 		PlayerPrefs.Save();
 
+        // An earlier language's download still running is dropped, so it cannot apply its strings last.
+        StopAllCoroutines();
         StartCoroutine(WaitForLoadLocaleStrings());
     }
 

@@ -101,6 +101,17 @@ namespace TunerLife.Tests
 		}
 
 		[Fact]
+		public void LastNetworkFailing_TheLoginWaitsForTheChoice()
+		{
+			// The device has no VK account any more: its sign-in fails once, and the login screen is not covered.
+			string data = SignedInThroughVK();
+			string[] screens = Support.Screens(Support.RunPlayer(data, "", "wait 12\nscreen\nclick UILogin.Play\nwait 8\nscreen\nquit\n"));
+			Assert.Single(Regex.Matches(File.ReadAllText(Path.Combine(data, "player.log")), "OnSocNetInitFailed"));
+			Assert.DoesNotContain("fader", Window(screens[0], "UILogin + UILoginLocalization"));
+			Assert.Contains("labelMoneyRUR", Window(screens[1], "UITopPanelLeft"));
+		}
+
+		[Fact]
 		public void FakeNetwork_KeepsItsViewerIdAcrossStarts()
 		{
 			string data = Support.TempFolder();
