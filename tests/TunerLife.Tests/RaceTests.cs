@@ -62,11 +62,11 @@ namespace TunerLife.Tests
 		{
 			// A second nitro bought is kept beside the first.
 			string[] screens = mPlayer.Play(account => { account["Inventory"] = Inventory(503, "gadget_nitro"); account["Races"] = 9; },
-				"click UIGadgets.Select_Nos\nwait 1\nclick UIGadgetWindow.Buy\nwait 2\n" + QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
+				"click UIGadgets.Select_Nos\nwait 1\nclick UIGadgetWindow.Buy\nwait 2\n" + QuickRace + "wait 9\nclick ThrottlePedal.OnButtonDown\nwait 22\nscreen\nclick ResultWindow.FillPreresults\nscreen\nclick RaceScene.BackToGarage\nwait 4\nscreen\n");
 			string result = Window(screens[0], "ResultWindow");
 			// The nitro fired with the throttle is used up, one of the two.
 			Assert.Contains("ResultsLeftNosSign: nitro", result);
-			Assert.Contains("buttons: gadget_nitro", Window(screens[1], "UIGadgets"));
+			Assert.Contains("buttons: gadget_nitro", Window(screens[2], "UIGadgets"));
 			Assert.Single(JsonNode.Parse(File.ReadAllText(Path.Combine(mPlayer.LastData, "server.json")))["Accounts"][0]["Inventory"].AsArray());
 			// The tenth race reaches the races badge.
 			Assert.Contains("imgSelectedBadge: badge_races", Window(screens[0], "UIDialogWindow + AchievementReachedWindow"));
@@ -74,12 +74,14 @@ namespace TunerLife.Tests
 			Assert.Contains("ResultsLeftComissionLabel: -10%", result);
 			// The player's 0-100 time comes from the car's power and mass, and shows in mph here.
 			Assert.Matches(@"ResultsLeftAccelerationLabel: 0-60 mph: [\d.]+ s", result);
+			// The local pre-results show the same time, in seconds.
+			Assert.Contains(Regex.Match(result, "ResultsLeftAccelerationLabel: .*").Value, Window(screens[1], "ResultWindow"));
 			bool won = Seconds(result, "ResultsLeftTimeValueLabel") < Seconds(result, "ResultsRightTimeValueLabel");
 			Assert.Equal(won, result.Contains("ResultsLeftVictoryLabel: Winner"));
 			Assert.Equal(!won, result.Contains("ResultsRightVictoryLabel: Winner"));
 			Assert.Contains("ResultsLeftRurValueLabel: " + (won ? "+" : "-") + "100", result);
-			Assert.Contains("labelMoneyRUR: " + (won ? "30,590" : "30,400") + " RUB", Window(screens[1], "UITopPanelLeft"));
-			Assert.Contains("labelEnergy: 90%", Window(screens[1], "UITopPanelLeft"));
+			Assert.Contains("labelMoneyRUR: " + (won ? "30,590" : "30,400") + " RUB", Window(screens[2], "UITopPanelLeft"));
+			Assert.Contains("labelEnergy: 90%", Window(screens[2], "UITopPanelLeft"));
 		}
 
 		[Fact]
@@ -125,7 +127,7 @@ namespace TunerLife.Tests
 			Assert.Contains("labelMoneyEUR: 32 EUR", Window(screens[2], "UITopPanelLeft"));
 			// Won, the player is asked for a rating back in the garage.
 			Assert.Contains("[UIDialogWindow + RateGameWindow]", screens[2]);
-			// Used up, the fuel no longer keeps the player off the Airfield, where it is not allowed.
+			// Used up, the fuel no longer keeps the player off the Airfield, where it is not allowed; its power is not limited.
 			Assert.Contains("[RaceScene]", screens[3]);
 		}
 	}

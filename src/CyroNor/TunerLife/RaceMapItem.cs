@@ -63,7 +63,7 @@ namespace CyroNor.TunerLife {
       LabelTrackName.text = (string)track["name"];
 
       // Medals are cumulative: 1 shows bronze, 2 bronze and silver, 3 all three.
-      int medal = (int)track["medal"];
+      int medal = track.HasMember("medal") ? (int)track["medal"] : 0;
       MedalBronze.SetActive((medal > 0));
       MedalSilver.SetActive((medal > 1));
       MedalGold.SetActive((medal > 2));
@@ -100,6 +100,7 @@ namespace CyroNor.TunerLife {
             KingContainer.SetActive(true);
             RaceMapWindow.mKingsNetworkIDs.Add(mKingNetworkID);
 
+            CyroNor.Social.SocialNetwork.ProfilesEvent -= OnSocialProfiles;
             CyroNor.Social.SocialNetwork.ProfilesEvent += OnSocialProfiles;
           }
         } else {
@@ -108,11 +109,15 @@ namespace CyroNor.TunerLife {
       }
     }
 
+    void OnDestroy() {
+      CyroNor.Social.SocialNetwork.ProfilesEvent -= OnSocialProfiles;
+    }
+
     void OnSocialProfiles(DataEventArgs e) {
       IList profiles = (IList)e.Data["data"];
       foreach (CyroNor.Social.SocialUserProfile profile in profiles) {
-        // The handler unsubscribes only when its own king arrives, so it stays attached across
-        // batches that do not contain it.
+        // Until the item is destroyed, the handler unsubscribes only when its own king arrives, so
+        // it stays attached across batches that do not contain it.
         if (profile.network_type.Equals(mKingNetworkType) && profile.id == mKingNetworkID) {
           CyroNor.Social.SocialNetwork.ProfilesEvent -= OnSocialProfiles;
 

@@ -234,7 +234,7 @@ namespace CyroNor.TunerLife {
     
     /// <summary>
     /// Checks run in order level, car, fuel, power, and the first failure is the reported reason; a
-    /// limit of 0 for level or car means no limit.
+    /// limit of 0 for level, car or maximum power means no limit.
     /// </summary>
     private bool CheckTrackConditions(out string reason) {
       DC_User user = Player.Data;
@@ -283,7 +283,7 @@ namespace CyroNor.TunerLife {
         reason = "notEnoughEnginePower";
         return false;
       }
-      else if (carPower > mMaxEnginePower)
+      else if (mMaxEnginePower > 0 && carPower > mMaxEnginePower)
       {
         reason = "enginePowerTooHigh";
         return false;

@@ -266,15 +266,15 @@ namespace CyroNor.TunerLife
 				if (Global.Server.Locale != "en")
 				{
 					speed = (Mathf.Round(mPlayerCarParams.mSpeed * 3.6f));
-					r100 = (Mathf.Round(100 * (mPlayerCarParams.Reached100kmhTime / 1.609344f)));
+					r100 = (Mathf.Round((100 * mPlayerCarParams.Reached100kmhTime)));
 				}
 				else
 				{
 					speed = (Mathf.Round((mPlayerCarParams.mSpeed / 1.609344f) * 3.6f));
-					r100 = (Mathf.Round((100 * mPlayerCarParams.Reached100kmhTime)));
+					r100 = (Mathf.Round(100 * (mPlayerCarParams.Reached100kmhTime / 1.609344f)));
 				}
 				SetLabelText(mLeftSpeedLabel, (RaceState.mRaceFinished == true ? speed.ToString("F2") : " "));
-				SetLabelText(mLeftAccelerationLabel, (RaceState.mRaceFinished == true ? LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%", r100.ToString()) : string.Empty));
+				SetLabelText(mLeftAccelerationLabel, (RaceState.mRaceFinished == true ? LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%", (r100 / 100).ToString("F2")) : string.Empty));
 		}
 
 		/// <summary>
@@ -394,7 +394,7 @@ namespace CyroNor.TunerLife
 					SetLabelText(mLeftBetValueLabel, ((bool)data["isWinner"] == true ? "+" : "-") + Math.Abs((int)((IList)data["bet"])[0]).ToString(), clLeft);
 					// A betCurrency of 1 selects EUR; any other value selects RUR.
 					SetLabelText(mLeftBetCurrencyLabel, (Convert.ToInt32(data["betCurrency"]) == 1 ? LocaleManager.GetString("MONEY_EUR") : LocaleManager.GetString("MONEY_RUR")), clLeft);
-					SetLabelText(mLeftComissionLabel, ((ArrayList)data["betCommission"])[0] != null ? "-" + (Convert.ToSingle(((ArrayList)data["betCommission"])[0]) * 2.0f) + "%" : " ");
+					SetLabelText(mLeftComissionLabel, data["betCommission"] != null && ((ArrayList)data["betCommission"])[0] != null ? "-" + (Convert.ToSingle(((ArrayList)data["betCommission"])[0]) * 2.0f) + "%" : " ");
 
 					// A missing or null commission counts as 0. The shown percentage is twice the
 					// stored level, so 2.5 is shown as "-5%".
@@ -406,7 +406,7 @@ namespace CyroNor.TunerLife
 
 					// Reputation values of 10000 or more are shown in thousands, so 15400 becomes
 					// "+15K". Math.Round uses banker's rounding, so 12500 shows as "+12K".
-					SetLabelText(mLeftReputationValueLabel, "+" + (Convert.ToInt32(((ArrayList)data["reputation"])[0]) < 10000 ? Convert.ToString(((ArrayList)data["reputation"])[0]) : Convert.ToString(Math.Round((float)((ArrayList)data["reputation"])[0] / 1000.0f)) + "K"), clLeft);
+					SetLabelText(mLeftReputationValueLabel, "+" + (Convert.ToInt32(((ArrayList)data["reputation"])[0]) < 10000 ? Convert.ToString(((ArrayList)data["reputation"])[0]) : Convert.ToString(Math.Round(Convert.ToSingle(((ArrayList)data["reputation"])[0]) / 1000.0f)) + "K"), clLeft);
 					SetLabelText(mLeftReputationLabel, LocaleManager.GetString("RACE_RESULT_TO_REPUTATION"), clLeft);
 
 					if (mLeftVictoryFlag != null)
@@ -548,7 +548,7 @@ namespace CyroNor.TunerLife
 					if (mBtnCommissionHelpRight)
 						mBtnCommissionHelpRight.SetActive(commLevel > 0.0f);
 
-					SetLabelText(mRightReputationValueLabel, "+" + (Convert.ToInt32(((ArrayList)data["reputation"])[1]) < 10000 ? Convert.ToString(((ArrayList)data["reputation"])[1]) : Convert.ToString(Math.Round((float)((ArrayList)data["reputation"])[1] / 1000.0f)) + "K"), clRight);
+					SetLabelText(mRightReputationValueLabel, "+" + (Convert.ToInt32(((ArrayList)data["reputation"])[1]) < 10000 ? Convert.ToString(((ArrayList)data["reputation"])[1]) : Convert.ToString(Math.Round(Convert.ToSingle(((ArrayList)data["reputation"])[1]) / 1000.0f)) + "K"), clRight);
 					SetLabelText(mRightReputationLabel, LocaleManager.GetString("RACE_RESULT_TO_REPUTATION"), clRight);
 
 					if (mRightVictoryFlag != null)
@@ -631,13 +631,13 @@ namespace CyroNor.TunerLife
 				{
 					Texture2D tmpAvatar = new Texture2D(1, 1);
 					loader.LoadImageIntoTexture(tmpAvatar);
-					loader.Dispose();
 					// The avatar sprite is sized to 50×50 whatever the image's own size, and its
 					// pivot is the lower-left corner.
 					container.GetComponent<UI2DSprite>().SetDimensions(50, 50);
 					container.GetComponent<UI2DSprite>().sprite2D = Sprite.Create(tmpAvatar, new Rect(0.0f, 0.0f, tmpAvatar.width, tmpAvatar.height), new Vector2(0, 0));
 				}
 			}
+			loader.Dispose();
 		} // IEnumerator WaitForLoadAvatarTexture
 
 		/// <summary>
