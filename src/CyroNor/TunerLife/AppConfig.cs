@@ -63,9 +63,8 @@ namespace CyroNor.TunerLife {
 
 			get {
 				if (ResourceServerAddress.EndsWith ("/en") || ResourceServerAddress.EndsWith ("/en/")) {
-					// Replace removes every "/en" in the address, not just the trailing one,
-					// before the locale folder is added.
-					return ResourceServerAddress.Replace("/en", string.Empty) + (locale != "ru" ? locale+"/" : string.Empty) + "assets/voice_tutorial_mobile/";
+					// Only the trailing "/en" is removed before the locale folder is added.
+					return ResourceServerAddress.Remove(ResourceServerAddress.LastIndexOf("/en"), 3) + (locale != "ru" ? locale+"/" : string.Empty) + "assets/voice_tutorial_mobile/";
 				}
 				return AssetsPath + "voice_tutorial_mobile/";
 			}

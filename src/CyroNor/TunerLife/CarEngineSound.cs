@@ -10,7 +10,7 @@ namespace CyroNor.TunerLife {
 		public int RPM = 750;
 		public float Load = 0.5F;
 	
-		private CarEngineSoundSample[] mSamples;
+		private CarEngineSoundSample[] mSamples = new CarEngineSoundSample[0];
 		
 		public bool Turbo;
 		public AudioSource TurboSound;
@@ -61,10 +61,10 @@ namespace CyroNor.TunerLife {
 				var engine_sound_sample = mSamples[j];
 				
 				
+				engine_sound_sample.load = Load;
 				// Above the highest sample every sample plays at full volume; negative results are
 				// clamped in the setter.
 				engine_sound_sample.volume = (RPM <= mMaxSampleRPM) ? (1.0F - Mathf.Abs(engine_sound_sample.mBaseRPM - RPM) / rpm_factor) : 1.0F;
-				engine_sound_sample.load = Load;
 				engine_sound_sample.rpm = RPM;
 			}
 

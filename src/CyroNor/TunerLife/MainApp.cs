@@ -174,9 +174,12 @@ namespace CyroNor.TunerLife
 		{
 			yield return loader;
 			
-			XmlDocument config_doc = new XmlDocument();
-			config_doc.LoadXml(loader.text);
-			Global.postImagesConfig = config_doc["postimages"];
+			if(loader.isDone && loader.error == null) {
+				XmlDocument config_doc = new XmlDocument();
+				config_doc.LoadXml(loader.text);
+				Global.postImagesConfig = config_doc["postimages"];
+			}
+			loader.Dispose();
 		}
 
 		private void ParseConfig(string config_string)
@@ -357,6 +360,8 @@ namespace CyroNor.TunerLife
 				
 			} catch( Exception e ) {
 				Debug.LogError( "Error parsing servers list: " + e.Message );
+			} finally {
+				loader.Dispose();
 			}
 		}
 
@@ -480,6 +485,10 @@ namespace CyroNor.TunerLife
 					mServer.PersInfoUpdated += mCheckSecondAccountPersUpdatedHandler;
 				}
 				
+				// Removed first, so a second log-in (after a reconnect) does not add them twice.
+				SocialNetwork.UsersRequestSentEvent -= OnSocNetRequestSent;
+				SocialNetwork.UsersRequestFailedEvent -= OnSocNetRequestFailed;
+				SocialNetwork.NonLocalLoginNeededEvent -= OnSocNetNonLocalLoginNeeded;
 				SocialNetwork.UsersRequestSentEvent += OnSocNetRequestSent;
 				SocialNetwork.UsersRequestFailedEvent += OnSocNetRequestFailed;
 				SocialNetwork.NonLocalLoginNeededEvent += OnSocNetNonLocalLoginNeeded;

@@ -48,10 +48,11 @@ namespace CyroNor.TunerLife {
 					element = mEventQueue.Dequeue();
 				}
 				try {
-					// Exceptions are swallowed, so one failing handler does not stop the rest of
-					// the queue from draining.
+					// Exceptions are logged and passed over, so one failing handler does not stop
+					// the rest of the queue from draining.
 					element.handler.DynamicInvoke(element.args);
-				} catch (Exception) {
+				} catch (Exception e) {
+					Debug.LogException(e);
 				}
 			}
 		}

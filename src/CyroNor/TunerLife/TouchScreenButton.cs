@@ -8,6 +8,8 @@ namespace CyroNor.TunerLife {
 		
 		public Camera raytrace_camera = null;
 		
+		private int mFingerId = -1;
+		
 		private Camera RaytraceCamera {
 			get {
 				return (raytrace_camera != null) ? raytrace_camera : Camera.main;
@@ -25,10 +27,15 @@ namespace CyroNor.TunerLife {
                     // blocks the press.
                     if(Physics.Raycast(ray, out hit_info) && hit_info.collider == GetComponent<Collider>()) {
                         if(touch.phase == TouchPhase.Began) {
+                            mFingerId = touch.fingerId;
                             OnPressedDown();
                         } else {
                             OnPressedUp();
                         }
+                    } else if(touch.phase != TouchPhase.Began && touch.fingerId == mFingerId) {
+                        // The finger that pressed the button is lifted off it: released all the same.
+                        mFingerId = -1;
+                        OnPressedUp();
                     }
                 }
             }

@@ -20,6 +20,8 @@ namespace CyroNor.TunerLife {
 
 		private float mTimeout;
 		
+		private WWW mSoundLoader;
+		
 		/// <summary>
 		/// Returns null when the prefab cannot be loaded, and then nothing is shown.
 		/// </summary>
@@ -57,7 +59,7 @@ namespace CyroNor.TunerLife {
 		}
 		
 		private IEnumerator LoadAndPlaySound(string url) {
-			var loader = new WWW(url);
+			var loader = mSoundLoader = new WWW(url);
 			while(!loader.isDone) { yield return null; }
 			if(string.IsNullOrEmpty(loader.error)) {
 				var sound = loader.GetAudioClip(false, false, AudioType.MPEG);
@@ -76,6 +78,11 @@ namespace CyroNor.TunerLife {
 				Debug.LogError("[UITutorialPanel] Could not play sound: " + url + " Error: " + loader.error);
 			}
 			loader.Dispose();
+		}
+
+		void OnDestroy () {
+			// A sound still downloading when the panel closes is released with it.
+			if(mSoundLoader != null) mSoundLoader.Dispose();
 		}
 
 		void Start () {

@@ -168,15 +168,15 @@ namespace CyroNor.TunerLife
 
 				if (badge.icon_none.gameObject.activeSelf)
 				{
-					imgSelectedBadge.color = badge.icon_bronze.color;
+					imgSelectedBadge.color = badge.icon_none.color;
 				}
 				else if (badge.icon_bronze.gameObject.activeSelf)
 				{
-					imgSelectedBadge.color = badge.icon_silver.color;
+					imgSelectedBadge.color = badge.icon_bronze.color;
 				}
 				else if (badge.icon_silver.gameObject.activeSelf)
 				{
-					imgSelectedBadge.color = badge.icon_gold.color;
+					imgSelectedBadge.color = badge.icon_silver.color;
 				}
 				else if (badge.icon_gold.gameObject.activeSelf)
 				{

@@ -38,8 +38,9 @@ namespace CyroNor.TunerLife
 
 		public void Select()
 		{
-			// mUserInfoWindow is set only in FillData, so this needs the data to have arrived.
-			mUserInfoWindow.OnBadgeSelected(this);
+			// mUserInfoWindow is set only in FillData; a cell selected before the data does nothing.
+			if (mUserInfoWindow != null)
+				mUserInfoWindow.OnBadgeSelected(this);
 		}
 		
 	}

@@ -10,6 +10,7 @@ namespace UnityEngine
 		public Vector2 position { get; set; }
 		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
+		public int fingerId { get; set; }
 	}
 
 	public static class Input
