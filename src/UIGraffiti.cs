@@ -266,8 +266,7 @@ public class UIGraffiti : GameEvent
 		byte[] bytes = tex.EncodeToPNG();
 		string strBoundary = "---------------------------7d76d1b56035e";
 		string head = "--" + strBoundary + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"picture.png\"\r\nContent-Type: image/png\r\n\r\n";
-		// Closing delimiter written without the final "--" after the boundary.
-		string end = "\r\n--" + strBoundary + "\r\n";
+		string end = "\r\n--" + strBoundary + "--\r\n";
 
 		byte[] headBytes = System.Text.Encoding.ASCII.GetBytes(head);
 		byte[] endBytes = System.Text.Encoding.ASCII.GetBytes(end);

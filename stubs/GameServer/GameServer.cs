@@ -494,7 +494,7 @@ namespace TunerLife.GameServer
 
 		/// <summary>
 		/// The parts' bytes of a multipart/form-data body: each from the end of its head to the next
-		/// "\r\n--boundary", or to the end when that is missing (the game leaves off the closing "--").
+		/// "\r\n--boundary", or to the end when that is missing.
 		/// </summary>
 		private static List<byte[]> MultipartFiles(byte[] posted, Dictionary<string, string> headers)
 		{
