@@ -32,6 +32,7 @@ public class GarageScene : GameEvent
 	DataImage imageVinyls;
 	DataImage imageWheels;
 	Texture2D mGarageFrontBackTexture = null;
+	RenderTexture mCarRenderTexture = null;
 	const string CARSHOP_IMAGE_PATH = "cars/%model%/shop.png";
 	const string IMAGE_PATH = "upload/custom/%image%.png";
 	Player player;
@@ -284,10 +285,15 @@ public class GarageScene : GameEvent
 			GL.Clear(true, true, new Color(0,0,0,0));
 			Graphics.Blit(null, renderTexture, material);
 			RenderTexture.active = null;
+			Destroy(material);
 
 			textureVinyls.gameObject.SetActive(false);
 			textureWheels.gameObject.SetActive(false);
 
+			// The previous composite is no longer shown, also after the hood was opened.
+			if (mCarRenderTexture != null)
+				Destroy(mCarRenderTexture);
+			mCarRenderTexture = renderTexture;
 			textureCar.mainTexture = renderTexture;
 			mUnderhoodAnimationIsPlaying = false;
 		}

@@ -24,6 +24,7 @@ public class GarageSceneViewer : GameEvent
 		switch (eName)
 		{
 			case ClientEvent.SceneSet:
+				SetScene((GarageSceneType)args[0]);
 				break;
 
 			case ClientEvent.SceneNext:
