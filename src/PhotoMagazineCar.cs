@@ -46,7 +46,7 @@ public class PhotoMagazineCar : MonoBehaviour
         string view_tag = (view == CarView.Angle) ? "angle" : (view == CarView.Front) ? "close" : "side";
         int vinyl_view_index = (view == CarView.Angle) ? 3 : (view == CarView.Front) ? 2 : 4;
 
-        Texture2D empty_tex = Resources.Load<Texture2D>("UI/Meterials/empty.png");
+        Texture2D empty_tex = Resources.Load<Texture2D>("UI/Materials/empty");
         // Placeholder textures are assigned first. This way TexturesLoaded depends on the counter
         // and not on null checks alone.
         textureCar.mainTexture = empty_tex;

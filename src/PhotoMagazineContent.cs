@@ -63,6 +63,7 @@ public class PhotoMagazineContent : MonoBehaviour
         RenderTexture.active = null;
         mCamera.targetTexture = null;
         mCamera.enabled = false;
+        Destroy(render_tex);
 
         return rendered_texture;
     }

@@ -155,6 +155,7 @@ public class PhotoMagazineRoot : MonoBehaviour
         Vector2 scale = new Vector2((float)back_width / back_car_tex.width, (float)back_height / back_car_tex.height);
         Vector2 offset = new Vector2((back_width + back_car_tex.width) * 0.5f / back_width, (back_height + back_car_tex.height) * 0.5f / back_height);
 
+        Destroy(material);
         material = new Material(Shader.Find("Custom/CombineTextures"));
         material.SetTexture("_TextureBack", back_tex);
         material.SetTexture("_TextureFront", back_car_tex);
@@ -172,8 +173,9 @@ public class PhotoMagazineRoot : MonoBehaviour
 
         RenderTexture.active = null;
 
-        // The render textures and intermediate textures are released; result_tex belongs to
-        // mImages until DestroyTextures runs.
+        // The render textures, intermediate textures and the material are released; result_tex
+        // belongs to mImages until DestroyTextures runs.
+        Destroy(material);
         Destroy(render_tex_3);
         Destroy(render_tex_2);
         Destroy(render_back_tex);
