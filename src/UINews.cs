@@ -80,7 +80,7 @@ public class UINews : GameEvent
 		Lib.RemoveObjects( rootList );
 		items = new List<UINewsItem>();
 		index = 0;
-		foreach( DC_GlobalInfo info in calendar.list )
+		foreach( DC_GlobalInfo info in calendar.list ?? new List<DC_GlobalInfo>() )
 		{
 			// These calendar types are never shown as news pages.
 			if( info.type == "action.simple" || info.type == "customize.buyRPM" || info.type == "customize.buyMoment" || info.type == "race.competition" || info.type == "rent.car" ) continue;
@@ -143,7 +143,7 @@ public class UINews : GameEvent
 	private void SetPage()
 	{
 		// Also covers an empty list, where Next sets index to -1 and items[-1] would throw.
-		if( items.Count <= index ) return;
+		if( index < 0 || items.Count <= index ) return;
 		Vector3 pos = springPanel.target;
 		pos.x = -items[index].transform.localPosition.x;
 		springPanel.target = pos;

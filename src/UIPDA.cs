@@ -73,7 +73,7 @@ public bool shown { get; private set; }
 			firstTime = false;
 		}
 		
-		if( curPage != page || (int)page != 0 )
+		if( curPage != page && (int)page != 0 )
 		{
 			curPage = page;
 			UpdateTopButtons();

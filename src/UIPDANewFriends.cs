@@ -108,8 +108,7 @@ public class UIPDANewFriends : UIPDABaseListController
         mList.Clear();
         foreach (DC_User user in friends)
         {
-            // mList skips the player, but the row loop below still indexes the unfiltered friends
-            // list.
+            // mList skips the player; the rows below are filled from it, as the recycled rows are.
             if (user.id == Player.Data.id)
                 continue;
 
@@ -125,7 +124,7 @@ public class UIPDANewFriends : UIPDABaseListController
         // Only five row objects are made; with 14 friends that is rows 0..4, and the other rows
         // are filled through OnScrollViewItemNeedData.
         int items_count = 5;
-        for (int i = 0; i < friends.Count && i < items_count; i++)
+        for (int i = 0; i < mList.Count && i < items_count; i++)
         {
             UIScrollViewPoolItem item = Lib.AddObject<UIScrollViewPoolItem>(gridItem, rootItems, true);
 
@@ -151,10 +150,10 @@ public class UIPDANewFriends : UIPDABaseListController
                 {
                     // Row i holds friends 2i and 2i+1; for example row 2 shows friends 4 and 5.
                     int listIdx = i * 2 + rightLeft;
-                    if (listIdx < friends.Count)
+                    if (listIdx < mList.Count)
                     {
                         UIPDANewFriendsItem pdaItem = Lib.AddObject<UIPDANewFriendsItem>(prefItem, item.transform, true);
-                        pdaItem.SetData(friends[listIdx]);
+                        pdaItem.SetData(mList[listIdx].user);
                         pdaItem.transform.localPosition = mSubItemPosition[rightLeft];
                         pdaItem.selected = false;
                         pdaItem.controller = this;

@@ -19,7 +19,7 @@ public class UIPDAQuest : MonoBehaviour
     // The note holds a literal backslash-n; the first part is the note text, and the second names
     // any task that has no name.
     String[] note_lines = quest.note.Split(new String[] { "\\n" }, StringSplitOptions.RemoveEmptyEntries);
-    quest.note = note_lines[0];
+    quest.note = note_lines.Length > 0 ? note_lines[0] : String.Empty;
     labelNote.text = quest.note.Trim();
 
     labelPrizeRUR.text = String.Empty;
