@@ -108,7 +108,7 @@ public class UILotteryWinWindow : GameEvent
 						{
 							if (prize.type == "item")
 							{
-								XmlNode ndItem = rootNode.SelectSingleNode("/item[@id='" + prize.id + "']");
+								XmlNode ndItem = rootNode.SelectSingleNode("item[@id='" + prize.id + "']");
 								imageUrl = ndItem.Attributes["ogid"].InnerText;
 							}
 							else
@@ -120,7 +120,7 @@ public class UILotteryWinWindow : GameEvent
 						{
 							if (prize.type == "item")
 							{
-								XmlNode ndItem = rootNode.SelectSingleNode("/item[@id='" + prize.id + "']");
+								XmlNode ndItem = rootNode.SelectSingleNode("item[@id='" + prize.id + "']");
 								imageUrl = ndItem.InnerText;
 							}
 							else

@@ -94,6 +94,9 @@ public class UIParty : GameEvent
     // images at a time.
     yield return new WaitForFixedUpdate();
 
+    // A second chain, started by a later response, may have taken the last entry.
+    if (mFillGroupQueue.Count == 0)
+      yield break;
     FillGroupQueueItem group = mFillGroupQueue.Dequeue();
     UIPartyGroup item = FillGroup(group.group, group.ratingName, group.data, group.playerRating);
 

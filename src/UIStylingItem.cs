@@ -137,7 +137,7 @@ public class UIStylingItem : MonoBehaviour
 
 		// Past the clamp the unclamped scale is squared so far cells fade out faster, and Max
 		// keeps alpha from going negative.
-		widget.alpha = Mathf.Max(0, (s >= 0.3f) ? s : s * s);
+		widget.alpha = Mathf.Max(0, (s >= 0.3f) ? s : s * Mathf.Abs(s));
 		// The buy button fades in over scale 0.8 to 0.9, e.g. 0.85 gives alpha 0.5.
 		mButtonWidget.alpha = (s2 > 0.9f) ? 1f : Mathf.Max(0, (s2 - 0.8f) / 0.1f);
 	}

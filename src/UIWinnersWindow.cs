@@ -67,7 +67,7 @@ public class UIWinnersWindow : GameEvent
 	{
 		foreach( UIWinner winner in winners )
 		{
-			if( winner.user.networkInfo.id == user.networkInfo.id )
+			if( winner.user != null && winner.user.networkInfo.id == user.networkInfo.id )
 			{
 				winner.UpdateUserInfo( user );
 			}
