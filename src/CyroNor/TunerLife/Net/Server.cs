@@ -704,7 +704,8 @@ namespace CyroNor.TunerLife.Net
 						mReloginTimer.Start ();
 						return;
 					} else {
-						if (error == "ok" && mReloginTimer != null) {
+						// A log-in, or the common server refusing the retry, ends the retries.
+						if ((error == "ok" || sender == mCommunicatorCommon) && mReloginTimer != null) {
 							mReloginTimer.Stop ();
 							mReloginTimer.Dispose ();
 							mReloginTimer = null;
@@ -941,6 +942,7 @@ namespace CyroNor.TunerLife.Net
 			MD5 md5 = MD5.Create();
 			byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
 			byte[] hash = md5.ComputeHash(inputBytes);
+			md5.Dispose();
 
 			// step 2, convert byte array to hex string
 			StringBuilder sb = new StringBuilder();

@@ -177,7 +177,8 @@ namespace CyroNor.TunerLife.Net
             // mLogining.
             if (this.mLogining) return;
 
-            this.mLogining = true;
+            // Only a login actually sent is pending; Request drops it while not connected.
+            this.mLogining = this.mConnected;
             this.Request("user.login", args);
         }
 
@@ -209,6 +210,7 @@ namespace CyroNor.TunerLife.Net
             }
             this.mLoggedIn = false;
             this.mConnected = false;
+            this.mLogining = false;
             if (mConnectTimer != null)
             {
                 mConnectTimer.Stop();
@@ -243,10 +245,11 @@ namespace CyroNor.TunerLife.Net
                 bool connected = (mClient != null && mClient.Connected) && this.mConnected;
                 if (mConnected && !connected)
                 {
+                    // Cleared at once, so only the first read that sees the drop schedules the timer.
+                    mConnected = false;
                     System.Threading.Timer timer = null;
                     // Cleanup and ConnectionFailed run on a one-shot timer 1 ms later, not inside
-                    // this getter. Every read of Connected during that gap can schedule another
-                    // one, so listeners may get ConnectionFailed more than once.
+                    // this getter.
                     timer = new System.Threading.Timer(obj =>
                     {
                         Debug.Log("<b>[ServerCommunicator] DISCONNECT detected</b>");
@@ -404,6 +407,9 @@ namespace CyroNor.TunerLife.Net
             set
             {
                 mPingAlive = value;
+                // The timer before is released, so only one keeps pinging.
+                if (mPingAliveTimer != null)
+                    mPingAliveTimer.Dispose();
                 if (mPingAlive)
                 {
                     // Each true assignment creates a new timer and never starts it. Only Request
@@ -415,6 +421,7 @@ namespace CyroNor.TunerLife.Net
                 else if (mPingAliveTimer != null)
                 {
                     mPingAliveTimer.Elapsed -= OnPingAliveTimer;
+                    mPingAliveTimer = null;
                 }
             }
         }
