@@ -142,7 +142,7 @@ namespace CyroNor.TunerLife.Net
 
 					if(data.HasMember("name"))
 					{
-						userinfo = (ExpandoObject)mUsersInfo["name"];
+						userinfo = (ExpandoObject)mUsersInfo[(string)data["name"]];
 					}
 
 					if(userinfo == null)
@@ -223,6 +223,7 @@ namespace CyroNor.TunerLife.Net
 			foreach(string key in data.GetDynamicMemberNames())
 			{
 				object val = data[key];
+				object old = userinfo[key];
 				userinfo[key] = val;
 
 				switch(key)
@@ -240,7 +241,7 @@ namespace CyroNor.TunerLife.Net
 					case "level":
 						// A new-level event fires only on a rise from a known level above zero;
 						// the first level received, e.g. 0 to 5, raises nothing.
-						if(userinfo.HasMember("level") && (int)userinfo["level"] > 0 && (int)userinfo["level"] < (int)data["level"])
+						if(old != null && (int)old > 0 && (int)old < (int)data["level"])
 						{
 							ExpandoObject info = new ExpandoObject();
 							info["name"] = userinfo["name"];
