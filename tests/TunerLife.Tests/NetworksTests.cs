@@ -76,6 +76,15 @@ namespace TunerLife.Tests
 		}
 
 		[Fact]
+		public void VK_ThePhoneGetsEachFriendOnce()
+		{
+			string data = SignedInThroughVK();
+			Support.Screens(Support.RunPlayer(data, Vk, "wait 10\nclick UIBottomPanel.PDA\nwait 3\nquit\n"));
+			string friends = File.ReadAllLines(Path.Combine(data, "player.log")).Last(line => line.Contains(">>>> OnFriends:"));
+			Assert.Equal(new[] { "Bob", "Carl" }, Regex.Matches(friends, "\"first_name\":\"(\\w+)\"").Select(m => m.Groups[1].Value));
+		}
+
+		[Fact]
 		public void ChooseAccount_TheOtherAccountWithoutACar_ShowsTheShopsCars()
 		{
 			string data = SignedInThroughVK();

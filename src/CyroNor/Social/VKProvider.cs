@@ -94,7 +94,7 @@ namespace CyroNor.Social
 					if (!string.IsNullOrEmpty(params_str))
 						params_str += "&";
 
-					params_str += key + "=" + Convert.ToString(methodParams[key]);
+					params_str += key + "=" + WWW.EscapeURL(Convert.ToString(methodParams[key]));
 				}
 			}
 
@@ -162,13 +162,12 @@ namespace CyroNor.Social
 
 			VKRequest request = new VKRequest();
 
-			// Parameter values are joined without URL-escaping, so a value containing '&' or '='
-			// changes the query.
+			// Parameter values are URL-escaped, so a value containing '&' or '=' stays one value.
 			request.url = methodName + (methodParams != null ? "?" + BuildParamsString(methodParams) : string.Empty);
 			if (completion_handler != null)
 			{
-				// The handler runs only on success. Error code 15 is forwarded as ErrorEvent, and
-				// any other error invokes neither the handler nor an event.
+				// On an error the handler gets VK's error object (no "response"); error code 15 is
+				// also forwarded as ErrorEvent.
 				request.CallBackFunction = (req) => {
 					if (req.error == null)
 					{
@@ -176,9 +175,11 @@ namespace CyroNor.Social
 
 						completion_handler(ExpandoObject.FromJSONString(req.response));
 					}
-					else if (req.error.error_code == "15")
+					else
 					{
-						this.DispatchEvent(SocialNetwork.ErrorEvent, ExpandoObject.FromJSONString(req.error.fullJson));
+						if (req.error.error_code == "15")
+							this.DispatchEvent(SocialNetwork.ErrorEvent, ExpandoObject.FromJSONString(req.error.fullJson));
+						completion_handler(ExpandoObject.FromJSONString(req.error.fullJson));
 					}
 				};
 			}
@@ -231,6 +232,18 @@ namespace CyroNor.Social
 
 		protected override void DoRequestFriends()
 		{
+			// friends.get is a profile request of one portion: it waits for the one collecting
+			// its portions, and starts a new list.
+			if (mProfilesPortionsCount > 0)
+			{
+				RequestProfilesQueueItem qitem = new RequestProfilesQueueItem();
+				qitem.callback = OnFriendsProfiles;
+				mRequestProfilesQueue.Enqueue(qitem);
+				return;
+			}
+			mProfilesPortionsCount = 1;
+			mProfiles = new List<SocialUserProfile>();
+
 			ExpandoObject requestParams = new ExpandoObject();
 			requestParams["fields"] = PROFILE_FIELDS;
 
@@ -254,7 +267,7 @@ namespace CyroNor.Social
 		{
 			if ((data != null) && (data["response"] != null) && (data["response"] is ArrayList))
 			{
-				this.DoRequestProfiles((data["response"] as ArrayList).ToArray(typeof(string)) as string[], OnOnlineFriendsProfiles);
+				this.DoRequestProfiles(Array.ConvertAll<object, string>((data["response"] as ArrayList).ToArray(), Convert.ToString), OnOnlineFriendsProfiles);
 			}
 			else
 			{
@@ -480,6 +493,10 @@ namespace CyroNor.Social
 
 		protected void ProcessProfilesResponce(ExpandoObject data, SocialNetwork.SocNetEventHandler event_type)
 		{
+			// A portion that failed counts as an empty one, so the request still ends.
+			if ((data != null) && data.HasMember("error"))
+				data["response"] = new ArrayList();
+
 			if ((data != null) && data.HasMember("response"))
 			{
 				var data_response = data["response"];
@@ -523,7 +540,8 @@ namespace CyroNor.Social
 						if (mRequestProfilesQueue != null && mRequestProfilesQueue.Count > 0)
 						{
 							RequestProfilesQueueItem qitem = mRequestProfilesQueue.Dequeue();
-							this.DoRequestProfiles(qitem.userids, qitem.callback);
+							if (qitem.userids == null) this.DoRequestFriends();
+							else this.DoRequestProfiles(qitem.userids, qitem.callback);
 						}
 					}
 				}
@@ -840,6 +858,8 @@ namespace CyroNor.Social
 					this.Request("wall.post", requestParams, OnWallPost);
 				}
 			}
+			// The post data belongs to this upload alone.
+			mAppAlbumPostData = null;
 		}
 
 		public string UploadProxyURL

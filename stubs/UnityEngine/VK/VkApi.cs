@@ -169,7 +169,7 @@ namespace com.playGenesis.VkUnityPlugin
 			});
 		}
 
-		/// <summary>The answer to "method?key=value&amp;..." (values unescaped, as the game sends them); null for an unknown method.</summary>
+		/// <summary>The answer to "method?key=value&amp;..." (values URL-escaped, as VK reads them); null for an unknown method.</summary>
 		private static JsonNode Answer(string url)
 		{
 			int query = url.IndexOf('?');
@@ -180,7 +180,7 @@ namespace com.playGenesis.VkUnityPlugin
 				{
 					int eq = pair.IndexOf('=');
 					if (eq < 0) p[pair] = string.Empty;
-					else p[pair.Substring(0, eq)] = pair.Substring(eq + 1);
+					else p[pair.Substring(0, eq)] = WWW.UnEscapeURL(pair.Substring(eq + 1));
 				}
 			string me = EngineHost.VkUserId;
 			bool extended = p.ContainsKey("fields") || Param(p, "extended") == "1";
@@ -197,8 +197,7 @@ namespace com.playGenesis.VkUnityPlugin
 				case "friends.getAppUsers":
 					return new JsonArray(EngineHost.VkFriends.Keys.Where(EngineHost.VkAppUsers.Contains).Select(Id).ToArray());
 				case "friends.getOnline":
-					// Strings, not numbers: VKProvider.OnOnlineFriends copies the ids into a string[].
-					return new JsonArray(EngineHost.VkFriends.Keys.Where(EngineHost.VkAppUsers.Contains).Select(id => (JsonNode)id).ToArray());
+					return new JsonArray(EngineHost.VkFriends.Keys.Where(EngineHost.VkAppUsers.Contains).Select(Id).ToArray());
 				case "apps.getFriendsList":
 					int offset, count;
 					if (!int.TryParse(Param(p, "offset"), out offset)) offset = 0;
