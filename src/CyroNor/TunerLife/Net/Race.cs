@@ -268,10 +268,14 @@ namespace CyroNor.TunerLife.Net
 			}
 			else if(errorCode == "notEnoughReputation")
 			{
+				if(mCheckTimer != null)
+					mCheckTimer.Stop();
 				mServer.DispatchEvent("RaceNotEnoughReputation", null);
 			}
 			else
 			{
+				if(mCheckTimer != null)
+					mCheckTimer.Stop();
 				mServer.DispatchEvent("RaceInitFailed", data);
 			}
 		}

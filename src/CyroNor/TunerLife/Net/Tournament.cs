@@ -82,6 +82,8 @@ namespace CyroNor.TunerLife.Net
 			if(errorCode == "ok" && data.HasMember("list"))
 			{
 				ArrayList eventsList = (ArrayList)data["list"];
+				// A tournament no longer listed has ended.
+				Available = false;
 
 				foreach(ExpandoObject eventInfo in eventsList)
 				{
