@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Threading;
 using CyroNor;
 using CyroNor.TunerLife.Net;
@@ -25,11 +26,11 @@ namespace TunerLife.Tests
 			mGame.Dispose();
 		}
 
-		private Server Connect()
+		private Server Connect(int port = 0)
 		{
 			string stale;
 			while (mEvents.TryTake(out stale)) { }
-			Server server = new Server(new ServerParameters { Host = "127.0.0.1", Port = mGame.Port, Locale = "en", NetworkType = 100 });
+			Server server = new Server(new ServerParameters { Host = "127.0.0.1", Port = port > 0 ? port : mGame.Port, Locale = "en", NetworkType = 100 });
 			server.ConnectionSucceeded += e => mEvents.Add("connected");
 			server.ConnectionFailed += e => mEvents.Add("failed");
 			server.LoginSucceeded += e => mEvents.Add("login ok");
@@ -111,6 +112,70 @@ namespace TunerLife.Tests
 			// The chat server is asked for its channels once its own login is answered.
 			Assert.NotEmpty((System.Collections.ArrayList)Reply("chat.getChannels")["list"]);
 			server.Disconnect();
+		}
+
+		[Fact]
+		public void ReconnectWhileALoginIsPending_TheNextLoginIsAnswered()
+		{
+			Register("n5", "pw").Disconnect();
+			Server server = Connect();
+			// On the next connection the login goes out, and the connection window's reconnect
+			// comes before its answer is read.
+			int connections = 0;
+			server.ConnectionSucceeded += e => {
+				if (++connections == 1)
+				{
+					server.LoginMD5("$AN$", "pw", "n5");
+					server.Reconnect();
+				}
+			};
+			server.Reconnect();
+			for (int connected = 0; connected < 2; )
+				if (Next() == "connected") connected++;
+
+			server.LoginMD5("$AN$", "pw", "n5");
+			Assert.Equal("login ok", Next());
+			server.Disconnect();
+		}
+
+		[Fact]
+		public void LoginWhileDisconnected_ALoginAfterConnectingIsAnswered()
+		{
+			Register("n6", "pw").Disconnect();
+			Server server = Connect();
+			server.Disconnect();
+			server.LoginMD5("$AN$", "pw", "n6");
+			server.Connect();
+			while (Next() != "connected") { }
+
+			server.LoginMD5("$AN$", "pw", "n6");
+			Assert.Equal("login ok", Next());
+			server.Disconnect();
+		}
+
+		[Fact]
+		public void MutedPlayer_KeepsTheMuteWhenHisInfoComesAgain()
+		{
+			// A moderator, m1, and another player, m2.
+			string state = Path.Combine(Support.TempFolder(), "server.json");
+			string account = "{\"Id\":ID,\"Name\":\"mID\",\"Password\":\"pw\",\"NetworkType\":\"AN\",\"NetworkId\":\"mID\",\"Energy\":100,\"IsModerator\":MOD}";
+			File.WriteAllText(state, "{\"NextId\":3,\"Accounts\":[" + account.Replace("ID", "1").Replace("MOD", "true") + ","
+				+ account.Replace("ID", "2").Replace("MOD", "false") + "]}");
+			using (GameServer.GameServer game = Support.StartServer(state))
+			{
+				Server server = Connect(game.Port);
+				server.LoginMD5("$AN$", "pw", "m1");
+				Assert.Equal("login ok", Next());
+				server.Pers.Request("m2", "AN");
+				Reply("user.info");
+				server.Chat.mute("m2", "AN", "spam");
+				Reply("chat.mute");
+
+				server.Pers.Request("m2", "AN");
+				Reply("user.info");
+				Assert.Equal(true, ((ExpandoObject)server.Pers.Users["m2"])["muted"]);
+				server.Disconnect();
+			}
 		}
 
 		[Fact]
