@@ -233,12 +233,10 @@ namespace CyroNor.Social
 		protected override void DoRequestFriends()
 		{
 			// friends.get is a profile request of one portion: it waits for the one collecting
-			// its portions, and starts a new list.
+			// its portions (queued with no ids), and starts a new list.
 			if (mProfilesPortionsCount > 0)
 			{
-				RequestProfilesQueueItem qitem = new RequestProfilesQueueItem();
-				qitem.callback = OnFriendsProfiles;
-				mRequestProfilesQueue.Enqueue(qitem);
+				mRequestProfilesQueue.Enqueue(new RequestProfilesQueueItem());
 				return;
 			}
 			mProfilesPortionsCount = 1;
