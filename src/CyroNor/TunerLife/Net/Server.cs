@@ -260,10 +260,9 @@ namespace CyroNor.TunerLife.Net
 
 		internal void DispatchEvent(Delegate handler, ExpandoObject data)
 		{
-			var handlers = handler;
-			if (handlers != null)
+			if (handler != null)
 			{
-				Delegate[] list = handlers.GetInvocationList();
+				Delegate[] list = handler.GetInvocationList();
 				foreach (Delegate d in list) {
 					d.DynamicInvoke (new DataEventArgs (data));
 				}
@@ -272,7 +271,6 @@ namespace CyroNor.TunerLife.Net
 
 		internal void DispatchEvent(string event_name, ExpandoObject data)
 		{
-			Type t = GetType ();
 			System.Reflection.FieldInfo fi = GetType().GetField(event_name, System.Reflection.BindingFlags.NonPublic  
 			                  | System.Reflection.BindingFlags.Instance);
 
