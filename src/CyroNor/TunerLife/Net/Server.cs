@@ -753,8 +753,8 @@ namespace CyroNor.TunerLife.Net
 				//
 				//
 				if (data.HasMember("serverNotify")) {
-					foreach (ExpandoObject obj in data["serverNotify"] as ArrayList) {
-						DispatchEvent (DataReceived, obj);
+					foreach (ExpandoObject notif in data["serverNotify"] as ArrayList) {
+						DispatchEvent (DataReceived, notif);
 					}
 				}
 				if (response != "server.notify")
