@@ -163,8 +163,6 @@ namespace CyroNor.TunerLife.Net
 
 		private void OnRaceStart(ExpandoObject data)
 		{
-			bool data_result = true;
-
 			string errorCode = (string)data["errorCode"];
 			if(errorCode == "ok")
 			{
@@ -190,8 +188,8 @@ namespace CyroNor.TunerLife.Net
 
 				mCarPlayer = (ExpandoObject)data["carSelf"];
 				mCarOpponent = (ExpandoObject)data["carOther"];
-				// Compared against true, so a missing or false isBot gives a live opponent.
-				mOpponentIsBot = data.HasMember("isBot") && (bool)data["isBot"] == data_result;
+				// A missing or false isBot gives a live opponent.
+				mOpponentIsBot = data.HasMember("isBot") && (bool)data["isBot"];
 				Debug.Log("[RACE] mOpponentIsBot " + System.Convert.ToString(mOpponentIsBot));
 
 				if(mOpponentIsBot)
