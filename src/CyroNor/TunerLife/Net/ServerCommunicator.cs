@@ -262,7 +262,7 @@ namespace CyroNor.TunerLife.Net
                         }
 
                         timer.Dispose();
-                    }, null, 1, -1);
+                    }, null, 1, System.Threading.Timeout.Infinite);
                 }
                 return connected;
             }
