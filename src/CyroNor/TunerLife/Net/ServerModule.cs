@@ -13,10 +13,10 @@ namespace CyroNor.TunerLife.Net
 		public ServerModule(Server server)
 		{
 			mServer = server;
-			mServer.DataReceived += new Server.ServerEventHandler(DataReceived);
+			mServer.DataReceived += new Server.ServerEventHandler(OnDataReceived);
 		}
 
-		private void DataReceived(DataEventArgs e)
+		private void OnDataReceived(DataEventArgs e)
 		{
 			if(e != null && e.Data != null)
 			{
