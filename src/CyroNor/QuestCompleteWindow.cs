@@ -28,9 +28,9 @@ namespace CyroNor {
       UIDialogWindow dialog = obj.GetComponent<UIDialogWindow>();
       QuestCompleteWindow wnd = obj.GetComponent<QuestCompleteWindow>();
 
-      // Posting is offered on every network except the one whose type equals 100; the share
-      // checkbox block is shown only when posting is possible.
-      mCanPost = !CyroNor.Social.SocialNetwork.NetworkType.Equals(100);
+      // Posting is offered on every network except Game Center; the share checkbox block is
+      // shown only when posting is possible.
+      mCanPost = !CyroNor.Social.SocialNetwork.NetworkType.Equals(SocialNetworkType.GAME_CENTER);
       if (wnd.checkerBlock != null) {
         wnd.checkerBlock.SetActive(mCanPost);
       }
@@ -41,7 +41,7 @@ namespace CyroNor {
         if (quest_data.HasMember("results")) {
           // Only the first money result is shown; EUR and RUR entries are both accepted and
           // whichever comes first wins.
-          foreach(ExpandoObject res in (System.Collections.IList)(quest_data["results"] as System.Collections.IList)) {
+          foreach(ExpandoObject res in quest_data["results"] as System.Collections.IList) {
             string resName = res["name"] as string;
             if (resName == "moneyEU" || resName == "moneyRU"){
               moneyStr = System.Convert.ToString(res["value"]) + " " + LocaleManager.GetString("MONEY_" + (resName == "moneyEU" ? "EUR" : "RUR"));
