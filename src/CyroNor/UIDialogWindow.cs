@@ -46,12 +46,12 @@ namespace CyroNor
 				bool isAnimation = false;
 					if(panel != null)
 					{
-						UITweener[] panels = panel.GetComponents<UITweener>();
-						if(panels != null)
+						UITweener[] tweens = panel.GetComponents<UITweener>();
+						if(tweens != null)
 						{
-							foreach(UITweener animation in panels)
+							foreach(UITweener tween in tweens)
 							{
-								if(animation != null && animation.enabled)
+								if(tween != null && tween.enabled)
 								{
 									isAnimation = true;
 									break;
