@@ -10,8 +10,7 @@ namespace CyroNor.Analytics
 
 		public static void TrackEvent(string category, string action, string label = null, long value = 0)
 		{
-			string text = category + "/" + action + "/" + label + "/" + value;
-			UnityEngine.Debug.Log("[GATracker] " + text);
+			UnityEngine.Debug.Log("[GATracker] " + category + "/" + action + "/" + label + "/" + value);
 		}
 	}
 }
