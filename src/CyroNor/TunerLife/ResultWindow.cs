@@ -270,8 +270,8 @@ namespace CyroNor.TunerLife
 				}
 				else
 				{
-					speed = (Mathf.Round((mPlayerCarParams.mSpeed / 1.609344f) * 3.6f));
-					r100 = (Mathf.Round(100 * (mPlayerCarParams.Reached100kmhTime / 1.609344f)));
+					speed = (Mathf.Round((mPlayerCarParams.mSpeed / Global.KM_PER_MILE) * 3.6f));
+					r100 = (Mathf.Round(100 * (mPlayerCarParams.Reached100kmhTime / Global.KM_PER_MILE)));
 				}
 				SetLabelText(mLeftSpeedLabel, (RaceState.mRaceFinished == true ? speed.ToString("F2") : " "));
 				SetLabelText(mLeftAccelerationLabel, (RaceState.mRaceFinished == true ? LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%", (r100 / 100).ToString("F2")) : string.Empty));
@@ -335,7 +335,7 @@ namespace CyroNor.TunerLife
 				else
 				{
 					// This branch also divides by 1.609344 km per mile, so 25 m/s becomes 55.92.
-					finishSpeed = (Mathf.Round((Convert.ToSingle(((ArrayList)data["finishSpeed"])[0]) / 1.609344f) * 3.6f * 100));
+					finishSpeed = (Mathf.Round((Convert.ToSingle(((ArrayList)data["finishSpeed"])[0]) / Global.KM_PER_MILE) * 3.6f * 100));
 				}
 
 				SetLabelText(mLeftSpeedLabel, Convert.ToSingle(((ArrayList)data["finishSpeed"])[0]) > 0 ? Convert.ToString(finishSpeed / 100) : "---" );
@@ -351,7 +351,7 @@ namespace CyroNor.TunerLife
 					}
 					else
 					{
-						r100 = mPlayerCarParams.Reached100kmhTime / 1.609344f;
+						r100 = mPlayerCarParams.Reached100kmhTime / Global.KM_PER_MILE;
 						SetLabelText(mLeftAccelerationLabel, LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%",
 							mPlayerCarParams.Reached100kmhTime > 0.0f ? r100.ToString("F2") : "-"));
 					}
@@ -368,7 +368,7 @@ namespace CyroNor.TunerLife
 							(timeTo100kh > 0.0f ? timeTo100kh.ToString("F2") : (mPlayerCarParams.Reached100kmhTime > 0.0f ? mPlayerCarParams.Reached100kmhTime.ToString("F2") : " "))));
 					else
 						SetLabelText(mLeftAccelerationLabel, LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%",
-							(timeTo100kh > 0.0f ? (timeTo100kh / 1.609344f).ToString("F2") : (mPlayerCarParams.Reached100kmhTime > 0.0f ? (mPlayerCarParams.Reached100kmhTime / 1.609344f).ToString("F2") : " "))));
+							(timeTo100kh > 0.0f ? (timeTo100kh / Global.KM_PER_MILE).ToString("F2") : (mPlayerCarParams.Reached100kmhTime > 0.0f ? (mPlayerCarParams.Reached100kmhTime / Global.KM_PER_MILE).ToString("F2") : " "))));
 				} catch (Exception)
 				{
 					SetLabelText(mLeftAccelerationLabel, LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%", "-"));
@@ -500,7 +500,7 @@ namespace CyroNor.TunerLife
 				}
 				else
 				{
-					finishSpeed = (Mathf.Round((Convert.ToSingle(((ArrayList)data["finishSpeed"])[1]) / 1.609344f) * 3.6f * 100));
+					finishSpeed = (Mathf.Round((Convert.ToSingle(((ArrayList)data["finishSpeed"])[1]) / Global.KM_PER_MILE) * 3.6f * 100));
 				}
 				SetLabelText(mRightSpeedLabel, Convert.ToSingle(((ArrayList)data["finishSpeed"])[1]) > 0 ? Convert.ToString(finishSpeed / 100) : "---" );
 
@@ -515,7 +515,7 @@ namespace CyroNor.TunerLife
 					}
 					else
 					{
-						r100 = mOpponentCarParams.Reached100kmhTime / 1.609344f;
+						r100 = mOpponentCarParams.Reached100kmhTime / Global.KM_PER_MILE;
 						SetLabelText(mRightAccelerationLabel, LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%",
 							mOpponentCarParams.Reached100kmhTime > 0.0f ? r100.ToString("F2") : "-"));
 					}
@@ -531,7 +531,7 @@ namespace CyroNor.TunerLife
 						(timeTo100kh > 0.0f ? timeTo100kh.ToString("F2") : "-")));
 					else
 						SetLabelText(mRightAccelerationLabel, LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%",
-						(timeTo100kh > 0.0f ? (timeTo100kh / 1.609344f).ToString("F2") : "-")));
+						(timeTo100kh > 0.0f ? (timeTo100kh / Global.KM_PER_MILE).ToString("F2") : "-")));
 				} catch (Exception)
 				{
 					SetLabelText(mRightAccelerationLabel, LocaleManager.GetString("RACE_RESULT_100KMH").Replace("%value%", "-"));

@@ -132,7 +132,7 @@ namespace CyroNor.TunerLife
 					// For the English locale, kilometres are turned into miles and rounded to a
 					// whole number, then printed with two decimals: 100 gives 62.14, rounded to
 					// 62, printed as "62.00".
-					txtMilage.text = LocaleManager.GetString("ACHIEVEMENTS_MILEAGE_VALUE").Replace("%value%", Mathf.Round((Convert.ToSingle(data["raceMileage"])) / 1.609344f).ToString("F2"));
+					txtMilage.text = LocaleManager.GetString("ACHIEVEMENTS_MILEAGE_VALUE").Replace("%value%", Mathf.Round((Convert.ToSingle(data["raceMileage"])) / Global.KM_PER_MILE).ToString("F2"));
 				}
 
 				// Обновление данных о значках
