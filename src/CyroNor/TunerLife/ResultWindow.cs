@@ -236,7 +236,7 @@ namespace CyroNor.TunerLife
 		/// </summary>
 		public void FillPreresults()
 		{
-			float timers = RaceState.RaceTime;
+			float raceTime = RaceState.RaceTime;
 			string left_text = Convert.ToString(Global.Server.Pers.Info["carName"]);
 			left_text = left_text + "\n" + Convert.ToString(Global.Server.Pers.Info["carPower"]);
 			SetLabelText(mLeftCarInfoLabel, left_text);
@@ -260,7 +260,7 @@ namespace CyroNor.TunerLife
 				btnRestartLabel.text = LocaleManager.GetString("СHAMPIONSHIP_RESULT_REPEAT");
 			}
 
-			SetLabelText(mLeftTimeLabel, (RaceState.mRaceFinished == true ? timers.ToString("F3") : " "));
+			SetLabelText(mLeftTimeLabel, (RaceState.mRaceFinished == true ? raceTime.ToString("F3") : " "));
 			float speed = 0;
 			float r100 = 0;
 				if (Global.Server.Locale != "en")
@@ -293,12 +293,12 @@ namespace CyroNor.TunerLife
 				// 0 so that the commission labels and help buttons below stay hidden.
 				if ((int)((ArrayList)data["bet"])[0] <= 0)
 				{
-					ArrayList mBetCommissions = new ArrayList();
+					ArrayList betCommissions = new ArrayList();
 
-					mBetCommissions.Add(0);
-					mBetCommissions.Add(0);
+					betCommissions.Add(0);
+					betCommissions.Add(0);
 
-					data["betCommission"] = mBetCommissions;
+					data["betCommission"] = betCommissions;
 				}
 
 				//
@@ -306,13 +306,13 @@ namespace CyroNor.TunerLife
 				//
 				SetLabelText(mLeftUserNameLabel, RaceState.mPlayerName);
 
-				string left_text = Convert.ToString(((ArrayList)data["cars"])[0]);
-				left_text = left_text + "\n" + LocaleManager.GetString("RACE_RESULT_POWER").Replace("%value%",
+				string car_info = Convert.ToString(((ArrayList)data["cars"])[0]);
+				car_info = car_info + "\n" + LocaleManager.GetString("RACE_RESULT_POWER").Replace("%value%",
 					Convert.ToString(Math.Round(Convert.ToSingle(((ArrayList)data["enginePower"])[0]) * 100.0f) / 100.0f));
-				SetLabelText(mLeftCarInfoLabel, left_text);
+				SetLabelText(mLeftCarInfoLabel, car_info);
 
 				// resultTime is in milliseconds: 12345 is shown as "12.345".
-				SetLabelText(mLeftTimeLabel, RaceState.mRaceFinished == true ? Convert.ToString((Convert.ToSingle(((ArrayList)data["resultTime"])[0]) / 1000.0f).ToString("F3")) : "---");
+				SetLabelText(mLeftTimeLabel, RaceState.mRaceFinished == true ? (Convert.ToSingle(((ArrayList)data["resultTime"])[0]) / 1000.0f).ToString("F3") : "---");
 
 				if (data.HasMember("ratings") && data.HasMember("newRatings"))
 				{
@@ -481,10 +481,10 @@ namespace CyroNor.TunerLife
 				SetLabelText(mRightUserNameLabel, RaceState.mOpponentName);
 				// A bot opponent with an empty network ID shows the player's own car name (index
 				// 0); every other opponent shows cars[1].
-				left_text = (RaceState.mOpponentIsBot ? (RaceState.mOpponentNetworkID == string.Empty ? Convert.ToString(((ArrayList)data["cars"])[0]) : Convert.ToString(((ArrayList)data["cars"])[1])) : Convert.ToString(((ArrayList)data["cars"])[1]));
-				left_text = left_text + "\n" + LocaleManager.GetString("RACE_RESULT_POWER").Replace("%value%",
+				car_info = (RaceState.mOpponentIsBot ? (RaceState.mOpponentNetworkID == string.Empty ? Convert.ToString(((ArrayList)data["cars"])[0]) : Convert.ToString(((ArrayList)data["cars"])[1])) : Convert.ToString(((ArrayList)data["cars"])[1]));
+				car_info = car_info + "\n" + LocaleManager.GetString("RACE_RESULT_POWER").Replace("%value%",
 					Convert.ToString(Math.Round(Convert.ToSingle(((ArrayList)data["enginePower"])[1]) * 100.0f) / 100.0f));
-				SetLabelText(mRightCarInfoLabel, left_text);
+				SetLabelText(mRightCarInfoLabel, car_info);
 				float time = Convert.ToSingle(((ArrayList)data["resultTime"])[1]);
 				SetLabelText(mRightTimeLabel, time > 0.0f ? (time / 1000.0f).ToString("F3") : "---");
 				if (data.HasMember("ratings") && data.HasMember("newRatings"))
@@ -595,12 +595,12 @@ namespace CyroNor.TunerLife
 
 			// Medal codes: 1 is bronze, 2 silver, 3 gold and 4 crown. Any other value hides all
 			// four.
-			int getMedal = (int)data["medal"];
+			int medal = (int)data["medal"];
 
-			ChampionshipWinMedalBronze.SetActive(getMedal == 1);
-			ChampionshipWinMedalSilver.SetActive(getMedal == 2);
-			ChampionshipWinMedalGold.SetActive(getMedal == 3);
-			ChampionshipWinCrown.SetActive(getMedal == 4);
+			ChampionshipWinMedalBronze.SetActive(medal == 1);
+			ChampionshipWinMedalSilver.SetActive(medal == 2);
+			ChampionshipWinMedalGold.SetActive(medal == 3);
+			ChampionshipWinCrown.SetActive(medal == 4);
 		}
 
 		/// <summary>
