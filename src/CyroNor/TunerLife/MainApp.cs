@@ -480,7 +480,7 @@ namespace CyroNor.TunerLife
 				// PersInfoUpdated.
 				if( !SocialNetwork.NetworkType.Equals( (int)SocialNetworkType.GAME_CENTER ) && Global.mGameCenterSocialProvider != null )
 				{
-					Debug.Log( new string[]{ ((string)"[MainApp] OnLogin -- Request GC account info").SetFormating("color:blue;style:b") } );
+					Debug.Log( new string[]{ "[MainApp] OnLogin -- Request GC account info".SetFormating("color:blue;style:b") } );
 					mCheckSecondAccountPersUpdatedHandler = CreateQueuedListener( OnCheckSecondAccountPersUpdated );
 					mServer.PersInfoUpdated += mCheckSecondAccountPersUpdatedHandler;
 				}
@@ -505,7 +505,7 @@ namespace CyroNor.TunerLife
 			if( mCheckSecondAccountPersUpdatedHandler == null )
 				return;
 			
-			Debug.Log( new string[]{ ((string)"[MainApp] OnCheckSecondAccountPersUpdated -- Request GC account info").SetFormating("color:blue;style:b") } );
+			Debug.Log( new string[]{ "[MainApp] OnCheckSecondAccountPersUpdated -- Request GC account info".SetFormating("color:blue;style:b") } );
 			
 			// The handler unsubscribes itself before requesting the Game Center account, so it
 			// runs only once.
@@ -524,13 +524,13 @@ namespace CyroNor.TunerLife
 			
 			string type = (string)e.Data["type"];
 			
-			Debug.Log( new string[]{ ((string)"[MainApp] OnCheckSecondAccountServerData "  + type ).SetFormating("color:blue") } );
+			Debug.Log( new string[]{ ("[MainApp] OnCheckSecondAccountServerData "  + type ).SetFormating("color:blue") } );
 			
 			// Other messages are ignored, and the handler stays attached until a user.info for the
 			// Game Center account arrives.
-			if( type == (string)"user.info" && (string)e.Data["networkid"] == Global.mGameCenterSocialProvider.ViewerID && (string)e.Data["networktype"] == Global.mGameCenterSocialProvider.NetworkType.StringID )
+			if( type == "user.info" && (string)e.Data["networkid"] == Global.mGameCenterSocialProvider.ViewerID && (string)e.Data["networktype"] == Global.mGameCenterSocialProvider.NetworkType.StringID )
 			{
-				Debug.Log( new string[]{ ((string)"[MainApp] OnCheckSecondAccountServerData user.info" ).SetFormating("color:blue;style:b") } );
+				Debug.Log( new string[]{ "[MainApp] OnCheckSecondAccountServerData user.info".SetFormating("color:blue;style:b") } );
 				
 				mServer.DataReceived -= mCheckSecondAccountServerDataHandler;
 				mCheckSecondAccountServerDataHandler = null;
@@ -541,7 +541,7 @@ namespace CyroNor.TunerLife
 				
 				// The handler is already removed at this point, so any code other than "ok" ends
 				// the check without showing a window.
-				if( errCode == (string)"ok" )
+				if( errCode == "ok" )
 				{
 					DC_User user_data = new DC_User( Global.mGameCenterSocialProvider.ViewerID, Global.mGameCenterSocialProvider.NetworkType.StringID );
 					user_data.userInfo = DataClass.Parse<DC_UserInfo>( e.Data );
@@ -554,7 +554,7 @@ namespace CyroNor.TunerLife
 		
 		private IEnumerator WaitPersInfoAndShowChooseAccount( DC_User user_data )
 		{
-			Debug.Log( new string[]{ ((string)"[MainApp] OnLogin -- WaitPersInfoAndShowChooseAccount").SetFormating("color:blue;style:b") } );
+			Debug.Log( new string[]{ "[MainApp] OnLogin -- WaitPersInfoAndShowChooseAccount".SetFormating("color:blue;style:b") } );
 			
 			// Waits one fixed step at a time until player data is loaded and reputation is at
 			// least 1.
@@ -563,7 +563,7 @@ namespace CyroNor.TunerLife
 				yield return new WaitForFixedUpdate();
 			}
 			
-			Debug.Log( new string[]{ ((string)"[MainApp] OnLogin -- UIChooseAccountWindow.Show").SetFormating("color:blue;style:b") } );
+			Debug.Log( new string[]{ "[MainApp] OnLogin -- UIChooseAccountWindow.Show".SetFormating("color:blue;style:b") } );
 			
 			UIChooseAccountWindow.Show( Player.Data, user_data );
 		}
