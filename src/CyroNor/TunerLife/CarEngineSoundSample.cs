@@ -81,7 +81,7 @@ namespace CyroNor.TunerLife {
 				// Pitch is the ratio to the recording RPM, e.g. 3000 over base 2000 gives 1.5;
 				// base 0 leaves pitch unchanged.
 				if(mBaseRPM > 0) {
-					float pitch = (float)value / (float)mBaseRPM;
+					float pitch = value / (float)mBaseRPM;
 					if(mSoundNormal != null) {
 						mSoundNormal.pitch = pitch;
 					}

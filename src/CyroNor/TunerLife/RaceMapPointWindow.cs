@@ -46,9 +46,9 @@ namespace CyroNor.TunerLife {
     /// The track is stored here and applied in Start, after the window's object is fully set up.
     /// </summary>
     public static void Show(ExpandoObject track) {
-      GameObject obj = UIDialogWindow.Show("UI/_Panels/MapSelectPoint", false);
+      GameObject window = UIDialogWindow.Show("UI/_Panels/MapSelectPoint", false);
 
-      UIDialogWindow dialog = obj.GetComponent<UIDialogWindow>();
+      UIDialogWindow dialog = window.GetComponent<UIDialogWindow>();
       TweenAlpha tween_a = dialog.panel.GetComponent<TweenAlpha>();
       if (tween_a != null) {
         tween_a.PlayForward();
@@ -58,7 +58,7 @@ namespace CyroNor.TunerLife {
         tween_s.PlayForward();
       }
       
-      obj.GetComponent<RaceMapPointWindow>().mTrackData = track;
+      window.GetComponent<RaceMapPointWindow>().mTrackData = track;
     }
 
     private void Start() {
@@ -181,8 +181,7 @@ namespace CyroNor.TunerLife {
     /// Milliseconds to seconds with three decimals, e.g. 12345 becomes "12.345".
     /// </summary>
     private string FormatTime(int time) {
-      float t = time / 1000.0f;
-      return t.ToString("F3");
+      return (time / 1000.0f).ToString("F3");
     }
     
     public void OnBtnRaceClick() {

@@ -30,13 +30,11 @@ namespace CyroNor.TunerLife {
 		/// called.
 		/// </summary>
 		protected ServerEventHandler CreateQueuedListener(Action<DataEventArgs> handler) {
-			ServerEventHandler cb = new ServerEventHandler(
+			return new ServerEventHandler(
 				(e) => {
 					lock(mEventQueue) mEventQueue.Enqueue(new EventQueueElement(handler, e));
 				}
 			);
-			
-			return cb;
 		}
 		
 		protected void ProcessEventQueue() {
