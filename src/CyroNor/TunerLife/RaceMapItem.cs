@@ -44,16 +44,16 @@ namespace CyroNor.TunerLife {
       this.GetComponent<UIButton>().onClick.Add(new EventDelegate(OnButtonClick));
     }
 
-    public void SetTrackType(TrackType t)
+    public void SetTrackType(TrackType type)
     {
       if (OneMileIcon != null) {
-        OneMileIcon.SetActive((t == TrackType.OneMile));
+        OneMileIcon.SetActive((type == TrackType.OneMile));
       }
       if (QuarterMileIcon != null) {
-        QuarterMileIcon.SetActive((t == TrackType.QuarterMile));
+        QuarterMileIcon.SetActive((type == TrackType.QuarterMile));
       }
       if (LimitedIcon != null) {
-        LimitedIcon.SetActive((t == TrackType.Limited));
+        LimitedIcon.SetActive((type == TrackType.Limited));
       }
     }
 

@@ -16,9 +16,9 @@ namespace CyroNor.TunerLife {
     
     public static void Show()
     {
-		  GameObject obj = UIDialogWindow.Show("UI/_Panels/Map", false);
+		  GameObject window = UIDialogWindow.Show("UI/_Panels/Map", false);
 		
-	    UIDialogWindow dialog = obj.GetComponent<UIDialogWindow>();
+	    UIDialogWindow dialog = window.GetComponent<UIDialogWindow>();
       TweenAlpha tween_a = dialog.panel.GetComponent<TweenAlpha>();
       if (tween_a != null) {
         tween_a.PlayForward();
@@ -84,7 +84,7 @@ namespace CyroNor.TunerLife {
                 int quality = int.Parse(track_arr[1]);
                 track_name = track_arr[0] + "_" + track_arr[1] + "_" + track_arr[2];
                 
-                RaceMapItem.TrackType t = RaceMapItem.TrackType.QuarterMile;
+                RaceMapItem.TrackType type = RaceMapItem.TrackType.QuarterMile;
 
                 // A non-empty fourth part marks a limited track; otherwise type 1 gives one mile
                 // and anything else quarter mile.
@@ -92,7 +92,7 @@ namespace CyroNor.TunerLife {
                 {
                   if (!string.IsNullOrEmpty(track_arr[3]))
                   {
-                    t = RaceMapItem.TrackType.Limited;
+                    type = RaceMapItem.TrackType.Limited;
                   }
                 }
                 else
@@ -100,18 +100,18 @@ namespace CyroNor.TunerLife {
                   int track_type = (int)track["type"];
 				          if (track_type == 0) //1/4 mile
                   {
-                    t = RaceMapItem.TrackType.QuarterMile;
+                    type = RaceMapItem.TrackType.QuarterMile;
                   }
                   else if (track_type == 1) //1 mile
                   {
-                    t = RaceMapItem.TrackType.OneMile;
+                    type = RaceMapItem.TrackType.OneMile;
                   }
                 }
 
                 foreach (RaceMapItem item in items) {
 						      if (item != null && item.TrackName == track_name) {
 						        item.gameObject.SetActive(true);
-						        item.SetTrackType(t);
+						        item.SetTrackType(type);
                     item.SetData(track);
                   }
 				        }

@@ -33,8 +33,8 @@ namespace CyroNor.TunerLife {
         return;
       }
       
-      GameObject obj = UIDialogWindow.Show("UI/_Panels/RateWindow", false);
-      UIDialogWindow dialog = obj.GetComponent<UIDialogWindow>();
+      GameObject window = UIDialogWindow.Show("UI/_Panels/RateWindow", false);
+      UIDialogWindow dialog = window.GetComponent<UIDialogWindow>();
 
       // Missing tween components are tolerated; the window still opens without animation.
       try {
