@@ -409,7 +409,7 @@ namespace CyroNor.TunerLife
 			FindObjectOfType<Request>().Init(mServer);
 			
 			// init VK app album
-			if(SocialNetwork.NetworkType.Equals( (int)SocialNetworkType.VKONTAKTE )) {
+			if(SocialNetwork.NetworkType.Equals( SocialNetworkType.VKONTAKTE )) {
 				((VKProvider)SocialNetwork.Provider).InitAppAlbum( LocaleManager.GetString("VK_PHOTO_ALBUM_TITLE") );
 			}
 		}
@@ -478,7 +478,7 @@ namespace CyroNor.TunerLife
 				// The second-account check runs only when logged in through a network other than
 				// Game Center while a Game Center provider exists. It fires once, on the next
 				// PersInfoUpdated.
-				if( !SocialNetwork.NetworkType.Equals( (int)SocialNetworkType.GAME_CENTER ) && Global.mGameCenterSocialProvider != null )
+				if( !SocialNetwork.NetworkType.Equals( SocialNetworkType.GAME_CENTER ) && Global.mGameCenterSocialProvider != null )
 				{
 					Debug.Log( new string[]{ "[MainApp] OnLogin -- Request GC account info".SetFormating("color:blue;style:b") } );
 					mCheckSecondAccountPersUpdatedHandler = CreateQueuedListener( OnCheckSecondAccountPersUpdated );
