@@ -64,7 +64,6 @@ public class UIPartyItem : MonoBehaviour
       objPlace.SetActive(false);
     }
 
-    // Step 3: Name
     string userName = networkInfo.first_name + "\n" + networkInfo.last_name;
     if (AppConfig.locale != "ru")
     {
@@ -130,7 +129,6 @@ public class UIPartyItem : MonoBehaviour
       }
     }
    
-    // Step 4: Avatar
     if (ratingName == "king")
     {
       ImageLoader.Load(networkInfo.photo_medium, OnAvatarLoaded, avatar, false);
