@@ -69,11 +69,11 @@ public bool shown { get; private set; }
 		// page switches without new requests.
 		if( shown )
 		{
-			if( curPage == page || (int)page == 0 ) return;
+			if( curPage == page || page == pagePDA.None ) return;
 			firstTime = false;
 		}
 		
-		if( curPage != page && (int)page != 0 )
+		if( curPage != page && page != pagePDA.None )
 		{
 			curPage = page;
 			UpdateTopButtons();
@@ -89,7 +89,7 @@ public bool shown { get; private set; }
 		}
 		
 		// Page 0 (None) falls back to News. Quests and Log are not opened from here.
-		if( (int)curPage == 0 ) curPage = pagePDA.News;
+		if( curPage == pagePDA.None ) curPage = pagePDA.News;
 		if( curPage == pagePDA.News ) News();
 		else if( curPage == pagePDA.Inactive ) Inactive();
 		else if( curPage == pagePDA.NewFriends ) NewFriends();
