@@ -31,7 +31,7 @@ public class UIFBInviteWindowItem : UIPDABaseListItem
 	public void Select(bool dont_send = false)
 	{
 		// On network type 1 a click sends a direct invite instead of toggling selection.
-		if (!dont_send && CyroNor.Social.SocialNetwork.NetworkType == 1)
+		if (!dont_send && CyroNor.Social.SocialNetwork.NetworkType == SocialNetworkType.VK)
 		{
 			user.invited = true;
 

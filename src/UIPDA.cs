@@ -143,7 +143,7 @@ public bool shown { get; private set; }
 		ClosePages();
 		curPage = pagePDA.Inactive;
 		// Network type 100 shows a relogin prompt instead of the friend pages.
-		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( 100 ) )
+		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( CyroNor.Social.SocialNetworkType.GAME_CENTER ) )
 		{
 			panelRelogin.SetActive( true );
 		}
@@ -157,7 +157,7 @@ public bool shown { get; private set; }
 	{
 		ClosePages();
 		curPage = pagePDA.NewFriends;
-		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( 100 ) )
+		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( CyroNor.Social.SocialNetworkType.GAME_CENTER ) )
 		{
 			panelRelogin.SetActive( true );
 		}
@@ -171,7 +171,7 @@ public bool shown { get; private set; }
 	{
 		ClosePages();
 		curPage = pagePDA.Energy;
-		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( 100 ) )
+		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( CyroNor.Social.SocialNetworkType.GAME_CENTER ) )
 		{
 			panelRelogin.SetActive( true );
 		}
