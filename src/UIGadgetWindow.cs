@@ -47,8 +47,7 @@ public class UIGadgetWindow : GameEvent {
             labelPrice.text = "[01bdfe]" + labelPrice.text;
         }
 
-        Texture2D temp = Resources.Load<Texture2D>("Icons/Gadgets/"+data.stringID);
-		icon.mainTexture = temp;
+        icon.mainTexture = Resources.Load<Texture2D>("Icons/Gadgets/"+data.stringID);
 
 	}
 
