@@ -31,7 +31,7 @@ public class UICarShopCarsList : GameEvent
 		{
 			case ClientEvent.SceneSetted:
 				GarageSceneType scene = (GarageSceneType)args[0];
-				if( (GarageSceneType)args[0] == GarageSceneType.CarShop )
+				if( scene == GarageSceneType.CarShop )
 				{
 					panel.GetComponent<TweenAlpha>().PlayForward();
 					GameEventDispatcher.GameEvent( ClientEvent.CarShopCarsListUpdate );
