@@ -401,10 +401,10 @@ public class UILottery : GameEvent
 			}
 		}
 
-		for (int num = 0; num < 3; num++)
+		for (int i = 0; i < 3; i++)
 		{
-			UISprite sprite = spriteSlots[num];
-			sprite.spriteName = "icon" + slotIcons[num];
+			UISprite sprite = spriteSlots[i];
+			sprite.spriteName = "icon" + slotIcons[i];
 		}
 
 		foreach (TweenAlpha tween in tweenSlots)
