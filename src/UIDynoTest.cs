@@ -248,9 +248,9 @@ public class UIRPM : GameEvent
 				bar.fillAmount = 0.09f+(i*0.158f);
 			}
 
-			UIRPMItem e = Lib.AddObject<UIRPMItem>(item, rootItems, true);
-			e.Init(info);
-			e.name = i.ToString();
+			UIRPMItem rpmItem = Lib.AddObject<UIRPMItem>(item, rootItems, true);
+			rpmItem.Init(info);
+			rpmItem.name = i.ToString();
 
 			// Sale prices apply once the first locked step is reached; i-1 maps steps to
 			// price0..price5, so the first step never gets one.
@@ -266,12 +266,12 @@ public class UIRPM : GameEvent
 					case 4 : price = rpmInfo.param.price4; break;
 					case 5 : price = rpmInfo.param.price5; break;
 				}
-				TextUtil.SetSaleIcon(true, e.rootSaleIcon);
+				TextUtil.SetSaleIcon(true, rpmItem.rootSaleIcon);
 				// Only locked items carry a price label, so unlocked ones are left blank.
-				if(e.labelPrice.text != string.Empty)
+				if(rpmItem.labelPrice.text != string.Empty)
 				{
-					e.labelPrice.text = price.ToString("N", Global.MoneyFormatter)+" "+LocaleManager.GetString("MONEY_EUR");
-					e.priceBuy = e.labelPrice.text;
+					rpmItem.labelPrice.text = price.ToString("N", Global.MoneyFormatter)+" "+LocaleManager.GetString("MONEY_EUR");
+					rpmItem.priceBuy = rpmItem.labelPrice.text;
 				}
 			}
 		}
