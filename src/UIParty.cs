@@ -97,8 +97,8 @@ public class UIParty : GameEvent
     // A second chain, started by a later response, may have taken the last entry.
     if (mFillGroupQueue.Count == 0)
       yield break;
-    FillGroupQueueItem group = mFillGroupQueue.Dequeue();
-    UIPartyGroup item = FillGroup(group.group, group.ratingName, group.data, group.playerRating);
+    FillGroupQueueItem entry = mFillGroupQueue.Dequeue();
+    UIPartyGroup item = FillGroup(entry.group, entry.ratingName, entry.data, entry.playerRating);
 
     while (!item.loaded)
     {
