@@ -69,11 +69,11 @@ public bool shown { get; private set; }
 		// page switches without new requests.
 		if( shown )
 		{
-			if( curPage == page || (int)page == 0 ) return;
+			if( curPage == page || page == pagePDA.None ) return;
 			firstTime = false;
 		}
 		
-		if( curPage != page && (int)page != 0 )
+		if( curPage != page && page != pagePDA.None )
 		{
 			curPage = page;
 			UpdateTopButtons();
@@ -89,7 +89,7 @@ public bool shown { get; private set; }
 		}
 		
 		// Page 0 (None) falls back to News. Quests and Log are not opened from here.
-		if( (int)curPage == 0 ) curPage = pagePDA.News;
+		if( curPage == pagePDA.None ) curPage = pagePDA.News;
 		if( curPage == pagePDA.News ) News();
 		else if( curPage == pagePDA.Inactive ) Inactive();
 		else if( curPage == pagePDA.NewFriends ) NewFriends();
@@ -143,7 +143,7 @@ public bool shown { get; private set; }
 		ClosePages();
 		curPage = pagePDA.Inactive;
 		// Network type 100 shows a relogin prompt instead of the friend pages.
-		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( 100 ) )
+		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( CyroNor.Social.SocialNetworkType.GAME_CENTER ) )
 		{
 			panelRelogin.SetActive( true );
 		}
@@ -157,7 +157,7 @@ public bool shown { get; private set; }
 	{
 		ClosePages();
 		curPage = pagePDA.NewFriends;
-		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( 100 ) )
+		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( CyroNor.Social.SocialNetworkType.GAME_CENTER ) )
 		{
 			panelRelogin.SetActive( true );
 		}
@@ -171,7 +171,7 @@ public bool shown { get; private set; }
 	{
 		ClosePages();
 		curPage = pagePDA.Energy;
-		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( 100 ) )
+		if( CyroNor.Social.SocialNetwork.NetworkType.Equals( CyroNor.Social.SocialNetworkType.GAME_CENTER ) )
 		{
 			panelRelogin.SetActive( true );
 		}
