@@ -139,7 +139,6 @@ public class Response : ServerEventQueueMonoBehaviour
 		if (typeStr == waitCommand)
 			waitCommand = string.Empty;
 
-		string json = data.ToJSONString ();
 		string typeStrWithName = typeStr;
 		if (typeStr == "user.info")
 			typeStrWithName += " " + (string)data ["name"];
@@ -176,7 +175,7 @@ public class Response : ServerEventQueueMonoBehaviour
 			case "userLinked":
 				string networkType = data.HasMember("networktype") ? ("_" + (string)data["networktype"]) : string.Empty;
 				message.text = LocaleManager.GetString ("SOCNET_AUTH_NEEDED" + networkType);
-				GameEventDispatcher.GameEvent (ClientEvent.WindowMessageShow, (object)message, (System.Action)MergeAccounts.ShowLoginScreen);
+				GameEventDispatcher.GameEvent (ClientEvent.WindowMessageShow, message, (System.Action)MergeAccounts.ShowLoginScreen);
 
 				// Remembers that the player should be asked to log in through the network.
 				PlayerPrefs.SetInt ("ask_login_network", 1);
@@ -193,7 +192,7 @@ public class Response : ServerEventQueueMonoBehaviour
 				return;
 			case "tooManyCars":
 				message.text = LocaleManager.GetString ("CARSHOP_TOO_MANY_CARS");
-				GameEventDispatcher.GameEvent (ClientEvent.WindowMessageShow, (object)message, (System.Action)ShowBuySlotCar);
+				GameEventDispatcher.GameEvent (ClientEvent.WindowMessageShow, message, (System.Action)ShowBuySlotCar);
 				return;
 			case "notEnoughEnergy":
 				NotEnoughEnergyWindow.Show();
@@ -267,25 +266,25 @@ public class Response : ServerEventQueueMonoBehaviour
 				{
 				case "userNotOnline":
 					message.text = LocaleManager.GetString ("RACE_CHALLENGE_OFFLINE");
-					GameEventDispatcher.GameEvent (ClientEvent.WindowMessageShow, (object)message, (System.Action)LoadSceneGarage);
+					GameEventDispatcher.GameEvent (ClientEvent.WindowMessageShow, message, (System.Action)LoadSceneGarage);
 					break;
 				case "notEnoughReputation":
 					message.text = LocaleManager.GetString ("NOT_ENOUGH_REPUTATION");
-					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, (object)message, (System.Action)LoadSceneGarage);
+					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, message, (System.Action)LoadSceneGarage);
 					break;
 				case "notEnoughMoney":
 					message.text = LocaleManager.GetString ("NOT_ENOUGH_MONEY");
-					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, (object)message, (System.Action)LoadSceneGarage);
+					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, message, (System.Action)LoadSceneGarage);
 					break;
 				case "userInTop":
 					message.text = LocaleManager.GetString ("RACE_CHALLENGE_IN_TOP");
-					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, (object)message, (System.Action)LoadSceneGarage);
+					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, message, (System.Action)LoadSceneGarage);
 					break;
 				case "notChallenger":
 				case "challengerNotIdle":
 				case "challengerNotOnline":
 					message.text = LocaleManager.GetString ("RACE_CHALLENGE_CANCELED");
-					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, (object)message, (System.Action)LoadSceneGarage);
+					GameEventDispatcher.GameEvent(ClientEvent.WindowMessageShow, message, (System.Action)LoadSceneGarage);
 					break;
 				}
 				return;
