@@ -726,9 +726,9 @@ public class Response : ServerEventQueueMonoBehaviour
 		}
 
 
-		// On network type 1 the web friends list is fetched once, since mWebFriendsUids is set
+		// On VK the web friends list is fetched once, since mWebFriendsUids is set
 		// when it arrives.
-		if (mWebFriendsUids == null && SocialNetwork.NetworkType == 1)
+		if (mWebFriendsUids == null && SocialNetwork.NetworkType == SocialNetworkType.VKONTAKTE)
 		{
 			server.Request("common/friendsBlob.get");
 		}
@@ -820,9 +820,9 @@ public class Response : ServerEventQueueMonoBehaviour
 
 	void OnSocNetError (DataEventArgs e)
 	{
-		// Only network type 1 errors are handled. Error code 15 with a message is shown to the
+		// Only VK errors are handled. Error code 15 with a message is shown to the
 		// player. "error_code" must be a boxed int.
-		if (SocialNetwork.NetworkType.Equals (1) && e != null && e.Data != null)
+		if (SocialNetwork.NetworkType.Equals (SocialNetworkType.VKONTAKTE) && e != null && e.Data != null)
 		{
 			int errorCode = (int) e.Data["error_code"];
 			if (errorCode == 15 && e.Data.HasMember("error_msg"))
