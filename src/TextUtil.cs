@@ -35,7 +35,7 @@ public class TextUtil {
 
 	public static string GetPriceUpgradeFull(DC_ShopAttrData data){
 		if (data.priceEU == 0) {
-			return GetPriceInt ((int)data.priceRU);
+			return GetPriceInt (data.priceRU);
 		}
 		return GetPriceEUR (data.priceEU);
 	}
@@ -49,8 +49,8 @@ public class TextUtil {
 			
 			float coef = mGradesPriceCoefs [grade];
 			// Adding 0.5 before truncating rounds half up: priceRU 1000 at grade 1 gives 300.
-			int value = (int)((float)(data.priceRU)*coef+0.5f);
-			return GetPriceInt ((int)value);
+			int value = (int)(data.priceRU*coef+0.5f);
+			return GetPriceInt (value);
 		}
 		return GetPriceEUR (data.priceEU);
 	}
