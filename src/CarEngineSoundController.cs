@@ -87,7 +87,7 @@ public class CarEngineSoundController : MonoBehaviour {
 		}
 
 		// maxRPM of 0 gives an infinite or NaN ratio.
-		float stress_factor = (float)RPM / (float)maxRPM;
+		float stress_factor = RPM / maxRPM;
 	
 		if (throttle < 0.0F) throttle = 0.0F;
 		if (throttle > 1.0F) throttle = 1.0F;

@@ -64,7 +64,7 @@ public class Painter : MonoBehaviour
 		baseTex = (Texture2D)texture.mainTexture;
 		color = graffiti.spray.color;
 		// The slider value scales the width: slider 0.5 with max 40 and min 3 gives 23.
-		brush.width = (float)(graffiti.slider.value * brush.widthMax + brush.widthMin);
+		brush.width = graffiti.slider.value * brush.widthMax + brush.widthMin;
 
 		if (Input.GetMouseButtonDown(0))
 		{
