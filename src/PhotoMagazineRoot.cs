@@ -63,7 +63,7 @@ public class PhotoMagazineRoot : MonoBehaviour
         // If a prefab is missing, the chain stops silently and nothing is posted.
         if (prefab != null)
         {
-            GameObject gm = GameObject.Instantiate(prefab) as GameObject;
+            GameObject gm = GameObject.Instantiate(prefab);
             gm.transform.parent = mInstance.transform;
             gm.transform.localPosition = Vector3.zero;
             gm.transform.localScale = Vector3.one;

@@ -163,7 +163,7 @@ public class TournamentRatingWindow : ServerEventQueueMonoBehaviour
 				points = CyroNor.TunerLife.Global.Server.Tournament.MyPoints;
 			}
 			
-			TournamentRatingWindowItem newItem = Instantiate(itemPrototype) as TournamentRatingWindowItem;
+			TournamentRatingWindowItem newItem = Instantiate(itemPrototype);
 			newItem.transform.parent = mGridTransform;
 			newItem.transform.localScale = mItemScale;
 			
@@ -178,7 +178,7 @@ public class TournamentRatingWindow : ServerEventQueueMonoBehaviour
 		// place 4, so the viewer is shown as 4th. Mathf.Min keeps the value at most 6.
 		if(place < 7 && ! viewerInTopList)
 		{
-			TournamentRatingWindowItem newItem = Instantiate(itemPrototype) as TournamentRatingWindowItem;
+			TournamentRatingWindowItem newItem = Instantiate(itemPrototype);
 			newItem.transform.parent = mGridTransform;
 			newItem.transform.localScale = mItemScale;
 			
